@@ -1,0 +1,11 @@
+namespace Obnevio.QuickFields.Connection
+{
+    /// <summary>
+    /// Solid is 1.
+    /// </summary>
+    public enum FillStyle
+    {
+        [QFDisplayNameAttribute("None")] None = 0,
+        [QFDisplayNameAttribute("Solid")] Solid
+    }
+}

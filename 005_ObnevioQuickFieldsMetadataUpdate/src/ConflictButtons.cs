@@ -1,0 +1,11 @@
+namespace Obnevio.QuickFields.MetadataUpdater
+{
+    /// <summary>
+    /// Buttons a conflict panel can offer.
+    /// </summary>
+    public enum ConflictButtons
+    {
+        Resolve,
+        SkipResolve
+    };
+}

@@ -1,0 +1,12 @@
+namespace Obnevio.QuickFields.Scripting.ComponentModel
+{
+    class QFImage
+    {
+        /// <summary>
+        /// This class has no members or behaviour.
+        /// </summary>
+        public QFImage()
+        {
+        }
+    }
+}

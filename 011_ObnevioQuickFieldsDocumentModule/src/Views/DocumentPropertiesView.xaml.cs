@@ -1,0 +1,45 @@
+using Microsoft.Practices.Prism.Regions;
+using Microsoft.Practices.Unity.Utility;
+using Obnevio.QuickFields.Controls;
+using Obnevio.QuickFields.DocumentModule.ViewModels;
+using Microsoft.Practices.Prism;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+
+namespace Obnevio.QuickFields.DocumentModule.Views
+{
+    /// <summary>
+    /// Interaction logic for DocumentPropertiesView.xaml
+    /// </summary>
+    public partial class DocumentPropertiesView : UserControl
+    {
+        public DocumentPropertiesView()
+        {
+            InitializeComponent();
+        }
+
+        public DocumentPropertiesView(DocumentPropertiesViewModel viewModel) : this()
+        {
+            this.DataContext = viewModel;
+
+            // The region context is read once here and then tracked through PropertyChanged, so
+            // SharedInfo follows the context for the life of the view.
+            ObservableObject<object> context = (ObservableObject<object>)RegionContext.GetObservableContext(this);
+            context.PropertyChanged += RegionContext_PropertyChanged;
+            ((DocumentPropertiesViewModel)DataContext).SharedInfo = (SharedMetadataConnectionInfo)context.Value;
+        }
+
+        private void RegionContext_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            // Only a change of Value updates SharedInfo; the cast assumes the context always holds
+            // a SharedMetadataConnectionInfo or null.
+            if (e.PropertyName == "Value")
+            {
+                ObservableObject<object> context = (ObservableObject<object>)sender;
+                ((DocumentPropertiesViewModel)DataContext).SharedInfo = (SharedMetadataConnectionInfo)context.Value;
+            }
+        }
+    }
+}

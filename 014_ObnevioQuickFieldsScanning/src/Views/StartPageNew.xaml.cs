@@ -1,0 +1,25 @@
+using Obnevio.QuickFields.Scanning.ViewModels;
+using Microsoft.Practices.Prism.Regions;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Obnevio.QuickFields.Scanning.Views
+{
+    /// <summary>
+    /// Interaction logic for StartPageNew.xaml
+    /// </summary>
+    public partial class StartPageNew : UserControl
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="viewModel"></param>
+        public StartPageNew(StartPageNewViewModel viewModel)
+        {
+            // The injected view model is set first, so its bindings and the sub-content region
+            // resolve against it.
+            DataContext = viewModel;
+            InitializeComponent();
+        }
+    }
+}

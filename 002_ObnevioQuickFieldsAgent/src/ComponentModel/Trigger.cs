@@ -637,7 +637,7 @@ namespace Obnevio.QuickFields.Agent.ComponentModel
             base.OnReadXmlAttributes(reader, version, provider);
             this.dayOfMonth = reader.GetAttributeAsInt32("DayOfMonth", -1);
             this.dayOfWeek = reader.GetAttributeAsEnum<DaysOfTheWeek>("DayOfWeek", DaysOfTheWeek.None);
-            this.whichWeek = reader.GetAttributeAsEnum<WhichWeek>("WhichWeek", DaysOfTheWeek.None);
+            this.whichWeek = reader.GetAttributeAsEnum<WhichWeek>("WhichWeek", WhichWeek.None);
         }
 
         protected override void OnReadXmlElements(XmlReader reader, Version version, IServiceProvider provider)

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Security.Cryptography;
 using Obnevio.QuickFields.Agent.Serialization;
 using System.Text;
-using Obnevio.QuickFields.Agent.Resources;
 
 namespace Obnevio.QuickFields.Agent.Helpers
 {

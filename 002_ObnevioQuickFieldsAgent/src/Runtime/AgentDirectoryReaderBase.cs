@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Collections;
-using Obnevio.QuickFields.Agent.Logic;
 
 namespace Obnevio.QuickFields.Agent.Runtime
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Obnevio.QuickFields.Agent.Logic;
 using Obnevio.QuickFields.Agent.ComponentModel;
 using System.IO;
 

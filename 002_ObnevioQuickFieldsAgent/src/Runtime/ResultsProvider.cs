@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
-using Obnevio.QuickFields.Agent.Logic;
 using Obnevio.QuickFields.Agent.ComponentModel;
 
 namespace Obnevio.QuickFields.Agent.Runtime

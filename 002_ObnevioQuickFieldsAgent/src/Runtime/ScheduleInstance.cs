@@ -283,7 +283,7 @@ namespace Obnevio.QuickFields.Agent.Runtime
                     if (reference == null)
                     {
                         string sessionName = (schedule == null) ? this.sessionName : schedule.SessionReferenceName;
-                        if (string.IsNullOrEmpty(sessionName))
+                        if (!string.IsNullOrEmpty(sessionName))
                         {
                             Exception exception2 = AgentErrors.NewInvalidOperationException(302, new object[] { sessionName });
                             WriteError(exception2);
@@ -299,7 +299,7 @@ namespace Obnevio.QuickFields.Agent.Runtime
                         XElement securityNode = sessionDoc.Element("security");
                         if (securityNode != null)
                         {
-                            Obnevio.SecureString sessionPassword = GetPasswordFromXml(securityNode.Element("adminPassword"));
+                            Helpers.SecureString sessionPassword = GetPasswordFromXml(securityNode.Element("adminPassword"));
                             // The session password from the file replaces the stored one only when
                             // the file's admin password matches the current reference password.
                             if(sessionPassword != null && sessionPassword.Equals(reference.SessionPassword))
@@ -355,7 +355,7 @@ namespace Obnevio.QuickFields.Agent.Runtime
             }
         }
 
-        private Obnevio.SecureString GetPasswordFromXml(XElement passwordElement)
+        private Helpers.SecureString GetPasswordFromXml(XElement passwordElement)
         {
             if(passwordElement != null && passwordElement.Attribute("isNil") == null)
             {
@@ -375,11 +375,11 @@ namespace Obnevio.QuickFields.Agent.Runtime
                         // does a missing element or an isNil attribute.
                         if (version == 3)
                         {
-                            return new Obnevio.SecureString(valueAttribute.Value, true);
+                            return new Helpers.SecureString(valueAttribute.Value, true);
                         }
                         else if (version < 3)
                         {
-                            return new Obnevio.SecureString(valueAttribute.Value, true , version == 1);
+                            return new Helpers.SecureString(valueAttribute.Value, true , version == 1);
                         }
                     }
                 }
@@ -611,7 +611,7 @@ namespace Obnevio.QuickFields.Agent.Runtime
                     arguments["u"] = string.Empty;
                     if(reference.SessionPassword != null)
                     {
-                        var decryptedPassword = new Obnevio.SecureString(reference.SessionPassword.Decrypt(), false, "{EXE-PASSWORD-PLACEHOLDER}");
+                        var decryptedPassword = new Helpers.SecureString(reference.SessionPassword.Decrypt(), false, "{EXE-PASSWORD-PLACEHOLDER}");
                         arguments["u"] = decryptedPassword.Cipher;
                         // The "e" switch is added whenever a password is passed, whichever option
                         // adds it.
@@ -641,7 +641,7 @@ namespace Obnevio.QuickFields.Agent.Runtime
                     arguments["s"] = string.Empty;
                     if(reference.SessionPassword != null)
                     {
-                        var decryptedPassword = new Obnevio.SecureString(reference.SessionPassword.Decrypt(), false, "{EXE-PASSWORD-PLACEHOLDER}");
+                        var decryptedPassword = new Helpers.SecureString(reference.SessionPassword.Decrypt(), false, "{EXE-PASSWORD-PLACEHOLDER}");
                         arguments["s"] = decryptedPassword.Cipher;
                         arguments["e"] = string.Empty;
                     }

@@ -1,5 +1,4 @@
 using System;
-using Obnevio.QuickFields.Agent.Logic;
 using System.Collections.Generic;
 using System.IO;
 

@@ -31,6 +31,7 @@ namespace Obnevio.QuickFields.Runtime
                     DocumentClassProcessingBlock documentClassBlock = DocumentClassProcessingBlock.CreateDocumentClassBlock(docClass);
                     documentClassBlock.DocumentCreated += this.RaiseDocumentCreatedEvent;
                     documentClassBlock.PageProcessed += this.RaisePageProcessedEvent;
+                    documentClassBlock.ExceptionOccurred += this.RaiseExceptionOccurredEvent;
                     documentClassBlocks.Add(documentClassBlock);
                 }
             }
@@ -55,6 +56,7 @@ namespace Obnevio.QuickFields.Runtime
             DocumentClassProcessingBlock unidentifiedDocumentProcessingBlock = new DocumentClassParallelProcessingBlock(unidentifedDocumentConfiguration);
             unidentifiedDocumentProcessingBlock.DocumentCreated += this.RaiseDocumentCreatedEvent;
             unidentifiedDocumentProcessingBlock.PageProcessed += this.RaisePageProcessedEvent;
+            unidentifiedDocumentProcessingBlock.ExceptionOccurred += this.RaiseExceptionOccurredEvent;
             SessionProcessingBlock sessionProcessingBlock = new SessionProcessingBlock(sessionConfig, documentClassBlocks, unidentifiedDocumentProcessingBlock, contextID);
             sessionProcessingBlock.DocumentCreated += this.RaiseDocumentCreatedEvent;
             sessionProcessingBlock.PageProcessed += this.RaisePageProcessedEvent;

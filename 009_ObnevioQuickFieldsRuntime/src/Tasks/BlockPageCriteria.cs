@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CS4 = System.Threading.Tasks.Dataflow;
-using Obnevio.QuickFields.Runtime.Tasks.Interface;
 
 namespace Obnevio.QuickFields.Runtime.Tasks
 {

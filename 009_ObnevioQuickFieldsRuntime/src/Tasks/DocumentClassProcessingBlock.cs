@@ -480,12 +480,12 @@ namespace Obnevio.QuickFields.Runtime.Tasks
 
         private string GetIdentificationConfigName()
         {
-            return string.Format("Identification_" + DocumentClassName);
+            return string.Format("Identification_{0}", DocumentClassName);
         }
 
         private string GetPageProcessingConfigName()
         {
-            return string.Format("PageProcess_" + DocumentClassName);
+            return string.Format("PageProcess_{0}", DocumentClassName);
         }
         #endregion
 

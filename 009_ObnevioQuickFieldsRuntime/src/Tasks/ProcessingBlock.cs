@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CS4 = System.Threading.Tasks.Dataflow;
-using Obnevio.QuickFields.Runtime.Tasks.Interface;
 using Obnevio.QuickFields.Runtime.Tasks;
 
 namespace Obnevio.QuickFields.Runtime.Tasks

@@ -66,6 +66,8 @@ namespace Obnevio.QuickFields.Runtime.Tasks
             // identification and no flush is sent.
             currentDocumentClassInfo = new DocumentClassInfo { Rank = UnInitializedIndex };
             this.contextID = contextID;
+            foreach (KeyValuePair<string, string> variable in sessionConfig.Variables)
+                Variables[variable.Key] = variable.Value;
 
             // This is a concurrency hint for the dictionary: twice the processor count. Capacity
             // is set to the number of classes.
@@ -173,6 +175,9 @@ namespace Obnevio.QuickFields.Runtime.Tasks
             //set up final linking
             Task.WhenAll(doctasks).ContinueWith(t =>
             {
+                // Updated variables are raised once, after all output has been produced and before End
+                // completes, so a caller finishing on End's completion has them.
+                RaiseUpdateVariablesEvent(contextID);
                 end.Complete();
             });
 
@@ -190,11 +195,6 @@ namespace Obnevio.QuickFields.Runtime.Tasks
             PreProcessingTask.Completion.ContinueWith(t =>
             {
                 buffer.Complete();
-            });
-            // Updated variables are raised once, after all output has been produced.
-            end.Completion.ContinueWith(t =>
-            {
-                RaiseUpdateVariablesEvent(contextID);
             });
         }
 

@@ -1,0 +1,73 @@
+using System.IO;
+using System.Linq;
+using Obnevio.QuickFields.Runtime;
+using Xunit;
+using static Obnevio.QuickFields.Tests.Runtime.RuntimeRun;
+
+namespace Obnevio.QuickFields.Tests.Runtime
+{
+    public class DocumentClassRuntimeTests
+    {
+        [Fact]
+        public void RunsOneClassAndItsDocumentProcesses()
+        {
+            string dir = NewOutputDirectory();
+            // A brace in the class name once broke the configuration names.
+            var config = Class("Test {Odd}", dir);
+            config.RunIdentification = true;
+            config.DocumentProcessses = Processes;
+            int created = 0;
+            var runtime = new DocumentClassRuntime(config);
+            runtime.DocumentCreated += (s, e) => created++;
+
+            var documents = Run(runtime, Pages(1, 2, 3, 4, 5));
+
+            Assert.Equal(new[] { "Test {Odd}:[1,2]", "Test {Odd}:[3,4]", "Test {Odd}:[5]" }, Describe(documents));
+            Assert.Equal(3, created);
+            // The document processes ran on every page of each document.
+            Assert.Equal(new object[] { 2, 2, 2, 2, 1 }, documents.SelectMany(d => d.Pages).OrderBy(p => p.ID).Select(p => p.GetToken("Page Count")));
+            Assert.True(File.Exists(Path.Combine(dir, "Page_5_PostProcess_Test {Odd}.qft")));
+
+            // Without a class, the pages pass through as one unclassified document.
+            Assert.Equal(new[] { ":[1,2,3]" }, Describe(Run(new DocumentClassRuntime(dir), Pages(1, 2, 3))));
+        }
+
+        [Fact]
+        public void ReprocessesEachDocumentIntoOneDocumentOfTheNewClass()
+        {
+            string dir = NewOutputDirectory();
+            var config = Class("TestNew", dir);
+            config.RunIdentification = true;
+            config.IsSingleDocumentProcessing = true;
+            RuntimeDocument first = new RuntimeDocument { ID = "Doc1" }, second = new RuntimeDocument { ID = "Doc2" };
+            first.SetToken("_UpdateId_", "Doc1");
+            first.SetToken("_DocumentClass_", "Old");
+
+            // As the client sends them: each document, then its pages. The output keeps each document's ID and
+            // tokens, with the new class.
+            var documents = Run(new DocumentClassRuntime(config), new RuntimeItem[] { first, Page(2), Page(4), second, Page(3), Page(6) });
+
+            Assert.Equal(new[] { "TestNew:[2,4]", "TestNew:[3,6]" }, Describe(documents));
+            Assert.Equal(new[] { "Doc1", "Doc2" }, documents.OrderBy(d => d.Pages[0].ID).Select(d => d.ID));
+            Assert.Equal("Doc1", documents.Single(d => d.ID == "Doc1").GetToken("_UpdateId_"));
+        }
+
+        [Fact]
+        public void ProcessesOnePageSynchronously()
+        {
+            string dir = NewOutputDirectory();
+            var config = Class("TestPage", dir, identify: false);
+            config.PageProcesses = Processes;
+            var page = Page(3);
+            page.SetToken("Amount", "12.50");
+
+            new DocumentClassRuntime(config).ProcessPageSynchronously(page);
+
+            // The engine got the page's files in the output folder and its tokens in the token file.
+            Assert.Equal(Path.Combine(dir, "Page_3.txt"), page.TextFile);
+            Assert.Equal(Path.Combine(dir, "Page_3.loc"), page.LocationFile);
+            Assert.Contains(">12.50</Token>", File.ReadAllText(Path.Combine(dir, "Page_3_PageProcess_TestPage.qft")));
+            Assert.True(page.ContainsToken("_DocumentContextID_"));
+        }
+    }
+}

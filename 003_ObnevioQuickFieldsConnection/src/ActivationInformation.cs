@@ -1,5 +1,6 @@
 using Obnevio.Encryption;
 using Obnevio.QuickFields.Connection.Utilities;
+using LfEncryptionProvider = Obnevio.Encryption.LfEncryptionProvider;
 using System;
 using System.Configuration;
 using System.IO;
@@ -192,11 +193,12 @@ namespace Obnevio.QuickFields.Connection
                     // The copy happens only when this call newly created the named mutex and so
                     // owns it. If another process already holds it, the save is skipped without an
                     // error, and the temporary file is still deleted in the finally block.
-                    using (new Mutex(true, "Quick Fields 8 Activation Mutex", out created))
+                    using (Mutex mutex = new Mutex(true, "Quick Fields 8 Activation Mutex", out created))
                     {
                         if (created)
                         {
                             File.Copy(temporary, file.FullName, true);
+                            mutex.ReleaseMutex();
                         }
                     }
                 }
@@ -237,6 +239,7 @@ namespace Obnevio.QuickFields.Connection
                             if (mutex.WaitOne(5, false))
                             {
                                 File.Copy(filepath, temporary, true);
+                                mutex.ReleaseMutex();
                                 readablePath = temporary;
                                 break;
                             }

@@ -168,6 +168,11 @@ namespace Obnevio.QuickFields.Connection
 
             // A null connectionString throws here.
             connectionString = connectionString.Trim();
+            // A last part with no closing semicolon is only flushed when one follows it.
+            if (!connectionString.EndsWith(";"))
+            {
+                connectionString += ";";
+            }
             string preSemicolon = "";
             string postSemicolon = "";
             List<string> connParams = new List<string>() { "Server=", "Database=", "User=", "Password=", "Application Name=", "UseSSL", "RequestCredentials", "UseCloud", "UseLfds", "SessionKey=" };

@@ -1,6 +1,5 @@
 namespace Obnevio.QuickFields.Connection
 {
-    using BriviZo.Model.V2;
     using Obnevio.QuickFields.Connection.Models.Application;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
@@ -75,7 +74,7 @@ namespace Obnevio.QuickFields.Connection
             { "Server", "server" },
             { "Repository", "repository" },
             { "User", "user" },
-            { "Name", "document name" },
+            { "DocumentName", "document name" },
             { "FolderPath", "folder path" }
         };
 

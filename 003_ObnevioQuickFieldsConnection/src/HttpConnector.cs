@@ -392,19 +392,19 @@ namespace Obnevio.QuickFields.Connection
                 // generic forbidden message from the resources is used instead.
                 RestError error = GetObjectFromResponse<RestError>(response).Result;
                 //No access to the locked object
-                if (error != null && error.ApiErrorCode == (int)QuickFieldsErrorCode.Locked)
+                if (error != null && error.ApiErrorCode == (int)RestApiErrorCode.NoAccessRight)
                     throw new NoAccessRightException(error.Message);
                 else if (error != null && (error.ApiErrorCode / 10) == 21)
                 {
                     switch (error.ApiErrorCode)
                     {
-                        case (int)QuickFieldsErrorCode.CreateSessionPriviledgeRequired:
+                        case (int)RestApiErrorCode.NoCreateSessionsPrivilege:
                             throw new NoPrivilegeException(error.Message, QuickFieldsPrivileges.CreateSessions);
-                        case (int)QuickFieldsErrorCode.CreateDocumentClassPriviledgeRequired:
+                        case (int)RestApiErrorCode.NoCreateDocumentClassesPrivilege:
                             throw new NoPrivilegeException(error.Message, QuickFieldsPrivileges.CreateDocumentClasses);
-                        case (int)QuickFieldsErrorCode.DeleteSessionPriviledgeRequired:
+                        case (int)RestApiErrorCode.NoDeleteSessionsPrivilege:
                             throw new NoPrivilegeException(error.Message, QuickFieldsPrivileges.DeleteSessions);
-                        case (int)QuickFieldsErrorCode.DeleteDocumentClassPriviledgeRequired:
+                        case (int)RestApiErrorCode.NoDeleteDocumentClassesPrivilege:
                             throw new NoPrivilegeException(error.Message, QuickFieldsPrivileges.DeleteDocumentClasses);
                         default:
                             throw new NoPrivilegeException(error.Message);

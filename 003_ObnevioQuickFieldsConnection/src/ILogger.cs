@@ -11,6 +11,12 @@ namespace Obnevio.QuickFields.Connection
     public interface ILogger
     {
         /// <summary>
+        /// Determines whether this instance is logging.
+        /// </summary>
+        /// <returns>If logging, <c>true</c>; otherwise, <c>false</c>.</returns>
+        bool IsLogging();
+
+        /// <summary>
         /// Writes an entry to the log.
         /// </summary>
         /// <param name="entry"></param>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Xml;
 using System.Xml.Linq;
@@ -7,11 +8,9 @@ using System.IO;
 using Obnevio.Encryption;
 using System.Text;
 using Newtonsoft.Json.Linq;
-using Obnevio.QF11.Connection.Files.Interface;
 
 namespace Obnevio.QuickFields.Connection
 {
-    using Resources;
 
     using Models.Application;
 
@@ -300,7 +299,8 @@ namespace Obnevio.QuickFields.Connection
         {
             try
             {
-                XElement xElement = element.Element(tagName);
+                // The entry's XML holds the metadata name, then the settings node, then the tags.
+                XElement xElement = element.Descendants(tagName).FirstOrDefault();
                 if (xElement != null && metadata.Value.ContainsKey(tagList[tagName]))
                 {
                     xElement.Value = metadata.Value[tagList[tagName]] as string;

@@ -127,7 +127,7 @@ namespace Obnevio.QuickFields.Connection
 			if (!double.TryParse(application.Version, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out result) || result < minValidVersion)
 			{
 				logger.LogInfo("[QFApplicationLicense::Validate]Current application is " + JsonConvert.SerializeObject(application), "General", 2, 1);
-				throw new LicenseException(GetType(), this, Resource.InvalidLicenseProductVersion);
+				throw new System.ComponentModel.LicenseException(GetType(), this, Resource.InvalidLicenseProductVersion);
 			}
 			List<int> locations = new List<int> { 1, 2 };
 			// ValidateEx is given locations 1 and 2.
@@ -224,7 +224,7 @@ namespace Obnevio.QuickFields.Connection
 					if (!flag && !flag2 && !string.IsNullOrEmpty(text))
 					{
 						IsValid = false;
-						throw new LicenseException(GetType(), this, string.Format(Resource.LicenseErrorPrefix, text));
+						throw new System.ComponentModel.LicenseException(GetType(), this, string.Format(Resource.LicenseErrorPrefix, text));
 					}
 				}
 			}

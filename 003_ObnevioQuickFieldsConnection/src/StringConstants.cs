@@ -73,7 +73,7 @@ namespace Obnevio.QuickFields.Connection
         /// MissingManifestResourceException. This is a different base name from the
         /// "...Connection.Resource" read by the generated Resource class.
         /// </summary>
-        readonly string resourceClass = typeof(SR).Namespace + ".Resources";  //dependant on file location
+        readonly string resourceClass = typeof(SR).Namespace + ".Resource";  //dependant on file location
         
         SR()
         {

@@ -1,7 +1,7 @@
 using Obnevio.QuickFields.Connection.Models.Application;
 using Obnevio.QuickFields.Connection.Models.Application.Runtime;
 using Obnevio.QuickFields.Connection.Models.Application.Storage;
-using Obnevio.QuickFields.Connection.Models.Application.WebApi;
+using Process = Obnevio.QuickFields.Connection.Models.Application.Runtime.Process;
 using System;
 using System.Collections.Generic;
 

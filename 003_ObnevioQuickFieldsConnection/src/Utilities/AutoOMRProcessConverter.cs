@@ -1,11 +1,9 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Obnevio.QuickFields.Connection.Xml;
 using Newtonsoft.Json.Linq;
 using System.Xml.Linq;
 using System.Xml;
-using Obnevio.QuickFields.Model;
 
 namespace Obnevio.QuickFields.Connection.Utilities
 {

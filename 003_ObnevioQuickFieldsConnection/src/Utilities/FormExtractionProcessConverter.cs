@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using System.Xml.Linq;
-using Obnevio.QuickFields.Connection.Xml;
 
 namespace Obnevio.QuickFields.Connection.Utilities
 {

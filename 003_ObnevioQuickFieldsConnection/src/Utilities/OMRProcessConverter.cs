@@ -1,10 +1,8 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Obnevio.QuickFields.Connection.Xml;
 using Newtonsoft.Json.Linq;
 using System.Xml.Linq;
-using Obnevio.QuickFields.Model;
 
 namespace Obnevio.QuickFields.Connection.Utilities
 {

@@ -1,4 +1,3 @@
-using Obnevio.QuickFields.Connection.Processes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,6 @@
 using System;
-using Obnevio.QuickFields.Connection.Xml;
 using Newtonsoft.Json.Linq;
 using System.Xml.Linq;
-using Obnevio.QuickFields.Model;
 
 namespace Obnevio.QuickFields.Connection.Utilities
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Obnevio.QuickFields.Connection.Xml;
 using Newtonsoft.Json.Linq;
 using System.Xml.Linq;
-using Obnevio.QuickFields.Model;
 
 namespace Obnevio.QuickFields.Connection.Utilities
 {

@@ -1,4 +1,3 @@
-using Obnevio.Extensions;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

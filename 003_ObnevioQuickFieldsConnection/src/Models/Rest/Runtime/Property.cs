@@ -1,4 +1,3 @@
-using Obnevio.Extensions;
 using Newtonsoft.Json;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Caching;

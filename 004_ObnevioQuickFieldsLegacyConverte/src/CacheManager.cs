@@ -51,7 +51,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                     // Resolved once per process and reused. Every cache folder lives under the
                     // user's local application data.
                     cachePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                    cachePath = Path.Combine(cachePath, "Obnevio\\Quick Fields");
+                    cachePath = Path.Combine(cachePath, "Obnevio", "Quick Fields");
                 }
 
                 return cachePath;
@@ -179,6 +179,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             // file is created.
             if (validDocClassMetadata)
             {
+                DocumentClassMetadataManager.InsertMetadata(docClassXElement, SessionMakerUtility.ConvertMetadata(docClassData.GetMetadata()));
                 DocumentClassMetadataManager.ReplaceMetadata(docClassXElement);
             }
             else
@@ -218,7 +219,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             // The new name carries the current UTC time, so the cached date moves forward even
             // though the content only changed locally. The old file is deleted only after the new
             // one is fully written.
-            var newFilename = GetCacheItemFileName(docClass.Id, DateTime.UtcNow, ItemType.DocumentClass, 0, ObjectType.NotAValidType, "dcx");
+            var newFilename = GetCacheItemFileName(docClass.Id, docClass.ModificationDate, ItemType.DocumentClass, 0, ObjectType.None, "dcx");
 
             using (var writer = XmlWriter.Create(newFilename, settings))
             {
@@ -230,7 +231,8 @@ namespace Obnevio.QuickFields.LegacyConverter
             {
                 // A failed delete leaves the old copy behind. The new file is still returned, and
                 // a later DeleteCachedVersions pass can remove the leftover.
-                File.Delete(filename);
+                if (newFilename != filename)
+                    File.Delete(filename);
             }
             catch
             {
@@ -271,7 +273,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             // As with document classes, the session is rewritten under a fresh UTC timestamp
             // before the old file is removed. If both names land in the same second, the new file
             // overwrites the old one, and the delete below then removes the only copy.
-            var newFilename = GetCacheItemFileName(session.Id, DateTime.UtcNow, ItemType.Session, 0, ObjectType.NotAValidType, "qfx");
+            var newFilename = GetCacheItemFileName(session.Id, session.ModificationDate, ItemType.Session, 0, ObjectType.None, "qfx");
 
             using (var writer = XmlWriter.Create(newFilename, settings))
             {
@@ -281,7 +283,8 @@ namespace Obnevio.QuickFields.LegacyConverter
             //Delete the old session
             try
             {
-                File.Delete(filename);
+                if (newFilename != filename)
+                    File.Delete(filename);
             }
             catch
             {
@@ -344,7 +347,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                     foreach (var sample in sessionSamples)
                     {
                         var t = Util.ConvertStringToEnum<ItemType>(sample.GetItemType(), StringComparison.InvariantCultureIgnoreCase);
-                        if ((t == ItemType.SampleEDoc) || (t == ItemType.SampleImage) || (t == ItemType.SampleText) || (t == ItemType.SampleLocations))
+                        if ((t == ItemType.SampleEDoc) || (t == ItemType.SampleImage) || (t == ItemType.SampleText) || (t == ItemType.Locations))
                         {
                             var xsample = SessionMakerUtility.CreateXSample(sample);
 
@@ -380,7 +383,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                                                 break;
                                             }
 
-                                        case ItemType.SampleLocations:
+                                        case ItemType.Locations:
                                             {
                                                 var locs = new XElement("Locations");
                                                 locs.SetAttributeValue("FilePath", sample.CacheFile);
@@ -486,6 +489,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             var validSessionMetadata = SessionMetadataManager.IsValid(SessionMakerUtility.ConvertMetadata((sessionData.GetMetadata())));
             if (validSessionMetadata)
             {
+                SessionMetadataManager.InsertMetadata(sessionXML, SessionMakerUtility.ConvertMetadata(sessionData.GetMetadata()));
                 SessionMetadataManager.ReplaceMetadata(sessionXML);
             }
             else
@@ -520,7 +524,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             {
                 var itemDir = string.Empty;
                 var ext = string.Empty;
-                GetCachedItemDirectory(sessionId, ItemType.Session, sessionId, ObjectType.QFSession, ref ext, ref itemDir);
+                GetCachedItemDirectory(sessionId, ItemType.Session, sessionId, ObjectType.Session, ref ext, ref itemDir);
                 var file = "*" + ext;
 
                 // Directory.GetFiles throws DirectoryNotFoundException if no session with this id
@@ -575,7 +579,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             {
                 var itemDir = string.Empty;
                 var ext = string.Empty;
-                GetCachedItemDirectory(sessionId, ItemType.Session, sessionId, ObjectType.QFSession, ref ext, ref itemDir);
+                GetCachedItemDirectory(sessionId, ItemType.Session, sessionId, ObjectType.Session, ref ext, ref itemDir);
                 var file = "*" + ext;
 
                 var files = Directory.GetFiles(itemDir, file, SearchOption.TopDirectoryOnly).ToList();
@@ -683,9 +687,9 @@ namespace Obnevio.QuickFields.LegacyConverter
         internal static LocalCacheItem GetCacheItem(
             RestModifiableItem item,
             int parentId = 0,
-            ObjectType parentType = ObjectType.NotAValidType)
+            ObjectType parentType = ObjectType.None)
         {
-            ItemType itemType = ItemType.OriginalItem;
+            ItemType itemType = ItemType.Unknown;
             string extension = "xml";
 
             if(item is Session)
@@ -748,12 +752,12 @@ namespace Obnevio.QuickFields.LegacyConverter
             // Sessions and document classes are their own parents, so their files go in
             // Sessions\<id> or DocumentClasses\<id>. Any other item type with no parent type
             // reaches the default case below and throws.
-            if(parentType == ObjectType.NotAValidType)
+            if(parentType == ObjectType.None)
             {
                 // If this is a session or document class, assume its own id and type
                 if(itemType == ItemType.Session)
                 {
-                    parentType = ObjectType.QFSession;
+                    parentType = ObjectType.Session;
                     parentId = itemId;
                 }
                 else if(itemType == ItemType.DocumentClass)
@@ -765,7 +769,7 @@ namespace Obnevio.QuickFields.LegacyConverter
 
             switch(parentType)
             {
-                case ObjectType.QFSession:
+                case ObjectType.Session:
                     directory = Path.Combine(CachePath, SessionPath);
                     directory = Path.Combine(directory, parentId.ToString(CultureInfo.InvariantCulture));
                     break;
@@ -798,9 +802,9 @@ namespace Obnevio.QuickFields.LegacyConverter
 
                 case ItemType.SampleEDoc:
                 case ItemType.SampleImage:
-                case ItemType.SampleLocations:
+                case ItemType.Locations:
                 case ItemType.SampleText:
-                case ItemType.SampleWorkItem:
+                case ItemType.ProcessSample:
                     directory = Path.Combine(directory, SamplesPath);
                     if(itemType == ItemType.SampleText)
                     {
@@ -839,7 +843,7 @@ namespace Obnevio.QuickFields.LegacyConverter
         /// <param name="parentType">If this is an item that's a child of a session or document class, the parent type; otherwise NotAValidType.</param>
         /// <param name="extension">The file extension of the cached item.</param>
         /// <returns>LocalCacheItem</returns>
-        internal static LocalCacheItem GetCacheItem(int itemId, DateTime modDate, ItemType itemType, int parentId = 0, ObjectType parentType = ObjectType.NotAValidType, string extension = "xml")
+        internal static LocalCacheItem GetCacheItem(int itemId, DateTime modDate, ItemType itemType, int parentId = 0, ObjectType parentType = ObjectType.None, string extension = "xml")
         {
             var cacheItem = new LocalCacheItem();
             // The expected name embeds the server's modification date. A file with that exact name

@@ -29,7 +29,7 @@ namespace Obnevio.QuickFields.LegacyConverter
 
         public string DownloadSession(string sessionUri, string suggestedFilename = null)
         {
-            return SessionDownloader.CreateSessionFile(new HttpConnector(new System.Uri(Uri), true, true, false), sessionUri, suggestedFilename);
+            return SessionDownloader.CreateSessionFile(new HttpConnector(new System.Uri(Uri), true, true, false), sessionUri, suggestedFilename, null);
         }
 
         public string DownloadDocumentClass(int documentClassId, string suggestedFilename = null, int index = 1)

@@ -37,7 +37,7 @@ namespace Obnevio.QuickFields.LegacyConverter
 
         public IEnumerable<PublishResult> PublishSessions(string path, bool isPublishSession, HashSet<string> selectedDocumentClasses, string comment, bool resolveNameConflicts, out ComponentModel.Session publishedSession)
         {
-            return SessionSaverUtility.PublishSession(new HttpConnector(new System.Uri(Uri), true, true, false), path, isPublishSession, selectedDocumentClasses, comment, out publishedSession);
+            return SessionSaverUtility.PublishSession(new HttpConnector(new System.Uri(Uri), true, true, false), path, isPublishSession, selectedDocumentClasses, comment, resolveNameConflicts, out publishedSession);
         }
 
         public PublishResult UnlinkSessionDocumentClass(int sessionId, int documentClassId, string sessionName, string documentClassName)
@@ -88,7 +88,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                 return new PublishResult()
                 {
                     ObjectName = sessionName,
-                    ObjectType = Connection.ObjectType.SESSION,
+                    ObjectType = Connection.ObjectType.Session,
                     Status = PublishStatus.NotFound,
                     Message = message,
                 };
@@ -99,7 +99,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                 return new PublishResult()
                 {
                     ObjectName = documentClassName,
-                    ObjectType = Connection.ObjectType.DOCUMENTCLASS,
+                    ObjectType = Connection.ObjectType.DocumentClass,
                     Status = PublishStatus.NotFound,
                     Message = message,
                 };

@@ -48,7 +48,7 @@ namespace Obnevio.QuickFields.LegacyConverter
       // Limited access is only checked when publishedDocumentClasses is null; a non-null list
       // always yields false here. A null rights result counts as limited, and so does any rights
       // value other than DEFAULT.
-      var hasLimitedAccess = publishedDocumentClasses == null && connector.GetEffectiveRights(session) is var sessionRights && (sessionRights == null || sessionRights.Rights.ConvertStringToEnum<ObjectAccessRights>(StringComparison.InvariantCultureIgnoreCase) != ObjectAccessRights.DEFAULT);
+      var hasLimitedAccess = publishedDocumentClasses == null && connector.GetEffectiveRights(session) is var sessionRights && (sessionRights == null || sessionRights.Rights.ConvertStringToEnum<ObjectAccessRights>(StringComparison.InvariantCultureIgnoreCase) != ObjectAccessRights.FullAccess);
       var item = CacheManager.GetCacheItem(session);
       if (item.NeedsRefresh)
       {
@@ -61,7 +61,7 @@ namespace Obnevio.QuickFields.LegacyConverter
           // on an unrecognised item type.
           qfs.ItemType.ConvertStringToEnum<ItemType>(StringComparison.InvariantCultureIgnoreCase);
 
-          var cacheItem = CacheManager.GetCacheItem(qfs, session.Id, ObjectType.SESSION);
+          var cacheItem = CacheManager.GetCacheItem(qfs, session.Id, ObjectType.Session);
           var sampleData = new SampleData(qfs);
           sampleData.SetParentId(session.Id);
           sampleData.CacheFile = cacheItem.Filename;
@@ -77,7 +77,7 @@ namespace Obnevio.QuickFields.LegacyConverter
 
         foreach (var script in connector.GetScriptsBySession(session))
         {
-          var cacheItem = CacheManager.GetCacheItem(script, session.Id, ObjectType.SESSION);
+          var cacheItem = CacheManager.GetCacheItem(script, session.Id, ObjectType.Session);
           scripts.Add(new ScriptData(script) { CacheFile = cacheItem.Filename });
 
           if (cacheItem.NeedsRefresh)
@@ -192,7 +192,7 @@ namespace Obnevio.QuickFields.LegacyConverter
       {
         var docClassRights = connector.GetEffectiveRights(docClass);
         if (docClassRights == null ||
-          docClassRights.Rights.ConvertStringToEnum<ObjectAccessRights>(StringComparison.InvariantCultureIgnoreCase) != ObjectAccessRights.DEFAULT)
+          docClassRights.Rights.ConvertStringToEnum<ObjectAccessRights>(StringComparison.InvariantCultureIgnoreCase) != ObjectAccessRights.FullAccess)
         {
           needAccess = true;
         }
@@ -206,7 +206,7 @@ namespace Obnevio.QuickFields.LegacyConverter
         {
           qfs.ItemType.ConvertStringToEnum<ItemType>(StringComparison.InvariantCultureIgnoreCase);
 
-          LocalCacheItem cacheItem = CacheManager.GetCacheItem(qfs, docClass.Id, ObjectType.DOCUMENT_CLASS);
+          LocalCacheItem cacheItem = CacheManager.GetCacheItem(qfs, docClass.Id, ObjectType.DocumentClass);
           SampleData sampleData = new SampleData(qfs);
           sampleData.SetParentId(docClass.Id);
           sampleData.CacheFile = cacheItem.Filename;
@@ -238,7 +238,7 @@ namespace Obnevio.QuickFields.LegacyConverter
 
     internal static ItemData LoadDocumentClassData(HttpConnector connector, string filename, DocumentClass docClass)
     {
-      ItemData docClassData = new ItemData(ItemType.DOCUMENT_CLASS);
+      ItemData docClassData = new ItemData(ItemType.DocumentClass);
       var metadataLookup = new Dictionary<string, Metadata>();
 
       var data = connector.GetDocumentClassData(docClass);
@@ -262,7 +262,7 @@ namespace Obnevio.QuickFields.LegacyConverter
 
     internal static ItemData LoadSessionData(HttpConnector connector, Session session)
     {
-      ItemData sessionData = new ItemData(ItemType.SESSION);
+      ItemData sessionData = new ItemData(ItemType.Session);
       Dictionary<string, Metadata> metadataLookup = new Dictionary<string, Metadata>();
 
       string data = connector.GetSessionData(session);

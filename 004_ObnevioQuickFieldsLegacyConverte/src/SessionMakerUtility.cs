@@ -257,7 +257,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             foreach (ItemData itemData in itemDataRepo)
             {
                 if (itemData.GetItemType() ==
-                    Dictionary.Instance.LookUpItemType(ItemType.MasterForm))
+                    Dictionary.Instance.LookUpItemType(ItemType.ProcessSample))
                 {
                     // The item-type check only establishes a master-form type, not the runtime
                     // type. If the item is not SampleData, "as" gives null and GetSource throws.
@@ -345,7 +345,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             Dictionary dict = Dictionary.Instance;
             // image
             if (sampleData.GetItemType() ==
-                dict.LookUpItemType(ItemType.Image))
+                dict.LookUpItemType(ItemType.SampleImage))
             {
                 if (isImage)
                 {
@@ -364,7 +364,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             }
             // text
             else if (sampleData.GetItemType() ==
-                     dict.LookUpItemType(ItemType.Text))
+                     dict.LookUpItemType(ItemType.SampleText))
             {
                 if (isText)
                 {
@@ -626,11 +626,11 @@ namespace Obnevio.QuickFields.LegacyConverter
             int textRemoteId = 0;
             int locRemoteId = 0;
             // determines the remoteId of each nested node
-            if (sampleItemType == ItemType.Image)
+            if (sampleItemType == ItemType.SampleImage)
             {
                 imageRemoteId = sampleData.GetId();
             }
-            else if (sampleItemType == ItemType.Text)
+            else if (sampleItemType == ItemType.SampleText)
             {
                 textRemoteId = sampleData.GetId();
             }
@@ -644,10 +644,10 @@ namespace Obnevio.QuickFields.LegacyConverter
                 CreateTextRemoteIdElement(textRemoteId),
                 CreateLocRemoteIdElement(locRemoteId),
                 new XElement("Extension", sampleData.GetExtension()),
-                new XElement("Image", (sampleItemType == ItemType.Image) ? path : null),
+                new XElement("Image", (sampleItemType == ItemType.SampleImage) ? path : null),
                 new XElement("Id", sampleData.GetPageNumber()),
                 new XElement("Name", sampleData.GetName()),
-                new XElement("Text", (sampleItemType == ItemType.Text) ? path : null),
+                new XElement("Text", (sampleItemType == ItemType.SampleText) ? path : null),
                 new XElement("Locations", (sampleItemType == ItemType.Locations) ? path : null)
             );
         }
@@ -659,7 +659,7 @@ namespace Obnevio.QuickFields.LegacyConverter
         internal static XElement CreateXSample(SampleData sampleData)
         {
             ItemType sampleItemType = Util.ConvertStringToEnum<ItemType>(sampleData.GetItemType(), StringComparison.InvariantCultureIgnoreCase);
-            if (sampleItemType == ItemType.EDoc)
+            if (sampleItemType == ItemType.SampleEDoc)
             {
                 XElement xSample = new XElement("SampleEDoc");
                 xSample.SetAttributeValue("FilePath", sampleData.CacheFile);

@@ -8,11 +8,9 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
-using Obnevio.Configuration;
 using Obnevio.Encryption;
 using Obnevio.QuickFields.Connection;
 using Obnevio.QuickFields.LegacyConverter.ComponentModel;
-using Obnevio.Stream;
 using SessionClient;
 using static Obnevio.QuickFields.LegacyConverter.ComponentModel.Sample;
 using Application = Obnevio.QuickFields.Connection.Models.Application;
@@ -45,14 +43,14 @@ namespace Obnevio.QuickFields.LegacyConverter
             }
         }
 
-        public static IEnumerable<PublishResult> PublishSession(HttpConnector connector, string path, bool isPublishSession, HashSet<string> selectedDocumentClasses, string comment, out ComponentModel.Session publishedSession)
+        public static IEnumerable<PublishResult> PublishSession(HttpConnector connector, string path, bool isPublishSession, HashSet<string> selectedDocumentClasses, string comment, bool resolveNameConflicts, out ComponentModel.Session publishedSession)
         {
             List<PublishResult> results = new List<PublishResult>();
             ComponentModel.Session session = GetSessionInfo(path, connector, selectedDocumentClasses, comment);
 
             if (session == null)
             {
-                results.Add(new PublishResult { ObjectName = String.Empty, ObjectType = Connection.ObjectType.None, Status = PublishStatus.LegacySessionUnknown, Message = Resource.InvalidSessionFile });
+                results.Add(new PublishResult { ObjectName = String.Empty, ObjectType = Connection.ObjectType.None, Status = PublishStatus.FileFormatError, Message = Resource.InvalidSessionFile });
                 publishedSession = null;
                 return results;
             }
@@ -69,6 +67,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                 }
 
                 session.Comment = comment;
+                session.ResolveNameConflicts = resolveNameConflicts;
 
                 session.Publish(connector);
             }
@@ -98,7 +97,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                 {
                     ObjectName = session.Name,
                     ObjectType = Connection.ObjectType.Session,
-                    Status = session.Status == PublishingStatus.Added ? PublishStatus.Added : PublishStatus.Updated,
+                    Status = session.Status == PublishingStatus.Added ? PublishStatus.Created : PublishStatus.Updated,
                 });
             }
 
@@ -110,7 +109,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                     {
                         ObjectName = docClass.Name,
                         ObjectType = Connection.ObjectType.DocumentClass,
-                        Status = docClass.Status == PublishingStatus.Added ? PublishStatus.Added : PublishStatus.Updated,
+                        Status = docClass.Status == PublishingStatus.Added ? PublishStatus.Created : PublishStatus.Updated,
                     });
                 }
             }
@@ -140,7 +139,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             }
             else if (ex is Connection.Exceptions.ConnectionFailedException)
             {
-                status = PublishStatus.ConnectionFailed;
+                status = PublishStatus.ConnectionError;
             }
 
             ComponentModel.PublishingItem item = ex.Data.Contains("PubItem") ? ex.Data["PubItem"] as ComponentModel.PublishingItem : null;
@@ -275,7 +274,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                     {
                         session.Processes.AddRange(GetPreProcessesInfo(connector, node, session));
                     }
-                    else if (SessionMetadataManager.IsMetadata(node.Name.ToString()))
+                    else if (SessionMetadataManager.IsMetadata(node.Name.ToString(), true))
                     {
                         var data = SessionMetadataManager.CreateMetadata(node, true);
                         session.Metadata.Add(new Connection.Models.Rest.Metadata { Name = data.Name, Value = (Dictionary<string, object>)data.Value });
@@ -443,7 +442,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                     documentClass.Metadata.Add(new Connection.Models.Rest.Metadata { Name = data.Name, Value = (Dictionary<string, object>)data.Value });
                     removeNodes.Add(description);
                 }
-                else if (DocumentClassMetadataManager.IsMetadata(description.Name.ToString()))
+                else if (DocumentClassMetadataManager.IsMetadata(description.Name.ToString(), true))
                 {
                     var data = DocumentClassMetadataManager.CreateMetadata(description, true);
                     documentClass.Metadata.Add(new Connection.Models.Rest.Metadata { Name = data.Name, Value = (Dictionary<string, object>)data.Value });
@@ -521,7 +520,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             for (var i = 0; i < sessionRepo.Count; i++)
             {
                 var sessionStatus = sessionRepo.GetSessionStatus(i);
-                if (sessionStatus == PublishStatus.Added || sessionStatus == PublishStatus.Updated)
+                if (sessionStatus == PublishStatus.Created || sessionStatus == PublishStatus.Updated)
                 {
                     var session = sessionRepo.GetRestSession(i);
                     var versions = httpConnector.GetSessionVersions(session).ToList();
@@ -534,7 +533,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             for (var i = 0; i < documentClassRepo.Count; i++)
             {
                 var documentClassStatus = documentClassRepo.GetDocumentClassStatus(i);
-                if (documentClassStatus == PublishStatus.Added || documentClassStatus == PublishStatus.Updated)
+                if (documentClassStatus == PublishStatus.Created || documentClassStatus == PublishStatus.Updated)
                 {
                     var documentClass = documentClassRepo.GetRestDocumentClass(i);
                     var versions = httpConnector.GetDocumentClassVersions(documentClass).ToList();
@@ -553,14 +552,14 @@ namespace Obnevio.QuickFields.LegacyConverter
             for (var i = 0; i < sessionRepo.Count; i++)
             {
                 var sessionStatus = sessionRepo.GetSessionStatus(i);
-                if (sessionStatus == PublishStatus.Added)
+                if (sessionStatus == PublishStatus.Created)
                 {
                     var session = sessionRepo.GetSession(i);
                     succeededList.Add(new PublishResult
                     {
                         ObjectName = session.Name,
                         ObjectType = Connection.ObjectType.Session,
-                        Status = PublishStatus.Added,
+                        Status = PublishStatus.Created,
                         Message = session.Id.ToString()
                     });
                 }
@@ -580,14 +579,14 @@ namespace Obnevio.QuickFields.LegacyConverter
             for (var i = 0; i < documentClassRepo.Count; i++)
             {
                 var documentClassStatus = documentClassRepo.GetDocumentClassStatus(i);
-                if (documentClassStatus == PublishStatus.Added)
+                if (documentClassStatus == PublishStatus.Created)
                 {
                     var documentClass = documentClassRepo.GetDocumentClass(i);
                     succeededList.Add(new PublishResult
                     {
                         ObjectName = documentClass.Name,
                         ObjectType = Connection.ObjectType.DocumentClass,
-                        Status = PublishStatus.Added,
+                        Status = PublishStatus.Created,
                         Message = documentClass.Id.ToString()
                     });
                 }
@@ -714,7 +713,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             }
             catch
             {
-                return new PublishResult { ObjectName = string.Empty, ObjectType = Connection.ObjectType.None, Status = PublishStatus.LegacySessionUnknown, Message = Resource.InvalidSessionFile };
+                return new PublishResult { ObjectName = string.Empty, ObjectType = Connection.ObjectType.None, Status = PublishStatus.FileFormatError, Message = Resource.InvalidSessionFile };
             }
 
             try
@@ -777,7 +776,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                             GetPreprocessesInfoData(httpConnector, node, -1, processRepo, itemDataRepo);
                         }
                     }
-                    else if (SessionMetadataManager.IsMetadata(node.Name.ToString()))
+                    else if (SessionMetadataManager.IsMetadata(node.Name.ToString(), true))
                     {
                         if (isPublishSession)
                         {
@@ -858,7 +857,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             }
             else
             {
-                using (var stream = StreamHelper.GenerateStreamFromString(LfEncryptionProvider.Decrypt(sessionDataElement.Value)))
+                using (var stream = Helper.GenerateStreamFromString(LfEncryptionProvider.Decrypt(sessionDataElement.Value)))
                 {
                     return XElement.Load(stream).Elements();
                 }
@@ -1144,7 +1143,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             {
                 path = "Page" + image.GetPageNumber().ToString() + ".txt";
             }
-            else if (image.GetItemType() == SessionClient.Dictionary.Instance.LookUpItemType(ItemType.SampleLocations))
+            else if (image.GetItemType() == SessionClient.Dictionary.Instance.LookUpItemType(ItemType.Locations))
             {
                 path = "Page" + image.GetPageNumber().ToString() + ".loc";
             }
@@ -1299,7 +1298,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                     metadata.Add(data.Name, data);
                     removeNodes.Add(description);
                 }
-                else if (DocumentClassMetadataManager.IsMetadata(description.Name.ToString()))
+                else if (DocumentClassMetadataManager.IsMetadata(description.Name.ToString(), true))
                 {
                     var data = DocumentClassMetadataManager.CreateMetadata(description, true);
                     metadata.Add(data.Name, data);
@@ -1387,7 +1386,7 @@ namespace Obnevio.QuickFields.LegacyConverter
         {
             var image = new SampleData(ItemType.SampleImage);
             var text = new SampleData(ItemType.SampleText);
-            var locations = new SampleData(ItemType.SampleLocations);
+            var locations = new SampleData(ItemType.Locations);
             var isImage = false;
             var isText = false;
             var isLocations = false;
@@ -1523,7 +1522,7 @@ namespace Obnevio.QuickFields.LegacyConverter
         {
             var image = new SampleData(ItemType.SampleImage);
             var text = new SampleData(ItemType.SampleText);
-            var locations = new SampleData(ItemType.SampleLocations);
+            var locations = new SampleData(ItemType.Locations);
 
             var isImage = false;
             var isText = false;
@@ -1791,7 +1790,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                     }
                     if (!isNil)
                     {
-                        var image = new SampleData(ItemType.SampleProcessImage);
+                        var image = new SampleData(ItemType.ProcessSample);
                         image.SetImageData(masterForm.Element("Image"));
                         sample.Filename = image.GetImagePath();
                         masterForm.Element("Image").ReplaceWith(new XElement("Image"));
@@ -1813,7 +1812,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                     }
                     if (!isNil)
                     {
-                        var image = new SampleData(ItemType.SampleProcessImage);
+                        var image = new SampleData(ItemType.ProcessSample);
                         image.SetImageData(masterForm.Element("PdfFile"));
                         sample.Filename = image.GetImagePath();
                         masterForm.Element("PdfFile").ReplaceWith(new XElement("PdfFile"));
@@ -1892,7 +1891,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             var masterForms = element.Descendants().Where(d => d.Name == "MasterForm" || d.Name == "MasterPdfForm");
             foreach (XElement masterForm in masterForms)
             {
-                var sampleProcess = new SampleData(ItemType.SampleProcessImage);
+                var sampleProcess = new SampleData(ItemType.ProcessSample);
                 sampleProcess.SetParentType(parentType);
                 sampleProcess.SetSource(process.Name);
                 var node = masterForm.Element("RemoteId");

@@ -122,7 +122,7 @@ namespace SessionClient
                 process.ParentId = restSession.Id;
 
                 // Post the item.
-                restProcess = httpConnector.PostSessionProcess(restSession, hyperMedia: process.Convert());
+                restProcess = httpConnector.PostSessionProcess(restSession, process: process.Convert());
 
                 // An id of 0 or less from the server counts as a failed post, the same as a null
                 // result.
@@ -140,7 +140,7 @@ namespace SessionClient
                     sessionRepo.SetSessionStatus(0, sessionStatus);
 
                     string message = string.Format(Resource.PostingProcessFailed, process.Name);
-                    results.Add(new PublishResult() { ObjectName = session.Name, ObjectType = ObjectType.RepositorySession, Status = sessionStatus, Message = message });
+                    results.Add(new PublishResult() { ObjectName = session.Name, ObjectType = ObjectType.Session, Status = sessionStatus, Message = message });
 
                     // No use trying again.
                     break;
@@ -163,7 +163,7 @@ namespace SessionClient
                 // must always append to both lists together.
                 int link = this.linkToDocumentClasses[processIdx];
 
-                if (process.ParentType == ObjectType.RepositorySession)
+                if (process.ParentType == ObjectType.Session)
                     continue;
 
                 PublishStatus linkedDocumentClasStatus = documentClassRepo.GetDocumentClassStatus(link);
@@ -178,7 +178,7 @@ namespace SessionClient
                 Models.Rest.DocumentClass linkedRestDocumentClass = documentClassRepo.GetRestDocumentClass(link);
 
                 process.ParentId = linkedRestDocumentClass.Id;
-                restProcess = httpConnector.PostDocumentClassProcess(linkedRestDocumentClass, hyperMedia: process.Convert());
+                restProcess = httpConnector.PostDocumentClassProcess(linkedRestDocumentClass, process: process.Convert());
 
                 if (restProcess != null && restProcess.Id > 0)
                 {
@@ -478,12 +478,12 @@ namespace SessionClient
                     {
                         // Failed to delete the session created.
                         string message = string.Format(Resource.DeletingSessionFailed, restSession.Name);
-                        results.Add(new PublishResult() { ObjectName = restSession.Name, ObjectType = ObjectType.RepositorySession, Status = PublishStatus.CleanupFailed, Message = message });
+                        results.Add(new PublishResult() { ObjectName = restSession.Name, ObjectType = ObjectType.Session, Status = PublishStatus.CleanupFailed, Message = message });
                     }
                 }
                 else if (sessionStatuses[sessionIdx] == PublishStatus.UpdateFailed)
                 {
-                    IList<Models.Rest.Version> versions = httpConnector.GetSessionVersions(restSession);
+                    IList<Models.Rest.Version> versions = httpConnector.GetSessionVersions(restSession).ToList();
 
                     // The version matching the session's current version number is posted again
                     // with id 0, so the server stores it as a new version that restores the
@@ -503,7 +503,7 @@ namespace SessionClient
                         {
                             // Failed to rollback the session version created.
                             string message = string.Format(Resource.DeletingSessionVersionFailed, restSession.Name);
-                            results.Add(new PublishResult() { ObjectName = restSession.Name, ObjectType = ObjectType.RepositorySession, Status = PublishStatus.CleanupFailed, Message = message });
+                            results.Add(new PublishResult() { ObjectName = restSession.Name, ObjectType = ObjectType.Session, Status = PublishStatus.CleanupFailed, Message = message });
                         }
                     }
                 }
@@ -592,7 +592,7 @@ namespace SessionClient
         public ItemData(ItemType type)
         {
             // RepositorySession, DocumentClass or Script item type.
-            if (type == ItemType.RepositorySession || type == ItemType.DocumentClass || type == ItemType.Script)
+            if (type == ItemType.Session || type == ItemType.DocumentClass || type == ItemType.Script)
             {
                 // Only session, document class and script items use the base Item; samples and
                 // scripts keep their own rest item instead.
@@ -789,8 +789,8 @@ namespace SessionClient
         public SampleData(ItemType type) : base()
         {
             // Static, compound or document image, page template and settings item type.
-            if (type == ItemType.StaticImage || type == ItemType.CompoundImage || type == ItemType.DocumentImage ||
-                type == ItemType.PageTemplate || type == ItemType.SamplingSettings)
+            if (type == ItemType.SampleImage || type == ItemType.SampleEDoc || type == ItemType.ProcessSample ||
+                type == ItemType.SampleText || type == ItemType.Locations)
             {
                 this.Item = new Models.Rest.Sample();
                 this.Item.ItemType = type.ConvertEnumToString();
@@ -798,7 +798,7 @@ namespace SessionClient
 
                 this.Item.Name = string.Empty;
 
-                this.SetParentType(ItemType.RepositorySession);
+                this.SetParentType(ItemType.Session);
             }
             else
                 throw new Exception(Resource.InvalidSampleType);
@@ -901,11 +901,11 @@ namespace SessionClient
             // The file suffix depends on the sample type: images keep their own extension, page
             // templates use .txt and sampling settings use .loc.
             ItemType sampleType = this.Item.ItemType.ConvertStringToEnum<ItemType>(StringComparison.InvariantCultureIgnoreCase);
-            if (sampleType == ItemType.StaticImage || sampleType == ItemType.CompoundImage || sampleType == ItemType.DocumentImage)
+            if (sampleType == ItemType.SampleImage || sampleType == ItemType.SampleEDoc || sampleType == ItemType.ProcessSample)
                 filename = Guid.NewGuid().ToString() + GetExtension();
-            else if (sampleType == ItemType.PageTemplate)
+            else if (sampleType == ItemType.SampleText)
                 filename = Guid.NewGuid().ToString() + ".txt";
-            else if (sampleType == ItemType.SamplingSettings)
+            else if (sampleType == ItemType.Locations)
                 filename = Guid.NewGuid().ToString() + ".loc";
             else
                 throw new Exception("Wrong item type (no image data).");

@@ -217,14 +217,14 @@ namespace SessionClient
         {
             itemTypeDictionary = new Dictionary<ItemType, string>();
             itemTypeDictionary.Add(ItemType.Unknown, "Unknown");
-            itemTypeDictionary.Add(ItemType.SessionFolder, "Session");
-            itemTypeDictionary.Add(ItemType.DocumentClassFolder, "Document Class");
-            itemTypeDictionary.Add(ItemType.ScriptFolder, "Script");
-            itemTypeDictionary.Add(ItemType.SampleEDocFolder, "Sample EDoc");
-            itemTypeDictionary.Add(ItemType.SampleImageFolder, "Sample Image");
-            itemTypeDictionary.Add(ItemType.SampleTextFolder, "Sample Text");
-            itemTypeDictionary.Add(ItemType.TextLocationsFolder, "Text Locations");
-            itemTypeDictionary.Add(ItemType.ProcessSampleFolder, "Process Sample");
+            itemTypeDictionary.Add(ItemType.Session, "Session");
+            itemTypeDictionary.Add(ItemType.DocumentClass, "Document Class");
+            itemTypeDictionary.Add(ItemType.Script, "Script");
+            itemTypeDictionary.Add(ItemType.SampleEDoc, "Sample EDoc");
+            itemTypeDictionary.Add(ItemType.SampleImage, "Sample Image");
+            itemTypeDictionary.Add(ItemType.SampleText, "Sample Text");
+            itemTypeDictionary.Add(ItemType.Locations, "Text Locations");
+            itemTypeDictionary.Add(ItemType.ProcessSample, "Process Sample");
         }
 
         /// <summary>

@@ -7,6 +7,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using Metadata = Obnevio.QuickFields.Connection.Models.Rest.Metadata;
+using Sample = Obnevio.QuickFields.Connection.Models.Rest.Sample;
+using Script = Obnevio.QuickFields.Connection.Models.Rest.Script;
 
 namespace SessionClient
 {
@@ -561,6 +564,7 @@ namespace SessionClient
                 {
                     ScriptData scriptData = itemData as ScriptData;
                     Script script = null;
+                    bNeedCreate = (sessionStatus == PublishStatus.Created) || scriptData.GetId() == 0;
                     // The parent is set to the server session id before the script is fetched or
                     // posted.
                     scriptData.SetParentId(restSession.Id);
@@ -645,7 +649,7 @@ namespace SessionClient
                 if (itemData is SampleData)//samples
                 {
                     SampleData sampleData = itemData as SampleData;
-                    Sample restSample = null;
+                    Sample restSample = sampleData.GetItem();
 
                     if (sampleData.GetParentType() == ItemType.Session)
                     {
@@ -1023,7 +1027,7 @@ namespace SessionClient
                 ex = ex.InnerException;
             }
 
-            return ex.Message == System.Net.HttpStatusCode.NotFound.ToString();
+            return ex is ConnectionFailedException || ex.Message == System.Net.HttpStatusCode.NotFound.ToString();
         }
     }
 }

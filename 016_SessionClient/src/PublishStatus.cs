@@ -20,6 +20,7 @@ namespace SessionClient
     PublishFailed = 23,
     CleanupFailed = 24, //this status is an indication that publishing succeed but the delete of the local import directory failed.
     FileNotFound = 25,
+    NotFound = 26,
     /// <summary>
     /// From 31 onward: connection, naming and access failures.
     /// </summary>

@@ -69,7 +69,7 @@ namespace Obnevio.QuickFields.LegacyConverter.ComponentModel
             {
                 if (this.Status == PublishingStatus.ToBeAdded)
                 {
-                    RestDtos.DocumentClass documentClass = connector.PostDocumentClass(this.GetData());
+                    RestDtos.DocumentClass documentClass = connector.PostDocumentClass(this.GetData(), this.ResolveNameConflicts);
                     this.RestObject = documentClass;
                     foreach (Metadata metadata in this.Metadata)
                     {

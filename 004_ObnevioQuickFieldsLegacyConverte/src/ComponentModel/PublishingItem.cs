@@ -22,6 +22,8 @@ namespace Obnevio.QuickFields.LegacyConverter.ComponentModel
 
         public PublishingStatus Status { get; set; }
 
+        public bool ResolveNameConflicts { get; set; }
+
         /// <summary>
         /// Assigning a non-null server object also overwrites Id with the server's Id. Assigning
         /// null leaves Id unchanged.

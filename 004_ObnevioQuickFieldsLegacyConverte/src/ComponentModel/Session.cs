@@ -69,7 +69,7 @@ namespace Obnevio.QuickFields.LegacyConverter.ComponentModel
             {
                 if (this.Status == PublishingStatus.ToBeAdded)
                 {
-                    RestDtos.Session session = connector.PostSession(this.GetData());
+                    RestDtos.Session session = connector.PostSession(this.GetData(), this.ResolveNameConflicts);
                     this.RestObject = session;
                     foreach (Metadata metadata in this.Metadata)
                     {
@@ -163,6 +163,7 @@ namespace Obnevio.QuickFields.LegacyConverter.ComponentModel
                     // and the loop continues.
                     try
                     {
+                        documentClass.ResolveNameConflicts = this.ResolveNameConflicts;
                         documentClass.Publish(connector);
                         if (this.Status == PublishingStatus.Added || this.Status == PublishingStatus.Updated)
                         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml;
-using Obnevio.QuickFields.Connection.Services;
 using Obnevio.Serialization;
 
 namespace Obnevio.QuickFields.ProcessingModule.Field_Processes

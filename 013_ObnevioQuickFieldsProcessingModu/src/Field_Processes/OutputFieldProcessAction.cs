@@ -1,4 +1,5 @@
 using Obnevio.QuickFields.Models;
+using Obnevio.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Xml;
@@ -32,8 +33,8 @@ namespace Obnevio.QuickFields.ProcessingModule.Field_Processes
         protected override void OnReadXmlAttributes(XmlReader reader)
         {
             // Parse varying required attributes.
-            FieldVerification = Boolean.Parse(reader.GetAttribute(nameof(FieldVerification)));
-            ProtectOutputFields = Boolean.Parse(reader.GetAttribute(nameof(ProtectOutputFields)));
+            FieldVerification = XmlUtility.GetAttributeAsBoolean(reader, nameof(FieldVerification), false);
+            ProtectOutputFields = XmlUtility.GetAttributeAsBoolean(reader, nameof(ProtectOutputFields), false);
             base.OnReadXmlAttributes(reader);
         }
 

@@ -393,7 +393,7 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
         {
             if (args.IsDocumentClassData)
             {
-                if (args.Data is DocumentClassConfiguration documentClass)
+                if (args.Data is DocumentClassConfiguration documentClass && !string.IsNullOrWhiteSpace(documentClass.RevisionProcesses))
                 {
                     LoadProcesses(documentClass.Name, documentClass.RevisionProcesses);
                 }
@@ -402,7 +402,7 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
             {
                 // If the data is not document class data, it is assumed to be a
                 // SessionConfiguration. Any other type causes a NullReferenceException.
-                foreach (var docClass in (args.Data as SessionConfiguration).DocumentClasses)
+                foreach (var docClass in (args.Data as SessionConfiguration).DocumentClasses.Where(d => !string.IsNullOrWhiteSpace(d.RevisionProcesses)))
                 {
                     LoadProcesses(docClass.Name, docClass.RevisionProcesses);
                 }

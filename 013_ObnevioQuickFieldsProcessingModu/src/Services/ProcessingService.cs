@@ -3,8 +3,8 @@ using Obnevio.QuickFields.Connection;
 using Obnevio.QuickFields.Enums;
 using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.ExceptionHandling;
-using Obnevio.QuickFields.Extensions;
 using Obnevio.QuickFields.Interfaces;
+using IProcessingService = Obnevio.QuickFields.Interfaces.IProcessingService;
 using Obnevio.QuickFields.Models;
 using Obnevio.QuickFields.Models.Fields;
 using Obnevio.QuickFields.ProcessingModule.Extensions;
@@ -404,7 +404,7 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
             pagesProcessed++;
         }
 
-        private void runtime_DocumentCreated(object sender, DocumentCreatedEventArgs e)
+        private void runtime_DocumentCreated(object sender, Runtime.Tasks.DocumentCreatedEventArgs e)
         {
             documentsCreated++;
         }
@@ -430,7 +430,7 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
                 }
             }
 
-            RuntimeDocument runtimeDocument = document.Convert(stripFields: stripFields, isReprocess: isReprocess);
+            RuntimeDocument runtimeDocument = document.Convert(ignoreFields: stripFields, isReprocess: isReprocess);
 
             // Pages sent separately follow their document item, in order, through the same buffer.
             // SendAsync is not awaited; a BufferBlock with no capacity limit accepts the item

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using Obnevio.QuickFields.Configuration;
+
+namespace Obnevio.QuickFields.Models
+{
+    /// <summary>
+    /// A field as the client shows and validates it.
+    /// </summary>
+    public class FieldDefinition
+    {
+        public string Name { get; set; }
+
+        public FieldType Type { get; set; }
+
+        public bool IsMultiValued { get; set; }
+
+        public object DefaultValue { get; set; }
+
+        public IEnumerable<string> ListValues { get; set; }
+
+        public string Format { get; set; }
+
+        public int GroupId { get; set; }
+
+        public bool IsDefault { get; set; }
+
+        public bool IsHidden { get; set; }
+
+        public bool IsReadOnly { get; set; }
+
+        public bool IsRequired { get; set; }
+
+        public bool IsIndependent { get; set; }
+
+        public string Regex { get; set; }
+
+        public string RegexError { get; set; }
+
+        public int SortRank { get; set; }
+    }
+}

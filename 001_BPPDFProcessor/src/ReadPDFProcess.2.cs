@@ -7,6 +7,7 @@ using Interop.BPINTERFACES10Lib;
 using System.Runtime.InteropServices;
 using Obnevio.BatchProcessor.ComponentModel;
 using iTextSharp.text.pdf;
+using Obnevio.QuickFields.Processes.PDF;
 
 namespace BPPDFProcessor
 {
@@ -223,7 +224,7 @@ namespace BPPDFProcessor
                         }
                         else
                         {   // Lock
-                            foreach (System.Collections.DictionaryEntry entry in reader.AcroFields.Fields)
+                            foreach (var entry in reader.AcroFields.Fields)
                             {
                                 // setfflags adds the read-only bit while keeping the field's other
                                 // flags.

@@ -1,5 +1,4 @@
 using Interop.BPINTERFACES10Lib;
-using Obnevio.BatchProcessor.Extensions;
 using SoftekBarcodeNet;
 using System;
 using System.Collections.Generic;

@@ -69,8 +69,8 @@ namespace Obnevio.QuickFields.Processes.PDF
             internal void FillData(iTextSharp.text.pdf.AcroFields acroFields, string fieldName)
             {
                 // Uses only the first widget of the field to read the current state.
-                iTextSharp.text.pdf.PdfDictionary dict = (iTextSharp.text.pdf.PdfDictionary)acroFields.GetFieldItem(fieldName).values[0];
-                iTextSharp.text.pdf.PdfObject obj = dict.Get(iTextSharp.text.pdf.PdfName.AS);
+                iTextSharp.text.pdf.PdfDictionary dict = (iTextSharp.text.pdf.PdfDictionary)acroFields.GetFieldItem(fieldName).Values[0];
+                iTextSharp.text.pdf.PdfObject obj = dict.Get(iTextSharp.text.pdf.PdfName.As);
 
                 if (obj != null && obj.IsName())
                 {
@@ -103,7 +103,7 @@ namespace Obnevio.QuickFields.Processes.PDF
             /// <returns></returns>
             private string GetCheckedValue(iTextSharp.text.pdf.PdfDictionary dict)
             {
-                dict = dict.GetAsDict(iTextSharp.text.pdf.PdfName.AP);
+                dict = dict.GetAsDict(iTextSharp.text.pdf.PdfName.Ap);
 
                 if (dict != null)
                 {

@@ -3,6 +3,7 @@ namespace Obnevio.QuickFields.Processes.PDF
     using System;
     using Obnevio.BatchProcessor.ComponentModel;
     using Obnevio.Serialization;
+    using Interop.BPINTERFACES10Lib;
 
     /// <summary>
     /// A PDF checkbox field proxy.
@@ -133,11 +134,11 @@ namespace Obnevio.QuickFields.Processes.PDF
         /// <summary>
         /// Check box values hold no token references, so there is nothing to resolve.
         /// </summary>
-        protected override void ResolveTokensCore(BPINTERFACES81Lib.IBPContext context, ReadPDFProcess process)
+        protected override void ResolveTokensCore(IBPContext context, IPDFFieldProcess process)
         {
         }
 
-        protected override void SetTokensCore(BPINTERFACES81Lib.IBPTokenManager tokenManager, ReadPDFProcess process, bool pdfIsMatched)
+        protected override void SetTokensCore(IBPTokenManager tokenManager, IPDFFieldProcess process, bool pdfIsMatched)
         {
             // An unmatched document publishes an empty string rather than false, so downstream
             // steps can tell "not read" from "unchecked".

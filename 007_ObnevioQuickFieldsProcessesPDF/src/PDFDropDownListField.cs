@@ -177,7 +177,7 @@ namespace Obnevio.QuickFields.Processes.PDF
             
             // Reads the field flags of the first widget; a missing flag entry leaves the list
             // non-editable.
-            iTextSharp.text.pdf.PdfNumber obj = (iTextSharp.text.pdf.PdfNumber)iTextSharp.text.pdf.PdfReader.GetPdfObject(item.GetValue(0).Get(iTextSharp.text.pdf.PdfName.FF));
+            iTextSharp.text.pdf.PdfNumber obj = (iTextSharp.text.pdf.PdfNumber)iTextSharp.text.pdf.PdfReader.GetPdfObject(item.GetValue(0).Get(iTextSharp.text.pdf.PdfName.Ff));
 
             // obj.IntValue & iTextSharp.text.pdf.PdfFormField.FF_EDIT == iTextSharp.text.pdf.PdfFormField.FF_EDIT
             if (obj != null && (obj.IntValue & 262144) == 262144)

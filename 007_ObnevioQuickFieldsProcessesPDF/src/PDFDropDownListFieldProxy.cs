@@ -2,7 +2,7 @@ namespace Obnevio.QuickFields.Processes.PDF
 {
     using System.Collections.ObjectModel;
     using System.Xml;
-    using BPINTERFACES81Lib;
+    using Interop.BPINTERFACES10Lib;
     using Obnevio.BatchProcessor.ComponentModel;
     using Obnevio.Serialization;
 
@@ -128,14 +128,14 @@ namespace Obnevio.QuickFields.Processes.PDF
             parent.AddToken(new Token(this.TokenName, TokenType.String, parent, parent.Name, true));
         }
 
-        protected override void ResolveTokensCore(IBPContext context, ReadPDFProcess process)
+        protected override void ResolveTokensCore(IBPContext context, IPDFFieldProcess process)
         {
             // The value may contain token references; it is replaced by the resolved text, so
             // resolving twice works on the already resolved text.
             this.fieldValue = process.ResolveToken(context, this.fieldValue);
         }
 
-        protected override void SetTokensCore(IBPTokenManager tokenManager, ReadPDFProcess process, bool pdfIsMatched)
+        protected override void SetTokensCore(IBPTokenManager tokenManager, IPDFFieldProcess process, bool pdfIsMatched)
         {
             // Unmatched documents publish an empty string so no stale selection leaks into the
             // batch.

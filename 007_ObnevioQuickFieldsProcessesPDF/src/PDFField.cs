@@ -28,7 +28,7 @@ namespace Obnevio.QuickFields.Processes.PDF
         protected PDFField(string fieldName, float[] fieldPositions, iTextSharp.text.pdf.AcroFields.Item item)
         {
             this.name = fieldName;
-            iTextSharp.text.pdf.PdfObject tuValue = item.GetValue(0).Get(iTextSharp.text.pdf.PdfName.TU);
+            iTextSharp.text.pdf.PdfObject tuValue = item.GetValue(0).Get(iTextSharp.text.pdf.PdfName.Tu);
             // Keeps the first run of word characters, hyphens and whitespace; for "Name: first"
             // only "Name" remains. The tooltip (TU) is preferred and the field name is the
             // fallback.

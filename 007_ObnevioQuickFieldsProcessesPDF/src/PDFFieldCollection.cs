@@ -52,9 +52,9 @@ namespace Obnevio.QuickFields.Processes.PDF
                 {
                     this.reader = new iTextSharp.text.pdf.PdfReader(pdfFile, password);
                     iTextSharp.text.pdf.AcroFields af = this.reader.AcroFields;
-                    foreach (DictionaryEntry de in af.Fields)
+                    foreach (var de in af.Fields)
                     {
-                        string fieldname = (string)de.Key;
+                        string fieldname = de.Key;
                         PDFFieldType type = PDFFieldTypeConverter.ToWorkflowType(af.GetFieldType(fieldname));
                         // Field types listed in escapedTypes are skipped before any field object
                         // is built.

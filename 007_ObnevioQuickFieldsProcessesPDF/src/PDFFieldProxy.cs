@@ -3,7 +3,7 @@ namespace Obnevio.QuickFields.Processes.PDF
     using System;
     using System.Collections.Generic;
     using System.Globalization;
-    using BPINTERFACES81Lib;
+    using Interop.BPINTERFACES10Lib;
     using Obnevio.BatchProcessor.ComponentModel;
     using Obnevio.Serialization;
 
@@ -137,7 +137,7 @@ namespace Obnevio.QuickFields.Processes.PDF
 
         protected abstract void AddTokensCore(Obnevio.BatchProcessor.ComponentModel.ProcessProxy parent);
 
-        public void SetTokens(IBPTokenManager tokenManager, ReadPDFProcess process, bool pdfIsMatched)
+        public void SetTokens(IBPTokenManager tokenManager, IPDFFieldProcess process, bool pdfIsMatched)
         {
             // Unselected fields create no token at all, not even an empty one.
             if (!this.selected)
@@ -148,9 +148,9 @@ namespace Obnevio.QuickFields.Processes.PDF
             this.SetTokensCore(tokenManager, process, pdfIsMatched);
         }
 
-        protected abstract void SetTokensCore(IBPTokenManager tokenManager, ReadPDFProcess process, bool pdfIsMatched);
+        protected abstract void SetTokensCore(IBPTokenManager tokenManager, IPDFFieldProcess process, bool pdfIsMatched);
 
-        public void ResolveTokens(IBPContext context, ReadPDFProcess process)
+        public void ResolveTokens(IBPContext context, IPDFFieldProcess process)
         {
             if (selected)
             {
@@ -158,7 +158,7 @@ namespace Obnevio.QuickFields.Processes.PDF
             }
         }
 
-        protected abstract void ResolveTokensCore(BPINTERFACES81Lib.IBPContext context, ReadPDFProcess process);
+        protected abstract void ResolveTokensCore(IBPContext context, IPDFFieldProcess process);
 
         /// <summary>
         /// Built through the factory so the clone has the same concrete type; the factory returns

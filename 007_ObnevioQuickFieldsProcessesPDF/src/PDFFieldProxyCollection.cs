@@ -3,7 +3,7 @@ namespace Obnevio.QuickFields.Processes.PDF
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using BPINTERFACES81Lib;
+    using Interop.BPINTERFACES10Lib;
     using Obnevio.BatchProcessor.ComponentModel;
     using Obnevio.Serialization;
 
@@ -103,7 +103,7 @@ namespace Obnevio.QuickFields.Processes.PDF
             }
         }
 
-        public void ResolveTokens(IBPContext context, ReadPDFProcess process)
+        public void ResolveTokens(IBPContext context, IPDFFieldProcess process)
         {
             if (context == null || process == null)
             {
@@ -116,7 +116,7 @@ namespace Obnevio.QuickFields.Processes.PDF
             }
         }
 
-        public void SetTokens(IBPTokenManager tokenManager, ReadPDFProcess process)
+        public void SetTokens(IBPTokenManager tokenManager, IPDFFieldProcess process)
         {
             if (tokenManager == null)
             {

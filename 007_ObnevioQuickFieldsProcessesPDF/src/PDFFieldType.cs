@@ -1,4 +1,3 @@
-using Obnevio.Resources;
 using Obnevio.ComponentModel;
 
 namespace Obnevio.QuickFields.Processes.PDF

@@ -34,7 +34,7 @@ namespace Obnevio.QuickFields.Processes.PDF
 			this.Type = PDFFieldType.ListBox;
 
 			// Get the multiselect attribute
-			PdfNumber ff = (PdfNumber)PdfReader.GetPdfObject(item.GetMerged(0).Get(PdfName.FF));
+			PdfNumber ff = (PdfNumber)PdfReader.GetPdfObject(item.GetMerged(0).Get(PdfName.Ff));
 			// The flags value may be absent from the merged dictionary; a missing entry leaves the
 			// field single-select.
 			if (ff != null && (ff.IntValue & PdfFormField.FF_MULTISELECT) == PdfFormField.FF_MULTISELECT)

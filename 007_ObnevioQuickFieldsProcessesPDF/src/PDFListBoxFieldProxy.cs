@@ -5,7 +5,7 @@ namespace Obnevio.QuickFields.Processes.PDF
     using System.Collections.ObjectModel;
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
-    using BPINTERFACES81Lib;
+    using Interop.BPINTERFACES10Lib;
     using Obnevio.BatchProcessor.ComponentModel;
     using Obnevio.Serialization;
 
@@ -144,7 +144,7 @@ namespace Obnevio.QuickFields.Processes.PDF
             parent.AddToken(new Token(this.TokenName, TokenType.Array | TokenType.String, parent, parent.Name, true));
         }
 
-        protected override void ResolveTokensCore(BPINTERFACES81Lib.IBPContext context, ReadPDFProcess process)
+        protected override void ResolveTokensCore(IBPContext context, IPDFFieldProcess process)
         {
             // Resolves only when exactly one value is held; several values or none are left as
             // they are.
@@ -170,7 +170,7 @@ namespace Obnevio.QuickFields.Processes.PDF
             }
         }
 
-        protected override void SetTokensCore(IBPTokenManager tokenManager, ReadPDFProcess process, bool pdfIsMatched)
+        protected override void SetTokensCore(IBPTokenManager tokenManager, IPDFFieldProcess process, bool pdfIsMatched)
         {
             if (!pdfIsMatched)
             {

@@ -2,7 +2,7 @@ using System;
 using Obnevio.BatchProcessor.ComponentModel;
 using System.Xml;
 using System.Collections.ObjectModel;
-using BPINTERFACES81Lib;
+using Interop.BPINTERFACES10Lib;
 using Obnevio.BatchProcessor;
 using Obnevio.Serialization;
 
@@ -104,14 +104,14 @@ namespace Obnevio.QuickFields.Processes.PDF
             parent.AddToken(new Token(this.TokenName, TokenType.String, parent, parent.Name, true));
         }
 
-        protected override void ResolveTokensCore(IBPContext context, ReadPDFProcess process)
+        protected override void ResolveTokensCore(IBPContext context, IPDFFieldProcess process)
         {
             // The stored value may hold token references; it is replaced by the resolved text, so
             // resolving twice works on the already resolved string.
             this.fieldValue = process.ResolveToken(context, this.fieldValue);
         }
 
-        protected override void SetTokensCore(IBPTokenManager tokenManager, ReadPDFProcess process, bool pdfIsMatched)
+        protected override void SetTokensCore(IBPTokenManager tokenManager, IPDFFieldProcess process, bool pdfIsMatched)
         {
             // When the PDF did not match, the token is still created but empty, so later steps
             // always find it.

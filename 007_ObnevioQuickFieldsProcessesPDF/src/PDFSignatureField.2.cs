@@ -21,13 +21,13 @@ namespace Obnevio.QuickFields.Processes.PDF
 		/// Shared by all signature fields and filled lazily on first use, so the root store is read
 		/// only once per process.
 		/// </summary>
-		private static ArrayList AllCertificates;
+		private static System.Collections.Generic.List<Org.BouncyCastle.X509.X509Certificate> AllCertificates;
 
 		#endregion
 
 		#region Properties: Private Static
 
-		private static ArrayList Certificates
+		private static System.Collections.Generic.List<Org.BouncyCastle.X509.X509Certificate> Certificates
 		{
 			get
 			{
@@ -88,7 +88,7 @@ namespace Obnevio.QuickFields.Processes.PDF
 			X509Certificate2Collection certificates = store.Certificates;
 
 			Org.BouncyCastle.X509.X509CertificateParser Parser = new Org.BouncyCastle.X509.X509CertificateParser();
-			AllCertificates = new ArrayList();
+			AllCertificates = new System.Collections.Generic.List<Org.BouncyCastle.X509.X509Certificate>();
 			foreach (X509Certificate2 certificate in certificates)
 			{
 				// The raw certificate bytes are converted to BouncyCastle certificates because the
@@ -174,7 +174,7 @@ namespace Obnevio.QuickFields.Processes.PDF
 			/// <param name="fieldName">Field name.</param>
 			internal void FillData(AcroFields acroFields, string fieldName)
 			{
-				PdfPKCS7 pkcs7 = acroFields.VerifySignature(fieldName);
+				PdfPkcs7 pkcs7 = acroFields.VerifySignature(fieldName);
 
 				// With no signature, only the valid flag is set; the date, reason, signer and
 				// modified flag keep their defaults.
@@ -201,7 +201,7 @@ namespace Obnevio.QuickFields.Processes.PDF
 
 				// A null error list means every certificate in the chain checked out against the
 				// trusted roots at the sign time.
-				object[] errors = PdfPKCS7.VerifyCertificates(certs, PDFSignatureField.Certificates, null, signerTime);
+				object[] errors = PdfPkcs7.VerifyCertificates(certs, PDFSignatureField.Certificates, null, signerTime);
 				this.isValid = (errors == null);
 			}
 

@@ -2,10 +2,9 @@ using System;
 using Obnevio.BatchProcessor.ComponentModel;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
-using Obnevio.Security;
 using System.Xml.Serialization;
 using System.Xml;
-using BPINTERFACES81Lib;
+using Interop.BPINTERFACES10Lib;
 using Obnevio.BatchProcessor;
 using Obnevio.Serialization;
 
@@ -217,12 +216,12 @@ namespace Obnevio.QuickFields.Processes.PDF
             parent.AddToken(new Token(string.Format(Resources.SignatureTokenNameFmt, this.TokenName, Resources.PDFSignature_IsModified), TokenType.Boolean, parent, parent.Name, true));
         }
 
-        protected override void ResolveTokensCore(IBPContext context, ReadPDFProcess process)
+        protected override void ResolveTokensCore(IBPContext context, IPDFFieldProcess process)
         {
             // nothing to do
         }
 
-        protected override void SetTokensCore(IBPTokenManager tokenManager, ReadPDFProcess process, bool pdfIsMatched)
+        protected override void SetTokensCore(IBPTokenManager tokenManager, IPDFFieldProcess process, bool pdfIsMatched)
         {
             // The matched branch reads fieldValue without a null check, so a matched PDF needs a
             // signature value to have been read first.

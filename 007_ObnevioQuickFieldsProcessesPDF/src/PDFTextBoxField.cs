@@ -31,7 +31,7 @@ namespace Obnevio.QuickFields.Processes.PDF
 			this.Type = PDFFieldType.TextBox;
 
 			// Get the multiline attribute
-			PdfNumber ff = (PdfNumber)PdfReader.GetPdfObject(item.GetMerged(0).Get(PdfName.FF));
+			PdfNumber ff = (PdfNumber)PdfReader.GetPdfObject(item.GetMerged(0).Get(PdfName.Ff));
 			// The multiline bit is tested in the field flags; a missing flags entry leaves the
 			// field single-line.
 			if (ff != null && (ff.IntValue & PdfFormField.FF_MULTILINE) == PdfFormField.FF_MULTILINE)

@@ -2,7 +2,7 @@ using System;
 using Obnevio.BatchProcessor.ComponentModel;
 using System.Xml;
 using Obnevio.Serialization;
-using BPINTERFACES81Lib;
+using Interop.BPINTERFACES10Lib;
 using Obnevio.BatchProcessor;
 
 namespace Obnevio.QuickFields.Processes.PDF
@@ -82,12 +82,12 @@ namespace Obnevio.QuickFields.Processes.PDF
             parent.AddToken(new Token(this.TokenName, TokenType.String, parent, parent.Name, true));
         }
 
-        protected override void ResolveTokensCore(IBPContext context, ReadPDFProcess process)
+        protected override void ResolveTokensCore(IBPContext context, IPDFFieldProcess process)
         {
             this.fieldValue = process.ResolveToken(context, this.fieldValue);
         }
 
-        protected override void SetTokensCore(IBPTokenManager tokenManager, ReadPDFProcess process, bool pdfIsMatched)
+        protected override void SetTokensCore(IBPTokenManager tokenManager, IPDFFieldProcess process, bool pdfIsMatched)
         {
             process.CreateToken(tokenManager, this.TokenName, (pdfIsMatched) ? this.fieldValue : string.Empty);
         }

@@ -1,5 +1,5 @@
 using Obnevio.UI;
-using Obnevio.UI.ControlWithTokens;
+using static Obnevio.UI.ControlWithTokens;
 using System;
 using System.ComponentModel.Design;
 using System.Drawing;

@@ -1,7 +1,7 @@
 using Obnevio.BatchProcessor;
 using Obnevio.BatchProcessor.ComponentModel;
 using Obnevio.UI;
-using Obnevio.UI.ControlWithTokens;
+using static Obnevio.UI.ControlWithTokens;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Drawing;
 using Obnevio.UI;
-using Obnevio.QuickFields.Processes.PDF.ActivityParams;
 
 namespace Obnevio.QuickFields.Processes.PDF.UI
 {

@@ -1,6 +1,6 @@
 using Obnevio.Collections;
 using Obnevio.UI;
-using Obnevio.UI.ControlWithTokens;
+using static Obnevio.UI.ControlWithTokens;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

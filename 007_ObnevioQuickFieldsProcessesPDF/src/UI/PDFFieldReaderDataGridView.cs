@@ -1,5 +1,5 @@
 using Obnevio.UI;
-using Obnevio.UI.ControlWithTokens;
+using static Obnevio.UI.ControlWithTokens;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -95,6 +95,9 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
             int rowIndex = uxFields.Rows.Add(new object[] { pdfField.TokenName, null, Resources.RemovePdfField });
             uxFields[TokenNameColumnIndexer, rowIndex].ToolTipText = pdfField.Caption;
             uxFields[ValueColumnIndexer, rowIndex] = CreateDataGridViewCellForField(pdfField);
+            // Mono's cell setter inserts the cell instead of replacing it; drop the one pushed aside.
+            if (uxFields.Rows[rowIndex].Cells.Count > uxFields.Columns.Count)
+                uxFields.Rows[rowIndex].Cells.RemoveAt(uxFields.Columns[ValueColumnIndexer].Index + 1);
 
             if (pdfField is PDFListBoxFieldProxy && (pdfField as PDFListBoxFieldProxy).MultiSelect)
             {

@@ -194,7 +194,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
         /// Initializes the UI with the specified PDF form images.
         /// </summary>
         /// <param name="pdfFormImages"></param>
-        internal void Initialize(PDFFormImages pdfFormImages, int initPage, ReadOnlyCollection<string> enabledFields, ReadOnlyCollection<string> selectedFields)
+        public void Initialize(PDFFormImages pdfFormImages, int initPage, ReadOnlyCollection<string> enabledFields, ReadOnlyCollection<string> selectedFields)
         {
             // In right-to-left layout the arrow images are exchanged so they point the way the
             // buttons move. Each call swaps again, so calling Initialize twice restores the

@@ -83,7 +83,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
     /// Generate image subjects collection from pdf subjects collection.
     /// </summary>
     /// <param name="pdfSubjects"></param>
-    internal override void GeneratePDFImageSubjects(PDFFieldCollection pdfSubjects)
+    public override void GeneratePDFImageSubjects(PDFFieldCollection pdfSubjects)
     {
       foreach (PDFField pdfField in pdfSubjects)
       {

@@ -291,7 +291,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
     /// PDFFormImages require a dedicated image subjects collection.
     /// </summary>
     /// <param name="pdfSubjects"></param>
-    internal abstract void GeneratePDFImageSubjects(T pdfSubjects);
+    public abstract void GeneratePDFImageSubjects(T pdfSubjects);
 
     /// <summary>
     /// Dispose all the images.

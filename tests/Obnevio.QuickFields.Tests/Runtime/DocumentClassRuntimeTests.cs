@@ -15,7 +15,7 @@ namespace Obnevio.QuickFields.Tests.Runtime
             // A brace in the class name once broke the configuration names.
             var config = Class("Test {Odd}", dir);
             config.RunIdentification = true;
-            config.DocumentProcessses = Processes;
+            config.DocumentProcessses = RuntimeRun.Processes;
             int created = 0;
             var runtime = new DocumentClassRuntime(config);
             runtime.DocumentCreated += (s, e) => created++;
@@ -57,7 +57,7 @@ namespace Obnevio.QuickFields.Tests.Runtime
         {
             string dir = NewOutputDirectory();
             var config = Class("TestPage", dir, identify: false);
-            config.PageProcesses = Processes;
+            config.PageProcesses = RuntimeRun.Processes;
             var page = Page(3);
             page.SetToken("Amount", "12.50");
 

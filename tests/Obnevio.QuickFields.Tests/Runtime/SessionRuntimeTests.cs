@@ -30,7 +30,7 @@ namespace Obnevio.QuickFields.Tests.Runtime
             invoice.Tags.Add(new KeyValuePair<string, string>("Paid", "yes"));
             invoice.Variables.Add(new KeyValuePair<string, string>("Last", "1"));
             var config = Session(dir, invoice);
-            config.PreProcesses = Processes;
+            config.PreProcesses = RuntimeRun.Processes;
             config.Variables.Add(new KeyValuePair<string, string>("Count", "7"));
             var runtime = new SessionRuntime(config, "ctx");
             int created = 0, processed = 0;
@@ -112,7 +112,7 @@ namespace Obnevio.QuickFields.Tests.Runtime
             string dir = NewOutputDirectory();
             // No identification: every page belongs to the class; the page processes match perfect squares.
             var byEndPage = Class("TestEnd", dir, identify: false);
-            byEndPage.PageProcesses = Processes;
+            byEndPage.PageProcesses = RuntimeRun.Processes;
             byEndPage.HasEndPageIdentification = true;
 
             var documents = Run(new SessionRuntime(Session(dir, byEndPage), "ctx"), Pages(1, 2, 3, 4, 5, 6, 7, 8, 9, 10));

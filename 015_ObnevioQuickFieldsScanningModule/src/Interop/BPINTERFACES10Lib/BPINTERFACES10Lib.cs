@@ -11,7 +11,6 @@ namespace Interop.BPINTERFACES10Lib
     /// changing the Guid makes casts of engine objects to this interface fail.
     /// </summary>
     [Guid("68932C72-40F3-4F0E-B48E-95109682822F")]
-    [TypeIdentifier]
     [ComImport]
     public interface IBPEngineEx
     {
@@ -108,7 +107,6 @@ namespace Interop.BPINTERFACES10Lib
     }
 
     [Guid("7172078B-122F-4DA8-BFA6-629A8A5073F5")]
-    [TypeIdentifier]
     [ComImport]
     public interface IBPImageFile
     {
@@ -123,10 +121,30 @@ namespace Interop.BPINTERFACES10Lib
             [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
             set;
         }
+
+        /// <summary>
+        /// Image properties by name (IMAGETYPE, WIDTH, HEIGHT, XDPI, YDPI), as VARIANTs.
+        /// </summary>
+        [DispId(5)]
+        [IndexerName("Properties")]
+        object this[[In][MarshalAs(UnmanagedType.BStr)] string Name]
+        {
+            [DispId(5)]
+            [return: MarshalAs(UnmanagedType.Struct)]
+            get;
+        }
+
+        [DispId(6)]
+        bool IsLoaded();
+
+        [DispId(7)]
+        void LoadImageIntoMemory();
+
+        [DispId(8)]
+        void UnloadImage([In] bool save);
     }
 
     [Guid("E8CB3CBD-D48C-4C9C-8EB5-78A9378AEEF5")]
-    [TypeIdentifier]
     [ComImport]
     public interface IBPLocFile
     {
@@ -148,7 +166,6 @@ namespace Interop.BPINTERFACES10Lib
     /// object's default value get this XML string.
     /// </summary>
     [Guid("956703D1-0525-4C20-8685-C06784094358")]
-    [TypeIdentifier]
     [DefaultMember("XML")]
     [ComImport]
     public interface IBPPageEx
@@ -232,10 +249,16 @@ namespace Interop.BPINTERFACES10Lib
         [DispId(8)]
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         int GetPageNumber();
+
+        /// <summary>
+        /// The page's status messages, shown in the engine's log.
+        /// </summary>
+        [DispId(9)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        Interop.BPINTERFACES10Lib.IBPStatusMessages GetStatusMessages();
     }
 
     [Guid("206E2BBA-826F-4EA6-867A-8759989D2593")]
-    [TypeIdentifier]
     [ComImport]
     public interface IBPTextFile
     {
@@ -253,7 +276,6 @@ namespace Interop.BPINTERFACES10Lib
     }
 
     [Guid("3C77F9C4-EC4C-4863-AEE0-121C6E2ABAC4")]
-    [TypeIdentifier]
     [DefaultMember("XML")]
     [ComImport]
     public interface IBPToken
@@ -293,10 +315,21 @@ namespace Interop.BPINTERFACES10Lib
             [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
             set;
         }
+
+        /// <summary>
+        /// The token type flags (BPTokenType) as an int.
+        /// </summary>
+        [DispId(3)]
+        int TokenType { [DispId(3)] get; [DispId(3)] set; }
+
+        /// <summary>
+        /// The value as a VARIANT: a string, a boolean or an array of values.
+        /// </summary>
+        [DispId(4)]
+        object TokenValueEx { [DispId(4)] [return: MarshalAs(UnmanagedType.Struct)] get; [DispId(4)] set; }
     }
 
     [Guid("41CC64E8-E7E6-470E-85BD-039E1F0582F8")]
-    [TypeIdentifier]
     [DefaultMember("XML")]
     [ComImport]
     public interface IBPTokenManager
@@ -325,6 +358,15 @@ namespace Interop.BPINTERFACES10Lib
         [DispId(6)]
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         int GetTokenCount();
+
+        /// <summary>
+        /// Adds the token, replacing a token of the same name.
+        /// </summary>
+        [DispId(7)]
+        void AddToken([In][MarshalAs(UnmanagedType.Interface)] Interop.BPINTERFACES10Lib.IBPToken token);
+
+        [DispId(8)]
+        bool IsToken([In][MarshalAs(UnmanagedType.BStr)] string name);
     }
 
     /// <summary>
@@ -333,7 +375,6 @@ namespace Interop.BPINTERFACES10Lib
     /// to the wrong handler or never reaches it.
     /// </summary>
     [Guid("D3355F94-E9F6-4A38-AEC3-F939F5DFA893")]
-    [TypeIdentifier]
     [ComImport]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _IBPEngineExEvents

@@ -68,10 +68,10 @@ namespace Obnevio.QuickFields.Connection
         internal const string AppServerTimeSpan = "ApplicationServerTimeSpan";
         internal const string RootRelation = "rootitem";
         /// <summary>
-        /// Base name of the embedded resources, "Obnevio.QuickFields.Connection.Resources". Moving
+        /// Base name of the embedded resources, "Obnevio.QuickFields.Connection.Resource". Moving
         /// the resx or renaming the namespace changes it, and lookups then throw
-        /// MissingManifestResourceException. This is a different base name from the
-        /// "...Connection.Resource" read by the generated Resource class.
+        /// MissingManifestResourceException. It is the same base name as the one read by the
+        /// generated Resource class.
         /// </summary>
         readonly string resourceClass = typeof(SR).Namespace + ".Resource";  //dependant on file location
         

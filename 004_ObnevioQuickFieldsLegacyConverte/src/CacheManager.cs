@@ -216,9 +216,8 @@ namespace Obnevio.QuickFields.LegacyConverter
                 ConformanceLevel = ConformanceLevel.Auto
             };
 
-            // The new name carries the current UTC time, so the cached date moves forward even
-            // though the content only changed locally. The old file is deleted only after the new
-            // one is fully written.
+            // The new name carries the server's modification date, the date GetCacheItem looks the
+            // file up by. The old file is deleted only after the new one is fully written.
             var newFilename = GetCacheItemFileName(docClass.Id, docClass.ModificationDate, ItemType.DocumentClass, 0, ObjectType.None, "dcx");
 
             using (var writer = XmlWriter.Create(newFilename, settings))
@@ -270,9 +269,9 @@ namespace Obnevio.QuickFields.LegacyConverter
                 ConformanceLevel = ConformanceLevel.Auto
             };
 
-            // As with document classes, the session is rewritten under a fresh UTC timestamp
-            // before the old file is removed. If both names land in the same second, the new file
-            // overwrites the old one, and the delete below then removes the only copy.
+            // As with document classes, the session is rewritten under the server's modification
+            // date before the old file is removed. When both names are the same, the file is
+            // rewritten in place and kept.
             var newFilename = GetCacheItemFileName(session.Id, session.ModificationDate, ItemType.Session, 0, ObjectType.None, "qfx");
 
             using (var writer = XmlWriter.Create(newFilename, settings))

@@ -47,7 +47,7 @@ namespace Obnevio.QuickFields.LegacyConverter
 
       // Limited access is only checked when publishedDocumentClasses is null; a non-null list
       // always yields false here. A null rights result counts as limited, and so does any rights
-      // value other than DEFAULT.
+      // value other than FullAccess.
       var hasLimitedAccess = publishedDocumentClasses == null && connector.GetEffectiveRights(session) is var sessionRights && (sessionRights == null || sessionRights.Rights.ConvertStringToEnum<ObjectAccessRights>(StringComparison.InvariantCultureIgnoreCase) != ObjectAccessRights.FullAccess);
       var item = CacheManager.GetCacheItem(session);
       if (item.NeedsRefresh)

@@ -1016,9 +1016,10 @@ namespace SessionClient
         }
 
         /// <summary>
-        /// Treats an error as "deleted on the server" only when the innermost exception message
-        /// equals the text of HttpStatusCode.NotFound, which is "NotFound". Any other wording makes
-        /// callers rethrow the error.
+        /// Treats an error as "deleted on the server" only when the innermost exception is the
+        /// ConnectionFailedException that HttpConnector throws on a 404, or its message equals the
+        /// text of HttpStatusCode.NotFound, which is "NotFound". Anything else makes callers
+        /// rethrow the error.
         /// </summary>
         private bool CheckIsDeleted(Exception ex)
         {

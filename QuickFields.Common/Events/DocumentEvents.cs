@@ -12,7 +12,6 @@ namespace Obnevio.QuickFields.Events
     [Flags]
     public enum DocumentChanges
     {
-        None = 0,
         Name = 0x1,
         DocumentName = Name,
         Path = 0x2,

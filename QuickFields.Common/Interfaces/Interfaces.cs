@@ -86,8 +86,6 @@ namespace Obnevio.QuickFields.Interfaces
 
         bool IsConfigured(string documentClass);
 
-        bool IsMonitoredField(string documentClass, string fieldName, out IEnumerable<FieldProcessInfo> monitoringProcesses);
-
         bool IsLookupField(string documentClass, string fieldName, out IEnumerable<FieldProcessInfo> monitoringProcesses);
 
         bool IsOutputField(string documentClass, string fieldName, out IEnumerable<FieldProcessInfo> outputProcesses);
@@ -104,8 +102,6 @@ namespace Obnevio.QuickFields.Interfaces
     /// </summary>
     public class Batch
     {
-        public string ID { get; set; }
-
         public string ApplicationConfigurationID { get; set; }
 
         public DateTime CreationDate { get; set; }

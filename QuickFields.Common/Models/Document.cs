@@ -75,17 +75,17 @@ namespace Obnevio.QuickFields.Models
         /// </summary>
         public ObservableCollectionEx<DocumentError> ValidationErrors { get; private set; }
 
-        public IEnumerable<Field> Fields
+        public FieldCollection Fields
         {
             get
             {
-                return Tokens.Where(t => IsFieldToken(t.Key))
-                    .Select(t =>
-                    {
-                        string name = t.Key.Substring(7, t.Key.Length - 8);
-                        return new Field(name, t.Value) { IsVerified = !unverifiedFields.Contains(name) };
-                    })
-                    .ToList();
+                var fields = new FieldCollection();
+                foreach (KeyValuePair<string, object> token in Tokens.Where(t => IsFieldToken(t.Key)))
+                {
+                    string name = token.Key.Substring(7, token.Key.Length - 8);
+                    fields.Add(new Field(name, token.Value) { IsVerified = !unverifiedFields.Contains(name) });
+                }
+                return fields;
             }
         }
 
@@ -120,8 +120,6 @@ namespace Obnevio.QuickFields.Models
                 unverifiedFields.Add(fieldName);
             }
         }
-
-        public bool IsFieldVerified(string fieldName) => !unverifiedFields.Contains(fieldName);
 
         /// <summary>
         /// A deep copy, made by serializing the document.

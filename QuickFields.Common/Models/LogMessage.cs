@@ -14,8 +14,7 @@ namespace Obnevio.QuickFields.Models
     public enum LogMessageType
     {
         DocumentError,
-        Process,
-        Application
+        Process
     }
 
     /// <summary>

@@ -95,7 +95,6 @@ namespace Obnevio.QuickFields.Services
             }
             return Directory.GetDirectories(RootDirectory).SelectMany(c => Directory.GetDirectories(c).Select(b => new Batch
             {
-                ID = Path.GetFileName(b),
                 ApplicationConfigurationID = Path.GetFileName(c),
                 CreationDate = Directory.GetCreationTimeUtc(b)
             })).ToList();

@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using System.Xml;
 using Obnevio.QuickFields.Agent;
 using Obnevio.QuickFields.Agent.ComponentModel;
 using Obnevio.QuickFields.Agent.Runtime;
@@ -91,10 +92,14 @@ namespace AgentExample
             }
 
             Console.WriteLine("--- Last run");
-            foreach (LastRunData lastRun in new LastRunProvider())
+            string lastRunFile = Path.Combine(Path.Combine(AppInfo.BaseDirectory, LastRunData.Directory), schedule.Name + LastRunData.Extension);
+            if (File.Exists(lastRunFile))
             {
-                if (lastRun != null && lastRun.ScheduleId == schedule.Name)
+                using (XmlReader reader = XmlReader.Create(lastRunFile, new XmlReaderSettings { IgnoreWhitespace = true }))
                 {
+                    LastRunData lastRun = new LastRunData();
+                    reader.MoveToContent();
+                    lastRun.ReadXml(reader);
                     Console.WriteLine("Schedule {0}, instance {1}: {2}", lastRun.ScheduleId, lastRun.InstanceId, lastRun.StatusCode);
                 }
             }

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Obnevio.UI
 {
     /// <summary>
-    /// A user control whose layout is mirrored when RightToLeftLayout is set.
+    /// A user control that carries a RightToLeftLayout setting; nothing here mirrors the layout by it.
     /// </summary>
     public class RtlUserControl : UserControl
     {

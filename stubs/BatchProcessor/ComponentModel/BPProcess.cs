@@ -20,7 +20,6 @@ namespace Obnevio.BatchProcessor.ComponentModel
         /// <param name="usesZones">Whether the process reads zones from its settings.</param>
         protected BPProcess(bool usesZones)
         {
-            UsesZones = usesZones;
         }
 
         public string Name { get; set; }
@@ -29,8 +28,6 @@ namespace Obnevio.BatchProcessor.ComponentModel
         /// When set, token names are trimmed before tokens are made.
         /// </summary>
         public bool AutoFormatTokenNames { get; set; }
-
-        public bool UsesZones { get; private set; }
 
         public PageRange PageRange
         {

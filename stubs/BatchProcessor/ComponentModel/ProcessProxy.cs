@@ -20,20 +20,11 @@ namespace Obnevio.BatchProcessor.ComponentModel
         {
             Name = name;
             TokenType = tokenType;
-            Parent = parent;
-            ParentName = parentName;
-            IsProcessToken = isProcessToken;
         }
 
         public string Name { get; private set; }
 
         public TokenType TokenType { get; private set; }
-
-        public ProcessProxy Parent { get; private set; }
-
-        public string ParentName { get; private set; }
-
-        public bool IsProcessToken { get; private set; }
     }
 
     public class ProcessProxy

@@ -30,11 +30,6 @@ namespace Obnevio.BatchProcessor.ComponentModel
             return zones[index].Clone();
         }
 
-        public void AddZone(BPZone zone)
-        {
-            zones.Add(zone);
-        }
-
         /// <summary>
         /// Reads the zones of the ZoneManager element the markup is on; the cursor is left on the
         /// element's last node (its end tag, or the element itself when empty).

@@ -37,7 +37,7 @@ namespace Obnevio.BatchProcessor
 
         public string Name { get; private set; }
 
-        public string ElectronicFile { get; set; }
+        public string ElectronicFile { get; private set; }
 
         public string this[string name]
         {

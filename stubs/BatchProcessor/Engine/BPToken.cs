@@ -114,15 +114,5 @@ namespace Obnevio.BatchProcessor
         {
             messages.Add(new KeyValuePair<BPStatusMessageType, string>(messageType, message));
         }
-
-        public int GetMessageCount()
-        {
-            return messages.Count;
-        }
-
-        public string GetMessage(int index)
-        {
-            return messages[index].Value;
-        }
     }
 }

@@ -1,17 +1,8 @@
-// Stand-in for Microsoft.Practices.EnterpriseLibrary.Data.Database: a database named by a connection string.
+// Stand-in for Microsoft.Practices.EnterpriseLibrary.Data.Database, the data access block's database.
+// 003 only names it as the result of IApplicationConfiguration.CreateDatabase, which nothing implements.
 namespace Microsoft.Practices.EnterpriseLibrary.Data
 {
-    using System.Data.Common;
-
     public abstract class Database
     {
-        protected Database(string connectionString)
-        {
-            ConnectionString = connectionString;
-        }
-
-        public string ConnectionString { get; }
-
-        public abstract DbConnection CreateConnection();
     }
 }

@@ -1,6 +1,5 @@
 // Stands in for the maker's general library: Obnevio.Collections.Pair, two values kept together.
 using System;
-using System.Collections.Generic;
 
 namespace Obnevio.Collections
 {
@@ -20,16 +19,5 @@ namespace Obnevio.Collections
         public TFirst First { get; set; }
 
         public TSecond Second { get; set; }
-
-        public override bool Equals(object obj)
-        {
-            var other = obj as Pair<TFirst, TSecond>;
-            return other != null && EqualityComparer<TFirst>.Default.Equals(First, other.First) && EqualityComparer<TSecond>.Default.Equals(Second, other.Second);
-        }
-
-        public override int GetHashCode()
-        {
-            return (First == null ? 0 : First.GetHashCode()) ^ (Second == null ? 0 : Second.GetHashCode());
-        }
     }
 }

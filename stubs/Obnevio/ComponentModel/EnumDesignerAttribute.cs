@@ -10,12 +10,9 @@ namespace Obnevio.ComponentModel
         public EnumDesignerAttribute(Type designerType, Type designerBaseType)
         {
             DesignerTypeName = designerType.AssemblyQualifiedName;
-            DesignerBaseTypeName = designerBaseType.AssemblyQualifiedName;
         }
 
         public string DesignerTypeName { get; private set; }
-
-        public string DesignerBaseTypeName { get; private set; }
     }
 
     /// <summary>

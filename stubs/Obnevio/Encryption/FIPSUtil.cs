@@ -1,5 +1,5 @@
 // Stand-in for Obnevio.Encryption.FIPSUtil of the maker's encryption library: the same logic as the internal
-// copies in 003 (Connection.Utilities) and 002 (Agent.Helpers), made public.
+// copies in 003 (Connection.Utilities, left out of 003's build in favour of this one) and 002 (Agent.Helpers), made public.
 namespace Obnevio.Encryption
 {
     using System;

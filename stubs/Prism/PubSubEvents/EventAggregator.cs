@@ -37,30 +37,10 @@ namespace Microsoft.Practices.Prism.PubSubEvents
     public enum ThreadOption
     {
         PublisherThread,
-        UIThread,
-        BackgroundThread
+        UIThread
     }
 
-    public sealed class SubscriptionToken : IEquatable<SubscriptionToken>, IDisposable
+    public sealed class SubscriptionToken
     {
-        private readonly Guid token = Guid.NewGuid();
-        private Action<SubscriptionToken> unsubscribeAction;
-
-        public SubscriptionToken(Action<SubscriptionToken> unsubscribeAction)
-        {
-            this.unsubscribeAction = unsubscribeAction;
-        }
-
-        public bool Equals(SubscriptionToken other) => other != null && token == other.token;
-
-        public override bool Equals(object obj) => Equals(obj as SubscriptionToken);
-
-        public override int GetHashCode() => token.GetHashCode();
-
-        public void Dispose()
-        {
-            unsubscribeAction?.Invoke(this);
-            unsubscribeAction = null;
-        }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace Microsoft.Practices.Prism.PubSubEvents
 {
@@ -18,7 +17,6 @@ namespace Microsoft.Practices.Prism.PubSubEvents
         {
             public SubscriptionToken Token;
             public DelegateReference Action;
-            public DelegateReference Filter;
             public ThreadOption ThreadOption;
         }
 
@@ -28,7 +26,7 @@ namespace Microsoft.Practices.Prism.PubSubEvents
             {
                 throw new InvalidOperationException("To use the UIThread option for subscribing, the EventAggregator must be constructed on the UI thread.");
             }
-            subscription.Token = new SubscriptionToken(Unsubscribe);
+            subscription.Token = new SubscriptionToken();
             lock (subscriptions)
             {
                 subscriptions.Add(subscription);
@@ -42,32 +40,23 @@ namespace Microsoft.Practices.Prism.PubSubEvents
             lock (subscriptions)
             {
                 // Subscribers that have been collected are dropped here.
-                subscriptions.RemoveAll(s => !s.Action.IsAlive || (s.Filter != null && !s.Filter.IsAlive));
+                subscriptions.RemoveAll(s => !s.Action.IsAlive);
                 current = subscriptions.ToList();
             }
             foreach (Subscription s in current)
             {
                 Delegate action = s.Action.Target;
-                Delegate filter = s.Filter?.Target;
-                if (action == null || (s.Filter != null && filter == null))
+                if (action == null)
                 {
                     continue;
                 }
-                if (filter != null && !(bool)filter.DynamicInvoke(payload))
+                if (s.ThreadOption == ThreadOption.UIThread)
                 {
-                    continue;
+                    SynchronizationContext.Post(_ => Invoke(action, payload), null);
                 }
-                switch (s.ThreadOption)
+                else
                 {
-                    case ThreadOption.UIThread:
-                        SynchronizationContext.Post(_ => Invoke(action, payload), null);
-                        break;
-                    case ThreadOption.BackgroundThread:
-                        Task.Factory.StartNew(() => Invoke(action, payload));
-                        break;
-                    default:
-                        Invoke(action, payload);
-                        break;
+                    Invoke(action, payload);
                 }
             }
         }
@@ -88,15 +77,7 @@ namespace Microsoft.Practices.Prism.PubSubEvents
         {
             lock (subscriptions)
             {
-                subscriptions.RemoveAll(s => s.Token.Equals(token));
-            }
-        }
-
-        public virtual bool Contains(SubscriptionToken token)
-        {
-            lock (subscriptions)
-            {
-                return subscriptions.Any(s => s.Token.Equals(token));
+                subscriptions.RemoveAll(s => s.Token == token);
             }
         }
 
@@ -117,9 +98,7 @@ namespace Microsoft.Practices.Prism.PubSubEvents
 
         public SubscriptionToken Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive) => Subscribe(action, ThreadOption.PublisherThread, keepSubscriberReferenceAlive);
 
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive) => Subscribe(action, threadOption, keepSubscriberReferenceAlive, null);
-
-        public virtual SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, Predicate<TPayload> filter)
+        public virtual SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive)
         {
             if (action == null)
             {
@@ -128,7 +107,6 @@ namespace Microsoft.Practices.Prism.PubSubEvents
             return InternalSubscribe(new Subscription
             {
                 Action = new DelegateReference(action, keepSubscriberReferenceAlive),
-                Filter = filter != null ? new DelegateReference(filter, keepSubscriberReferenceAlive) : null,
                 ThreadOption = threadOption
             });
         }
@@ -143,8 +121,6 @@ namespace Microsoft.Practices.Prism.PubSubEvents
                 Unsubscribe(token);
             }
         }
-
-        public virtual bool Contains(Action<TPayload> subscriber) => FindToken(subscriber) != null;
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml;
 using Obnevio.QuickFields.Agent;
 using Obnevio.QuickFields.Agent.ComponentModel;
 using Obnevio.QuickFields.Agent.Runtime;
@@ -38,6 +39,17 @@ namespace Obnevio.QuickFields.Tests.Agent
             return File.ReadAllText(OutputLogReferenceProvider.GetOutputLogFile("Nightly", instance.InstanceId, OutputLogPart.Monitor).FullName);
         }
 
+        private LastRunData ReadLastRun()
+        {
+            using (XmlReader reader = XmlReader.Create(Path.Combine(Folder, LastRunData.Directory, "Nightly" + LastRunData.Extension), new XmlReaderSettings { IgnoreWhitespace = true }))
+            {
+                LastRunData lastRun = new LastRunData();
+                reader.MoveToContent();
+                lastRun.ReadXml(reader);
+                return lastRun;
+            }
+        }
+
         [Fact]
         public void Start_RunsSessionRunnerAndCollectsLogsResultsAndLastRun()
         {
@@ -53,7 +65,7 @@ namespace Obnevio.QuickFields.Tests.Agent
             Assert.Contains("Opened session \"Invoice Run\"", File.ReadAllText(OutputLogReferenceProvider.GetOutputLogFile("Nightly", "run1", OutputLogPart.Log).FullName));
             OutputLogReference summary = Assert.Single(OutputLogReferenceProvider.CreateProvider("Nightly", OutputLogPart.Summary));
             Assert.Equal(new[] { "Nightly", "run1" }, new[] { summary.ScheduleId, summary.InstanceId });
-            LastRunData lastRun = Assert.Single(new LastRunProvider());
+            LastRunData lastRun = ReadLastRun();
             Assert.Equal(new object[] { "Nightly", "run1", LastRunStatusCode.Success }, new object[] { lastRun.ScheduleId, lastRun.InstanceId, lastRun.StatusCode });
             Assert.Contains("Status changed to Completed.", MonitorText(instance));
         }
@@ -78,7 +90,7 @@ namespace Obnevio.QuickFields.Tests.Agent
             RefreshUntilEnded(instance);
 
             Assert.Equal(InstanceStatus.Killed, instance.Status);
-            Assert.Equal(LastRunStatusCode.Killed, Assert.Single(new LastRunProvider()).StatusCode);
+            Assert.Equal(LastRunStatusCode.Killed, ReadLastRun().StatusCode);
             Assert.Contains("T (", MonitorText(instance));
         }
 

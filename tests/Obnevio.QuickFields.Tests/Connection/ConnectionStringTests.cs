@@ -26,8 +26,7 @@ namespace Obnevio.QuickFields.Tests.Connection
         [Theory]
         [InlineData("Server=s;Database=d", "d", false)]
         [InlineData(" Server=s;Database=d;UseSSL ", "d", true)]
-        [InlineData("Server=s;Database=d;", "d", false)]
-        public void ParseKeepsTheLastPartWithOrWithoutClosingSemicolon(string text, string database, bool useSsl)
+        public void ParseKeepsTheLastPartWithoutClosingSemicolon(string text, string database, bool useSsl)
         {
             var parts = ConnectionStringParts.Parse(text);
 

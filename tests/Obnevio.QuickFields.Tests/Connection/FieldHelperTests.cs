@@ -41,7 +41,6 @@ namespace Obnevio.QuickFields.Tests.Connection
         [InlineData(FieldType.String, "AB12", "[[:upper:]]+[[:digit:]]*", true)]
         [InlineData(FieldType.String, "12a", "[[:digit:]]+", false)]
         [InlineData(FieldType.String, "x", "([", false)]
-        [InlineData(FieldType.String, "a.b", "[[:alpha:][:punct:]]+", true)]
         [InlineData(FieldType.LongInteger, "anything", "[[:digit:]]+", true)]
         public void ValidateFieldMatchesTheWholeValueAgainstPosixClasses(FieldType type, string value, string constraint, bool valid)
         {

@@ -77,8 +77,8 @@ namespace Obnevio.QuickFields.Tests.Processing
 
             Assert.Equal("Acme", document.GetFieldValue("CustomerName"));
             Assert.Equal("Berlin (1001)", document.GetFieldValue("City"));
-            Assert.True(document.IsFieldVerified("CustomerName"));
-            Assert.False(document.IsFieldVerified("Customer"));
+            Assert.True(document.Fields.Single(f => f.Name == "CustomerName").IsVerified);
+            Assert.False(document.Fields.Single(f => f.Name == "Customer").IsVerified);
             Assert.Contains(client.Log, m => m.Message == "The field Customer could not be verified.");
             Assert.Equal("Acme", client.LoadStored(document).GetFieldValue("CustomerName"));
         }
@@ -94,7 +94,7 @@ namespace Obnevio.QuickFields.Tests.Processing
             Document document = CreatedDocument(client, customer);
 
             Assert.Equal(name, document.GetFieldValue("CustomerName"));
-            Assert.Equal(verified, document.IsFieldVerified("Customer"));
+            Assert.Equal(verified, document.Fields.Single(f => f.Name == "Customer").IsVerified);
         }
 
         // PM6: the UI asks which processes use, set or verify a field.

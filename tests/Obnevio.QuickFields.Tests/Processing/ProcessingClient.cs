@@ -163,12 +163,13 @@ namespace Obnevio.QuickFields.Tests.Processing
         }
 
         /// <summary>
-        /// The licence as it is after the program's licence check passed (not a demo licence).
+        /// The licence as it is after the program's licence check passed: a demo licence, so the
+        /// demo's item limit stays in force.
         /// </summary>
         private sealed class LicenseBehindCheck : ILicenseService, IApplicationLicense
         {
             public IApplicationLicense GetApplicationLicense() => this;
-            public bool IsDemoLicense => false;
+            public bool IsDemoLicense => true;
             public bool IsExpired => false;
             public bool IsValid => true;
             public bool IsGracePeriod => false;

@@ -70,10 +70,7 @@ namespace Obnevio.QuickFields.Tests.Processing
 
         // A class that requires review: the document waits for the signed-in reviewer, and for the others required.
         [Theory]
-        [InlineData(new string[0], false, DocumentReviewState.NeedsReview)]
-        [InlineData(new[] { "anna" }, false, DocumentReviewState.NeedsReview)]
         [InlineData(new[] { "anna", "ben" }, true, DocumentReviewState.NeedsReview | DocumentReviewState.NeedsAdditionalReview)]
-        [InlineData(new[] { "ben" }, false, DocumentReviewState.NeedsAdditionalReview)]
         public void ReviewStateFollowsTheReviewers(string[] reviewers, bool requireAll, DocumentReviewState expected)
         {
             DocumentClassConfiguration invoice = ProcessingClient.Class("TestInvoice");

@@ -73,10 +73,6 @@ namespace Interop.BPINTERFACES10Lib
     public interface IBPStatusMessages
     {
         void AddMessage(string message, BPStatusMessageType messageType);
-
-        int GetMessageCount();
-
-        string GetMessage(int index);
     }
 
     public interface IBPDocumentEx
@@ -86,7 +82,7 @@ namespace Interop.BPINTERFACES10Lib
         /// <summary>
         /// The path of the document's electronic file (for instance a PDF), or empty.
         /// </summary>
-        string ElectronicFile { get; set; }
+        string ElectronicFile { get; }
 
         /// <summary>
         /// Document properties by name (GEODATA, GEOTEXT).

@@ -45,12 +45,11 @@ namespace Obnevio.BatchProcessor.ComponentModel
     }
 
     /// <summary>
-    /// Names the resource shown as the "before" image of a process in the designer.
+    /// Names the resource shown as an image of a process in the designer.
     /// </summary>
-    [AttributeUsage(AttributeTargets.All)]
-    public class BeforeProcessImageAttribute : Attribute
+    public abstract class ProcessImageAttribute : Attribute
     {
-        public BeforeProcessImageAttribute(string resourceId)
+        protected ProcessImageAttribute(string resourceId)
         {
             ResourceId = resourceId;
         }
@@ -69,26 +68,20 @@ namespace Obnevio.BatchProcessor.ComponentModel
     }
 
     /// <summary>
+    /// Names the resource shown as the "before" image of a process in the designer.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public class BeforeProcessImageAttribute : ProcessImageAttribute
+    {
+        public BeforeProcessImageAttribute(string resourceId) : base(resourceId) { }
+    }
+
+    /// <summary>
     /// Names the resource shown as the "after" image of a process in the designer.
     /// </summary>
     [AttributeUsage(AttributeTargets.All)]
-    public class AfterProcessImageAttribute : Attribute
+    public class AfterProcessImageAttribute : ProcessImageAttribute
     {
-        public AfterProcessImageAttribute(string resourceId)
-        {
-            ResourceId = resourceId;
-        }
-
-        public string ResourceId { get; private set; }
-
-        public object Image
-        {
-            get { return GetObject(); }
-        }
-
-        protected virtual object GetObject()
-        {
-            return null;
-        }
+        public AfterProcessImageAttribute(string resourceId) : base(resourceId) { }
     }
 }

@@ -14,7 +14,13 @@ namespace Obnevio.QuickFields.Configuration
         public ApplicationConfiguration(ConfigurationItem configuration)
             : base(configuration)
         {
+            Engine = new EngineConfiguration();
         }
+
+        /// <summary>
+        /// The capture engine the documents are scanned with.
+        /// </summary>
+        public EngineConfiguration Engine { get; set; }
 
         public ReadOnlyCollection<ConfigurationItem> GetProcessingConfigurationItems()
         {

@@ -14,7 +14,14 @@ namespace Obnevio.QuickFields.Configuration
         public ApplicationConfiguration(ConfigurationItem configuration)
             : base(configuration)
         {
+            Engine = new ScanEngineConfiguration();
         }
+
+        /// <summary>The capture engine the configuration's pages come from.</summary>
+        public ScanEngineConfiguration Engine { get; set; }
+
+        /// <summary>The configuration's own pane layout (null: the user's layout is used).</summary>
+        public Models.LayoutInformation LayoutInformation { get; set; }
 
         public ReadOnlyCollection<ConfigurationItem> GetProcessingConfigurationItems()
         {

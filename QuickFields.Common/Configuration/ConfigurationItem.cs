@@ -46,6 +46,6 @@ namespace Obnevio.QuickFields.Configuration
 
         public DateTime LastModified { get; set; }
 
-        public DateTime LastAccessed { get; set; }
+        public DateTime? LastAccessed { get; set; }
     }
 }

@@ -111,7 +111,7 @@ namespace Obnevio.QuickFields.Connection
         /// <summary>
         /// Reads the plain text of a <see cref="SecureString"/>.
         /// </summary>
-        public static string ConvertSecureStringToString(SecureString value)
+        public static string ConvertSecureStringToString(this SecureString value)
         {
             if (value == null)
             {

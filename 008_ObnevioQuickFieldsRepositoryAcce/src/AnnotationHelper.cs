@@ -134,7 +134,7 @@ namespace Obnevio.QuickFields.RepositoryAccess
                     PolylineAnnotation polyineAnnotation = new PolylineAnnotation();
                     UpdateRAPolylineAnnotation(polyineAnnotation as PolylineAnnotation, annotation);
                     return polyineAnnotation;
-                case AnnotationType.Callout:
+                case AnnotationType.CalloutText:
                     CalloutAnnotation calloutAnnotation = new CalloutAnnotation();
                     UpdateRACalloutAnnotation(calloutAnnotation as CalloutAnnotation, annotation);
                     return calloutAnnotation;
@@ -554,11 +554,11 @@ namespace Obnevio.QuickFields.RepositoryAccess
         {
             switch (rotation)
             {
-                case Rotation.Deg90:
+                case Rotation.Rotate90:
                     return TextDirection.Vertical;
-                case Rotation.Deg180:
+                case Rotation.Rotate180:
                     return TextDirection.UpSideDown;
-                case Rotation.Deg270:
+                case Rotation.Rotate270:
                     return TextDirection.Vertical270;
                 default:
                     return TextDirection.Horizontal;
@@ -740,7 +740,7 @@ namespace Obnevio.QuickFields.RepositoryAccess
 
         private static void UpdateAppCalloutTextAnnotation(this Annotation annotation, CalloutAnnotation calloutAnnotation)
         {
-            annotation.Type = AnnotationType.Callout;
+            annotation.Type = AnnotationType.CalloutText;
             SetCommonProperties(annotation, calloutAnnotation);
 
             annotation.LineColor = Convert(calloutAnnotation.BorderColor);
@@ -894,13 +894,13 @@ namespace Obnevio.QuickFields.RepositoryAccess
             switch (direction)
             {
                 case TextDirection.Vertical:
-                    return Rotation.Deg90;
+                    return Rotation.Rotate90;
                 case TextDirection.UpSideDown:
-                    return Rotation.Deg180;
+                    return Rotation.Rotate180;
                 case TextDirection.Vertical270:
-                    return Rotation.Deg270;
+                    return Rotation.Rotate270;
                 default:
-                    return Rotation.Deg0;
+                    return Rotation.Rotate0;
             }
         }
 

@@ -1,7 +1,6 @@
 using Obnevio.RepositoryAccess;
 using Obnevio.QuickFields.Connection;
 using Obnevio.QuickFields.Connection.Utilities;
-using QuickFields.Common;
 using System;
 using System.Collections.Generic;
 

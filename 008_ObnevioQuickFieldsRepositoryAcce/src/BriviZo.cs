@@ -9,8 +9,9 @@ using Obnevio.QuickFields.Connection.Models.Application;
 using System.Linq;
 using System.Configuration;
 using Obnevio.SecurityTokenService;
-using Obnevio.QuickFields.Utilities;
 using Obnevio.QuickFields.RepositoryAccess.ExceptionHandling;
+using Session = Obnevio.RepositoryAccess.Session;
+using LicenseException = System.ComponentModel.LicenseException;
 
 namespace Obnevio.QuickFields.RepositoryAccess
 {

@@ -56,6 +56,8 @@ namespace Obnevio.QuickFields.ExceptionHandling
 
         public static bool HandleStorageException(this Exception exception) => Handle(exception, "Storage");
 
+        public static bool HandleHttpException(this Exception exception) => Handle(exception, "Http");
+
         public static bool HandleMetadataException(this Exception exception) => Handle(exception, "Metadata");
 
         public static bool HandleConfigurationException(this Exception exception) => Handle(exception, "Configuration");

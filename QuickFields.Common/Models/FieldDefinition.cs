@@ -8,6 +8,26 @@ namespace Obnevio.QuickFields.Models
     /// </summary>
     public class FieldDefinition
     {
+        public FieldDefinition()
+        {
+        }
+
+        /// <summary>A copy of another definition (the list values are copied too).</summary>
+        public FieldDefinition(FieldDefinition other)
+        {
+            foreach (var property in typeof(FieldDefinition).GetProperties())
+            {
+                if (property.CanWrite)
+                {
+                    property.SetValue(this, property.GetValue(other));
+                }
+            }
+            ListValues = other.ListValues == null ? null : new List<string>(other.ListValues);
+        }
+
+        /// <summary>The most characters a value may have (0: no limit).</summary>
+        public int Size { get; set; }
+
         public string Name { get; set; }
 
         public FieldType Type { get; set; }

@@ -3,6 +3,7 @@ using Obnevio.QuickFields.Connection.Models.Rest;
 using Obnevio.QuickFields.RepositoryAccess.ExceptionHandling;
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Common;
+using Document = Obnevio.RepositoryAccess.Document;
 using Obnevio.Serialization;
 using System;
 using System.Collections.Generic;

@@ -387,8 +387,8 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
 
             //Choose whether to use template based overwrite rules
             useTemplateOverwrite = oldTemplate != null &&
-                (options.SingleValueFieldOverwriteOption == FieldOverwriteOption.OverwriteIfCurrentValueIsEmpty
-                || options.MultiValueFieldOverwriteOption == FieldOverwriteOption.OverwriteIfCurrentValueIsEmpty);
+                (options.SingleValueFieldOverwriteOption == FieldOverwriteOption.KeepOldValueIfNotEmpty
+                || options.MultiValueFieldOverwriteOption == FieldOverwriteOption.KeepOldValueIfNotEmpty);
 
             HashSet<string> templateExceptions = new HashSet<string>();
 
@@ -397,7 +397,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
             {
                 // These names are compared against a lower-cased field name below, so matching
                 // depends on how the names are stored in the options.
-                if (exFieldOption.FieldOverwriteOption == FieldOverwriteOption.OverwriteIfCurrentValueIsEmpty)
+                if (exFieldOption.FieldOverwriteOption == FieldOverwriteOption.KeepOldValueIfNotEmpty)
                 {
                     templateExceptions.Add(exFieldOption.Name);
                 }
@@ -406,7 +406,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
             //Overwrite rules for multivalue fields only
             foreach (var exFieldOption in options.MultiValueFieldOverwriteExceptions)
             {
-                if (exFieldOption.FieldOverwriteOption == FieldOverwriteOption.OverwriteIfCurrentValueIsEmpty)
+                if (exFieldOption.FieldOverwriteOption == FieldOverwriteOption.KeepOldValueIfNotEmpty)
                 {
                     templateExceptions.Add(exFieldOption.Name);
                 }
@@ -433,7 +433,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                 bool fieldHasValue = false;
                 bool isMultiValueException = false;
                 FieldRights fieldRights = FieldRights.Read;
-                FieldOverwriteOption fieldOption = FieldOverwriteOption.OverwriteIfCurrentValueIsEmpty;
+                FieldOverwriteOption fieldOption = FieldOverwriteOption.KeepOldValueIfNotEmpty;
 
                 //check if field has a value locally (from template)
                 fieldHasValue = false;
@@ -505,16 +505,16 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                 {
                     switch (fieldOption)
                     {
-                        case FieldOverwriteOption.AlwaysOverwrite:
-                        case FieldOverwriteOption.OverwriteIfCorrespondingTemplateField:
+                        case FieldOverwriteOption.Overwrite:
+                        case FieldOverwriteOption.OverwriteOnlyNewValueNotEmpty:
                             {
                                 if (FieldValueUtility.IsEmpty(value))
                                 {
                                     // An empty incoming value only clears the field when the
                                     // global option for that field kind is AlwaysOverwrite. A
                                     // per-field exception alone never clears it.
-                                    if ((options.SingleValueFieldOverwriteOption == FieldOverwriteOption.AlwaysOverwrite && !isMultiValueException)
-                                        || (options.MultiValueFieldOverwriteOption == FieldOverwriteOption.AlwaysOverwrite && isMultiValueException))
+                                    if ((options.SingleValueFieldOverwriteOption == FieldOverwriteOption.Overwrite && !isMultiValueException)
+                                        || (options.MultiValueFieldOverwriteOption == FieldOverwriteOption.Overwrite && isMultiValueException))
                                     {
                                         currentFieldValues[fieldName] = null;
                                     }
@@ -526,7 +526,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                             }
                             break;
 
-                        case FieldOverwriteOption.OverwriteFieldIfCurrentValueIsEmptyAndCurrentUserHasWriteAccess:
+                        case FieldOverwriteOption.KeepOldValue:
                             {
                                 object fieldValue = currentFieldValues[fieldName];
                                 // The value is only written when the current value is empty, the
@@ -543,7 +543,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                             break;
                         // NeverOverwrite keeps the current values and appends the incoming ones
                         // after them. Incoming values are gathered here and added after the loop.
-                        case FieldOverwriteOption.NeverOverwrite: //Priority is based on order of traversing
+                        case FieldOverwriteOption.Append: //Priority is based on order of traversing
                             if (fieldInfo.GetEffectiveRights().HasFlag(fieldRights) && !FieldValueUtility.IsEmpty(newFieldValues[fieldName]))
                             {
                                 priorityCollection.Add(fieldName, new KeyValuePair<object, FieldType>(value, fieldInfo.FieldType)); 
@@ -634,11 +634,11 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                 int pageInsertLocation = 0;    // default start at beginning
                 int? numLfDocPages = null;
 
-                if ((options.PageMergeAction == PageMergeAction.OverwriteAll) ||
-            (options.PageMergeAction == PageMergeAction.AppendPages))
+                if ((options.PageMergeAction == PageMergeAction.Replace) ||
+            (options.PageMergeAction == PageMergeAction.Append))
                 {
                     numLfDocPages = lfDocInfo.PageCount; // grab total # of pages
-                    if (options.PageMergeAction == PageMergeAction.AppendPages)
+                    if (options.PageMergeAction == PageMergeAction.Append)
                     {
                         // Appending starts after the old document's last page. With 7 pages, the
                         // first new page is inserted at position 8.
@@ -684,7 +684,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
 
 
                     // would inserting a page past bounds be ok?
-                    if ((options.PageMergeAction == PageMergeAction.OverwriteAll) && (numLfDocPages != null))
+                    if ((options.PageMergeAction == PageMergeAction.Replace) && (numLfDocPages != null))
                     {
                         // With OverwriteAll, pages are only overwritten in place. When the next
                         // target position is past the old document's last page, the loop stops and
@@ -697,18 +697,18 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                     }
                     try
                     { // unless overwriting existing pages, switch to document append
-                        if ((options.PageMergeAction != PageMergeAction.OverwriteAll) || ((numLfDocPages != null) && ((qfPageLocation + 1) > numLfDocPages)))
+                        if ((options.PageMergeAction != PageMergeAction.Replace) || ((numLfDocPages != null) && ((qfPageLocation + 1) > numLfDocPages)))
                         {
                             // This assigns to the shared options object, not a local copy. Once
                             // any page switches to append, every later page in this loop is
                             // inserted, and so is every later document stored through this
                             // instance.
-                            options.PageMergeAction = PageMergeAction.AppendPages;
+                            options.PageMergeAction = PageMergeAction.Append;
                         }
 
                         PageInfo newPageInfo;
 
-                        if (options.PageMergeAction == PageMergeAction.OverwriteAll)
+                        if (options.PageMergeAction == PageMergeAction.Replace)
                         {
                             newPageInfo = lfDocInfo.GetPageInfo(qfPageLocation + 1);
                             // Overwriting clears the old image, text, word locations and

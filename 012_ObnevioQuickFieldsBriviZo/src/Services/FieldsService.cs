@@ -463,31 +463,31 @@ namespace Obnevio.QuickFields.BriviZo.Services
     {
       // CUSTOM returns the repository format string unchanged, and CURRENCY inserts it into the
       // resource pattern. Any type not listed here gets an empty format.
-      if (fieldInfo.Item1 == FieldServiceEnum.CUSTOM)
+      if (fieldInfo.Item1 == FieldServiceEnum.FieldFormat_Custom)
       {
         return fieldInfo.Item2; /* Items default to this */
       }
-      else if (fieldInfo.Item1 == FieldServiceEnum.LONG_DATE)
+      else if (fieldInfo.Item1 == FieldServiceEnum.FieldFormat_LongDate)
       {
         return Resources.FieldFormat_LongDate;
       }
-      else if (fieldInfo.Item1 == FieldServiceEnum.LONG_DATE_TIME)
+      else if (fieldInfo.Item1 == FieldServiceEnum.FieldFormat_LongDateTime)
       {
         return Resources.FieldFormat_LongDateTime;
       }
-      else if (fieldInfo.Item1 == FieldServiceEnum.SHORT_TIME)
+      else if (fieldInfo.Item1 == FieldServiceEnum.FieldFormat_ShortTime)
       {
         return Resources.FieldFormat_ShortTime;
       }
-      else if (fieldInfo.Item1 == FieldServiceEnum.CURRENCY)
+      else if (fieldInfo.Item1 == FieldServiceEnum.FieldFormat_Currency)
       {
         return string.Format(Resources.FieldFormat_Currency, fieldInfo.Item2);
       }
-      else if (fieldInfo.Item1 == FieldServiceEnum.PERCENTAGE)
+      else if (fieldInfo.Item1 == FieldServiceEnum.FieldFormat_Percentage)
       {
         return Resources.FieldFormat_Percentage;
       }
-      else if (fieldInfo.Item1 == FieldServiceEnum.SCIENTIFIC)
+      else if (fieldInfo.Item1 == FieldServiceEnum.FieldFormat_Scientific)
       {
         return Resources.FieldFormat_Scientific;
       }
@@ -530,23 +530,23 @@ namespace Obnevio.QuickFields.BriviZo.Services
       // before the connection is marked as fully loaded.
       switch (old)
       {
-        case Connection.FieldType.BOOLEAN:
-          return Configuration.FieldType.Boolean;
-        case Connection.FieldType.NULL:
-          return Configuration.FieldType.None;
-        case Connection.FieldType.LONG:
+        case Connection.FieldType.String:
+          return Configuration.FieldType.String;
+        case Connection.FieldType.Number:
+          return Configuration.FieldType.Number;
+        case Connection.FieldType.ShortInteger:
+          return Configuration.FieldType.Short;
+        case Connection.FieldType.LongInteger:
           return Configuration.FieldType.Long;
-        case Connection.FieldType.BLOB:
+        case Connection.FieldType.Blob:
           return Configuration.FieldType.Blob;
-        case Connection.FieldType.INTEGER:
-          return Configuration.FieldType.LongInteger;
-        case Connection.FieldType.DOUBLE:
-          return Configuration.FieldType.Double;
-        case Connection.FieldType.DATE_TIME:
+        case Connection.FieldType.Date:
+          return Configuration.FieldType.Date;
+        case Connection.FieldType.DateTime:
           return Configuration.FieldType.DateTime;
-        case Connection.FieldType.ALPHA:
-          return Configuration.FieldType.Alpha;
-        case Connection.FieldType.TIME:
+        case Connection.FieldType.List:
+          return Configuration.FieldType.List;
+        case Connection.FieldType.Time:
           return Configuration.FieldType.Time;
         default:
           throw new NotSupportedException(string.Format("The field type {0} is not recognized.", old.ToString()));

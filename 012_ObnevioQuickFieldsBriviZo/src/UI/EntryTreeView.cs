@@ -1,6 +1,7 @@
 using Obnevio.QuickFields.RepositoryAccess;
 using Obnevio.RepositoryAccess;
 using Obnevio.UI;
+using Obnevio.QuickFields.BriviZo.Properties;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;

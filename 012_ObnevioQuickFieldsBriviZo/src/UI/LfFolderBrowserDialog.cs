@@ -4,6 +4,7 @@ namespace Obnevio.QuickFields.BriviZo.UI
     using System.Windows.Forms;
 
     using Obnevio.QuickFields.RepositoryAccess;
+    using Obnevio.QuickFields.BriviZo.Properties;
 
     public partial class LfFolderBrowserDialog : Form
     {

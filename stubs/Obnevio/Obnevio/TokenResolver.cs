@@ -102,6 +102,23 @@ namespace Obnevio
             return results;
         }
 
+        /// <summary>
+        /// Whether the resolver has a value for the token (named with or without its %( ) wrapping).
+        /// </summary>
+        public bool HasToken(string name)
+        {
+            object value;
+            return TryGetTokenValue(name, out value);
+        }
+
+        /// <summary>
+        /// Adds or replaces a token's value.
+        /// </summary>
+        public void AddToken(string name, object value)
+        {
+            tokens[name] = value;
+        }
+
         private string FormatValue(object value)
         {
             string text = value == null || value is DBNull ? string.Empty : Convert.ToString(value, System.Globalization.CultureInfo.CurrentCulture);

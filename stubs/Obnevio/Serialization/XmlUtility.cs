@@ -15,6 +15,25 @@ namespace Obnevio.Serialization
             return value != null && bool.TryParse(value, out result) ? result : defaultValue;
         }
 
+        /// <summary>
+        /// An attribute as an int (invariant culture); a missing or unparsable attribute throws.
+        /// </summary>
+        public static int GetAttributeAsInt32(XmlReader reader, string attributeName)
+        {
+            int result;
+            if (!int.TryParse(reader.GetAttribute(attributeName), NumberStyles.Any, CultureInfo.InvariantCulture, out result))
+            {
+                throw new InvalidOperationException("The attribute '" + attributeName + "' is missing or not a number.");
+            }
+            return result;
+        }
+
+        public static int GetAttributeAsInt32(XmlReader reader, string attributeName, int defaultValue)
+        {
+            int result;
+            return int.TryParse(reader.GetAttribute(attributeName), NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
+        }
+
         public static T GetAttributeAsEnum<T>(XmlReader reader, string attributeName, T defaultValue) where T : struct
         {
             string value = reader.GetAttribute(attributeName);

@@ -1,0 +1,10 @@
+// Stands in for the repository SDK's geographic data of an entry (Obnevio.RepositoryAccess.EntryGeography).
+namespace Obnevio.RepositoryAccess
+{
+    public class EntryGeography
+    {
+        public byte[] GeoObject { get; set; }
+
+        public string Text { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+// Stands in for the repository SDK's repository description (Obnevio.RepositoryAccess.RepositoryInfo).
+namespace Obnevio.RepositoryAccess
+{
+    public class RepositoryInfo
+    {
+        private readonly ServerInfo server;
+
+        internal RepositoryInfo(string name, string serverName, string serial)
+        {
+            Name = name;
+            server = new ServerInfo(serverName, serial);
+        }
+
+        public string Name { get; private set; }
+
+        public ServerInfo GetServer()
+        {
+            return server;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stands in for the repository SDK's shortcut description (Obnevio.RepositoryAccess.ShortcutInfo).
+namespace Obnevio.RepositoryAccess
+{
+    public class ShortcutInfo : EntryInfo
+    {
+        public EntryType TargetType { get; internal set; }
+
+        public int TargetId { get; internal set; }
+    }
+}

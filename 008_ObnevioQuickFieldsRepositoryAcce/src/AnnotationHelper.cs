@@ -73,7 +73,7 @@ namespace Obnevio.QuickFields.RepositoryAccess
                     UpdateRAFreeHandAnnotation(raAnnotation as FreeHandAnnotation, annotation);
                     break;
                 default:
-                    throw new Exception(String.Format(Resources.RAAnnotationTypeError));
+                    throw new Exception(String.Format(Resources.RAAnnotationTypeError, raAnnotation.AnnotationType));
             }
         }
 
@@ -218,7 +218,7 @@ namespace Obnevio.QuickFields.RepositoryAccess
                     UpdateAppFreeHandAnnotation(freehandAnnotation, (FreeHandAnnotation)raAnnotation);
                     return freehandAnnotation;
                 default:
-                    throw new Exception(String.Format(Resources.RAAnnotationTypeError));
+                    throw new Exception(String.Format(Resources.RAAnnotationTypeError, raAnnotation.AnnotationType));
             }
         }
 

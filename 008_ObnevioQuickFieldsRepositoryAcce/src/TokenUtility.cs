@@ -34,7 +34,7 @@ namespace Obnevio.QuickFields.RepositoryAccess
                     string fieldName = tokenName.Substring(fieldPrefixLength, tokenName.Length - fieldPrefixLength);
                     // Existence is checked on the bare field name, but the token is added under
                     // the full "Field." name.
-                    if (!tokenResolver.HasToken(fieldName))
+                    if (!tokenResolver.HasToken(tokenName))
                     {
                         // A value that is not a string, such as a multi-value field, becomes null.
                         string fieldValue = entry.GetFieldValues()[fieldName] as string;

@@ -80,6 +80,8 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
 
                 while (reader.Name.Equals("Annotation", StringComparison.InvariantCultureIgnoreCase))
                 {
+                    var lineInfo = reader as IXmlLineInfo;
+                    int line = lineInfo?.LineNumber ?? 0, position = lineInfo?.LinePosition ?? 0;
                     try
                     {
                         AnnotationType type = (AnnotationType)XmlUtility.GetAttributeAsInt32(reader, "Type");
@@ -436,6 +438,13 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                         // without throwing, the reader may not have advanced, and the same element
                         // is read again.
                         ex.HandleStorageException();
+                    }
+
+                    // A bad or unknown annotation that left the reader on its own element is skipped,
+                    // so that the loop goes on with the next one.
+                    if (lineInfo != null && lineInfo.HasLineInfo() && lineInfo.LineNumber == line && lineInfo.LinePosition == position)
+                    {
+                        reader.Skip();
                     }
                 }
             }

@@ -81,7 +81,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                         // Empty field values resolve to an empty string, so a token for an empty
                         // field disappears from the name or path.
                         var tokenValue = FieldValueUtility.IsEmpty(field.Value) ? string.Empty : field.Value;
-                        tokenReplacements.Add(string.Format(Resources.FieldsTokensFormat, field.Key), tokenValue);
+                        tokenReplacements.Add("Field." + field.Key, tokenValue);
                     }
                     using (var tokenResolver = new TokenResolver(tokenReplacements))
                     {
@@ -932,7 +932,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                         // document was already created, the catch in CreateLFDocument deletes it.
                         if (fieldInfo.IsRequired && FieldValueUtility.IsEmpty(fieldValue.Value))
                         {
-                            throw new Exception(Resources.RequiredFieldError);
+                            throw new Exception(string.Format(Resources.RequiredFieldError, fieldValue.Key));
                         }
 
                         TemplateInfo newTemplate = null;
@@ -1018,7 +1018,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
             List<object> convertedValues = new List<object>();
             if (FieldValueUtility.IsCollectionValue(value))
             {
-                convertedValues.AddRange(((IEnumerable<object>)value).Select(v => ConvertToRAType(v, type)));
+                convertedValues.AddRange(((System.Collections.IEnumerable)value).Cast<object>().Select(v => ConvertToRAType(v, type)));
             }
             else
             {
@@ -1230,7 +1230,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                     // is created.
                     if (validate)
                     {
-                        throw new Exception(string.Format(Resources.FolderValidationError, path));
+                        throw new Exception(string.Format(Resources.FolderValidationError, path, 0));
                     }
                     folderInfo = null;
                 }

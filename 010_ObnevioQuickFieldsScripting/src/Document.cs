@@ -1,6 +1,6 @@
 using Obnevio.QuickFields.Scripting.Events;
 using Obnevio.QuickFields.ComponentModel;
-using Obnevio.QuickFields.Properties;
+using Obnevio.QuickFields.Scripting.Properties;
 using Obnevio.QuickFields.Scripting.ComponentModel;
 
 namespace Obnevio.QuickFields.Scripting

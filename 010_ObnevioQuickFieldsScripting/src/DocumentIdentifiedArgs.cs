@@ -1,4 +1,5 @@
 using Obnevio.QuickFields.ComponentModel;
+using Obnevio.QuickFields.Scripting.Events;
 using System.ComponentModel;
 
 namespace Obnevio.QuickFields.Scripting

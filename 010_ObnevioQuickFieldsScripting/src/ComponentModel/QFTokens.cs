@@ -81,9 +81,9 @@ namespace Obnevio.QuickFields.Scripting.ComponentModel
 
         public object GetTokenValue(string tokenName)
         {
+            tokenName = tokenName.ToUpperInvariant();
             object value;
-            // Unlike the writers, this lookup does not upper-case the name, so the caller must
-            // pass the stored case.
+            // Like the writers, this lookup upper-cases the name.
             if (tokens.TryGetValue(tokenName, out value))
             {
                 return value;
@@ -96,6 +96,7 @@ namespace Obnevio.QuickFields.Scripting.ComponentModel
 
         public bool IsTokenVerified(string tokenName)
         {
+            tokenName = tokenName.ToUpperInvariant();
             bool? isVerified = tokens.IsTokenVerified(tokenName);
             if (isVerified == null)
             {
@@ -107,17 +108,20 @@ namespace Obnevio.QuickFields.Scripting.ComponentModel
 
         public void SetTokenVerification(string tokenName, bool isVerified)
         {
+            tokenName = tokenName.ToUpperInvariant();
             tokens.SetTokenVerification(tokenName, isVerified);
             this.MarkModified();
         }
 
         public byte GetTokenConfidence(string tokenName)
         {
+            tokenName = tokenName.ToUpperInvariant();
             return tokens.GetConfidence(tokenName);
         }
 
         public void SetTokenConfidence(string tokenName, byte confidence)
         {
+            tokenName = tokenName.ToUpperInvariant();
             tokens.SetConfidence(tokenName, confidence);
             this.MarkModified();
         }

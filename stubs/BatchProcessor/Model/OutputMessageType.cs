@@ -1,0 +1,10 @@
+// Stands in for the batch-processing engine's object model: the kinds of output message.
+namespace Obnevio.BatchProcessor.ComponentModel
+{
+    public enum OutputMessageType
+    {
+        Information,
+        Warning,
+        Error
+    }
+}

@@ -121,9 +121,8 @@ namespace Obnevio.QuickFields.Scripting.ComponentModel
         {
             get
             {
-                // Fields, Tags, Volume, PageCount and DocumentName read DocumentObject without
-                // EnsureDocument, so on an XML-built wrapper they see null until another member
-                // has parsed the XML.
+                // Fields, Tags, Volume, PageCount and DocumentName read DocumentObject, which
+                // parses the XML of an XML-built wrapper first.
                 if (fields == null)
                     fields = new ScriptedFields(DocumentObject);
                 return fields;
@@ -203,7 +202,11 @@ namespace Obnevio.QuickFields.Scripting.ComponentModel
         /// </summary>
         protected internal QFDocument DocumentObject
         {
-            get { return document; }
+            get
+            {
+                EnsureDocument();
+                return document;
+            }
         }
 
         /// <summary>

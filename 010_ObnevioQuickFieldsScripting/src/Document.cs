@@ -69,8 +69,9 @@ namespace Obnevio.QuickFields.Scripting
             this.currentScanDocument = new CurrentScanDocument(currentScanDocument);
 
             // The current page is the last one in the document; an empty document gives index -1.
+            // Page numbers are 1-based, as GetPage takes them.
             int currentPageIndex = currentScanDocument.Count - 1;
-            currentPage = new DocumentPage(currentScanDocument[currentPageIndex], currentPageIndex);
+            currentPage = new DocumentPage(currentScanDocument[currentPageIndex], currentPageIndex + 1);
         }
 
         CurrentScanDocument currentScanDocument;

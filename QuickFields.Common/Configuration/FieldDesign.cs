@@ -37,6 +37,10 @@ namespace Obnevio.QuickFields.Configuration
 
         public FieldMask Mask { get; set; }
 
+        public FieldVisibility Visibility { get; set; }
+
+        public ZoomField ZoomField { get; set; }
+
         public FieldDefinition Convert()
         {
             return new FieldDefinition

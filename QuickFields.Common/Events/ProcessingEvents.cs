@@ -87,6 +87,19 @@ namespace Obnevio.QuickFields.Events
             IsBusy = isBusy;
         }
 
+        /// <summary>A status with progress: current of total done.</summary>
+        public StatusUpdateEventArgs(string message, int current, int total)
+        {
+            Message = message;
+            IsBusy = true;
+            Current = current;
+            Total = total;
+        }
+
+        public int Current { get; private set; }
+
+        public int Total { get; private set; }
+
         public string Message { get; private set; }
 
         public bool IsBusy { get; private set; }

@@ -37,5 +37,7 @@ namespace Obnevio.QuickFields.Models
         public string RegexError { get; set; }
 
         public int SortRank { get; set; }
+
+        public ZoomField ZoomField { get; set; }
     }
 }

@@ -11,7 +11,7 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -118,28 +118,28 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             CutSelectedPagesCommand = new CompositeCommand();
             PastePagesCommand = new CompositeCommand();
 
-            GestureService.Instance.RegisterContext("Thumbnails", Properties.Resources.Category_Thumbnails);
-            GestureService.Instance.RegisterCommand("CutPages", "Thumbnails", Properties.Resources.Page_Menu_Cut, Key.X, ModifierKeys.Control);
-            GestureService.Instance.RegisterCommand("PastePages", "Thumbnails", Properties.Resources.Page_Menu_Paste, Key.V, ModifierKeys.Control);
-            GestureService.Instance.RegisterCommand("SplitDocument", "Thumbnails", Properties.Resources.Page_Menu_SplitFrom, Key.D, ModifierKeys.Control);
-            GestureService.Instance.RegisterCommand("CreateDocument", "Thumbnails", Properties.Resources.Page_Menu_CreateFrom, Key.D, ModifierKeys.Control | ModifierKeys.Shift);
-            GestureService.Instance.RegisterCommand("RotatePages", "Thumbnails", Properties.Resources.Page_Menu_Rotate, Key.R, ModifierKeys.Control | ModifierKeys.Alt);
-            GestureService.Instance.RegisterCommand("RotatePagesAlternate", "Thumbnails", Properties.Resources.Page_Menu_Rotate, Key.Right, ModifierKeys.Control | ModifierKeys.Alt);
+            GestureService.Instance.RegisterContext("Thumbnails", Resources.Category_Thumbnails);
+            GestureService.Instance.RegisterCommand("CutPages", "Thumbnails", Resources.Page_Menu_Cut, Key.X, ModifierKeys.Control);
+            GestureService.Instance.RegisterCommand("PastePages", "Thumbnails", Resources.Page_Menu_Paste, Key.V, ModifierKeys.Control);
+            GestureService.Instance.RegisterCommand("SplitDocument", "Thumbnails", Resources.Page_Menu_SplitFrom, Key.D, ModifierKeys.Control);
+            GestureService.Instance.RegisterCommand("CreateDocument", "Thumbnails", Resources.Page_Menu_CreateFrom, Key.D, ModifierKeys.Control | ModifierKeys.Shift);
+            GestureService.Instance.RegisterCommand("RotatePages", "Thumbnails", Resources.Page_Menu_Rotate, Key.R, ModifierKeys.Control | ModifierKeys.Alt);
+            GestureService.Instance.RegisterCommand("RotatePagesAlternate", "Thumbnails", Resources.Page_Menu_Rotate, Key.Right, ModifierKeys.Control | ModifierKeys.Alt);
             // Delete with no modifier is also registered for DeleteDocuments in the "Document"
             // context; the two registrations are told apart only by their context.
-            GestureService.Instance.RegisterCommand("DeletePages", "Thumbnails", Properties.Resources.Page_Menu_Delete, Key.Delete, ModifierKeys.None);
-            GestureService.Instance.RegisterCommand("RescanPage", "Thumbnails", Properties.Resources.Page_Menu_Rescan, Key.R, ModifierKeys.Control | ModifierKeys.Shift);
+            GestureService.Instance.RegisterCommand("DeletePages", "Thumbnails", Resources.Page_Menu_Delete, Key.Delete, ModifierKeys.None);
+            GestureService.Instance.RegisterCommand("RescanPage", "Thumbnails", Resources.Page_Menu_Rescan, Key.R, ModifierKeys.Control | ModifierKeys.Shift);
 
             AssignDocumentClassCommand = new DelegateCommand<string>(ShowDocumentClassDialog);
             ReprocessDocumentsCommand = new DelegateCommand<string>(ReprocessDocuments, CanReprocessDocuments);
             StoreDocumentsCommand = new DelegateCommand(StoreDocuments, CanStoreDocuments);
             DeleteDocumentsCommand = new DelegateCommand<string>(DeleteDocuments);
 
-            GestureService.Instance.RegisterContext("Document", Properties.Resources.Category_Document);
-            GestureService.Instance.RegisterCommand("AssignDocumentClass", "Document", Properties.Resources.DocumentList_AssignDocumentClass, Key.P, ModifierKeys.Control);
-            GestureService.Instance.RegisterCommand("ReprocessDocuments", "Document", Properties.Resources.DocumentList_Reprocess, Key.P, ModifierKeys.Control | ModifierKeys.Shift);
-            GestureService.Instance.RegisterCommand("StoreDocuments", "Document", Properties.Resources.DocumentList_Store, Key.T, ModifierKeys.Control);
-            GestureService.Instance.RegisterCommand("DeleteDocuments", "Document", Properties.Resources.DocumentList_Delete, Key.Delete, ModifierKeys.None);
+            GestureService.Instance.RegisterContext("Document", Resources.Category_Document);
+            GestureService.Instance.RegisterCommand("AssignDocumentClass", "Document", Resources.DocumentList_AssignDocumentClass, Key.P, ModifierKeys.Control);
+            GestureService.Instance.RegisterCommand("ReprocessDocuments", "Document", Resources.DocumentList_Reprocess, Key.P, ModifierKeys.Control | ModifierKeys.Shift);
+            GestureService.Instance.RegisterCommand("StoreDocuments", "Document", Resources.DocumentList_Store, Key.T, ModifierKeys.Control);
+            GestureService.Instance.RegisterCommand("DeleteDocuments", "Document", Resources.DocumentList_Delete, Key.Delete, ModifierKeys.None);
 
             // Registering into the global commands lets the main toolbar and menus call into this
             // list without holding a reference to it.
@@ -153,25 +153,25 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             GlobalCommands.GoToNextDocumentWithError.RegisterCommand(GoToNextDocumentWithErrorCommand);
             GlobalCommands.GoToPreviousDocumentWithError.RegisterCommand(GoToPreviousDocumentWithErrorCommand);
 
-            eventAggregator.GetEvent<Events.OpenApplicationConfigurationEvent>().Subscribe(OnLoad, ThreadOption.UIThread);
-            eventAggregator.GetEvent<Events.DocumentCreatedEvent>().Subscribe(OnNewDocument, ThreadOption.UIThread);
-            eventAggregator.GetEvent<Events.DocumentLoadedEvent>().Subscribe(OnLoadDocument, ThreadOption.UIThread);
-            eventAggregator.GetEvent<Events.DocumentUpdatedEvent>().Subscribe(OnDocumentUpdated, ThreadOption.UIThread);
-            eventAggregator.GetEvent<Events.DocumentStoredEvent>().Subscribe(OnDocumentStored, ThreadOption.UIThread);
+            eventAggregator.GetEvent<QuickFields.Events.OpenApplicationConfigurationEvent>().Subscribe(OnLoad, ThreadOption.UIThread);
+            eventAggregator.GetEvent<QuickFields.Events.DocumentCreatedEvent>().Subscribe(OnNewDocument, ThreadOption.UIThread);
+            eventAggregator.GetEvent<QuickFields.Events.DocumentLoadedEvent>().Subscribe(OnLoadDocument, ThreadOption.UIThread);
+            eventAggregator.GetEvent<QuickFields.Events.DocumentUpdatedEvent>().Subscribe(OnDocumentUpdated, ThreadOption.UIThread);
+            eventAggregator.GetEvent<QuickFields.Events.DocumentStoredEvent>().Subscribe(OnDocumentStored, ThreadOption.UIThread);
             // No thread option is given here, so this handler runs on the publisher's thread and
             // not on the UI thread like most of the handlers above.
-            eventAggregator.GetEvent<Events.StoreDocumentErrorEvent>().Subscribe(OnDocumentStoreError);
-            eventAggregator.GetEvent<Events.ChangeLayoutEvent>().Subscribe(HandleChangeLayoutEvent);
-            eventAggregator.GetEvent<Events.RequestDeleteDocumentEvent>().Subscribe(OnRequestDeleteDocument, ThreadOption.UIThread);
-            eventAggregator.GetEvent<Events.ProcessingStartedEvent>().Subscribe(HandleProcessingStarted, ThreadOption.UIThread);
-            eventAggregator.GetEvent<Events.ProcessingCompletedEvent>().Subscribe(HandleProcessingStopped, ThreadOption.UIThread);
-            eventAggregator.GetEvent<Events.DocumentsLoadingStartEvent>().Subscribe(HandleDocumentsLoadingStart, ThreadOption.UIThread);
-            eventAggregator.GetEvent<Events.DocumentsLoadingEndEvent>().Subscribe(HandleDocumentsLoadingEnd, ThreadOption.UIThread);
+            eventAggregator.GetEvent<QuickFields.Events.StoreDocumentErrorEvent>().Subscribe(OnDocumentStoreError);
+            eventAggregator.GetEvent<QuickFields.Events.ChangeLayoutEvent>().Subscribe(HandleChangeLayoutEvent);
+            eventAggregator.GetEvent<QuickFields.Events.RequestDeleteDocumentEvent>().Subscribe(OnRequestDeleteDocument, ThreadOption.UIThread);
+            eventAggregator.GetEvent<QuickFields.Events.ProcessingStartedEvent>().Subscribe(HandleProcessingStarted, ThreadOption.UIThread);
+            eventAggregator.GetEvent<QuickFields.Events.ProcessingCompletedEvent>().Subscribe(HandleProcessingStopped, ThreadOption.UIThread);
+            eventAggregator.GetEvent<QuickFields.Events.DocumentsLoadingStartEvent>().Subscribe(HandleDocumentsLoadingStart, ThreadOption.UIThread);
+            eventAggregator.GetEvent<QuickFields.Events.DocumentsLoadingEndEvent>().Subscribe(HandleDocumentsLoadingEnd, ThreadOption.UIThread);
 
             // Asks the owning layout for its compact setting. If nobody handles the request, the
             // field keeps its default of false and no LayoutChangedEvent is published.
-            var eventArgs = new Events.RequestLayoutInfoEventArgs(string.Empty, Events.LayoutChangeType.Compact, false);
-            eventAggregator.GetEvent<Events.RequestLayoutInfoEvent>().Publish(eventArgs);
+            var eventArgs = new QuickFields.Events.RequestLayoutInfoEventArgs(string.Empty, QuickFields.Events.LayoutChangeType.Compact, false);
+            eventAggregator.GetEvent<QuickFields.Events.RequestLayoutInfoEvent>().Publish(eventArgs);
             if (eventArgs.Handled)
             {
                 // Assigning through the property also republishes LayoutChangedEvent with the same
@@ -189,8 +189,8 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 SetFocusOnDocument?.Invoke(this, new EventArgs<string>("ScannedPages"));
             });
 
-            GestureService.Instance.RegisterContext("DocumentList", Properties.Resources.Category_DocumentList);
-            GestureService.Instance.RegisterCommand("ShowFilter", "DocumentList", Properties.Resources.DocumentList_ShowFilter, Key.F, ModifierKeys.Control);
+            GestureService.Instance.RegisterContext("DocumentList", Resources.Category_DocumentList);
+            GestureService.Instance.RegisterCommand("ShowFilter", "DocumentList", Resources.DocumentList_ShowFilter, Key.F, ModifierKeys.Control);
             // Setting true then false raises PropertyChanged twice. Each press therefore produces
             // a rising edge a view trigger can react to, even though the stored value always ends
             // up false.
@@ -330,7 +330,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             {
                 SetProperty(ref useCompactLayout, value);
                 ToggleCompactLayoutCommand.RaiseIsCheckedChanged();
-                eventAggregator.GetEvent<Events.LayoutChangedEvent>().Publish(new Events.LayoutChangedEventArgs(string.Empty, Events.LayoutChangeType.Compact, UseCompactLayout));
+                eventAggregator.GetEvent<QuickFields.Events.LayoutChangedEvent>().Publish(new QuickFields.Events.LayoutChangedEventArgs(string.Empty, QuickFields.Events.LayoutChangeType.Compact, UseCompactLayout));
             }
         }
 
@@ -346,9 +346,9 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 // only the total when none is active.
                 if (!DocumentFilter.NoFiltersApplied)
                 {
-                    return string.Format(Properties.Resources.DocumentList_DocumentCount_Filtered, DisplayedDocuments.Count, Documents.Count);
+                    return string.Format(Resources.DocumentList_DocumentCount_Filtered, DisplayedDocuments.Count, Documents.Count);
                 }
-                return string.Format(Properties.Resources.DocumentList_DocumentCount, Documents.Count);
+                return string.Format(Resources.DocumentList_DocumentCount, Documents.Count);
             }
         }
 
@@ -511,8 +511,8 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                     currentItemName = documentsToUpdate[0].DocumentClass; // if only one selected, automatically set the current item to be that
                 }
                 var vm = new ChooseDocumentClassesViewModel(processingConfigService, currentItemName, false);
-                vm.Title = Properties.Resources.AssignDocumentClass_Title;
-                vm.Instructions = Properties.Resources.AssignDocumentClass_Instructions;
+                vm.Title = Resources.AssignDocumentClass_Title;
+                vm.Instructions = Resources.AssignDocumentClass_Instructions;
 
                 AssignDocumentClassRequest.Raise(vm, result =>
                 {
@@ -536,7 +536,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             try
             {
                 if (isProcessing)
-                    throw new QuickFieldsException(Properties.Resources.ErrorServiceIsBusy);
+                    throw new QuickFieldsException(Resources.ErrorServiceIsBusy);
 
                 isProcessing = true;
 
@@ -599,19 +599,19 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 string message = string.Empty;
                 if (documentsToStore.Count == 1)
                 {
-                    message = string.Format(Properties.Resources.StoreDocumentsConfirmation_Message_Singular, documentsToStore[0].Name);
+                    message = string.Format(Resources.StoreDocumentsConfirmation_Message_Singular, documentsToStore[0].Name);
                 }
                 else if (documentsToStore.Count == Documents.Count)
                 {
-                    message = Properties.Resources.StoreDocumentsConfirmation_Message_All;
+                    message = Resources.StoreDocumentsConfirmation_Message_All;
                 }
                 else
                 {
-                    message = string.Format(Properties.Resources.StoreDocumentsConfirmation_Message, documentsToStore.Count);
+                    message = string.Format(Resources.StoreDocumentsConfirmation_Message, documentsToStore.Count);
                 }
                 var confirmation = new ConfirmationPromptViewModel();
                 confirmation.Content = message;
-                confirmation.Title = Properties.Resources.StoreDocumentsConfirmation_Title;
+                confirmation.Title = Resources.StoreDocumentsConfirmation_Title;
                 confirmation.ShowDoNotShowAgainCheckbox = true;
 
                 // The prompt result arrives in a callback. Nothing further happens on cancel, so
@@ -646,15 +646,15 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             {
                 if (optionsService.GetOption<bool>("Prompts", "ConfirmWhenStoringDocumentsWithErrors"))
                 {
-                    string confirmMessage = string.Format(Properties.Resources.StoreDocumentsWithErrorsConfirmation_Message,
+                    string confirmMessage = string.Format(Resources.StoreDocumentsWithErrorsConfirmation_Message,
                         documentsWithErrorsGoingToDocRevision.Count);
 
                     var confirmation = new ConfirmationPromptViewModel();
                     confirmation.Content = confirmMessage;
-                    confirmation.Title = Properties.Resources.StoreDocumentsWithErrorsConfirmation_Title;
+                    confirmation.Title = Resources.StoreDocumentsWithErrorsConfirmation_Title;
                     confirmation.ShowDoNotShowAgainCheckbox = true;
-                    confirmation.OKButtonText = Properties.Resources.Yes;
-                    confirmation.CancelButtonText = Properties.Resources.No;
+                    confirmation.OKButtonText = Resources.Yes;
+                    confirmation.CancelButtonText = Resources.No;
 
                     this.ConfirmStoreDocumentsRequest.Raise(confirmation, modifiedConfirmation =>
                     {
@@ -716,10 +716,10 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                         // Counts down in OnDocumentStored and OnDocumentStoreError. When it
                         // reaches zero, StoringCompletedEvent is published once for the batch.
                         storeDocumentCounter = documents.Count;
-                        eventAggregator.GetEvent<Events.StatusUpdateEvent>().Publish(new Events.StatusUpdateEventArgs(Properties.Resources.Status_StoringDocuments, true));
-                        eventAggregator.GetEvent<Events.StoringStartedEvent>().Publish(null);
+                        eventAggregator.GetEvent<QuickFields.Events.StatusUpdateEvent>().Publish(new QuickFields.Events.StatusUpdateEventArgs(Resources.Status_StoringDocuments, true));
+                        eventAggregator.GetEvent<QuickFields.Events.StoringStartedEvent>().Publish(null);
                         await storageService.StoreAll(documents);
-                        eventAggregator.GetEvent<Events.StatusUpdateEvent>().Publish(new Events.StatusUpdateEventArgs());
+                        eventAggregator.GetEvent<QuickFields.Events.StatusUpdateEvent>().Publish(new QuickFields.Events.StatusUpdateEventArgs());
                     }
                 }
             }
@@ -730,7 +730,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 // On failure the counter is reset and completion is published here, because the
                 // per-document events may never arrive.
                 storeDocumentCounter = 0;
-                eventAggregator.GetEvent<Events.StoringCompletedEvent>().Publish(null);
+                eventAggregator.GetEvent<QuickFields.Events.StoringCompletedEvent>().Publish(null);
             }
             finally
             {
@@ -826,15 +826,15 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 string message = string.Empty;
                 if (selectedDocuments.Count == 1)
                 {
-                    message = string.Format(Properties.Resources.DeleteDocumentsConfirmation_Message_Singular, selectedDocuments[0].Name);
+                    message = string.Format(Resources.DeleteDocumentsConfirmation_Message_Singular, selectedDocuments[0].Name);
                 }
                 else
                 {
-                    message = string.Format(Properties.Resources.DeleteDocumentsConfirmation_Message, selectedDocuments.Count);
+                    message = string.Format(Resources.DeleteDocumentsConfirmation_Message, selectedDocuments.Count);
                 }
                 var confirmation = new ConfirmationPromptViewModel();
                 confirmation.Content = message;
-                confirmation.Title = Properties.Resources.DeleteDocumentsConfirmation_Title;
+                confirmation.Title = Resources.DeleteDocumentsConfirmation_Title;
                 confirmation.ShowDoNotShowAgainCheckbox = !forcePrompt;
 
                 this.ConfirmDeleteDocumentsRequest.Raise(confirmation, modifiedConfirmation =>
@@ -869,12 +869,12 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             if (option == EmptyDocumentBehavior.Ask)
             {
                 var confirmation = new ConfirmationPromptViewModel();
-                confirmation.Content = string.Format(Properties.Resources.DeleteEmptyDocumentConfirmation_Message, document.Document.Name);
-                confirmation.Title = Properties.Resources.DeleteEmptyDocumentConfirmation_Title;
+                confirmation.Content = string.Format(Resources.DeleteEmptyDocumentConfirmation_Message, document.Document.Name);
+                confirmation.Title = Resources.DeleteEmptyDocumentConfirmation_Title;
                 confirmation.ShowDoNotShowAgainCheckbox = true;
                 confirmation.DisableCancelButtonWhenDoNotShowAgain = false;
-                confirmation.OKButtonText = Properties.Resources.Yes;
-                confirmation.CancelButtonText = Properties.Resources.No;
+                confirmation.OKButtonText = Resources.Yes;
+                confirmation.CancelButtonText = Resources.No;
 
                 this.ConfirmDeleteDocumentsRequest.Raise(confirmation, modifiedConfirmation =>
                 {
@@ -925,7 +925,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 {
                     // The first status update uses the full document count as its total, while
                     // later ones use the number being deleted.
-                    eventAggregator.GetEvent<Events.StatusUpdateEvent>().Publish(new Events.StatusUpdateEventArgs(Properties.Resources.Status_DeletingDocuments, 0, Documents.Count));
+                    eventAggregator.GetEvent<QuickFields.Events.StatusUpdateEvent>().Publish(new QuickFields.Events.StatusUpdateEventArgs(Resources.Status_DeletingDocuments, 0, Documents.Count));
                     int count = 0;
                     int total = selectedDocuments.Count;
 
@@ -952,7 +952,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                         // thus justifying the status updates.
                         if (count % m == 0)
                         {
-                            eventAggregator.GetEvent<Events.StatusUpdateEvent>().Publish(new Events.StatusUpdateEventArgs(Properties.Resources.Status_DeletingDocuments, count, total));
+                            eventAggregator.GetEvent<QuickFields.Events.StatusUpdateEvent>().Publish(new QuickFields.Events.StatusUpdateEventArgs(Resources.Status_DeletingDocuments, count, total));
                         }
                         count++;
                     }
@@ -962,7 +962,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                         // Limited supports batch remove, so let's manually assign the new list
                         documents.ReplaceItems(updatedDocumentList);
                     });
-                    eventAggregator.GetEvent<Events.StatusUpdateEvent>().Publish(new Events.StatusUpdateEventArgs());
+                    eventAggregator.GetEvent<QuickFields.Events.StatusUpdateEvent>().Publish(new QuickFields.Events.StatusUpdateEventArgs());
                 });
             }
             catch (Exception ex)
@@ -986,11 +986,11 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 {
                     // When totalDocs is 1 there is exactly one group with a non-empty class, and
                     // it holds one document.
-                    message = string.Format(Properties.Resources.ReprocessDocumentsConfirmation_Message_Singular, documents.First(docSet => docSet.Key != string.Empty).Value.First().Name);
+                    message = string.Format(Resources.ReprocessDocumentsConfirmation_Message_Singular, documents.First(docSet => docSet.Key != string.Empty).Value.First().Name);
                 }
                 else
                 {
-                    message = string.Format(Properties.Resources.ReprocessDocumentsConfirmation_Message, totalDocs);
+                    message = string.Format(Resources.ReprocessDocumentsConfirmation_Message, totalDocs);
                 }
 
                 if (documents.ContainsKey(string.Empty) && documents[string.Empty].Count > 0)
@@ -998,19 +998,19 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                     if (documents[string.Empty].Count == 1)
                     {
                         message = message + Environment.NewLine + Environment.NewLine +
-                            Properties.Resources.ReprocessDocumentsConfirmation_UnidentifiedAddendum_Singular;
+                            Resources.ReprocessDocumentsConfirmation_UnidentifiedAddendum_Singular;
                     }
                     else
                     {
                         message = message + Environment.NewLine + Environment.NewLine +
-                            string.Format(Properties.Resources.ReprocessDocumentsConfirmation_UnidentifiedAddendum,
+                            string.Format(Resources.ReprocessDocumentsConfirmation_UnidentifiedAddendum,
                             documents[string.Empty].Count);
                     }
                 }
 
                 var confirmation = new ConfirmationPromptViewModel();
                 confirmation.Content = message;
-                confirmation.Title = Properties.Resources.ReprocessDocumentsConfirmation_Title;
+                confirmation.Title = Resources.ReprocessDocumentsConfirmation_Title;
                 confirmation.ShowDoNotShowAgainCheckbox = true;
 
                 // This uses the delete confirmation request, so the view shows it through the same
@@ -1171,7 +1171,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             return false;
         }
 
-        private void OnLoad(Events.OpenApplicationConfigurationEventArgs args)
+        private void OnLoad(QuickFields.Events.OpenApplicationConfigurationEventArgs args)
         {
             try
             {
@@ -1219,7 +1219,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             }
         }
 
-        private void OnDocumentUpdated(Events.DocumentUpdatedEventArgs e)
+        private void OnDocumentUpdated(QuickFields.Events.DocumentUpdatedEventArgs e)
         {
             try
             {
@@ -1273,7 +1273,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 if (storeDocumentCounter <= 0)
                 {
                     storeDocumentCounter = 0;
-                    eventAggregator.GetEvent<Events.StoringCompletedEvent>().Publish(null);
+                    eventAggregator.GetEvent<QuickFields.Events.StoringCompletedEvent>().Publish(null);
                 }
 
                 var document = Documents.FirstOrDefault(dv => dv.Document.ID == doc.ID);
@@ -1288,7 +1288,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             }
         }
 
-        private void OnDocumentStoreError(Events.StoreDocumentErrorArgs args)
+        private void OnDocumentStoreError(QuickFields.Events.StoreDocumentErrorArgs args)
         {
             try
             {
@@ -1296,7 +1296,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 if (storeDocumentCounter <= 0)
                 {
                     storeDocumentCounter = 0;
-                    eventAggregator.GetEvent<Events.StoringCompletedEvent>().Publish(null);
+                    eventAggregator.GetEvent<QuickFields.Events.StoringCompletedEvent>().Publish(null);
                 }
                 // keep it in the list so the user can review it and correct the error
             }
@@ -1309,12 +1309,12 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
         /// <summary>
         /// A request for any reason other than an empty document deletes at once, with no prompt.
         /// </summary>
-        private void OnRequestDeleteDocument(Events.RequestDeleteDocumentEventData data)
+        private void OnRequestDeleteDocument(QuickFields.Events.RequestDeleteDocumentEventData data)
         {
             var document = Documents.FirstOrDefault(dv => dv.Document.ID == data.Document.ID);
             if (document != null)
             {
-                if (data.Reason == Events.RequestDeleteDocumentEventData.DeleteReason.EmptyDocument)
+                if (data.Reason == QuickFields.Events.RequestDeleteDocumentEventData.DeleteReason.EmptyDocument)
                 {
                     ConfirmDeletingEmptyDocument(document);
                 }
@@ -1340,7 +1340,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             }
         }
 
-        private void OnNewDocument(Events.DocumentCreatedEventArgs args)
+        private void OnNewDocument(QuickFields.Events.DocumentCreatedEventArgs args)
         {
             try
             {
@@ -1613,7 +1613,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             preventUpdateDisplayedDocuments = true;
         }
 
-        private void HandleProcessingStopped(Events.ProcessingCompletedEventArgs data)
+        private void HandleProcessingStopped(QuickFields.Events.ProcessingCompletedEventArgs data)
         {
             isProcessing = false;
             preventUpdateDisplayedDocuments = false;
@@ -1664,14 +1664,14 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             foreach (var doc in docs)
             {
                 doc.HasBeenReviewed = allReviewed;
-                eventAggregator.GetEvent<Events.DocumentUpdatedEvent>().Publish(new Events.DocumentUpdatedEventArgs(doc.Document, DocumentChanges.ReviewState, this, true));
+                eventAggregator.GetEvent<QuickFields.Events.DocumentUpdatedEvent>().Publish(new QuickFields.Events.DocumentUpdatedEventArgs(doc.Document, DocumentChanges.ReviewState, this, true));
             }
         }
 
-        private void HandleChangeLayoutEvent(Events.ChangeLayoutEventArgs e)
+        private void HandleChangeLayoutEvent(QuickFields.Events.ChangeLayoutEventArgs e)
         {
             // Only compact-layout changes are handled here; other change types are ignored.
-            if (e.ChangeType == Events.LayoutChangeType.Compact)
+            if (e.ChangeType == QuickFields.Events.LayoutChangeType.Compact)
             {
                 UseCompactLayout = (bool)e.Data;
             }

@@ -11,7 +11,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using Obnevio.QuickFields.ViewModels;
-using QuickFields.DocumentModule.Properties;
 using Obnevio.QuickFields.ExceptionHandling;
 
 namespace Obnevio.QuickFields.DocumentModule.ViewModels

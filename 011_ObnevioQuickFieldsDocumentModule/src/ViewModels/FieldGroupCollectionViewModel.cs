@@ -1,5 +1,4 @@
 using Obnevio.QuickFields.DocumentModule.Events;
-using Obnevio.QuickFields.DocumentModule.Models;
 using Obnevio.QuickFields.DocumentModule.Views;
 using Obnevio.QuickFields.ExceptionHandling;
 using Obnevio.QuickFields.Interfaces;

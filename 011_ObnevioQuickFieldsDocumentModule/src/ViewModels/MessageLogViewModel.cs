@@ -1,7 +1,6 @@
 using Obnevio.QuickFields.Interfaces;
 using Obnevio.QuickFields.Models;
 using Obnevio.QuickFields.ViewModels;
-using QuickFields.Common.Events;
 using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.ExceptionHandling;

@@ -6,12 +6,11 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Obnevio.QuickFields.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obnevio.QuickFields.DocumentModule.ViewModels;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Obnevio.QuickFields.Common;
 using Obnevio.QuickFields.Connection;
-using Microsoft.Practices.Unity.Utility;
 
 namespace Obnevio.QuickFields.DocumentModule.Views
 {

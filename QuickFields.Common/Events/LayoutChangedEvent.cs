@@ -1,0 +1,6 @@
+using Microsoft.Practices.Prism.PubSubEvents;
+
+namespace Obnevio.QuickFields.Events
+{
+    public class LayoutChangedEvent : PubSubEvent<LayoutChangedEventArgs> { }
+}

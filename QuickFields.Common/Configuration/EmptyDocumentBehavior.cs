@@ -1,8 +1,6 @@
 namespace Obnevio.QuickFields.Configuration
 {
-    /// <summary>
-    /// Option Prompts/EmptyDocumentBehavior: what happens to a document whose last page was removed.
-    /// </summary>
+    /// <summary>What happens to a document whose last page is removed (option Prompts/EmptyDocumentBehavior).</summary>
     public enum EmptyDocumentBehavior
     {
         Ask,

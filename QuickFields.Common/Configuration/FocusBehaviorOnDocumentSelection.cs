@@ -1,15 +1,11 @@
 namespace Obnevio.QuickFields.Configuration
 {
-    /// <summary>
-    /// Option Revision/FocusBehaviorOnDocumentSelection: where the focus goes when a document is
-    /// selected. The rename box is named both ways in the code.
-    /// </summary>
+    /// <summary>Where the focus goes when a document is selected (option Revision/FocusBehaviorOnDocumentSelection).</summary>
     public enum FocusBehaviorOnDocumentSelection
     {
-        None,
-        DefaultField,
         CurrentField,
+        DefaultField,
         Rename,
-        RenameTextBox = Rename
+        RenameTextBox
     }
 }

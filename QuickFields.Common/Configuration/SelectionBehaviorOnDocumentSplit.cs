@@ -1,11 +1,9 @@
 namespace Obnevio.QuickFields.Configuration
 {
-    /// <summary>
-    /// Option Revision/SelectionBehaviorOnDocumentSplit: which document stays selected after a split.
-    /// </summary>
+    /// <summary>Which document is selected after a split (option Revision/SelectionBehaviorOnDocumentSplit).</summary>
     public enum SelectionBehaviorOnDocumentSplit
     {
-        KeepSelection,
+        KeepSelectionOnSplit,
         SelectNewDocumentOnSplit
     }
 }

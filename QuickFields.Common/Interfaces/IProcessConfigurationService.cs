@@ -1,14 +1,25 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Obnevio.QuickFields.Configuration;
+using Obnevio.QuickFields.Connection;
+using Obnevio.QuickFields.Connection.Models.Rest;
 
 namespace Obnevio.QuickFields.Interfaces
 {
     /// <summary>
-    /// The processing configurations (sessions, document classes) the Quick Fields server offers.
+    /// The Quick Fields server the sessions and document classes are published to.
     /// </summary>
     public interface IProcessConfigurationService
     {
-        Task<IEnumerable<ConfigurationItem>> GetConfigurationItemsAsync(ConfigurationType configurationType);
+        /// <summary>The server's API address (empty when none is configured).</summary>
+        string Address { get; }
+
+        Task<bool> TestConnection(string address);
+
+        Task<IEnumerable<Session>> GetSessionsAsync();
+
+        Task<IEnumerable<DocumentClass>> GetSessionDocumentClassesAsync(Session session);
+
+        /// <summary>A connector to the configured server.</summary>
+        HttpConnector CreateConnector();
     }
 }

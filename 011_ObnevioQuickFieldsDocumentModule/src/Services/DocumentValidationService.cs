@@ -348,9 +348,9 @@ namespace Obnevio.QuickFields.DocumentModule.Services
                             foreach (var exception in parserExceptions)
                             {
                                 // This removes the trailing " [..]" suffix from the parser
-                                // message. If a message lacks " [", LastIndexOf returns -1 and
-                                // Substring throws.
-                                string message = exception.Message.Substring(0, exception.Message.LastIndexOf(" ["));
+                                // message, when it has one.
+                                int suffixIndex = exception.Message.LastIndexOf(" [");
+                                string message = suffixIndex >= 0 ? exception.Message.Substring(0, suffixIndex) : exception.Message;
 
                                 //Update documentError source to follow the validationErrors conventions
                                 if (source == "NameValidation")

@@ -8,7 +8,6 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 	using System.Text.RegularExpressions;
 	using System.Threading.Tasks;
 	using System.Windows;
-	using Obnevio.Base;
 	using Obnevio.QuickFields.Configuration;
 	using Obnevio.QuickFields.Connection.Utilities;
 	using Obnevio.QuickFields.DocumentModule.Events;
@@ -524,9 +523,9 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 					connectionID,
 					definition,
 					defaultValue,
-					hasValuesConflict: false,
-					isTemplateRequired: false,
-					groupId: 0)
+					hasMultipleDifferentValues: false,
+					isRequiredByTemplate: false,
+					groupID: 0)
 				{
 					IsDefaultField = definition.IsDefault,
 					IsTemplateField = false,
@@ -1426,7 +1425,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 
 						if (document.Fields.Any(f => f.Name == field.Name))
 						{
-							foreach (var newError in field.ValidationErrors)
+							foreach (var newError in field.ValidationErrors.Cast<IValidationError>())
 							{
 								string errorMessage = string.Format(Resources.DocumentError_FieldFormat, field.Name, newError.ErrorContent);
 								newErrors.Add(new DocumentError(errorMessage, newError.IsWarning, newError.Source, newError.ErrorCode, 0));
@@ -1434,7 +1433,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 
 							for (int fieldValueIndex = 0; fieldValueIndex < field.Values.Count; fieldValueIndex++)
 							{
-								foreach (var newFieldValueError in field.Values[fieldValueIndex].ValidationErrors)
+								foreach (var newFieldValueError in field.Values[fieldValueIndex].ValidationErrors.Cast<IValidationError>())
 								{
 									string fieldValueDocumentErrorSource = string.Format("{0}[{1}]", documentFieldPrefix, fieldValueIndex);
 									string errorMessage;
@@ -1991,7 +1990,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 		{
 			// With multiple connections the old field view models are cleaned up and cold tasks
 			// are created; they start later when the status changes again or the template is set.
-			if (data.NewStatus == ConnectionIDStatus.MultipleConnections)
+			if (data.NewStatus == ConnectionIDStatus.Loading)
 			{
 				if (this.Fields != null && this.Fields.IsSuccessfullyCompleted)
 				{

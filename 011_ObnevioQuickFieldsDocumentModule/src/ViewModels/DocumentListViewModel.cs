@@ -1,4 +1,3 @@
-using Obnevio.Base;
 using Obnevio.QuickFields.Commands;
 using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Connection;
@@ -6,6 +5,7 @@ using Obnevio.QuickFields.Enums;
 using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.ExceptionHandling;
 using Obnevio.QuickFields.Interfaces;
+using IProcessingService = Obnevio.QuickFields.Interfaces.IProcessingService;
 using Obnevio.QuickFields.ViewModels;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;

@@ -354,12 +354,12 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 // not queued either.
                 if (Messages != null && messages.IsSuccessfullyCompleted)
                 {
-                    messages.Result.Add(new LogMessageViewModel(message));
-                    // No scroll request is made during a batch. The callback receives the
-                    // LogMessage itself, not its view model.
+                    var messageViewModel = new LogMessageViewModel(message);
+                    messages.Result.Add(messageViewModel);
+                    // No scroll request is made during a batch.
                     if (!isLoadingBatch)
                     {
-                        requestViewItemCallback(message);
+                        requestViewItemCallback(messageViewModel);
                     }
 
                     if (message.Severity == LogMessageSeverity.Error)

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using Obnevio.Base;
 using Obnevio.QuickFields.Commands;
 using Obnevio.QuickFields.Connection;
 using Obnevio.QuickFields.Enums;
@@ -261,10 +260,10 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                             if (conn != null)
                             {
                                 repoVM = new FolderViewModel(
-                                        folderName: repoName,
+                                        name: repoName,
                                         type: FolderViewModel.FolderType.Repository,
                                         parent: null,
-                                        onFolderUpdated: this.OnFolderUpdated,
+                                        onNotifyCallback: this.OnFolderUpdated,
                                         validationService: this.validationService,
                                         isReadOnly: false,
                                         documentID: null);
@@ -272,10 +271,10 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                             else
                             {
                                 repoVM = new FolderViewModel(
-                                        folderName: repoName,
+                                        name: repoName,
                                         type: FolderViewModel.FolderType.UnidentifiedDocuments,
                                         parent: null,
-                                        onFolderUpdated: this.OnFolderUpdated,
+                                        onNotifyCallback: this.OnFolderUpdated,
                                         validationService: this.validationService,
                                         isReadOnly: this.SharedInfo == null || !this.SharedInfo.AllowEditingUnidentifiedDocuments,
                                         documentID: null);
@@ -352,10 +351,10 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 {
                     // The only remaining path part is the name of the document
                     child = new FolderViewModel(
-                            folderName: folderName,
+                            name: folderName,
                             type: FolderViewModel.FolderType.Document,
                             parent: parent,
-                            onFolderUpdated: this.OnFolderUpdated,
+                            onNotifyCallback: this.OnFolderUpdated,
                             validationService: this.validationService,
                             isReadOnly: parent.IsReadOnly,
                             documentID: documentID);
@@ -364,10 +363,10 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 {
                     // There are more remaining path parts, so this child is a folder
                     child = new FolderViewModel(
-                            folderName: folderName,
+                            name: folderName,
                             type: FolderViewModel.FolderType.Folder,
                             parent: parent,
-                            onFolderUpdated: this.OnFolderUpdated,
+                            onNotifyCallback: this.OnFolderUpdated,
                             validationService: this.validationService,
                             isReadOnly: parent.IsReadOnly,
                             documentID: null);
@@ -388,7 +387,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
         {
             // An external path change ends any pending storage-path edit, so a stale value cannot
             // overwrite it.
-            if (change == FolderViewModel.FolderChange.Path)
+            if (change == FolderViewModel.FolderChange.BeginRename)
             {
                 if (this.IsEditingStoragePath)
                 {
@@ -643,7 +642,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             // A Created status means a new connection-ID lookup has been set up but has not
             // started yet. An unstarted folder task is prepared for it, and any later status
             // change starts that task exactly once.
-            if (data.NewStatus == TaskStatus.Created)
+            if (data.NewStatus == ConnectionIDStatus.Loading)
             {
                 Task<ObservableCollection<FolderViewModel>> foldersTask = this.CreateFolderPathsTask();
 

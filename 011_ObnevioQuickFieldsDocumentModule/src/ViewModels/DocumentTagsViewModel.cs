@@ -374,7 +374,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                     string key = $"_Tag.{e.Tag.Name}_";
                     foreach (Obnevio.QuickFields.Models.Document doc in Documents!)
                     {
-                        if (e.Action == TagChangedEventArgs.TagChangedAction.Added)
+                        if (e.Action == TagChangedEventArgs.TagChangedAction.Assigned)
                         {
                             // Removing first keeps the token unique, so adding an existing tag or
                             // changing its comment replaces the token instead of duplicating it.
@@ -541,7 +541,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
         {
             // A new single connection replaces both tasks, unstarted, and clears the available
             // list, so data from the previous selection is dropped at once.
-            if (data.NewStatus == ConnectionIDStatus.SingleConnection)
+            if (data.NewStatus == ConnectionIDStatus.Loading)
             {
                 var loadTagsTask = CreateLoadTagsTask();
                 Tags = new BindableTask<ObservableCollection<TagViewModel>>(loadTagsTask);

@@ -1518,7 +1518,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             // all currently selected pages, together with the source document.
             if (Pages.Contains(data.InitiatingPage))
             {
-                if (data.DragEvent == Events.PageDraggedEventData.Event.DragInitiated)
+                if (data.DragEvent == Events.PageDraggedEventData.Event.DragStarted)
                 {
                     var selectedPages = new List<Models.Page>(Pages.Where((page) => page.IsSelected == true).Select(pvm => pvm.Page));
                     data.DragData.SetData(typeof(IEnumerable<Models.Page>), selectedPages);

@@ -1,6 +1,5 @@
 using System;
 using Obnevio.QuickFields.Configuration;
-using Obnevio.QuickFields.ClientUtilities;
 using Obnevio.QuickFields.ExceptionHandling;
 using Obnevio.QuickFields.Interfaces;
 using Obnevio.QuickFields.Models;

@@ -513,7 +513,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                         {
                             if (this.fieldDefinition.Type != FieldType.Blob && FieldValueUtility.IsEmpty(values))
                             {
-                                return new Result(new List<IValidationError>());
+                                return new Result(new List<IValidationError> { new DocumentError(Resources.FieldValidation_BlankRequiredField, true, false, "Document.Field." + this.Name, 950) });
                             }
                         }
                     }

@@ -987,9 +987,8 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
         {
             if (this.IsSingleDocumentMode())
             {
-                // The page change happens only for a page number greater than 0 and less than
-                // PageCount.
-                if (this.CurrentDocument != null && zoomField.Page > 0 && zoomField.Page < this.CurrentDocument.Document.PageCount)
+                // The page change happens only for a page number from 1 to PageCount.
+                if (this.CurrentDocument != null && zoomField.Page > 0 && zoomField.Page <= this.CurrentDocument.Document.PageCount)
                 {
                     // needed to ensure that we show the correct page when entering a
                     // zoom field that points to another page

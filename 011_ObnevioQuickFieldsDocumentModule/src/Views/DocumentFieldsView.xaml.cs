@@ -1,5 +1,4 @@
 using Microsoft.Practices.Prism.Regions;
-using Obnevio.QuickFields.Common;
 using Obnevio.QuickFields.Controls;
 using Obnevio.QuickFields.DocumentModule.ViewModels;
 using Microsoft.Practices.Prism;

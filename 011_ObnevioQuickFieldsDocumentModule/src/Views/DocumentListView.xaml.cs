@@ -8,7 +8,6 @@ using Unity;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Modularity;
-using Obnevio.QuickFields.Common;
 using Obnevio.QuickFields.DocumentModule.ViewModels;
 using System.Windows.Threading;
 

@@ -9,7 +9,6 @@ using Obnevio.QuickFields.Controls;
 using Unity;
 using Obnevio.QuickFields.DocumentModule.ViewModels;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Obnevio.QuickFields.Common;
 using Obnevio.QuickFields.Connection;
 
 namespace Obnevio.QuickFields.DocumentModule.Views
@@ -30,6 +29,17 @@ namespace Obnevio.QuickFields.DocumentModule.Views
         public int PageIndex { get; private set; }
         public UpdateState State { get; private set; }
         public short Rotation { get; private set; }
+
+        public override bool Equals(object obj)
+        {
+            var other = obj as UpdateInfo;
+            return other != null && PageIndex == other.PageIndex && State == other.State && Rotation == other.Rotation;
+        }
+
+        public override int GetHashCode()
+        {
+            return (PageIndex * 31 + (int)State) * 31 + Rotation;
+        }
     }
 
     /// <summary>

@@ -198,7 +198,7 @@ namespace Obnevio.QuickFields.DocumentModule.Views
             {
             ((MyPaginator)doc.DocumentPaginator).UpdatePage(
                     new UpdateInfo(index,
-                            (rotation == 0) ? UpdateState.Reset : UpdateState.Rotate,
+                            (rotation == 0) ? UpdateState.UpdateImage : UpdateState.RotateImage,
                             rotation));
 
 

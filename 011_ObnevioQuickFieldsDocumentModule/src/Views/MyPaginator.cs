@@ -123,7 +123,7 @@ namespace Obnevio.QuickFields.DocumentModule.Views
             }
 
             var page = document.Pages[pageIndex].Child;
-            var image = page.GetChildOfType<DocumentImage>(false);
+            var image = page?.GetChildOfType<DocumentImage>(false);
             Rectangle field = null;
             var refreshImage = false;
             bool imageFound = false;

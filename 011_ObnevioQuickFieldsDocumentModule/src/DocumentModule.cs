@@ -1,0 +1,64 @@
+using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.Regions;
+using Obnevio.QuickFields.DocumentModule.Services;
+using Obnevio.QuickFields.DocumentModule.ViewModels;
+using Obnevio.QuickFields.DocumentModule.Views;
+using Obnevio.QuickFields.Interfaces;
+using Unity;
+using Unity.Lifetime;
+
+namespace Obnevio.QuickFields.DocumentModule
+{
+    /// <summary>
+    /// The document module: registers the local document store, selection, validation and message
+    /// log services and the view models the views share (as singletons; the list view model backs
+    /// both the list and the thumbnails and is handed to the single-document view model), registers
+    /// the two views the document area navigates to by name, and places the other views in the
+    /// shell's regions. The services are created at once, since they subscribe to events.
+    /// </summary>
+    public class DocumentModule : IModule
+    {
+        /// <summary>The document area of the shell; the module navigates it between the two views below.</summary>
+        public const string CenterRegion = "CenterRegion";
+
+        public const string DocumentListRegion = "DocumentListRegion";
+
+        public const string MetadataRegion = "MetadataRegion";
+
+        public const string MessageLogRegion = "MessageLogRegion";
+
+        private readonly IUnityContainer container;
+        private readonly IRegionManager regionManager;
+
+        public DocumentModule(IUnityContainer container, IRegionManager regionManager)
+        {
+            this.container = container;
+            this.regionManager = regionManager;
+        }
+
+        public void Initialize()
+        {
+            container.RegisterType<IDocumentSelectionService, DocumentSelectionService>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IDocumentValidationService, DocumentValidationService>(new ContainerControlledLifetimeManager());
+            container.RegisterType<ILocalDocumentService, LocalDocumentService>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IMessageLogService, MessageLogService>(new ContainerControlledLifetimeManager());
+
+            container.RegisterType<DocumentListViewModel>(new ContainerControlledLifetimeManager());
+            container.RegisterType<SingleDocumentViewModel>(new ContainerControlledLifetimeManager());
+            container.RegisterType<DocumentMetadataViewModel>(new ContainerControlledLifetimeManager());
+            container.RegisterType<MessageLogViewModel>(new ContainerControlledLifetimeManager());
+
+            // Navigation targets, resolved by name.
+            container.RegisterType<object, SingleDocumentView>("SingleDocumentView", new ContainerControlledLifetimeManager());
+            container.RegisterType<object, DocumentThumbnailsView>("DocumentsThumbnailView", new ContainerControlledLifetimeManager());
+
+            container.Resolve<ILocalDocumentService>();
+            container.Resolve<IDocumentSelectionService>();
+            container.Resolve<IMessageLogService>();
+
+            regionManager.RegisterViewWithRegion(DocumentListRegion, typeof(DocumentListView));
+            regionManager.RegisterViewWithRegion(MetadataRegion, typeof(DocumentMetadataView));
+            regionManager.RegisterViewWithRegion(MessageLogRegion, typeof(MessageLogView));
+        }
+    }
+}

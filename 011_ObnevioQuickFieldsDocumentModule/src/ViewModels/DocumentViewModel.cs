@@ -10,7 +10,7 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -1518,7 +1518,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             // all currently selected pages, together with the source document.
             if (Pages.Contains(data.InitiatingPage))
             {
-                if (data.DragEvent == Events.PageDraggedEventData.Event.DragInitiated)
+                if (data.DragEvent == Events.PageDraggedEventData.Event.DragStarted)
                 {
                     var selectedPages = new List<Models.Page>(Pages.Where((page) => page.IsSelected == true).Select(pvm => pvm.Page));
                     data.DragData.SetData(typeof(IEnumerable<Models.Page>), selectedPages);

@@ -12,7 +12,7 @@ namespace Obnevio.QuickFields.ScanningModule
     // Helper class to create BatchItem Page and Document objects
     // from user-modified image XML data.
     // Uses XmlReader instead of XmlDocument to be more efficient, we just accept user changes.
-    internal class ObjectXmlParser
+    internal static class ObjectXmlParser
     {
         const string PageXmlStart = "<P";
 
@@ -31,7 +31,7 @@ namespace Obnevio.QuickFields.ScanningModule
         const string PagesTag = "Pages";
         const string PageTag = "Page";
 
-        public static BatchItem CreateBatchItem(string objectXml, IBatchService batchService)
+        public static BatchItem CreateBatchItem(this string objectXml, IBatchService batchService)
         {
             if (objectXml.StartsWith(PageXmlStart))
             {
@@ -158,7 +158,7 @@ namespace Obnevio.QuickFields.ScanningModule
                     else
                     {
                         reader.Read();
-                        while (reader.Name != PropertyBagTag)
+                        while (reader.Name != PropertyBagTag && !reader.EOF)
                         {
                             var property = ReadPropertyElement(reader);
 

@@ -62,10 +62,12 @@ namespace Obnevio.QuickFields.ScanningModule
             scanTypeCLSIDs = new Dictionary<ScannerType, string>();
             scanTypeCLSIDs.Add(ScannerType.Obnevio_Capture, "{2EDEFE4D-9E16-41AF-8385-B313BB234B32}");
             scanTypeCLSIDs.Add(ScannerType.TWAIN, "{71A16DA0-384F-4781-90B5-B0ADCBADC16B}");
-            scanTypeCLSIDs.Add(ScannerType.WIA, "{6A7B6BFC-7034-4CB0-8DF3-63B637B7F920}");
+            scanTypeCLSIDs.Add(ScannerType.WindowsImageAcquisition, "{6A7B6BFC-7034-4CB0-8DF3-63B637B7F920}");
             scanTypeCLSIDs.Add(ScannerType.ISIS, "{F64CBDCF-EA3E-456A-AAE9-2D6CABF5958F}");
             scanTypeCLSIDs.Add(ScannerType.Kofax, "{EB508653-50BD-4A13-8175-E4B096631B7B}");
             scanTypeCLSIDs.Add(ScannerType.Print_Capture, "{5275509F-5609-4C5F-BE1C-FC42BD050CE9}");
+            // The folder import engine (its class ID is the one its stand-in is registered under).
+            scanTypeCLSIDs.Add(ScannerType.UniversalCapture, "{0E6B4E3C-51D7-4C8B-9A0B-6F1C2D9E7A15}");
         }
 
         protected ScanEngine(IBPEngineEx engine, ScannerType scannerType)
@@ -417,7 +419,7 @@ namespace Obnevio.QuickFields.ScanningModule
 
         private Page CreatePage(IBPPageEx pBPPage)
         {
-            Page page = new Page();
+            Page page = new Page { ID = BatchService.GenerateBatchItemID(), BatchID = BatchService.CurrentBatchID };
             IBPAnnotationFile annotation = pBPPage.Annotations;
             IBPImageFile image = pBPPage.Image;
             IBPLocFile location = pBPPage.Locations;

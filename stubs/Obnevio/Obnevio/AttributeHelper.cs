@@ -31,5 +31,23 @@ namespace Obnevio
             string text = attribute == null ? null : attribute.DisplayName;
             return string.IsNullOrEmpty(text) ? Convert.ToString(enumValue) : text;
         }
+
+        /// <summary>
+        /// Gets the description of an enum value (its DescriptionAttribute), or the value's name.
+        /// </summary>
+        public static string GetDescription(Type enumType, object enumValue)
+        {
+            DescriptionAttribute attribute = GetEnumValueAttribute<DescriptionAttribute>(Enum.ToObject(enumType, enumValue));
+            string text = attribute == null ? null : attribute.Description;
+            return string.IsNullOrEmpty(text) ? Convert.ToString(enumValue) : text;
+        }
+
+        /// <summary>
+        /// Gets the display name of an enum value of the given type.
+        /// </summary>
+        public static string GetDisplayName(Type enumType, object enumValue)
+        {
+            return GetEnumDisplayName(Enum.ToObject(enumType, enumValue));
+        }
     }
 }

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using Obnevio.Project;
 using Obnevio.QuickFields.ScanningModule;
 using Obnevio.UI;
-using Obnevio.UI.ControlWithTokens;
+using static Obnevio.UI.ControlWithTokens;
 
 namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE
 {

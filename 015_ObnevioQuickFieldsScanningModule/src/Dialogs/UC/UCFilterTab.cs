@@ -1,6 +1,6 @@
 using Obnevio.Collections;
 using Obnevio.ComponentModel;
-using Obnevio.QuickFields.Common;
+using Obnevio.QuickFields.Models;
 using Obnevio.QuickFields.ExceptionHandling;
 using Obnevio.UI;
 using Microsoft.Win32;

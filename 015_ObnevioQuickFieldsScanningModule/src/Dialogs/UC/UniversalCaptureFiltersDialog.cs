@@ -1,5 +1,6 @@
 using Obnevio.Collections;
 using Obnevio.Project;
+using Obnevio.QuickFields.Models;
 using Obnevio.QuickFields.ExceptionHandling;
 using Obnevio.UI;
 using System;

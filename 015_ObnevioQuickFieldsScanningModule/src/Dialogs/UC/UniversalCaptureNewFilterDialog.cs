@@ -7,12 +7,12 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Obnevio.Base;
 using Obnevio.Collections;
 using Obnevio.ComponentModel;
 using Obnevio.Project;
 using Obnevio.QuickFields.ExceptionHandling;
 using Obnevio.QuickFields.Utilities;
+using Obnevio.UI;
 using System.Globalization;
 using System.Windows;
 
@@ -238,7 +238,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.UC
                 }
                 else
                 {
-                    UIUtil.ShowMessageBox(Resources.UniversalCapture_InvalidFileType, MessageBoxButton.OK, false, false);
+                    RtlMessageBox.Show(this, Resources.UniversalCapture_InvalidFileType, SR.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }
             catch (Exception ex)

@@ -499,7 +499,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.UC
             // page and focuses it, so the user lands on the field to correct.
             if (!Directory.Exists(this.SearchPath))
             {
-                if (Utilities.UIUtil.ShowMessageBox(string.Format(Resources.UniversalCapture_NewSearchPath, this.SearchPath), MessageBoxButton.OKCancel, true, false) == MessageBoxResult.OK)
+                if (RtlMessageBox.Show(this, string.Format(Resources.UniversalCapture_NewSearchPath, this.SearchPath), SR.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
                 {
                     try
                     {
@@ -509,7 +509,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.UC
                     {
                         // A failed creation keeps the dialog open but leaves the current page as
                         // it is.
-                        Utilities.UIUtil.ShowMessageBox(e.Message, MessageBoxButton.OK, false, true);
+                        RtlMessageBox.ShowError(this, e.Message, SR.ProductName);
                         return false;
                     }
                 }
@@ -525,8 +525,8 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.UC
             // cannot block closing otherwise.
             if (this.MoveFiles && !Directory.Exists(this.MoveFilesPath))
             {
-                if (Utilities.UIUtil.ShowMessageBox(string.Format(Resources.UniversalCapture_NewMoveFilesPath, this.MoveFilesPath),
-                    MessageBoxButton.OKCancel, true, false) == MessageBoxResult.OK)
+                if (RtlMessageBox.Show(this, string.Format(Resources.UniversalCapture_NewMoveFilesPath, this.MoveFilesPath),
+                    SR.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
                 {
                     try
                     {
@@ -534,7 +534,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.UC
                     }
                     catch (Exception e)
                     {
-                        Utilities.UIUtil.ShowMessageBox(e.Message, MessageBoxButton.OK, false, true);
+                        RtlMessageBox.ShowError(this, e.Message, SR.ProductName);
                         return false;
                     }
                 }

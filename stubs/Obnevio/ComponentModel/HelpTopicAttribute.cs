@@ -1,0 +1,12 @@
+// Stands in for the maker's general library: Obnevio.ComponentModel.HelpTopicAttribute, the help
+// topic keyword of a dialog or page.
+using System;
+
+namespace Obnevio.ComponentModel
+{
+    [AttributeUsage(AttributeTargets.Class, Inherited = true)]
+    public sealed class HelpTopicAttribute : Attribute
+    {
+        public string Keyword { get; set; }
+    }
+}

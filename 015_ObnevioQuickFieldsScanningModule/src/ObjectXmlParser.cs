@@ -94,8 +94,9 @@ namespace Obnevio.QuickFields.ScanningModule
                                 }
                                 else
                                 {
+                                    string tokenName = reader.GetAttribute(NameAttribute);
                                     object tokenData = ReadTokenData(reader);
-                                    page.AddToken(reader.GetAttribute(NameAttribute), tokenData, true);
+                                    page.AddToken(tokenName, tokenData, true);
                                 }
                             }
                             while (string.Compare(reader.Name, TokenTag) == 0);
@@ -209,8 +210,9 @@ namespace Obnevio.QuickFields.ScanningModule
                                 }
                                 else //full tokens
                                 {
+                                    string tokenName = reader.GetAttribute(NameAttribute);
                                     object tokenData = ReadTokenData(reader);
-                                    document.AddToken(reader.GetAttribute(NameAttribute), tokenData, true);
+                                    document.AddToken(tokenName, tokenData, true);
                                 }
                             }
                             while (string.Compare(reader.Name, TokenTag) == 0);

@@ -23,6 +23,20 @@ namespace Obnevio.QuickFields.Configuration
         /// <summary>The configuration's own pane layout (null: the user's layout is used).</summary>
         public Models.LayoutInformation LayoutInformation { get; set; }
 
+        /// <summary>
+        /// Raised by RefreshConfiguration: whoever opened this configuration loads its processing
+        /// configurations again.
+        /// </summary>
+        public event System.EventHandler RefreshRequested;
+
+        /// <summary>
+        /// Reloads the saved processing configurations (after they were modified on the server).
+        /// </summary>
+        public void RefreshConfiguration()
+        {
+            RefreshRequested?.Invoke(this, System.EventArgs.Empty);
+        }
+
         public ReadOnlyCollection<ConfigurationItem> GetProcessingConfigurationItems()
         {
             return processingConfigurationItems.AsReadOnly();

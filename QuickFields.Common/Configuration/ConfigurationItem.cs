@@ -34,6 +34,14 @@ namespace Obnevio.QuickFields.Configuration
             LastModified = lastModified;
         }
 
+        /// <summary>
+        /// An item known by where its data is kept (for example a server link), which is also its ID.
+        /// </summary>
+        public ConfigurationItem(string name, string description, ConfigurationType configurationType, string dataLocation, DateTime lastModified)
+            : this(name, description, dataLocation, configurationType, dataLocation, lastModified)
+        {
+        }
+
         public string ID { get; set; }
 
         public string Name { get; set; }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -45,10 +46,33 @@ namespace Obnevio.QuickFields.Services
 
             if (current != null)
             {
+                current.RefreshRequested -= OnRefreshRequested;
                 eventAggregator.GetEvent<CloseApplicationConfigurationEvent>().Publish(current as WorkspaceConfiguration);
             }
 
             current = configuration;
+            LoadProcessingConfiguration(configuration);
+
+            if (configuration != null)
+            {
+                configuration.RefreshRequested += OnRefreshRequested;
+                eventAggregator.GetEvent<OpenApplicationConfigurationEvent>().Publish(new OpenApplicationConfigurationEventArgs(configuration));
+            }
+        }
+
+        private void OnRefreshRequested(object sender, EventArgs e)
+        {
+            if (sender == current)
+            {
+                LoadProcessingConfiguration(current);
+            }
+        }
+
+        /// <summary>
+        /// Loads the processing configurations of the configuration and announces each, then all.
+        /// </summary>
+        private void LoadProcessingConfiguration(ApplicationConfiguration configuration)
+        {
             processingConfiguration = new List<ConfigurationData>();
             if (configuration != null)
             {
@@ -60,11 +84,6 @@ namespace Obnevio.QuickFields.Services
                 }
             }
             eventAggregator.GetEvent<ProcessingConfigurationsUpdatedEvent>().Publish(null);
-
-            if (configuration != null)
-            {
-                eventAggregator.GetEvent<OpenApplicationConfigurationEvent>().Publish(new OpenApplicationConfigurationEventArgs(configuration));
-            }
         }
 
         public IEnumerable<ConfigurationData> GetCurrentProcessingConfiguration()

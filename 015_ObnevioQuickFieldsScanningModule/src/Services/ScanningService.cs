@@ -96,7 +96,6 @@ namespace Obnevio.QuickFields.ScanningModule.Services
             try
             {
                 eventAggregator.GetEvent<ScanningStartedEvent>().Publish(batchService.CurrentBatchID);
-                current.OutputDirectory = batchService.OutputDirectory;
                 SetIsScanning(true);
                 current.Start();
             }

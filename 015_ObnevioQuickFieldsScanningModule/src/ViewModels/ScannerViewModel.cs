@@ -104,9 +104,9 @@ namespace Obnevio.QuickFields.ScanningModule.ViewModels
                     ScannerType currentScannerType = this.ScanningService.GetCurrentScannerType();
                     // Custom scanners have a setup dialog but no advanced settings dialog,
                     // matching the toolbar flags below.
-                    return (currentScannerType == ScannerType.Twain
-                        || currentScannerType == ScannerType.Wia
-                        || currentScannerType == ScannerType.Id);
+                    return (currentScannerType == ScannerType.TWAIN
+                        || currentScannerType == ScannerType.WindowsImageAcquisition
+                        || currentScannerType == ScannerType.ISIS);
                 }
             }
             catch (Exception e)
@@ -126,9 +126,9 @@ namespace Obnevio.QuickFields.ScanningModule.ViewModels
                 if (ScanningService != null)
                 {
                     ScannerType currentScannerType = this.ScanningService.GetCurrentScannerType();
-                    return (currentScannerType == ScannerType.Twain
-                        || currentScannerType == ScannerType.Wia
-                        || currentScannerType == ScannerType.Id
+                    return (currentScannerType == ScannerType.TWAIN
+                        || currentScannerType == ScannerType.WindowsImageAcquisition
+                        || currentScannerType == ScannerType.ISIS
                         || currentScannerType == ScannerType.Custom);
                 }
             }
@@ -207,15 +207,15 @@ namespace Obnevio.QuickFields.ScanningModule.ViewModels
             ShowScanSetup = false;
             switch (currentScannerType)
             {
-                case ScannerType.Obnevio:
+                case ScannerType.Obnevio_Capture:
                     toolbarViewName = "LfCaptureToolbar";
                     break;
-                case ScannerType.Universal:
+                case ScannerType.UniversalCapture:
                     toolbarViewName = "UniversalCaptureToolbar";
                     break;
-                case ScannerType.Id:
-                case ScannerType.Wia:
-                case ScannerType.Twain:
+                case ScannerType.ISIS:
+                case ScannerType.WindowsImageAcquisition:
+                case ScannerType.TWAIN:
                 case ScannerType.Custom:
                     toolbarViewName = "ScannerToolbar";
                     ShowScanSetup = true;

@@ -4,6 +4,7 @@ using Obnevio.QuickFields.Connection.Models.Rest;
 using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.ExceptionHandling;
 using Obnevio.QuickFields.Interfaces;
+using Obnevio.QuickFields.Models;
 using Obnevio.QuickFields.ViewModels;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
@@ -499,7 +500,7 @@ namespace Obnevio.QuickFields.ScanningModule.ViewModels
 
                         if (docClassItems.Count > 0)
                         {
-                            newItems.Add(new ScanItemViewModel(ScanItemType.Category, Resources.ScanItem_DocumentClasses, categoryItems: docClassItems));
+                            newItems.Add(new ScanItemViewModel(ScanItemType.Category, Resources.ScanItem_DocumentClasses, subItems: docClassItems));
                         }
                     }
                     else
@@ -523,7 +524,7 @@ namespace Obnevio.QuickFields.ScanningModule.ViewModels
             else
             {
                 newItems.Add(new ScanItemViewModel(ScanItemType.Category, Resources.ScanItem_OriginalConfiguration,
-                    categoryItems: new ScanItemViewModel[] { this.originalConfigItem }));
+                    subItems: new ScanItemViewModel[] { this.originalConfigItem }));
             }
 
             if (this.recentConfigItems.Count > 0)
@@ -561,7 +562,7 @@ namespace Obnevio.QuickFields.ScanningModule.ViewModels
                 if (recentItems.Count > 0)
                 {
 
-                    newItems.Add(new ScanItemViewModel(ScanItemType.Category, Resources.ScanItem_RecentItems, categoryItems: recentItems));
+                    newItems.Add(new ScanItemViewModel(ScanItemType.Category, Resources.ScanItem_RecentItems, subItems: recentItems));
                 }
             }
 

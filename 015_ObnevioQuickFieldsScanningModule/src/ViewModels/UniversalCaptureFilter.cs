@@ -1,4 +1,3 @@
-using Obnevio.QuickFields.Common;
 using Obnevio.QuickFields.Connection;
 using Obnevio.QuickFields.Interfaces;
 using Obnevio.QuickFields.ViewModels;

@@ -64,8 +64,12 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.UC
             // Add the filters to the list of possible extensions.
             PopulateAvailableFileTypes();
 
-            // Select the first dynamic extension.
-            uxAvailableFilters.SelectedIndex = 0;
+            // Select the first dynamic extension (there is none when the registry lists no file
+            // extensions).
+            if (uxAvailableFilters.Items.Count > 0)
+            {
+                uxAvailableFilters.SelectedIndex = 0;
+            }
 
             LfHelpProvider.RegisterControl(this);
 

@@ -29,40 +29,47 @@ namespace Microsoft.Practices.Prism.Regions
 
         public static void Track(DependencyObject host, List<WeakReference> hosts)
         {
-            if (!hosts.Any(reference => reference.Target == host))
+            lock (hosts)
             {
-                hosts.Add(new WeakReference(host));
-                FrameworkElement element = host as FrameworkElement;
-                if (element != null)
+                if (!hosts.Any(reference => reference.Target == host))
                 {
-                    element.Loaded += (sender, e) => RegionManager.UpdateRegions();
+                    hosts.Add(new WeakReference(host));
+                    FrameworkElement element = host as FrameworkElement;
+                    if (element != null)
+                    {
+                        element.Loaded += (sender, e) => RegionManager.UpdateRegions();
+                    }
                 }
             }
             Update(hosts);
         }
 
+        /// <summary>Hosts of another thread are left for that thread's next update, as in Prism.</summary>
         public static void Update(List<WeakReference> hosts)
         {
-            if (updating)
+            lock (hosts)
             {
-                return;
-            }
-            updating = true;
-            try
-            {
-                hosts.RemoveAll(reference => !reference.IsAlive);
-                foreach (WeakReference reference in hosts.ToArray())
+                if (updating)
                 {
-                    DependencyObject host = reference.Target as DependencyObject;
-                    if (host != null)
+                    return;
+                }
+                updating = true;
+                try
+                {
+                    hosts.RemoveAll(reference => !reference.IsAlive);
+                    foreach (WeakReference reference in hosts.ToArray())
                     {
-                        UpdateHost(host);
+                        DependencyObject host = reference.Target as DependencyObject;
+                        if (host != null && host.CheckAccess())
+                        {
+                            UpdateHost(host);
+                        }
                     }
                 }
-            }
-            finally
-            {
-                updating = false;
+                finally
+                {
+                    updating = false;
+                }
             }
         }
 

@@ -65,7 +65,7 @@ namespace Microsoft.Practices.Prism.Regions
                 return;
             }
             object view = activeViews[index];
-            object confirmerSource = viewModelAsked ? GetDataContext(view) : view;
+            object confirmerSource = viewModelAsked ? ViewAndViewModel.GetDataContext(view) : view;
             IConfirmNavigationRequest confirmer = confirmerSource as IConfirmNavigationRequest;
             if (viewModelAsked && ReferenceEquals(confirmerSource, view))
             {
@@ -105,12 +105,6 @@ namespace Microsoft.Practices.Prism.Regions
                     NotifyNavigationFailed(navigationContext, navigationCallback, null);
                 }
             });
-        }
-
-        private static object GetDataContext(object view)
-        {
-            System.Windows.FrameworkElement element = view as System.Windows.FrameworkElement;
-            return element != null ? element.DataContext : null;
         }
 
         private void ExecuteNavigation(NavigationContext navigationContext, object[] activeViews, Action<NavigationResult> navigationCallback)

@@ -1,6 +1,7 @@
 // Stand-in for Prism 5's MvvmHelpers.ViewAndViewModelAction: what Prism does to a view it does also to the view's
 // DataContext (the view model), when that implements the same interface.
 using System;
+using System.Runtime.CompilerServices;
 using System.Windows;
 
 namespace Microsoft.Practices.Prism.Regions
@@ -14,15 +15,24 @@ namespace Microsoft.Practices.Prism.Regions
             {
                 action(viewAsT);
             }
-            FrameworkElement element = view as FrameworkElement;
-            if (element != null)
+            T viewModelAsT = GetDataContext(view) as T;
+            if (viewModelAsT != null && !ReferenceEquals(viewModelAsT, viewAsT))
             {
-                T viewModelAsT = element.DataContext as T;
-                if (viewModelAsT != null && !ReferenceEquals(viewModelAsT, viewAsT))
-                {
-                    action(viewModelAsT);
-                }
+                action(viewModelAsT);
             }
+        }
+
+        /// <summary>The view's DataContext; plain objects have none (and need no WPF, so this runs under Mono).</summary>
+        public static object GetDataContext(object view)
+        {
+            return view is DependencyObject ? FrameworkElementDataContext(view) : null;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static object FrameworkElementDataContext(object view)
+        {
+            FrameworkElement element = view as FrameworkElement;
+            return element != null ? element.DataContext : null;
         }
 
         /// <summary>False when the view or its view model answers false; true otherwise.</summary>

@@ -7,6 +7,7 @@ namespace Obnevio.QuickFields.MetadataUpdater
     {
         None,
         Resolve,
-        Skip
+        Skip,
+        Cancel
     }
 }

@@ -618,6 +618,15 @@ namespace Obnevio.QuickFields.MetadataUpdater {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to Metadata Updater.
+        /// </summary>
+        internal static string Updater {
+            get {
+                return ResourceManager.GetString("Updater", resourceCulture);
+            }
+        }
+        
         internal static System.Drawing.Icon UpdateGeneralOptionsIcon {
             get {
                 object obj = ResourceManager.GetObject("UpdateGeneralOptionsIcon", resourceCulture);

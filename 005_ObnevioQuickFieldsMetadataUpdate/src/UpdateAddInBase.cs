@@ -102,6 +102,7 @@ namespace Obnevio.QuickFields.MetadataUpdater
                         this.refreshTimer = new System.Timers.Timer(100);
                         this.refreshTimer.AutoReset = true;
                         this.refreshTimer.Elapsed += HandleRefreshTimerTick;
+                        this.refreshTimer.Start();
 
                         // start the update on a worker thread shortly after the dialog is shown
                         Task.Delay(100).ContinueWith(t =>
@@ -118,6 +119,7 @@ namespace Obnevio.QuickFields.MetadataUpdater
                     else
                     {
                         // otherwise, just run the code synchronously
+                        context.LogEvent += HandleLogEvent;
                         OnExecute(context);
                         // In the synchronous path no dialog events are hooked, so the summary is
                         // written here instead of in HandleUpdateFinished.
@@ -342,8 +344,8 @@ namespace Obnevio.QuickFields.MetadataUpdater
             {
                 cleanLogWriter.UniquelyNamed = true;
                 cleanLogWriter.LogDirectory = settings.Directory;
-                // The subdirectory is fixed here; the UniqueDirectory setting is not read.
-                cleanLogWriter.UniqueDirectory = "UpdateLogs";
+                // The subdirectory comes from the UniqueDirectory setting, the one the options page uses.
+                cleanLogWriter.UniqueDirectory = settings.UniqueDirectory;
                 if (settings.CleanUpdateLogs)
                 {
                     cleanLogWriter.TimeToLive = settings.TimeToLive;
@@ -386,6 +388,7 @@ namespace Obnevio.QuickFields.MetadataUpdater
             // Touching Logger creates a log writer even when logging is off.
             Logger.Flush();
             Logger.Close();
+            OnLoggerClosed();
         }
 
         /// <summary>

@@ -104,8 +104,10 @@ namespace Obnevio.QuickFields.MetadataUpdater
             switch (messageType)
             {
                 case OutputMessageType.Error:
+                case OutputMessageType.Conflict:
                     return wrappedSettings.GetSetting("OutputMessageType_Conflict", Color.Red);
                 case OutputMessageType.Warning:
+                case OutputMessageType.Modified:
                     return wrappedSettings.GetSetting("OutputMessageType_Modified", Color.Blue);
                 case OutputMessageType.Information:
                     return wrappedSettings.GetSetting("OutputMessageType_Message", Color.Black);

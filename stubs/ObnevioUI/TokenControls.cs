@@ -212,7 +212,7 @@ namespace Obnevio.UI
         }
     }
 
-    public class TokenTextBox : TokenTextBoxBase
+    public partial class TokenTextBox : TokenTextBoxBase
     {
     }
 

@@ -66,7 +66,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Conflicts
             {
                 if (uxTemplateCombo.Items[i] is Display<LFSO110Lib.ILFTemplate> tp && tp.Value != null)
                 {
-                    Marshal.ReleaseComObject(tp.Value);
+                    if (Marshal.IsComObject(tp.Value)) Marshal.ReleaseComObject(tp.Value);
                 }
             }
         }
@@ -113,7 +113,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Conflicts
                 }
                 // Only the collection is released here. Each template stays referenced by its
                 // combo item until DisposeTemplates.
-                Marshal.ReleaseComObject(templates);
+                if (Marshal.IsComObject(templates)) Marshal.ReleaseComObject(templates);
             }
         }
         /// <summary>
@@ -140,7 +140,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Conflicts
                     string fieldType = (new Obnevio.ComponentModel.FieldTypeEnum()).GetDisplayValue(ConvertFieldType(field.Type));
 
                     uxTemplateInfo.Rows.Add(new object[] { field.Name, fieldType, field.Required ? Properties.Resources.True : Properties.Resources.False, field.MultiValued ? Properties.Resources.True : Properties.Resources.False });
-                    Marshal.ReleaseComObject(field);
+                    if (Marshal.IsComObject(field)) Marshal.ReleaseComObject(field);
                 }
             }
         }

@@ -74,7 +74,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Conflicts
                 // The leading VolumeProperties entry is not a volume and is never released.
                 if (index != i && uxVolumeCombo.Items[i] is Display<LFSO110Lib.ILFVolume> vol)
                 {
-                    Marshal.ReleaseComObject(vol.Value);
+                    if (Marshal.IsComObject(vol.Value)) Marshal.ReleaseComObject(vol.Value);
                 }
             }
         }
@@ -155,6 +155,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Conflicts
             this.uxVolumeCombo.FormattingEnabled = true;
             resources.ApplyResources(this.uxVolumeCombo, "uxVolumeCombo");
             this.uxVolumeCombo.IsDataLoaded = false;
+            this.uxVolumeCombo.ShouldDelayLoad = true;
             this.uxVolumeCombo.Name = "uxVolumeCombo";
             this.uxVolumeCombo.UserDelayLoadData = null;
             this.uxVolumeCombo.SelectedIndexChanged += new System.EventHandler(this.HandleIndexChanged);

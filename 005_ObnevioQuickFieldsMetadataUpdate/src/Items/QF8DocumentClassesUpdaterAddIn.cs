@@ -32,7 +32,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Items
         {
             // Publishes the cancel state so the caller can tell a cancelled run from a completed
             // one.
-            this.ExecutionContext.Properties["IsCancelled"] = context.IsCancelled;
+            this.ExecutionContext.Properties["Cancelled"] = context.IsCancelled;
             base.OnAfterExecute(context);
         }
 

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Configuration;
 using System.Drawing;
 using System.Windows.Forms;
+using EmailLogSettings = Obnevio.QuickFields.MetadataUpdater.EmailLogSettings;
 
 namespace Obnevio.QuickFields.MetadataUpdater.Options
 {

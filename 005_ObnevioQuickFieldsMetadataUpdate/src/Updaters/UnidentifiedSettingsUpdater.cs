@@ -2,7 +2,6 @@ using System;
 using Obnevio.QuickFields.ComponentModel;
 using Obnevio.BatchProcessor;
 using Obnevio.BatchProcessor.ComponentModel;
-using Obnevio.BatchProcessor.Conflicts;
 using Obnevio.Project;
 using LFSO110Lib;
 

@@ -1,14 +1,13 @@
 // Stands in for the batch-processing engine's object model: an open session (name, id, its document classes and its
 // capture-engine manager).
 using System;
-using System.Collections.Generic;
-using Obnevio.QuickFields.ComponentModel;
+using Obnevio.BatchProcessor.ComponentModel;
 
 namespace Obnevio.BatchProcessor
 {
     public partial class BPSession : ISessionItem
     {
-        private readonly List<QFDocumentClass> classManager = new List<QFDocumentClass>();
+        private readonly ClassManager classManager = new ClassManager();
         private readonly EngineManager engineManager = new EngineManager();
 
         public BPSession(string name)
@@ -17,14 +16,10 @@ namespace Obnevio.BatchProcessor
             SessionId = Guid.NewGuid();
         }
 
-        public string Name { get; set; }
-
-        public Guid SessionId { get; set; }
-
         /// <summary>
         /// The document classes of the session, in their order.
         /// </summary>
-        public List<QFDocumentClass> ClassManager
+        public ClassManager ClassManager
         {
             get { return classManager; }
         }

@@ -2,7 +2,7 @@
 // that stores to a repository).
 namespace Obnevio.BatchProcessor.ComponentModel
 {
-    public interface ISupportConnections
+    public partial interface ISupportConnections
     {
         RepositoryConnection Repository { get; }
     }

@@ -5,6 +5,13 @@ namespace Obnevio.BatchProcessor.ComponentModel
     {
         Information,
         Warning,
-        Error
+        Error,
+        Token,
+        ProccessingSummary,
+        ProcessName,
+        Added,
+        Removed,
+        Modified,
+        Conflict
     }
 }

@@ -2,6 +2,7 @@
 // the tags assigned to it with their comments.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Obnevio.BatchProcessor.ComponentModel
 {
@@ -14,7 +15,7 @@ namespace Obnevio.BatchProcessor.ComponentModel
             Definitions = new List<TagProperties>();
         }
 
-        public List<TagProperties> Definitions { get; set; }
+        public IList<TagProperties> Definitions { get; set; }
 
         public TagValueStore TagValueStore
         {
@@ -27,7 +28,7 @@ namespace Obnevio.BatchProcessor.ComponentModel
         /// </summary>
         public void SetTagValue(string tagName, bool hasComment, string comment)
         {
-            TagProperties tag = Definitions.Find(t => string.Equals(t.Name, tagName, StringComparison.OrdinalIgnoreCase));
+            TagProperties tag = Definitions.FirstOrDefault(t => string.Equals(t.Name, tagName, StringComparison.OrdinalIgnoreCase));
             if (tag == null)
                 tag = new TagProperties { Name = tagName };
             tagValueStore.SetTag(tag, hasComment ? comment : null);

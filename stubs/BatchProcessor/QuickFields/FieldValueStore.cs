@@ -1,9 +1,9 @@
-// Stands in for the capture program's document model (Obnevio.QuickFields.ComponentModel): the values of a document's fields by field
+// Stands in for the capture program's document model (Obnevio.BatchProcessor.ComponentModel): the values of a document's fields by field
 // name (compared without case); each value is an array, one item per value of a multi-value field.
 using System;
 using System.Collections.Generic;
 
-namespace Obnevio.QuickFields.ComponentModel
+namespace Obnevio.BatchProcessor.ComponentModel
 {
     public partial class FieldValueStore
     {

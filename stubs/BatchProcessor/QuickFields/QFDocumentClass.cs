@@ -16,8 +16,6 @@ namespace Obnevio.QuickFields.ComponentModel
             Repository = new RepositoryConnection(string.Empty, string.Empty);
         }
 
-        public string Name { get; set; }
-
         public List<FieldProperties> Fields
         {
             get { return fields; }

@@ -1,8 +1,9 @@
-// Stands in for the capture program's document model (Obnevio.QuickFields.ComponentModel): the capture program's manager: the capture session open
+// Stands in for the capture program's document model (Obnevio.QuickFields): the capture program's manager: the capture session open
 // in the engine.
 using Obnevio.BatchProcessor;
+using Obnevio.QuickFields.ComponentModel;
 
-namespace Obnevio.QuickFields.ComponentModel
+namespace Obnevio.QuickFields
 {
     public static partial class QFManager
     {

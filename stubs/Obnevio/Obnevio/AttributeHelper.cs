@@ -31,5 +31,14 @@ namespace Obnevio
             string text = attribute == null ? null : attribute.DisplayName;
             return string.IsNullOrEmpty(text) ? Convert.ToString(enumValue) : text;
         }
+    
+        /// <summary>
+        /// Gets the display name of a type (its DisplayNameAttribute), or the given default.
+        /// </summary>
+        public static string GetDisplayName(Type type, string defaultName)
+        {
+            DisplayNameAttribute attribute = (DisplayNameAttribute)Attribute.GetCustomAttribute(type, typeof(DisplayNameAttribute), true);
+            return attribute == null || string.IsNullOrEmpty(attribute.DisplayName) ? defaultName : attribute.DisplayName;
+        }
     }
 }

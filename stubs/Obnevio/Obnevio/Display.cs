@@ -3,13 +3,18 @@ namespace Obnevio
 {
     public class Display<T>
     {
+        public Display(T value)
+            : this(value, value == null ? string.Empty : value.ToString())
+        {
+        }
+
         public Display(T value, string text)
         {
             Value = value;
             Text = text;
         }
 
-        public T Value { get; private set; }
+        public T Value { get; set; }
 
         public string Text { get; private set; }
 

@@ -10,8 +10,6 @@ using System.Collections;
 using LFBP = Obnevio.BatchProcessor;
 using Obnevio.BatchProcessor.ComponentModel;
 using Obnevio.BatchProcessor;
-using Obnevio.BatchProcessor.Configuration;
-using Obnevio.BatchProcessor.Component;
 
 namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
 {

@@ -5,7 +5,6 @@ using Obnevio.BatchProcessor.ComponentModel;
 using Obnevio.Collections;
 using Obnevio.BatchProcessor;
 using System.Collections;
-using Obnevio.BatchProcessor.Trustees;
 using Obnevio.QuickFields.MetadataUpdater.Conflicts;
 
 namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
@@ -230,7 +229,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
                     resolveRequest.ConflictMessage = String.Format(Resources.ServerNotFoundConflict, originalProfile.Repository);
                     // Cancel stops the whole run and caches nothing, so the next profile will ask
                     // again.
-                    if (Context.RaiseConflict(resolveRequest) == ConflictResolveResult.Cancel)
+                    if (Context.RaiseConflict(resolveRequest) == ConflictResult.Cancel)
                     {
                         Context.IsCancelled = true;
                     }
@@ -273,7 +272,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
                     CacheEntry entry = new CacheEntry(originalProfile);
                     ConflictResolveRequest resolveRequest = new ConflictResolveRequest(typeof(ConnectionProfileConflict), ConflictButtons.Resolve, Context);
                     resolveRequest.ConflictMessage = String.Format(Resources.MultipleServersFoundConflict, originalProfile.Repository, joinedNames);
-                    if (Context.RaiseConflict(resolveRequest) == ConflictResolveResult.Cancel)
+                    if (Context.RaiseConflict(resolveRequest) == ConflictResult.Cancel)
                     {
                         Context.IsCancelled = true;
                     }

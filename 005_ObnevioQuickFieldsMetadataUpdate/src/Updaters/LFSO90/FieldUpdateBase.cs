@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Obnevio.BatchProcessor.ComponentModel;
 using Obnevio.BatchProcessor.ComponentModel.Design;
-using Obnevio.BatchProcessor.Conflicts;
 using Obnevio.BatchProcessor.UI;
 using Obnevio.ComponentModel;
 using LFSO110Lib;

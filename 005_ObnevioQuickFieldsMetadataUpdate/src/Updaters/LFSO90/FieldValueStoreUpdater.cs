@@ -7,8 +7,6 @@ using LFSO = LFSO110Lib;
 using LFCS = Obnevio.BatchProcessor.ComponentModel;
 using Obnevio.ComponentModel;
 using Obnevio.BatchProcessor;
-using Obnevio.BatchProcessor.Base;
-using Obnevio.BatchProcessor.Component;
 using Obnevio.BatchProcessor.ComponentModel;
 
 namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90

@@ -2,7 +2,6 @@ using LFSO = LFSO110Lib;
 using Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90;
 using QFCS = Obnevio.QuickFields.ComponentModel;
 using LFCS = Obnevio.BatchProcessor.ComponentModel;
-using Obnevio.Base;
 using Obnevio.BatchProcessor;
 using Obnevio.BatchProcessor.ComponentModel;
 using Obnevio.ComponentModel;

@@ -29,7 +29,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
                     keyPrefix = string.Format("({0}:{1})@{2} ({3}:{4}):", Database.Name, Database.GUID, server.Name, Connection.UserName, Connection.SID);
                     // Only the server object is released; the database and connection objects stay
                     // cached in their fields.
-                    Marshal.ReleaseComObject(server);
+                    if (Marshal.IsComObject(server)) Marshal.ReleaseComObject(server);
                 }
                 return keyPrefix;
             }

@@ -1,7 +1,6 @@
 using Obnevio.BatchProcessor;
 using Obnevio.BatchProcessor.ComponentModel;
 using Obnevio.BatchProcessor.UI;
-using Obnevio.QuickFields.Base;
 using LFSO110Lib;
 using System.Runtime.InteropServices;
 

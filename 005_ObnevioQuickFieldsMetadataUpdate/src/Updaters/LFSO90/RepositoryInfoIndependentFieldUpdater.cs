@@ -6,8 +6,6 @@ using LFCS = Obnevio.BatchProcessor.ComponentModel;
 using LFBP = Obnevio.BatchProcessor;
 using Obnevio.QuickFields.MetadataUpdater.Conflicts;
 using QFCS = Obnevio.QuickFields.ComponentModel;
-using Obnevio.QuickFields.Component;
-using Obnevio.QuickFields.MetadataUpdater.Exceptions;
 using Obnevio.BatchProcessor.ComponentModel;
 
 namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90

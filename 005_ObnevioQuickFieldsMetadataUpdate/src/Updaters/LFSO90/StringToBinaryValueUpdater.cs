@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Obnevio.QuickFields.Connection.Utilities;
 using Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90;
 using LFCS = Obnevio.BatchProcessor.ComponentModel;
 using LFSO = LFSO110Lib;
@@ -8,8 +9,6 @@ using System.Security.Cryptography;
 using Obnevio.ComponentModel;
 using Obnevio.BatchProcessor;
 using Obnevio.BatchProcessor.ComponentModel;
-using Obnevio.Base;
-using Obnevio.BatchProcessor.Base;
 
 namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
 {

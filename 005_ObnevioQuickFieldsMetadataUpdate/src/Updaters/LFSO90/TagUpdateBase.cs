@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Obnevio.BatchProcessor.ComponentModel;
-using Obnevio.BatchProcessor.Connection;
 using LFSO110Lib;
 using Obnevio.QuickFields.ComponentModel;
 using LFSOException = Obnevio.BatchProcessor.LFSOException;

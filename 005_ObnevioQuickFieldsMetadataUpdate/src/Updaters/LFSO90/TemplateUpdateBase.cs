@@ -7,9 +7,7 @@ using LFSO = LFSO110Lib;
 using Obnevio.QuickFields.MetadataUpdater.Conflicts;
 using Obnevio.QuickFields.ComponentModel;
 using Obnevio.ComponentModel;
-using Obnevio.Base;
 using Obnevio.BatchProcessor;
-using Obnevio.BatchProcessor.Component;
 using Obnevio.BatchProcessor.ComponentModel;
 
 namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90

@@ -1,6 +1,5 @@
 using Obnevio.BatchProcessor;
 using Obnevio.BatchProcessor.ComponentModel;
-using Obnevio.BatchProcessor.Trustees;
 using Obnevio.ComponentModel;
 using Obnevio.QuickFields.ComponentModel;
 using LFSO110Lib;

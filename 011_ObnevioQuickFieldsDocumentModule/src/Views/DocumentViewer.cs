@@ -6,12 +6,10 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Obnevio.QuickFields.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obnevio.QuickFields.DocumentModule.ViewModels;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Obnevio.QuickFields.Common;
 using Obnevio.QuickFields.Connection;
-using Microsoft.Practices.Unity.Utility;
 
 namespace Obnevio.QuickFields.DocumentModule.Views
 {
@@ -31,6 +29,17 @@ namespace Obnevio.QuickFields.DocumentModule.Views
         public int PageIndex { get; private set; }
         public UpdateState State { get; private set; }
         public short Rotation { get; private set; }
+
+        public override bool Equals(object obj)
+        {
+            var other = obj as UpdateInfo;
+            return other != null && PageIndex == other.PageIndex && State == other.State && Rotation == other.Rotation;
+        }
+
+        public override int GetHashCode()
+        {
+            return (PageIndex * 31 + (int)State) * 31 + Rotation;
+        }
     }
 
     /// <summary>

@@ -15,6 +15,11 @@ namespace Obnevio.BatchProcessor.ComponentModel
             get { return classes.Count; }
         }
 
+        public QFDocumentClass this[int index]
+        {
+            get { return classes[index]; }
+        }
+
         /// <summary>
         /// The class of this name, or null.
         /// </summary>
@@ -26,6 +31,11 @@ namespace Obnevio.BatchProcessor.ComponentModel
         public void Add(QFDocumentClass documentClass)
         {
             classes.Add(documentClass);
+        }
+
+        public void Clear()
+        {
+            classes.Clear();
         }
 
         public T FindById<T>(int id) where T : DocumentClass

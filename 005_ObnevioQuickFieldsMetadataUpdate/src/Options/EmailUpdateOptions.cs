@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Configuration;
 using System.Drawing;
 using System.Windows.Forms;
-using EmailLogSettings = Obnevio.QuickFields.MetadataUpdater.EmailLogSettings;
 
 namespace Obnevio.QuickFields.MetadataUpdater.Options
 {
@@ -21,7 +20,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Options
         /// <summary>
         /// Stays null until Settings is assigned or OnBeforeShow creates one.
         /// </summary>
-        EmailLogSettings settings;
+        MetadataUpdater.EmailLogSettings settings;
         private IContainer components;
         private CheckBox uxEmailUpdateLog;
         private CheckBox uxOnlyIfConflicts;
@@ -53,7 +52,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Options
         /// <summary>
         /// Gets or sets the mail settings
         /// </summary>
-        public virtual EmailLogSettings Settings { get { return this.settings; } set { this.settings = value; } }
+        public virtual MetadataUpdater.EmailLogSettings Settings { get { return this.settings; } set { this.settings = value; } }
 
         /// <summary>
         /// True when there is no session as well as in admin tool mode, so the controls stay usable
@@ -72,9 +71,8 @@ namespace Obnevio.QuickFields.MetadataUpdater.Options
         {
             if (this.settings == null)
             {
-                // A new instance has all flags false and both texts null. It does not take the
-                // static defaults.
-                this.settings = new EmailLogSettings();
+                // The saved settings, the ones the add-ins read (not the unsaved Options copy).
+                this.settings = new MetadataUpdater.EmailLogSettings();
             }
 
             // Setting control values fires the change handlers whenever a value actually changes,
@@ -101,7 +99,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Options
             base.OnApplyChanges();
         }
 
-        private void SetValueFromUI(EmailLogSettings settings)
+        private void SetValueFromUI(MetadataUpdater.EmailLogSettings settings)
         {
             settings.EmailUpdateLog = this.uxEmailUpdateLog.Checked;
             settings.OnlyIfConflict = this.uxOnlyIfConflicts.Checked;
@@ -115,7 +113,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Options
 
         // Load email log settings into the UI
         // from the EmailLogSettings object
-        private void LoadValueIntoUI(EmailLogSettings settings)
+        private void LoadValueIntoUI(MetadataUpdater.EmailLogSettings settings)
         {
             // When emailing is off, the other controls keep their current contents, and the next
             // apply writes those contents into the settings.

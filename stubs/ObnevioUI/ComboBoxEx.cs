@@ -1,47 +1,70 @@
-// Stands in for the maker's WinForms control kit (Obnevio.UI): ComboBoxEx, a combo box with an
-// instruction text shown while nothing is chosen and items whose data can be loaded on first drop-down.
+// Stands in for the maker's WinForms control kit (Obnevio.UI): ComboBoxEx, a combo box that fills its list
+// on first use (drop-down or focus) from its DelayLoadData handlers, with an instruction text for an empty
+// choice and items shown by their DisplayNameAttribute.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace Obnevio.UI
 {
     public class ComboBoxEx : ComboBox
     {
-        public ComboBoxEx()
-        {
-            InstructionText = string.Empty;
-            InstructionTextColor = SystemColors.GrayText;
-        }
+        public event EventHandler<DelayLoadEventArgs> DelayLoadData;
 
-        public string InstructionText { get; set; }
-
-        public Color InstructionTextColor { get; set; }
+        [DefaultValue(false)]
+        public bool ShouldDelayLoad { get; set; }
 
         /// <summary>
-        /// False until UserDelayLoadData ran (on the first drop-down).
+        /// The text shown (in InstructionTextColor) while nothing is chosen.
         /// </summary>
-        public bool IsDataLoaded { get; set; }
+        public string InstructionText { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Fills the items on the first drop-down; null when the items are filled up front.
-        /// </summary>
-        public EventHandler UserDelayLoadData { get; set; }
+        public System.Drawing.Color InstructionTextColor { get; set; } = System.Drawing.SystemColors.GrayText;
 
         /// <summary>
         /// Shows an item by its DisplayNameAttribute rather than its ToString.
         /// </summary>
         public bool UseDisplayNameAttributeToDisplay { get; set; }
 
-        protected override void OnDropDown(EventArgs e)
+        [DefaultValue(false)]
+        public bool IsDataLoaded { get; set; }
+
+        [DefaultValue(false)]
+        public bool ShowMessageBoxOnDelayLoadError { get; set; }
+
+        /// <summary>
+        /// Data a caller hands to the DelayLoadData handlers.
+        /// </summary>
+        [Browsable(false)]
+        public object UserDelayLoadData { get; set; }
+
+        /// <summary>
+        /// Fills the list from the DelayLoadData handlers unless it was filled already.
+        /// </summary>
+        public void LoadData()
         {
-            if (!IsDataLoaded && UserDelayLoadData != null)
+            if (!ShouldDelayLoad || IsDataLoaded)
             {
-                UserDelayLoadData(this, EventArgs.Empty);
-                IsDataLoaded = true;
+                return;
             }
-            base.OnDropDown(e);
+            IsDataLoaded = true;
+            DelayLoadEventArgs args = new DelayLoadEventArgs(UserDelayLoadData);
+            try
+            {
+                DelayLoadData?.Invoke(this, args);
+            }
+            catch (Exception ex)
+            {
+                if (!ShowMessageBoxOnDelayLoadError)
+                {
+                    throw;
+                }
+                MessageBox.Show(this, ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            BeginUpdate();
+            Items.AddRange(args.Items.ToArray());
+            EndUpdate();
         }
 
         protected override void OnFormat(ListControlConvertEventArgs e)
@@ -56,6 +79,40 @@ namespace Obnevio.UI
                 }
             }
             base.OnFormat(e);
+        }
+
+        protected override void OnDropDown(EventArgs e)
+        {
+            LoadData();
+            base.OnDropDown(e);
+        }
+
+        protected override void OnEnter(EventArgs e)
+        {
+            LoadData();
+            base.OnEnter(e);
+        }
+
+        public class DelayLoadEventArgs : EventArgs
+        {
+            public DelayLoadEventArgs(object userData)
+            {
+                UserData = userData;
+            }
+
+            public object UserData { get; private set; }
+
+            internal List<object> Items { get; } = new List<object>();
+
+            public void Add(object item)
+            {
+                Items.Add(item);
+            }
+
+            public void AddRange(IEnumerable<object> items)
+            {
+                Items.AddRange(items);
+            }
         }
     }
 }

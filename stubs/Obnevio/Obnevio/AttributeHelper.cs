@@ -49,5 +49,14 @@ namespace Obnevio
         {
             return GetEnumDisplayName(Enum.ToObject(enumType, enumValue));
         }
+
+        /// <summary>
+        /// Gets the display name of a type (its DisplayNameAttribute), or the given default.
+        /// </summary>
+        public static string GetDisplayName(Type type, string defaultName)
+        {
+            DisplayNameAttribute attribute = (DisplayNameAttribute)Attribute.GetCustomAttribute(type, typeof(DisplayNameAttribute), true);
+            return attribute == null || string.IsNullOrEmpty(attribute.DisplayName) ? defaultName : attribute.DisplayName;
+        }
     }
 }

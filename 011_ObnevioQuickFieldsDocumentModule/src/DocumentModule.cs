@@ -59,6 +59,15 @@ namespace Obnevio.QuickFields.DocumentModule
             regionManager.RegisterViewWithRegion(DocumentListRegion, typeof(DocumentListView));
             regionManager.RegisterViewWithRegion(MetadataRegion, typeof(DocumentMetadataView));
             regionManager.RegisterViewWithRegion(MessageLogRegion, typeof(MessageLogView));
+
+            // The parts of the metadata view (their region context is the shared connection info)
+            // and of the single-document view (page viewer, text, thumbnails of the current document).
+            regionManager.RegisterViewWithRegion("DocumentFieldsRegion", typeof(DocumentFieldsView));
+            regionManager.RegisterViewWithRegion("DocumentTagsRegion", typeof(DocumentTagsView));
+            regionManager.RegisterViewWithRegion("DocumentPropertiesRegion", typeof(DocumentPropertiesView));
+            regionManager.RegisterViewWithRegion("PageRegion", typeof(DocumentViewer));
+            regionManager.RegisterViewWithRegion("TextRegion", typeof(TextView));
+            regionManager.RegisterViewWithRegion("ThumbnailRegion", typeof(SingleDocumentThumbnailView));
         }
     }
 }

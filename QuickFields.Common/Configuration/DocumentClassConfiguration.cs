@@ -64,6 +64,12 @@ namespace Obnevio.QuickFields.Configuration
         public bool RunPostProcessesAtStore { get; set; }
 
         public SendingDocumentOptions SendingDocumentOptions { get; set; }
+
+        /// <summary>
+        /// The repository connection of the class (null: none); its session key identifies the
+        /// connection's session.
+        /// </summary>
+        public ConnectionStringParts ConnectionProfile { get; set; }
     }
 
     /// <summary>

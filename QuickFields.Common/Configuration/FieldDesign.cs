@@ -70,6 +70,11 @@ namespace Obnevio.QuickFields.Configuration
         public string Name { get; set; }
 
         public string Comment { get; set; }
+
+        public TagDefinition Convert()
+        {
+            return new TagDefinition(Name, null, 0, false);
+        }
     }
 }
 

@@ -15,16 +15,16 @@ namespace Obnevio.QuickFields.Configuration
 
         public string FieldName { get; set; }
 
-        public double LeftFraction { get; set; }
+        public float LeftFraction { get; set; }
 
-        public double TopFraction { get; set; }
+        public float TopFraction { get; set; }
 
-        public double WidthFraction { get; set; }
+        public float WidthFraction { get; set; }
 
-        public double HeightFraction { get; set; }
+        public float HeightFraction { get; set; }
 
         public int Color { get; set; }
 
-        public double ZoomMultiplier { get; set; }
+        public int ZoomMultiplier { get; set; }
     }
 }

@@ -48,7 +48,7 @@ namespace Obnevio.QuickFields.Controls
             }
         }
 
-        public static DependencyObject GetChildWithName(this DependencyObject parent, string name, bool recursive)
+        public static FrameworkElement GetChildWithName(this DependencyObject parent, string name, bool recursive)
         {
             foreach (FrameworkElement child in parent.GetChildrenOfType<FrameworkElement>(recursive, true))
             {

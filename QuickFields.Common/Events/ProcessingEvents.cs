@@ -112,12 +112,16 @@ namespace Obnevio.QuickFields.Events
 {
     public class OpenApplicationConfigurationEventArgs : System.EventArgs
     {
-        public OpenApplicationConfigurationEventArgs(ApplicationConfiguration newConfiguration)
+        /// <param name="isSaveAs">True when the open configuration was only saved under a new identity (its documents stay).</param>
+        public OpenApplicationConfigurationEventArgs(ApplicationConfiguration newConfiguration, bool isSaveAs = false)
         {
             NewConfiguration = newConfiguration;
+            IsSaveAs = isSaveAs;
         }
 
         public ApplicationConfiguration NewConfiguration { get; private set; }
+
+        public bool IsSaveAs { get; private set; }
     }
 
     /// <summary>An application configuration (workspace, session, batch) was opened.</summary>

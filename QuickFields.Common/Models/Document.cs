@@ -89,6 +89,11 @@ namespace Obnevio.QuickFields.Models
             }
         }
 
+        /// <summary>
+        /// The tags assigned to the document (its "_Tag.NAME_" tokens, the value is the comment).
+        /// </summary>
+        public DocumentTagCollection Tags => new DocumentTagCollection(Tokens);
+
         public object GetFieldValue(string fieldName)
         {
             object value;

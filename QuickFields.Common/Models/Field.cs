@@ -17,6 +17,12 @@ namespace Obnevio.QuickFields.Models
         {
         }
 
+        public Field(string name, object value, bool isVerified)
+            : this(name, value, -1)
+        {
+            IsVerified = isVerified;
+        }
+
         public Field(string name, object value, int index)
         {
             Name = name;

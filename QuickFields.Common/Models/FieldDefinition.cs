@@ -59,5 +59,25 @@ namespace Obnevio.QuickFields.Models
         public int SortRank { get; set; }
 
         public ZoomField ZoomField { get; set; }
+
+        /// <summary>
+        /// The field type as the field's tool tip names it.
+        /// </summary>
+        public string GetFieldTypeDisplayName()
+        {
+            switch (Type)
+            {
+                case FieldType.Short:
+                    return "Short integer";
+                case FieldType.Long:
+                    return "Long integer";
+                case FieldType.DateTime:
+                    return "Date and time";
+                case FieldType.Blob:
+                    return "Binary large object";
+                default:
+                    return Type.ToString();
+            }
+        }
     }
 }

@@ -9,5 +9,10 @@ namespace Obnevio.QuickFields.Models
             : base(name, description, id, isSecurityTag)
         {
         }
+
+        /// <summary>
+        /// A tag the metadata pane does not list.
+        /// </summary>
+        public bool IsHidden { get; set; }
     }
 }

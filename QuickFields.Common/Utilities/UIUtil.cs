@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Threading;
 
 namespace Obnevio.QuickFields.Utilities
 {
@@ -42,6 +45,42 @@ namespace Obnevio.QuickFields.Utilities
             }
             parts.Add(trimmed.Substring(start));
             return parts;
+        }
+
+        /// <summary>
+        /// Page numbers as ranges, in ascending order: 1, 2, 3, 5 gives "1-3, 5".
+        /// </summary>
+        public static string GetPagesSummary(int[] pageNumbers)
+        {
+            var parts = new List<string>();
+            int[] sorted = pageNumbers.Distinct().OrderBy(n => n).ToArray();
+            for (int i = 0; i < sorted.Length; i++)
+            {
+                int first = sorted[i];
+                while (i + 1 < sorted.Length && sorted[i + 1] == sorted[i] + 1)
+                {
+                    i++;
+                }
+                parts.Add(first == sorted[i] ? first.ToString() : first + "-" + sorted[i]);
+            }
+            return string.Join(", ", parts);
+        }
+
+        /// <summary>
+        /// Whether any part of the element is inside the container's visible area (checked on the
+        /// container's dispatcher).
+        /// </summary>
+        public static bool IsUserVisible(FrameworkElement element, FrameworkElement container, Dispatcher dispatcher)
+        {
+            return dispatcher.Invoke(() =>
+            {
+                if (element == null || !element.IsVisible || !container.IsAncestorOf(element))
+                {
+                    return false;
+                }
+                Rect bounds = element.TransformToAncestor(container).TransformBounds(new Rect(0, 0, element.ActualWidth, element.ActualHeight));
+                return new Rect(0, 0, container.ActualWidth, container.ActualHeight).IntersectsWith(bounds);
+            });
         }
     }
 }

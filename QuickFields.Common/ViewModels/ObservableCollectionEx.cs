@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.Linq;
 
 namespace Obnevio.QuickFields.ViewModels
 {
@@ -11,6 +12,9 @@ namespace Obnevio.QuickFields.ViewModels
     [Serializable]
     public class ObservableCollectionEx<T> : ObservableCollection<T>
     {
+        [NonSerialized]
+        private bool isSuspended;
+
         public ObservableCollectionEx()
         {
         }
@@ -30,6 +34,55 @@ namespace Obnevio.QuickFields.ViewModels
             OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Count"));
             OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
+        /// <summary>
+        /// Sorts the items in place (a stable sort), with one reset notification.
+        /// </summary>
+        public void Sort(Comparison<T> comparison)
+        {
+            List<T> sorted = Items.Select((item, index) => new KeyValuePair<int, T>(index, item))
+                .OrderBy(p => p.Value, Comparer<T>.Create(comparison))
+                .ThenBy(p => p.Key)
+                .Select(p => p.Value)
+                .ToList();
+            ReplaceItems(sorted);
+        }
+
+        /// <summary>
+        /// Holds back change notifications until <see cref="ResumeCollectionChangedEvent"/>.
+        /// </summary>
+        public void SuspendCollectionChangedEvent()
+        {
+            isSuspended = true;
+        }
+
+        /// <param name="reset">Whether to raise one reset notification for the changes made meanwhile.</param>
+        public void ResumeCollectionChangedEvent(bool reset)
+        {
+            isSuspended = false;
+            if (reset)
+            {
+                OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Count"));
+                OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Item[]"));
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
+        }
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            if (!isSuspended)
+            {
+                base.OnCollectionChanged(e);
+            }
+        }
+
+        protected override void OnPropertyChanged(System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (!isSuspended)
+            {
+                base.OnPropertyChanged(e);
+            }
         }
     }
 }

@@ -311,7 +311,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 // Messages for other documents are ignored.
                 if (e.Document == Document)
                 {
-                    AddMessage(e.LogMessage);
+                    AddMessage(e.Message);
                 }
             }
             catch (Exception ex)

@@ -44,7 +44,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
         private static IApplicationManagementService appManager;
 
         private static IEnumerable<ConfigurationItem> configItems;
-        private static Task<IEnumerable<ConfigurationItem>> getConfigItemsTask;
+        private static Task<IList<ConfigurationItem>> getConfigItemsTask;
 
         #endregion
 

@@ -176,7 +176,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 
                 if (docClassConnString != null)
                 {
-                    string connID = this.connectionManager.AddConnection(connectionString: docClassConnString, connectionID: docClass, sessionKey: sessionKey);
+                    string connID = this.connectionManager.AddConnection(connectionString: docClassConnString, documentClassName: docClass, connectionToken: sessionKey);
                     return connID;
                 }
                 else

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Obnevio.QuickFields.ViewModels
+namespace Obnevio.QuickFields.Interfaces
 {
     /// <summary>
     /// Moves the keyboard focus to an element named by a navigation ID (for example

@@ -1,7 +1,7 @@
 // Stands in for the repository server behind the repository SDK: the on-disk store that the SDK stand-in (and any
 // other stand-in over the same repository) reads and writes.
 //
-// Folder layout (root from the appSetting "RepositoryStoreRoot", default <temp>/RepositoryStore):
+// Folder layout (root: RootFolder, else the appSetting "RepositoryStoreRoot", else <temp>/RepositoryStore):
 //   <root>/<server>/server.json                       optional: {"DirectoryServer": address, "Realm": name} when the
 //                                                     server signs users in through a directory server
 //   <root>/<server>/<repository>/repository.json     users, fields, templates, tags, volumes, link types and every
@@ -31,12 +31,19 @@ namespace Obnevio.RepositoryAccess.Store
             Folder = folder;
         }
 
+        private static string rootFolder;
+
+        /// <summary>The store's root: the value set here, else the appSetting, else a folder in the temp folder.</summary>
         public static string RootFolder
         {
             get
             {
-                string root = ConfigurationManager.AppSettings["RepositoryStoreRoot"];
+                string root = rootFolder ?? ConfigurationManager.AppSettings["RepositoryStoreRoot"];
                 return string.IsNullOrEmpty(root) ? Path.Combine(Path.GetTempPath(), "RepositoryStore") : root;
+            }
+            set
+            {
+                rootFolder = value;
             }
         }
 

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Obnevio.QuickFields.Connection;
+using Obnevio.QuickFields.Models;
+using Obnevio.RepositoryAccess;
+using Xunit;
+
+using Document = Obnevio.QuickFields.Models.Document;
+
+namespace Obnevio.QuickFields.Tests.Repository
+{
+    public class StorageTests
+    {
+        private const string Note = "<Annotations><Annotation Type=\"8\" ZOrder=\"1\" Left=\"10\" Top=\"20\" Text=\"Check total\" KeepHistory=\"0\" Color=\"255\"><LfData Comment=\"c\" IsProtected=\"0\" IsPublic=\"1\" /></Annotation></Annotations>";
+
+        // RA2: StorageService stores a captured document through DocumentStorer: folders, name tokens, template,
+        // fields (a multi-value group with its rows), tags, image and text pages, an annotation; then it publishes
+        // DocumentStoredEvent.
+        [Fact]
+        public async Task StoreAllWritesTheDocumentWithItsMetadataAndPages()
+        {
+            var repo = new TestRepository();
+            Document document = repo.Capture("INV-%(Field.Invoice Number)", @"\Invoices\%(Field.Vendor)", "Invoice",
+                new Dictionary<string, object>
+                {
+                    { "Invoice Number", "1001" }, { "Vendor", "Acme" }, { "Amount", "12.50" },
+                    { "Line Item", new object[] { "Bolts", "", "Nuts" } }, { "Line Amount", new decimal[] { 1m, 2m, 3m } },
+                },
+                Note, "page one", "page two");
+            document.AddToken("_Tag.Approved_", "by test", true);
+
+            await repo.Storage.StoreAll(new[] { document });
+
+            Assert.Empty(repo.Errors);
+            Assert.Same(document, Assert.Single(repo.Stored));
+            Assert.NotNull(repo.Entry(@"\Invoices\Acme\INV-1001"));
+            using (var conn = repo.Connect())
+            using (DocumentInfo stored = Obnevio.RepositoryAccess.Document.GetDocumentInfo(repo.Entry(@"\Invoices\Acme\INV-1001").Id, conn.ISession))
+            {
+                Assert.Equal("Invoice", stored.TemplateName);
+                FieldValueCollection values = stored.GetFieldValues();
+                Assert.Equal(12.50m, values["Amount"]);
+                Assert.Equal(new object[] { "Bolts", "Nuts" }, (object[])values["Line Item"]);
+                Assert.Equal(new List<int> { 1, 3 }, values.GetFieldRowNumbers("Line Item"));
+                Assert.Equal(new object[] { 1m, 2m, 3m }, (object[])values["Line Amount"]);
+                IEntryTag tag = Assert.Single(stored.GetAssignedTags());
+                Assert.Equal("by test", tag.Comment);
+                Assert.Equal(2, stored.PageCount);
+                PageInfo first = stored.GetPageInfo(1);
+                Assert.Equal("page one", first.ReadTextPagePart());
+                Assert.True(first.HasPagePart(PagePart.Image));
+                var note = Assert.IsType<NoteAnnotation>(Assert.Single(first.GetAnnotations()));
+                Assert.Equal("Check total", note.Text);
+                Assert.Equal("admin", note.Creator.Value);
+            }
+        }
+
+        // Name conflicts: by default a second document of the same name is made unique; with ReplaceExisting and
+        // Version the existing one is replaced (pages overwritten, fields merged) and a version is added.
+        [Fact]
+        public void SameNameIsMadeUniqueOrReplacedUnderVersionControl()
+        {
+            var repo = new TestRepository();
+            var fields = new Dictionary<string, object> { { "Invoice Number", "7" }, { "Notes", "first" } };
+            repo.Storage.Store(repo.Capture("Doc", @"\In", "Invoice", fields, null, "old text"));
+            repo.Storage.Store(repo.Capture("Doc", @"\In", "Invoice", fields, null, "second"));
+            Assert.NotNull(repo.Entry(@"\In\Doc (2)"));
+
+            repo.Storage.Options.AutoRename = false;
+            repo.Storage.Options.ReplaceExisting = true;
+            repo.Storage.Options.Version = true;
+            repo.Storage.Options.PageMergeAction = PageMergeAction.Replace;
+            repo.Storage.Options.SingleValueFieldOverwriteOption = FieldOverwriteOption.Overwrite;
+            repo.Storage.Store(repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "8" } }, null, "new text"));
+
+            Assert.Empty(repo.Errors);
+            var entry = repo.Entry(@"\In\Doc");
+            Assert.True(entry.IsVersioned);
+            Assert.Equal(2, entry.Version);
+            Assert.Single(entry.Pages);
+            Assert.Equal("8", repo.Value(@"\In\Doc", "Invoice Number"));
+            Assert.Equal("first", repo.Value(@"\In\Doc", "Notes"));
+            Assert.Equal(2, repo.Store.GetChildren(repo.Entry(@"\In").Id).Count());
+        }
+
+        // Template and field merge rules when replacing: under KeepOldValueIfNotEmpty a filled value and every field
+        // of the document's template count as present and are kept, other fields are filled; a template change with
+        // AddIndependentFields keeps the old values the new template lacks.
+        [Fact]
+        public void ReplacingMergesTemplateAndFieldsByTheOverwriteRules()
+        {
+            var repo = new TestRepository();
+            repo.Storage.Store(repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "1" }, { "Vendor", "Acme" } }, null, "t"));
+            repo.Storage.Options.AutoRename = false;
+            repo.Storage.Options.ReplaceExisting = true;
+            repo.Storage.Options.SingleValueFieldOverwriteOption = FieldOverwriteOption.KeepOldValueIfNotEmpty;
+            repo.Storage.Store(repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "2" }, { "Amount", "5" }, { "Notes", "n" } }, null, "t"));
+            Assert.Equal("1", repo.Value(@"\In\Doc", "Invoice Number"));
+            Assert.Null(repo.Value(@"\In\Doc", "Amount"));
+            Assert.Equal("n", repo.Value(@"\In\Doc", "Notes"));
+
+            repo.Storage.Options.AddIndependentFields = true;
+            repo.Storage.Options.SingleValueFieldOverwriteOption = FieldOverwriteOption.Overwrite;
+            repo.Storage.Store(repo.Capture("Doc", @"\In", "Receipt", new Dictionary<string, object> { { "Region", "North" }, { "Notes", "extra" } }, null, "t"));
+
+            Assert.Empty(repo.Errors);
+            Assert.Equal("Receipt", repo.Entry(@"\In\Doc").TemplateName);
+            Assert.Equal("North", repo.Value(@"\In\Doc", "Region"));
+            Assert.Equal("Acme", repo.Value(@"\In\Doc", "Vendor"));
+            Assert.Equal("extra", repo.Value(@"\In\Doc", "Notes"));
+        }
+
+        // Errors are published, not thrown: a required field left empty (the half-made document is removed) and a
+        // class without a connection.
+        [Fact]
+        public void FailuresArePublishedAsStoreErrors()
+        {
+            var repo = new TestRepository();
+            repo.Storage.Store(repo.Capture("NoNumber", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "" } }, null, "t"));
+            Document unknown = repo.Capture("Other", @"\In", null, null, null, "t");
+            unknown.DocumentClassConfiguration.Name = "Unmapped";
+            repo.Storage.Store(unknown);
+
+            Assert.Empty(repo.Stored);
+            Assert.Equal(2, repo.Errors.Count);
+            Assert.Contains("'Invoice Number' is a required field", repo.Errors[0].Error.Message);
+            Assert.Null(repo.Entry(@"\In\NoNumber"));
+            Assert.Contains("Unmapped", repo.Errors[1].Error.Message);
+        }
+    }
+}

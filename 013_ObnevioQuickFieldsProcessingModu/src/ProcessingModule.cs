@@ -21,6 +21,12 @@ namespace Obnevio.QuickFields.ProcessingModule
 
         public void Initialize()
         {
+            // The processing service hands documents with post-processes to this queue; nothing
+            // else registers it.
+            if (!container.IsRegistered<IDocumentProcessingService>())
+            {
+                container.RegisterType<IDocumentProcessingService, DocumentProcessingService>(new ContainerControlledLifetimeManager());
+            }
             container.RegisterType<IProcessingService, ProcessingService>(new ContainerControlledLifetimeManager());
             container.RegisterType<IFieldProcessingService, FieldProcessingService>(new ContainerControlledLifetimeManager());
             container.RegisterType<IPageReprocessingService, PageReprocessingService>(new ContainerControlledLifetimeManager());

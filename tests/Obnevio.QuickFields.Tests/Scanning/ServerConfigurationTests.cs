@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Obnevio.QuickFields.Configuration;
+using Obnevio.QuickFields.Connection;
+using Obnevio.QuickFields.Connection.Models.Rest;
+using Obnevio.QuickFields.Interfaces;
+using Obnevio.QuickFields.Services;
+using Xunit;
+
+namespace Obnevio.QuickFields.Tests.Scanning
+{
+    /// <summary>
+    /// The server service and the configuration service against the server stand-in (S5, S6, S7):
+    /// a published session with two document classes becomes configurations with runtime process XML.
+    /// </summary>
+    public class ServerConfigurationTests : IDisposable
+    {
+        private const string Deskew = "<Process Name='Straighten' Type='Deskew'><SkewDetection><DetectionType>Text</DetectionType></SkewDetection></Process>";
+        private const string Removal = "<Process Name='Drop blanks' Type='Page Removal'><PageRange>1-3</PageRange><PageRemovalCriteria><Criteria>Size</Criteria><SizeCriteria>500</SizeCriteria></PageRemovalCriteria></Process>";
+        private readonly QuickFieldsServer.Server server = new QuickFieldsServer.Server(0);
+        private readonly string root = Path.Combine(Path.GetTempPath(), "qf-scanning-" + Guid.NewGuid().ToString("N"));
+        private readonly OptionsService options;
+        private readonly QuickFieldsServerService serverService;
+        private readonly ConfigurationService configurationService;
+
+        public ServerConfigurationTests()
+        {
+            server.Start();
+            var directories = new DirectoryService { SettingsDirectory = Path.Combine(root, "Settings"), WorkspacesDirectory = Path.Combine(root, "Workspaces") };
+            SessionConfiguration.SessionVariablesDirectory = Path.Combine(root, "Variables");
+            options = new OptionsService(directories);
+            serverService = new QuickFieldsServerService(options);
+            configurationService = new ConfigurationService(serverService, new WorkspaceService(directories), new LicenseBehindCheck());
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            try { Directory.Delete(root, true); } catch (IOException) { }
+        }
+
+        private static string ClassData(string name, string identifications, string pages, string end, string post) =>
+            "<DocumentClass Enabled='True'><Name>" + name + "</Name><Description>" + name + " class</Description><DocumentLength>2</DocumentLength><Count>0</Count>" +
+            "<Identifications Enabled='True'>" + identifications + "</Identifications><ImageProcesses Enabled='True'>" + pages + "</ImageProcesses>" +
+            "<EndProcesses Enabled='" + (end.Length > 0) + "'>" + end + "</EndProcesses><PostProcesses Enabled='True' RunOnStore='False'>" + post + "</PostProcesses></DocumentClass>";
+
+        [Fact]
+        public void S7_TheServerAddressIsTestedAndKeptInTheOptions()
+        {
+            Assert.Equal(string.Empty, serverService.Address);
+            Assert.Empty(configurationService.GetConfigurationItemsAsync(ConfigurationType.Session).Result);
+            Assert.False(serverService.TestConnection(server.BaseUri.AbsoluteUri + "/sessions/0").Result);
+            Assert.True(serverService.TestConnection(server.BaseUri.AbsoluteUri).Result);
+
+            options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);
+            Assert.Equal(server.BaseUri.AbsoluteUri, serverService.Address);
+        }
+
+        [Fact]
+        public void S5_ASessionWithTwoDocumentClassesBecomesConfigurationsWithProcessXml()
+        {
+            options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);
+            HttpConnector connector = serverService.CreateConnector();
+            Session session = connector.PostSession("<Session><Name>Mail</Name><Description>Front desk</Description><PreProcesses Enabled='True'>" + Deskew + "</PreProcesses></Session>", false);
+            DocumentClass invoice = connector.PostDocumentClass(session, ClassData("Invoice", Deskew, Removal, string.Empty, Deskew), false);
+            DocumentClass letter = connector.PostDocumentClass(session, ClassData("Letter", string.Empty, Deskew, Removal, string.Empty), false);
+            Sample sample = connector.PostDocumentClassSampleWithoutData(invoice, new Sample { Name = "page", ItemType = "Sample Image", PageNumber = 1, Extension = ".png" });
+            connector.PostDocumentClassSampleData(sample, new byte[] { 1, 2, 3 });
+            connector.PutDocumentClassSampleThumbnailData(sample, new byte[] { 7 });
+
+            ConfigurationItem sessionItem = configurationService.GetConfigurationItemsAsync(ConfigurationType.Session).Result.Single();
+            Assert.Equal(new[] { "Mail", "Front desk", "Session_" + session.Id }, new[] { sessionItem.Name, sessionItem.Description, sessionItem.ID });
+            var classItems = configurationService.GetConfigurationItemsAsync(ConfigurationType.DocumentClass).Result;
+            Assert.Equal(new[] { "Invoice", "Letter" }, classItems.Select(i => i.Name).OrderBy(n => n));
+            Assert.Equal(new byte[] { 7 }, configurationService.GetItemSampleImageThumbanil(classItems.First(i => i.Name == "Invoice")).Result);
+            Assert.Null(configurationService.GetItemSampleImageThumbanil(classItems.First(i => i.Name == "Letter")).Result);
+
+            var configuration = (SessionConfiguration)configurationService.GetConfigurationDataAsync(sessionItem).Result;
+            Assert.Equal("BPDeskew10.BPProcessEx.1", (string)XElement.Parse(configuration.PreProcesses).Descendants("Process").Single().Attribute("ProgID"));
+            Assert.Equal(new[] { "Invoice", "Letter" }, configuration.DocumentClasses.Select(d => d.Name));
+
+            DocumentClassConfiguration invoiceConfig = configuration.DocumentClasses[0];
+            Assert.Equal(2, invoiceConfig.DocumentPageLength);
+            Assert.Contains("BPDeskew10.BPProcessEx.1", invoiceConfig.IdentificationProcesses);
+            Assert.Contains("BPPageRemoval10.BPProcessEx.1", invoiceConfig.PageProcesses);
+            Assert.True(invoiceConfig.DocumentClassCharacteristics.HasPageRemoval);
+            Assert.False(invoiceConfig.HasEndPageIdentification);
+            Assert.True(invoiceConfig.HasPostProcesses);
+            Assert.Contains("BPDeskew10.BPProcessEx.1", invoiceConfig.DocumentProcessses);
+
+            // The last-page processes run after the page processes; a class without post-processes has none.
+            DocumentClassConfiguration letterConfig = configuration.DocumentClasses[1];
+            Assert.Null(letterConfig.IdentificationProcesses);
+            Assert.True(letterConfig.HasEndPageIdentification);
+            Assert.Equal(new[] { "BPDeskew10.BPProcessEx.1", "BPPageRemoval10.BPProcessEx.1" },
+                XElement.Parse(letterConfig.PageProcesses).Descendants("Process").Select(p => (string)p.Attribute("ProgID")).Where(p => p != null));
+            Assert.False(letterConfig.HasPostProcesses);
+            Assert.Null(letterConfig.DocumentProcessses);
+
+            // A document class opened alone is read the same way.
+            var alone = (DocumentClassConfiguration)configurationService.GetConfigurationDataAsync(classItems.First(i => i.Name == "Letter")).Result;
+            Assert.Equal(letterConfig.PageProcesses, alone.PageProcesses);
+        }
+
+        [Fact]
+        public void S6_ChangesOnTheServerAreSeenByPolling()
+        {
+            options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);
+            // Nothing listed yet: nothing to refresh.
+            Assert.False(configurationService.IsSessionsModified().Result);
+            configurationService.GetConfigurationItemsAsync(ConfigurationType.Session).Wait();
+            configurationService.GetConfigurationItemsAsync(ConfigurationType.DocumentClass).Wait();
+            Assert.False(configurationService.IsSessionsModified().Result);
+            Assert.False(configurationService.IsDocumentClassesModified().Result);
+
+            Thread.Sleep(1100);
+            serverService.CreateConnector().PostSession("<Session><Name>New</Name></Session>", false);
+            Assert.True(configurationService.IsSessionsModified().Result);
+            Assert.False(configurationService.IsDocumentClassesModified().Result);
+            Assert.Equal("New", serverService.GetSessionsAsync().Result.Single().Name);
+        }
+
+        /// <summary>The licence as it is after the program's licence check passed.</summary>
+        internal sealed class LicenseBehindCheck : ILicenseService, IApplicationLicense
+        {
+            public IApplicationLicense GetApplicationLicense() => this;
+            public bool IsDemoLicense => true;
+            public bool IsExpired => false;
+            public bool IsValid => true;
+            public bool IsGracePeriod => false;
+            public int GraceDaysLeft => 0;
+            public int? Databases => null;
+            public IEnumerable<string> Connections => new string[0];
+            public bool HasFeature(string feature) => false;
+            public void Validate() { }
+        }
+    }
+}

@@ -1,27 +1,22 @@
-namespace Obnevio.QuickFields.Enums
+namespace Obnevio.QuickFields
 {
     /// <summary>
-    /// Where a workspace's pages come from: a capture engine, or documents that are already there.
-    /// The parts name the same engines in several ways (ScanEngine, the start page, the toolbar),
-    /// so those names stand as equal members.
+    /// The capture engine a configuration scans with: a scanner driver family (TWAIN, WIA, ISIS,
+    /// a third-party capture control), the repository capture engine, the folder import engine,
+    /// print capture, or a source that only brings in existing documents. The parts spelled these
+    /// names several ways (Twain, Wia, Id, Obnevio, Universal, LFCapture); the callers use these.
     /// </summary>
     public enum ScannerType
     {
+        /// <summary>No engine chosen yet.</summary>
         Custom,
-        UniversalCapture,
-        Universal = UniversalCapture,
-        LFCapture,
-        Obnevio_Capture = LFCapture,
-        Obnevio = LFCapture,
-        ObnevioScanConnect,
         TWAIN,
-        Twain = TWAIN,
-        WIA,
-        Wia = WIA,
-        WindowsImageAcquisition = WIA,
+        WindowsImageAcquisition,
         ISIS,
-        Id = ISIS,
         Kofax,
+        Obnevio_Capture,
+        UniversalCapture,
+        ObnevioScanConnect,
         Print_Capture,
         Document,
         Image,

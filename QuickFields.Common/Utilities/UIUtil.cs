@@ -43,5 +43,17 @@ namespace Obnevio.QuickFields.Utilities
             parts.Add(trimmed.Substring(start));
             return parts;
         }
+
+        /// <summary>
+        /// Shows a message box over the main window, with a warning or error icon.
+        /// </summary>
+        public static System.Windows.MessageBoxResult ShowMessageBox(string message, System.Windows.MessageBoxButton buttons, bool isWarning, bool isError)
+        {
+            var icon = isError ? System.Windows.MessageBoxImage.Error : isWarning ? System.Windows.MessageBoxImage.Warning : System.Windows.MessageBoxImage.Information;
+            System.Windows.Window owner = System.Windows.Application.Current?.MainWindow;
+            return owner != null
+                ? System.Windows.MessageBox.Show(owner, message, "Quick Fields", buttons, icon)
+                : System.Windows.MessageBox.Show(message, "Quick Fields", buttons, icon);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Obnevio.QuickFields.Configuration;
@@ -29,7 +30,7 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
         {
             this.eventAggregator = eventAggregator;
             this.batchManager = batchManager;
-            queue = new ActionBlock<KeyValuePair<DocumentClassConfiguration, Document>>(item => Process(item.Key, item.Value));
+            queue = new ActionBlock<KeyValuePair<DocumentClassConfiguration, Document>>(item => ProcessAsync(item.Key, item.Value));
         }
 
         public void AddToPostProcessingQueue(DocumentClassConfiguration documentClassConfiguration, Document document)
@@ -37,7 +38,7 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
             queue.Post(new KeyValuePair<DocumentClassConfiguration, Document>(documentClassConfiguration, document));
         }
 
-        private void Process(DocumentClassConfiguration config, Document document)
+        private async Task ProcessAsync(DocumentClassConfiguration config, Document document)
         {
             try
             {
@@ -61,7 +62,7 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
                     runtime.Start.Post(page);
                 }
                 runtime.Complete();
-                end.Completion.Wait();
+                await end.Completion;
                 if (failure != null)
                 {
                     throw failure;

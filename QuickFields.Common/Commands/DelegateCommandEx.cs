@@ -4,14 +4,15 @@ using Microsoft.Practices.Prism.Commands;
 namespace Obnevio.QuickFields.Commands
 {
     /// <summary>
-    /// A delegate command whose can-execute delegate doubles as its checked state.
+    /// A toggle command: it can always run, and its second delegate tells whether the toggle is on
+    /// (menus and tool buttons show it checked). RaiseIsCheckedChanged tells them it changed.
     /// </summary>
     public class DelegateCommandEx : DelegateCommand, IToggleCommand
     {
         private readonly Func<bool> isChecked;
 
         public DelegateCommandEx(Action executeMethod, Func<bool> isChecked)
-            : base(executeMethod, isChecked)
+            : base(executeMethod)
         {
             this.isChecked = isChecked;
         }
@@ -20,7 +21,7 @@ namespace Obnevio.QuickFields.Commands
 
         public bool IsChecked()
         {
-            return isChecked();
+            return isChecked != null && isChecked();
         }
 
         public void RaiseIsCheckedChanged()

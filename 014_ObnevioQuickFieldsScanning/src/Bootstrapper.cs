@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using Obnevio.QuickFields.Commands;
-using Obnevio.QuickFields.DataModel;
-using Obnevio.QuickFields.DataModel.Conversion;
 using Obnevio.QuickFields.Extensions;
 using Obnevio.QuickFields.BriviZo;
 using Obnevio.QuickFields.BriviZo.Services;
@@ -10,7 +8,8 @@ using Obnevio.QuickFields.Scanning.ViewModels;
 using Obnevio.QuickFields.Services;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.UnityExtensions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Obnevio.QuickFields.Interfaces;
 using Obnevio.QuickFields.ExceptionHandling;
 

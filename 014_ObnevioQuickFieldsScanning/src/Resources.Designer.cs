@@ -2384,5 +2384,42 @@ namespace Obnevio.QuickFields.Scanning {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+    
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Signed in to the cloud as {0}..
+        /// </summary>
+        public static string CloudAuthDisplayName {
+            get {
+                return ResourceManager.GetString("CloudAuthDisplayName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Signed in through the directory server as {0}..
+        /// </summary>
+        public static string LfdsAuthDisplayName {
+            get {
+                return ResourceManager.GetString("LfdsAuthDisplayName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Signed in to the repository as {0}..
+        /// </summary>
+        public static string LfAuth {
+            get {
+                return ResourceManager.GetString("LfAuth", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Signed in with Windows authentication..
+        /// </summary>
+        public static string WindowsAuthenticationDisplayName {
+            get {
+                return ResourceManager.GetString("WindowsAuthenticationDisplayName", resourceCulture);
+            }
+        }
     }
 }

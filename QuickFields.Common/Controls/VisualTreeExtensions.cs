@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
@@ -46,6 +47,12 @@ namespace Obnevio.QuickFields.Controls
                     }
                 }
             }
+        }
+
+        /// <summary>The descendants (or, not recursive, the children) with the given name.</summary>
+        public static IEnumerable<FrameworkElement> GetChildrenWithName(this DependencyObject parent, string name, bool recursive)
+        {
+            return parent.GetChildrenOfType<FrameworkElement>(recursive, true).Where(child => child.Name == name).ToList();
         }
 
         public static FrameworkElement GetChildWithName(this DependencyObject parent, string name, bool recursive)

@@ -37,6 +37,14 @@ namespace Obnevio.QuickFields.ViewModels
         }
 
         /// <summary>
+        /// Replaces the item at the index (one replace notification).
+        /// </summary>
+        public void UpdateItem(int index, T item)
+        {
+            this[index] = item;
+        }
+
+        /// <summary>
         /// Sorts the items in place (a stable sort), with one reset notification.
         /// </summary>
         public void Sort(Comparison<T> comparison)

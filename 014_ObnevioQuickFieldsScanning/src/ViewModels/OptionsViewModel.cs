@@ -1,7 +1,6 @@
 using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Interfaces;
 using Obnevio.QuickFields.Notifications;
-using Obnevio.QuickFields.Strings;
 using Obnevio.QuickFields.ViewModels;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;

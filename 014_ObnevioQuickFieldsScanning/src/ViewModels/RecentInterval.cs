@@ -1,6 +1,3 @@
-using Obnevio.QuickFields.DocumentModule.Images;
-using Obnevio.QuickFields.Prism.ViewModels;
-using Obnevio.QuickFields.Scanning.Models;
 using Microsoft.Practices.Prism.Commands;
 
 namespace Obnevio.QuickFields.Scanning.ViewModels

@@ -1,7 +1,6 @@
 using Obnevio.QuickFields.Commands;
 using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Connection;
-using Obnevio.QuickFields.DocumentModule.Common;
 using Obnevio.QuickFields.DocumentModule.ViewModels;
 using Obnevio.QuickFields.DocumentModule.Views;
 using Obnevio.QuickFields.Enums;
@@ -19,7 +18,7 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

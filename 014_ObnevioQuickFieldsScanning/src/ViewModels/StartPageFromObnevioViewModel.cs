@@ -496,10 +496,10 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
         {
             // Cloud takes precedence over directory service, then a named repository user, and
             // otherwise Windows.
-            if (UseCloud) return string.Format(Obnevio.QuickFields.Resources.CloudAuthDisplayName, UserName);
-            else if (UseLfds) return string.Format(Obnevio.QuickFields.Resources.LfdsAuthDisplayName, UserName);
-            else if (!string.IsNullOrEmpty(UserName)) return string.Format(Obnevio.QuickFields.Resources.LfAuth, UserName);
-            else return Obnevio.QuickFields.Resources.WindowsAuthenticationDisplayName;
+            if (UseCloud) return string.Format(Resources.CloudAuthDisplayName, UserName);
+            else if (UseLfds) return string.Format(Resources.LfdsAuthDisplayName, UserName);
+            else if (!string.IsNullOrEmpty(UserName)) return string.Format(Resources.LfAuth, UserName);
+            else return Resources.WindowsAuthenticationDisplayName;
         }
         private void ValidateLogin()
         {

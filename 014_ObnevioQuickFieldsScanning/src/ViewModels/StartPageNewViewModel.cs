@@ -110,7 +110,7 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
                         this.Workspace.Engine.Type = ScannerType.UniversalCapture;
                         break;
                     case "LFCaputureEngine":
-                        this.Workspace.Engine.Type = ScannerType.LFCapture;
+                        this.Workspace.Engine.Type = ScannerType.Obnevio_Capture;
                         break;
                     case "Scanner":
                         // The scanner option starts as ScanConnect; the scanner page overwrites

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Obnevio.QuickFields.Common;
 using Obnevio.QuickFields.Scanning.ViewModels;
 
 namespace Obnevio.QuickFields.Scanning.Views

@@ -1,0 +1,31 @@
+using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.Regions;
+using Obnevio.QuickFields.Scanning.Views;
+using Unity;
+using Unity.Lifetime;
+
+namespace Obnevio.QuickFields.Scanning
+{
+    /// <summary>
+    /// The shell's own views, which the main region navigates between: the start page, shown
+    /// first, and the application view (ribbon, panes, document area).
+    /// </summary>
+    public class ShellModule : IModule
+    {
+        private readonly IUnityContainer container;
+        private readonly IRegionManager regionManager;
+
+        public ShellModule(IUnityContainer container, IRegionManager regionManager)
+        {
+            this.container = container;
+            this.regionManager = regionManager;
+        }
+
+        public void Initialize()
+        {
+            container.RegisterType<object, StartPageView>("StartPageView", new ContainerControlledLifetimeManager());
+            container.RegisterType<object, ApplicationView>("ApplicationView", new ContainerControlledLifetimeManager());
+            regionManager.RegisterViewWithRegion("MainRegion", () => container.Resolve<object>("StartPageView"));
+        }
+    }
+}

@@ -124,6 +124,19 @@ namespace Obnevio.RepositoryAccess
             page.Annotations.Add(JsonConvert.SerializeObject(annotation, AnnotationSettings));
         }
 
+        /// <summary>Writes an annotation's changed values over its stored record, on whichever page holds it.</summary>
+        internal static void Replace(EntryRecord entry, AnnotationBase annotation)
+        {
+            foreach (PageRecord page in entry.Pages)
+            {
+                int index = page.Annotations.FindIndex(a => JsonConvert.DeserializeObject<AnnotationBase>(a, AnnotationSettings).ItemId == annotation.ItemId);
+                if (index >= 0)
+                {
+                    page.Annotations[index] = JsonConvert.SerializeObject(annotation, AnnotationSettings);
+                }
+            }
+        }
+
         public void DeleteAnnotation(int itemId)
         {
             page.Annotations.RemoveAll(a => JsonConvert.DeserializeObject<AnnotationBase>(a, AnnotationSettings).ItemId == itemId);

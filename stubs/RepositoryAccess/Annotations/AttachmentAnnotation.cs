@@ -41,6 +41,7 @@ namespace Obnevio.RepositoryAccess
             }
             MimeType = mimeType;
             AttachmentLength = length;
+            PageInfo.Replace(Session.Require().GetEntry(EntryId), this);
             return new System.IO.FileStream(Session.Require().AttachmentPath(EntryId, ItemId), System.IO.FileMode.Create);
         }
     }

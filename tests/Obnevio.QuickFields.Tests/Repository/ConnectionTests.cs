@@ -14,8 +14,8 @@ namespace Obnevio.QuickFields.Tests.Repository
 {
     public class ConnectionTests
     {
-        // RA1: a connection string signs in lazily (user and password, or single sign-on from the agent's cached
-        // credentials), checks the server serial, and logs out on Dispose.
+        // RA1: a connection string signs in lazily (user and password, single sign-on from the agent's cached
+        // credentials, the Windows account, a cloud ticket), checks the server serial, and logs out on Dispose.
         [Fact]
         public void ConnectionSignsInChecksTheSerialAndLogsOut()
         {
@@ -32,6 +32,19 @@ namespace Obnevio.QuickFields.Tests.Repository
             Uri sts = LFDSCacheHelper.GetLfdsStsUri(TestRepository.Server, repo.Name, "Quick Fields");
             LfLoginCacheClient.AddCredentials(sts.AbsoluteUri, new CachedCredentials("admin", "token"));
             using (RepoConnection conn = RepoConnection.CreateConnection($"Server={TestRepository.Server};Database={repo.Name};User=admin;UseLfds"))
+            {
+                Assert.Equal("admin", ((Session)conn).UserName);
+            }
+
+            repo.Store.Data.Users.Add(new UserRecord { Name = Environment.UserName, IsWindowsAccount = true });
+            repo.Store.Commit();
+            using (RepoConnection conn = RepoConnection.CreateConnection($"Server={TestRepository.Server};Database={repo.Name}"))
+            {
+                Assert.Equal(Environment.UserName, ((Session)conn).UserName);
+            }
+
+            var cloud = new TestRepository("127.0.0.1");
+            using (RepoConnection conn = RepoConnection.CreateConnection($"Server=cloud;Database={cloud.Name};UseCloud;SessionKey=cloud-key"))
             {
                 Assert.Equal("admin", ((Session)conn).UserName);
             }

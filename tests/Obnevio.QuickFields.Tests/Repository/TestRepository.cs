@@ -32,12 +32,12 @@ namespace Obnevio.QuickFields.Tests.Repository
             RepositoryStore.RootFolder = Path.Combine(Path.GetTempPath(), "qf-repository-tests");
         }
 
-        public TestRepository()
+        public TestRepository(string server = Server)
         {
             Name = "Repo" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Store = RepositoryStore.Create(Server, Name);
+            Store = RepositoryStore.Create(server, Name);
             RepositoryData data = Store.Data;
-            data.Users.Add(new UserRecord { Name = "admin", Password = "secret" });
+            data.Users.Add(new UserRecord { Name = "admin", Password = "secret", CloudKey = "cloud-key" });
             AddField("Invoice Number", FieldType.String, f => f.IsRequired = true);
             AddField("Amount", FieldType.Number, f => { f.Format = FieldFormat.Currency; f.FormatPattern = "$"; });
             AddField("Vendor", FieldType.List, f => f.Items.AddRange(new[] { "Acme", "Globex" }));

@@ -32,10 +32,6 @@ namespace Obnevio.RepositoryAccess
 
         public int Id => entry?.Id ?? 0;
 
-        public string Name => Entry.Name;
-
-        public int ParentId => Entry.ParentId;
-
         public string Path
         {
             get
@@ -63,13 +59,7 @@ namespace Obnevio.RepositoryAccess
 
         public bool IsUnderVersionControl => Entry.IsVersioned;
 
-        public int Version => Entry.Version;
-
-        public bool IsCheckedOut => Entry.CheckedOutBy != null;
-
         public int PageCount => Entry.Pages.Count;
-
-        public string EdocMimeType => Entry.EdocMimeType;
 
         public void Create(FolderInfo folder, string name, string volume, EntryNameOption option)
         {
@@ -301,12 +291,6 @@ namespace Obnevio.RepositoryAccess
         {
             Entry.EdocMimeType = mimeType;
             return new FileStream(Store.EdocPath(Entry.Id), FileMode.Create, FileAccess.Write);
-        }
-
-        public Stream ReadEdoc(out string mimeType)
-        {
-            mimeType = Entry.EdocMimeType;
-            return new FileStream(Store.EdocPath(Entry.Id), FileMode.Open, FileAccess.Read);
         }
 
         public void SetGeographyData(EntryGeography geography)

@@ -12,13 +12,10 @@ namespace Obnevio.RepositoryAccess
             {
                 EntryRecord entry = store.GetEntry(id);
                 EntryInfo info = entry.Type == EntryType.Shortcut
-                    ? new ShortcutInfo { TargetId = entry.ShortcutTargetId ?? 0, TargetType = store.GetEntry(entry.ShortcutTargetId ?? 0).Type }
+                    ? new ShortcutInfo { TargetType = store.GetEntry(entry.ShortcutTargetId ?? 0).Type }
                     : new EntryInfo();
-                info.Id = entry.Id;
-                info.Name = entry.Name;
                 info.EntryType = entry.Type;
                 info.ParentId = entry.ParentId;
-                info.Path = store.GetPath(entry);
                 return info;
             }
         }

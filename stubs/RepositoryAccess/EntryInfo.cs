@@ -3,14 +3,8 @@ namespace Obnevio.RepositoryAccess
 {
     public class EntryInfo
     {
-        public int Id { get; internal set; }
-
-        public string Name { get; internal set; }
-
         public EntryType EntryType { get; internal set; }
 
         public int ParentId { get; internal set; }
-
-        public string Path { get; internal set; }
     }
 }

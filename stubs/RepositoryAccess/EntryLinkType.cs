@@ -10,14 +10,12 @@ namespace Obnevio.RepositoryAccess
 
         public string SourceLabel { get; private set; }
 
-        public string TargetLabel { get; private set; }
-
         public static Reader EnumAll(ISession session)
         {
             RepositoryStore store = Session.From(session).Require();
             lock (store.SyncRoot)
             {
-                return new Reader(store.Data.LinkTypes.ConvertAll(l => new EntryLinkType { Id = l.Id, SourceLabel = l.SourceLabel, TargetLabel = l.TargetLabel }));
+                return new Reader(store.Data.LinkTypes.ConvertAll(l => new EntryLinkType { Id = l.Id, SourceLabel = l.SourceLabel }));
             }
         }
 

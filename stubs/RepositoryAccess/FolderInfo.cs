@@ -17,30 +17,6 @@ namespace Obnevio.RepositoryAccess
 
         internal Session Session { get; private set; }
 
-        public string Name
-        {
-            get
-            {
-                RepositoryStore store = Session.Require();
-                lock (store.SyncRoot)
-                {
-                    return store.GetEntry(Id).Name;
-                }
-            }
-        }
-
-        public string Path
-        {
-            get
-            {
-                RepositoryStore store = Session.Require();
-                lock (store.SyncRoot)
-                {
-                    return store.GetPath(store.GetEntry(Id));
-                }
-            }
-        }
-
         /// <summary>Lists the folder's children (folders first, then by name), with the columns the settings ask for.</summary>
         public FolderListing OpenFolderListing(EntryListingSettings settings, int rowsPerFetch)
         {

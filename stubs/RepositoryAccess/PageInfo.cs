@@ -64,16 +64,6 @@ namespace Obnevio.RepositoryAccess
             return new StreamWriter(WritePagePart(PagePart.Text, 0), new UTF8Encoding(false));
         }
 
-        public Stream ReadPagePart(PagePart part)
-        {
-            string path = Store.PagePartPath(PageId, part.ToString());
-            if (!File.Exists(path))
-            {
-                throw new ObjectNotFoundException("The page has no " + part + " part.");
-            }
-            return new FileStream(path, FileMode.Open, FileAccess.Read);
-        }
-
         public string ReadTextPagePart()
         {
             return HasPagePart(PagePart.Text) ? File.ReadAllText(Store.PagePartPath(PageId, PagePart.Text.ToString()), Encoding.UTF8) : string.Empty;

@@ -5,10 +5,10 @@ namespace Obnevio.RepositoryAccess
     {
         private readonly ServerInfo server;
 
-        internal RepositoryInfo(string name, string serverName, string serial)
+        internal RepositoryInfo(string name, string serial)
         {
             Name = name;
-            server = new ServerInfo(serverName, serial);
+            server = new ServerInfo(serial);
         }
 
         public string Name { get; private set; }

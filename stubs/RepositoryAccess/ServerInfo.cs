@@ -3,13 +3,10 @@ namespace Obnevio.RepositoryAccess
 {
     public class ServerInfo
     {
-        internal ServerInfo(string name, string serial)
+        internal ServerInfo(string serial)
         {
-            Name = name;
             Serial = serial;
         }
-
-        public string Name { get; private set; }
 
         public string Serial { get; private set; }
     }

@@ -24,38 +24,36 @@ namespace Obnevio.RepositoryAccess
             get
             {
                 RepositoryStore store = Require();
-                return new RepositoryInfo(store.Data.Name, serverName, store.Data.Serial);
+                return new RepositoryInfo(store.Data.Name, store.Data.Serial);
             }
         }
-
-        private string serverName;
 
         /// <summary>Cloud sign-in: the ticket must be a user's cloud key; the server is the ticket's host.</summary>
         public void LogIn(string repository, CloudTicket ticket)
         {
             RepositoryStore store = RepositoryStore.Open(ticket.Address.Host, repository);
             UserRecord user = store.Data.Users.Find(u => !string.IsNullOrEmpty(u.CloudKey) && u.CloudKey == ticket.Token);
-            Accept(store, ticket.Address.Host, user);
+            Accept(store, user);
         }
 
         /// <summary>Single sign-on: the ticket names a user of the repository.</summary>
         public void LogIn(RepositoryRegistration registration, Ticket ticket)
         {
             RepositoryStore store = RepositoryStore.Open(registration.Server, registration.Repository);
-            Accept(store, registration.Server, store.Data.Users.Find(u => string.Equals(u.Name, ticket.UserName, StringComparison.OrdinalIgnoreCase)));
+            Accept(store, store.Data.Users.Find(u => string.Equals(u.Name, ticket.UserName, StringComparison.OrdinalIgnoreCase)));
         }
 
         /// <summary>Windows sign-in: the current account must be a Windows user of the repository.</summary>
         public void LogIn(RepositoryRegistration registration)
         {
             RepositoryStore store = RepositoryStore.Open(registration.Server, registration.Repository);
-            Accept(store, registration.Server, store.Data.Users.Find(u => u.IsWindowsAccount && string.Equals(u.Name, Environment.UserName, StringComparison.OrdinalIgnoreCase)));
+            Accept(store, store.Data.Users.Find(u => u.IsWindowsAccount && string.Equals(u.Name, Environment.UserName, StringComparison.OrdinalIgnoreCase)));
         }
 
         public void LogIn(string userName, string password, RepositoryRegistration registration)
         {
             RepositoryStore store = RepositoryStore.Open(registration.Server, registration.Repository);
-            Accept(store, registration.Server, store.CheckUser(userName, password));
+            Accept(store, store.CheckUser(userName, password));
         }
 
         public void LogOut()
@@ -85,14 +83,13 @@ namespace Obnevio.RepositoryAccess
             return session as Session ?? throw new ArgumentException("Not a repository session.", nameof(session));
         }
 
-        private void Accept(RepositoryStore store, string server, UserRecord user)
+        private void Accept(RepositoryStore store, UserRecord user)
         {
             if (user == null)
             {
                 throw new AccessDeniedException("Invalid user name or password for repository '" + store.Data.Name + "'.");
             }
             Store = store;
-            serverName = server;
             UserName = user.Name;
         }
     }

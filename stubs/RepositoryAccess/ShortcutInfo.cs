@@ -4,7 +4,5 @@ namespace Obnevio.RepositoryAccess
     public class ShortcutInfo : EntryInfo
     {
         public EntryType TargetType { get; internal set; }
-
-        public int TargetId { get; internal set; }
     }
 }

@@ -9,7 +9,6 @@ namespace Obnevio.RepositoryAccess
     {
         public Ticket(string samlAssertion)
         {
-            Assertion = samlAssertion;
             try
             {
                 UserName = XElement.Parse(samlAssertion).DescendantsAndSelf().FirstOrDefault(e => e.Name.LocalName == "NameID")?.Value;
@@ -19,8 +18,6 @@ namespace Obnevio.RepositoryAccess
                 UserName = null;
             }
         }
-
-        public string Assertion { get; private set; }
 
         internal string UserName { get; private set; }
     }

@@ -32,10 +32,12 @@ namespace Obnevio.QuickFields.ScanningModule
             container.RegisterType<ScannerViewModel>(new ContainerControlledLifetimeManager());
             container.RegisterType<UniversalCaptureViewModel>(new ContainerControlledLifetimeManager());
             container.RegisterType<GeneralScannerViewModel>(new ContainerControlledLifetimeManager());
+            container.RegisterType<LfCaptureViewModel>(new ContainerControlledLifetimeManager());
 
             // The engine toolbars, navigated to by name (ScannerViewModel.ShowScannerSpecificToolbar).
             container.RegisterType<object, UniversalCaptureToolbar>(SR.UCCaptureRoute, new ContainerControlledLifetimeManager());
             container.RegisterType<object, ScannerToolbar>(SR.ScannerRoute, new ContainerControlledLifetimeManager());
+            container.RegisterType<object, LfCaptureToolbar>(SR.LfCaptureRoute, new ContainerControlledLifetimeManager());
 
             container.Resolve<IScanningService>();
             regionManager.RegisterViewWithRegion(SR.ScannerControlRegion, typeof(ScannerControlToolbar));

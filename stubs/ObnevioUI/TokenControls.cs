@@ -14,7 +14,7 @@ namespace Obnevio.UI
     /// Hosts an input control and a token button; choosing a token from the button's menu inserts
     /// it into the input as %(Name).
     /// </summary>
-    public class ControlWithTokens : RtlUserControl
+    public partial class ControlWithTokens : RtlUserControl
     {
         private readonly Button tokenButton = new Button();
         private readonly ContextMenuStrip tokenMenu = new ContextMenuStrip();
@@ -35,7 +35,7 @@ namespace Obnevio.UI
         /// <summary>
         /// A token offered by the token button: Display is the text shown and inserted.
         /// </summary>
-        public class TokenListMenuItem
+        public partial class TokenListMenuItem
         {
             public TokenListMenuItem(string display, string tokenName, bool isGroup, bool enabled)
             {

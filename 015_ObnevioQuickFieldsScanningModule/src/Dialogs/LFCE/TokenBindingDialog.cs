@@ -52,8 +52,8 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE
         }
 
         /// <summary>
-        /// Items in allTokens that fail tokenFilter are removed from the caller's own list. The
-        /// allTokens field keeps the unfiltered copy, because it is filled before filtering.
+        /// The dialog works on its own copies of the token lists; items that fail tokenFilter are
+        /// removed from the copy, and the caller's lists stay as they are.
         /// </summary>
         public TokenBindingDialog(List<TokenListMenuItem> allTokens, List<TokenListMenuItem> menuTokens = null, Func<TokenListMenuItem, bool> tokenFilter = null)
             : this()
@@ -74,24 +74,24 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE
             {
                 // Walks backwards so that RemoveAt does not shift the items still to be checked.
                 // Walking forwards would skip the item after each removal.
-                for ( int x = allTokens.Count - 1; x >= 0; x-- )
+                for ( int x = this.allTokens.Count - 1; x >= 0; x-- )
                 {
-                    if ( !tokenFilter( allTokens[x] ) )
+                    if ( !tokenFilter( this.allTokens[x] ) )
                     {
-                        allTokens.RemoveAt( x );
+                        this.allTokens.RemoveAt( x );
                     }
                 }
             }
 
-            this.uxText.UpdateAvailableTokens( allTokens, true );
-            this.uxTokenTree.SetTokens( allTokens );
+            this.uxText.UpdateAvailableTokens( this.allTokens, true );
+            this.uxTokenTree.SetTokens( this.allTokens );
             this.uxTokenTree.PostClickFocusTarget = uxText;
             this.uxTokenTree.TokenClicked += TokenTree_TokenClicked;
             this.uxTokenTree.ResolveDelayLoadedToken += uxTokenTree_ResolveDelayLoadedToken;
 
             uxTokenEditor.TokenValue = String.Empty;
             uxTokenEditorHeader.Text = Resources.LFCE_TokenBindingDialog_NoTokens;
-            uxTokenEditor.SetTokens( menuTokens );
+            uxTokenEditor.SetTokens( this.menuTokens );
 
             // In right-to-left layout the header is placed by hand against the right edge of its
             // container. The same sum is repeated whenever the header text changes.

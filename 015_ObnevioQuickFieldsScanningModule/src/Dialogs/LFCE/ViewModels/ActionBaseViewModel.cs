@@ -1,10 +1,10 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Obnevio.QuickFields.Document;
 using Obnevio.QuickFields.Interfaces;
 using System.Windows.Input;
 using System.Xml;
+using Obnevio.QuickFields.Models;
 
 namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
 {

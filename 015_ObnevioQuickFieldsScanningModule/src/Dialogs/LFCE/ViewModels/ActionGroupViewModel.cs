@@ -1,7 +1,6 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Obnevio.QuickFields.Document;
 using Obnevio.QuickFields.Interfaces;
 using System;
 using System.Collections.Generic;

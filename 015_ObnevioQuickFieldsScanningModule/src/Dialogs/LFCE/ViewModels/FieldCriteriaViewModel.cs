@@ -99,7 +99,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
         return fieldType == FieldType.String || fieldType == FieldType.List;
       else if (op == ConditionOperator.HasAllValues || op == ConditionOperator.HasSomeValues || op == ConditionOperator.HasNoneOfValues)
         return multivalued;
-      else if (op == ConditionOperator.Equals || op == ConditionOperator.DoesNotEqual || op == ConditionOperator.Is || op == ConditionOperator.IsNot)//no multivalue
+      else if (op == ConditionOperator.Equal || op == ConditionOperator.DoesNotEqual || op == ConditionOperator.Is || op == ConditionOperator.IsNot)//no multivalue
         return !multivalued;
       return false;
     }

@@ -5,7 +5,8 @@ using System.Windows.Forms;
 using System.Xml;
 using Obnevio.QuickFields.Interfaces;
 using Obnevio.QuickFields.ViewModels;
-using Obnevio.UI.ControlWithTokens;
+using Obnevio.UI;
+using static Obnevio.UI.ControlWithTokens;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.PubSubEvents;
@@ -98,7 +99,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
 
     public InteractionRequest<ChooseFieldsViewModel> AddFieldsRequest
     {
-      get { return this.PostProcessingViewModel.AddFieldsRequest; }
+      get { return PostProcessingViewModel.AddFieldsRequest; }
     }
 
     public List<TokenListMenuItem> AllTokens { get; private set; }
@@ -174,7 +175,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
                                                                   new List<string>(),
                                                                   true);
 
-      this.PostProcessingViewModel.AddFieldsRequest.Raise(viewModel, (modifiedViewModel) =>
+      PostProcessingViewModel.AddFieldsRequest.Raise(viewModel, (modifiedViewModel) =>
       {
         if (modifiedViewModel.Confirmed)
         {

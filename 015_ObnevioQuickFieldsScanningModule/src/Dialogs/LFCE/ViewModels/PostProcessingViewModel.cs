@@ -7,11 +7,9 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using System.Xml;
-using Obnevio.Util;
 using System.Collections.ObjectModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obnevio.QuickFields.ViewModels;
-using Obnevio.QuickFields.Views;
 using Obnevio.QuickFields.ExceptionHandling;
 using Obnevio.QuickFields.ScanningModule.Notifications;
 

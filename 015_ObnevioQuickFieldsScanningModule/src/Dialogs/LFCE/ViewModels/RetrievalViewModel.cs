@@ -1,9 +1,8 @@
-using Obnevio.LoginWinFormsUserControl.Connection;
 using Obnevio.QuickFields.ExceptionHandling;
-using Obnevio.QuickFields.Handlers;
 using Obnevio.QuickFields.ScanningModule.Notifications;
 using Obnevio.QuickFields.ViewModels;
-using Obnevio.UI.ControlWithTokens;
+using Obnevio.UI;
+using static Obnevio.UI.ControlWithTokens;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.ViewModel;
@@ -19,7 +18,6 @@ using System.Text;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml;
-using Win32ExtensionLibrary;
 using Obnevio.Serialization;
 
 namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels

@@ -132,7 +132,7 @@ namespace Obnevio.QuickFields.RepositoryAccess
             // value types do not cast to IEnumerable<object>.
             if (fieldValue is Array || fieldValue is IEnumerable<object>)
             {
-                return new List<object>((IEnumerable<object>)fieldValue);
+                return new List<object>(((IEnumerable)fieldValue).Cast<object>());
             }
             return new List<object>() { fieldValue };
         }

@@ -16,7 +16,7 @@ namespace Obnevio.QuickFields.Interfaces
 
         event EventHandler<bool> IsScanningChanged;
 
-        void LoadConfiguration(EngineConfiguration engine);
+        void LoadConfiguration(ScanEngineConfiguration engine);
 
         ScannerType GetCurrentScannerType();
 

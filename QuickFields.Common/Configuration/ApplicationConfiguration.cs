@@ -14,13 +14,28 @@ namespace Obnevio.QuickFields.Configuration
         public ApplicationConfiguration(ConfigurationItem configuration)
             : base(configuration)
         {
-            Engine = new EngineConfiguration();
+            Engine = new ScanEngineConfiguration();
         }
 
+        /// <summary>The capture engine the configuration's pages come from.</summary>
+        public ScanEngineConfiguration Engine { get; set; }
+
+        /// <summary>The configuration's own pane layout (null: the user's layout is used).</summary>
+        public Models.LayoutInformation LayoutInformation { get; set; }
+
         /// <summary>
-        /// The capture engine the documents are scanned with.
+        /// Raised by RefreshConfiguration: whoever opened this configuration loads its processing
+        /// configurations again.
         /// </summary>
-        public EngineConfiguration Engine { get; set; }
+        public event System.EventHandler RefreshRequested;
+
+        /// <summary>
+        /// Reloads the saved processing configurations (after they were modified on the server).
+        /// </summary>
+        public void RefreshConfiguration()
+        {
+            RefreshRequested?.Invoke(this, System.EventArgs.Empty);
+        }
 
         public ReadOnlyCollection<ConfigurationItem> GetProcessingConfigurationItems()
         {

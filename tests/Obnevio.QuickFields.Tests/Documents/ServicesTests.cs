@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Obnevio.QuickFields.Events;
+using Obnevio.QuickFields.Interfaces;
+using Obnevio.QuickFields.Models;
+using Xunit;
+
+namespace Obnevio.QuickFields.Tests.Documents
+{
+    /// <summary>
+    /// D15: the document module's services as the views use them: selection, validation on
+    /// update, and the local store.
+    /// </summary>
+    public class ServicesTests
+    {
+        [Fact]
+        public void SelectionReportsWhatChanged()
+        {
+            using (var client = new DocumentsClient())
+            {
+                Document first = client.Capture("Invoice 1", null, "a", "b");
+                Document second = client.Capture("Invoice 2", null, "c");
+                var documentEvents = new List<DocumentSelectionEventArgs>();
+                var pageEvents = new List<PageSelectionEventArgs>();
+                client.Selection.DocumentSelectionChanged += (s, e) => documentEvents.Add(e);
+                client.Selection.PageSelectionChanged += (s, e) => pageEvents.Add(e);
+
+                client.Selection.SelectDocuments(new[] { first, second }, "DocumentList");
+                client.Selection.SelectDocuments(new[] { second }, "DocumentList");
+                client.Selection.SelectDocuments(new[] { second }, "DocumentList");
+                Assert.Equal(2, documentEvents.Count);
+                Assert.Equal(new[] { first, second }, documentEvents[1].PreviousDocuments);
+                Assert.Empty(documentEvents[1].AddedItems);
+                Assert.Equal(new[] { second }, client.Selection.SelectedDocuments);
+
+                // A reprocessed document replaces the old object in the selection.
+                var replacement = (Document)second.Clone();
+                client.Selection.ReplaceDocumentReference(second, replacement);
+                Assert.Same(replacement, client.Selection.SelectedDocuments.Single());
+
+                client.Selection.SelectPages(first, first.Pages.Skip(1), "Thumbnails");
+                Assert.Same(first, client.Selection.DocumentWithSelectedPages);
+                Assert.Equal(new[] { first.Pages[1] }, pageEvents.Last().SelectedPages);
+            }
+        }
+
+        [Fact]
+        public void NameAndPathAreValidatedOnUpdateAndTheStoreFollowsTheDocument()
+        {
+            using (var client = new DocumentsClient())
+            {
+                Document document = client.Capture("Invoice 1", null, "a");
+                string file = client.StoredFile(document);
+                Assert.True(File.Exists(file));
+
+                document.Name = " ";
+                client.Events.GetEvent<DocumentUpdatedEvent>().Publish(new DocumentUpdatedEventArgs(document, DocumentChanges.Name, null, true));
+                DocumentError blank = Assert.Single(document.ValidationErrors);
+                Assert.Equal(900, blank.ErrorCode);
+                Assert.Equal("NameValidation", blank.Source);
+                Assert.Contains(client.Updates, u => u.Changes == DocumentChanges.Validation && u.Document == document);
+                Assert.Equal(" ", client.LoadStored(document).Name);
+
+                document.Name = @"Invoice\1";
+                client.Events.GetEvent<DocumentUpdatedEvent>().Publish(new DocumentUpdatedEventArgs(document, DocumentChanges.Name, null, false));
+                Assert.Equal(903, Assert.Single(document.ValidationErrors).ErrorCode);
+                document.Name = "Invoice 1";
+                client.Events.GetEvent<DocumentUpdatedEvent>().Publish(new DocumentUpdatedEventArgs(document, DocumentChanges.Name, null, false));
+                Assert.Empty(document.ValidationErrors);
+
+                Assert.Null(client.Validation.ValidateDocumentPath(@"\Invoices\%(Field.Year)")?.FirstOrDefault());
+                Assert.NotEmpty(client.Validation.ValidateDocumentPathPart(".."));
+                Assert.NotEmpty(client.Validation.ValidateDocumentPath(@"\Invoices\\2024"));
+
+                // A stored document leaves the local store.
+                var removed = new List<Document>();
+                client.Events.GetEvent<DocumentRemovedEvent>().Subscribe(removed.Add, true);
+                client.Events.GetEvent<DocumentStoredEvent>().Publish(document);
+                Assert.False(File.Exists(file));
+                Assert.Same(document, Assert.Single(removed));
+            }
+        }
+    }
+}

@@ -1,91 +1,62 @@
-// Stands in for the maker's WinForms control kit (Obnevio.UI): ComboBoxEx, a combo box that fills its list
-// on first use (drop-down or focus) from its DelayLoadData handlers.
+// Stands in for the maker's WinForms control kit (Obnevio.UI): ComboBoxEx, a combo box with an
+// instruction text shown while nothing is chosen and items whose data can be loaded on first drop-down.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Obnevio.UI
 {
-    public class ComboBoxEx : ComboBox
+    public partial class ComboBoxEx : ComboBox
     {
-        public event EventHandler<DelayLoadEventArgs> DelayLoadData;
+        public ComboBoxEx()
+        {
+            InstructionText = string.Empty;
+            InstructionTextColor = SystemColors.GrayText;
+        }
 
-        [DefaultValue(false)]
-        public bool ShouldDelayLoad { get; set; }
+        public string InstructionText { get; set; }
 
-        [DefaultValue(false)]
+        public Color InstructionTextColor { get; set; }
+
+        /// <summary>
+        /// False until UserDelayLoadData ran (on the first drop-down).
+        /// </summary>
         public bool IsDataLoaded { get; set; }
 
-        [DefaultValue(false)]
-        public bool ShowMessageBoxOnDelayLoadError { get; set; }
+        /// <summary>
+        /// Fills the items on the first drop-down; null when the items are filled up front.
+        /// </summary>
+        public EventHandler UserDelayLoadData { get; set; }
 
         /// <summary>
-        /// Data a caller hands to the DelayLoadData handlers.
+        /// Shows an item by its DisplayNameAttribute rather than its ToString.
         /// </summary>
-        [Browsable(false)]
-        public object UserDelayLoadData { get; set; }
-
-        /// <summary>
-        /// Fills the list from the DelayLoadData handlers unless it was filled already.
-        /// </summary>
-        public void LoadData()
-        {
-            if (!ShouldDelayLoad || IsDataLoaded)
-            {
-                return;
-            }
-            IsDataLoaded = true;
-            DelayLoadEventArgs args = new DelayLoadEventArgs(UserDelayLoadData);
-            try
-            {
-                DelayLoadData?.Invoke(this, args);
-            }
-            catch (Exception ex)
-            {
-                if (!ShowMessageBoxOnDelayLoadError)
-                {
-                    throw;
-                }
-                MessageBox.Show(this, ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
-            BeginUpdate();
-            Items.AddRange(args.Items.ToArray());
-            EndUpdate();
-        }
+        public bool UseDisplayNameAttributeToDisplay { get; set; }
 
         protected override void OnDropDown(EventArgs e)
         {
+            if (!IsDataLoaded && UserDelayLoadData != null)
+            {
+                UserDelayLoadData(this, EventArgs.Empty);
+                IsDataLoaded = true;
+            }
             LoadData();
             base.OnDropDown(e);
         }
 
-        protected override void OnEnter(EventArgs e)
+        protected override void OnFormat(ListControlConvertEventArgs e)
         {
-            LoadData();
-            base.OnEnter(e);
-        }
-
-        public class DelayLoadEventArgs : EventArgs
-        {
-            public DelayLoadEventArgs(object userData)
+            if (UseDisplayNameAttributeToDisplay && e.ListItem != null)
             {
-                UserData = userData;
+                var attribute = (DisplayNameAttribute)Attribute.GetCustomAttribute(e.ListItem.GetType(), typeof(DisplayNameAttribute));
+                if (attribute != null)
+                {
+                    e.Value = attribute.DisplayName;
+                    return;
+                }
             }
-
-            public object UserData { get; private set; }
-
-            internal List<object> Items { get; } = new List<object>();
-
-            public void Add(object item)
-            {
-                Items.Add(item);
-            }
-
-            public void AddRange(IEnumerable<object> items)
-            {
-                Items.AddRange(items);
-            }
+            base.OnFormat(e);
         }
     }
 }

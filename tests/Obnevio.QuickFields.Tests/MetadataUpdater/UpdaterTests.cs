@@ -192,6 +192,44 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
+        public void M6_ConnectionAndVolumeConflictsAreResolvedInTheirPanels()
+        {
+            var scenario = new UpdaterScenario();
+            scenario.Invoice.Profile.Password = new SecureString("wrong");
+            scenario.Invoice.Volume.Name = "ARCHIVE";
+            var conflicts = new List<string>();
+            using (UpdaterScenario.AnswerDialog(conflict =>
+            {
+                conflicts.Add(conflict.GetType().Name);
+                if (conflict.GetType().Name == "ConnectionProfileConflict")
+                {
+                    // The user types the right password and validates: Resolve is offered only then.
+                    CompactRepositoryInfo profile = (CompactRepositoryInfo)conflict.Controls.Find("uxRepoInfo", true)[0];
+                    Assert.Equal(scenario.Server, profile.Controls.Find("uxServer", true)[0].Text);
+                    profile.Controls.Find("uxPassword", true)[0].Text = "secret";
+                    profile.Validate();
+                    Assert.True(profile.IsValid, profile.ValidationError);
+                }
+                else if (conflict is VolumeNotFoundConflict)
+                {
+                    ComboBoxEx volumes = (ComboBoxEx)conflict.Controls.Find("uxVolumeCombo", true)[0];
+                    volumes.LoadData();
+                    volumes.SelectedItem = volumes.Items.Cast<object>().Single(i => i.ToString() == "DEFAULT");
+                }
+                UpdaterScenario.Click(conflict, "uxResolve");
+            }, form => { }))
+            {
+                UpdaterScenario.Run(new DialogClassUpdaterAddIn(), scenario.Invoice, AddInExecutionSource.Request);
+            }
+
+            Assert.Equal(new[] { "ConnectionProfileConflict", "RemovedFromTemplateConflict", "VolumeNotFoundConflict" }, conflicts);
+            Assert.Equal("secret", scenario.Invoice.Profile.Password.Decrypt());
+            Assert.Equal("Vendor Name", scenario.Invoice.Template.Fields[1].Name);
+            Assert.Equal("DEFAULT", scenario.Invoice.Volume.Name);
+            Assert.Equal(1, scenario.Invoice.Volume.Id);
+        }
+
+        [Fact]
         public void M7_OptionsPagesSaveTheUpdaterSettings()
         {
             new UpdaterScenario();

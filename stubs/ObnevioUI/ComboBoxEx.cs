@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace Obnevio.UI
 {
-    public class ComboBoxEx : ComboBox
+    public partial class ComboBoxEx : ComboBox
     {
         public ComboBoxEx()
         {
@@ -41,6 +41,7 @@ namespace Obnevio.UI
                 UserDelayLoadData(this, EventArgs.Empty);
                 IsDataLoaded = true;
             }
+            LoadData();
             base.OnDropDown(e);
         }
 

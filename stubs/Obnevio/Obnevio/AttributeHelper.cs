@@ -31,6 +31,15 @@ namespace Obnevio
             string text = attribute == null ? null : attribute.DisplayName;
             return string.IsNullOrEmpty(text) ? Convert.ToString(enumValue) : text;
         }
+    
+        /// <summary>
+        /// Gets the display name of a type (its DisplayNameAttribute), or the given default.
+        /// </summary>
+        public static string GetDisplayName(Type type, string defaultName)
+        {
+            DisplayNameAttribute attribute = (DisplayNameAttribute)Attribute.GetCustomAttribute(type, typeof(DisplayNameAttribute), true);
+            return attribute == null || string.IsNullOrEmpty(attribute.DisplayName) ? defaultName : attribute.DisplayName;
+        }
 
         /// <summary>
         /// Gets the description of an enum value (its DescriptionAttribute), or the value's name.

@@ -7,7 +7,7 @@ namespace Obnevio.QuickFields.Commands
     /// A toggle command: it can always run, and its second delegate tells whether the toggle is on
     /// (menus and tool buttons show it checked). RaiseIsCheckedChanged tells them it changed.
     /// </summary>
-    public class DelegateCommandEx : DelegateCommand
+    public class DelegateCommandEx : DelegateCommand, IToggleCommand
     {
         private readonly Func<bool> isChecked;
 

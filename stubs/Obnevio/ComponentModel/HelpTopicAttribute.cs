@@ -1,10 +1,10 @@
-// Stands in for the maker's WinForms control kit (Obnevio.UI): HelpTopicAttribute, the help topic of a form
-// or page, read by LfHelpProvider.
+// Stands in for the maker's general library: Obnevio.ComponentModel.HelpTopicAttribute, the help
+// topic keyword of a dialog or page.
 using System;
 
-namespace Obnevio.UI
+namespace Obnevio.ComponentModel
 {
-    [AttributeUsage(AttributeTargets.Class)]
+    [AttributeUsage(AttributeTargets.Class, Inherited = true)]
     public sealed class HelpTopicAttribute : Attribute
     {
         public HelpTopicAttribute()

@@ -4,6 +4,7 @@ using Obnevio.QuickFields.DocumentModule.Services;
 using Obnevio.QuickFields.DocumentModule.ViewModels;
 using Obnevio.QuickFields.DocumentModule.Views;
 using Obnevio.QuickFields.Interfaces;
+using Obnevio.QuickFields.Services;
 using Unity;
 using Unity.Lifetime;
 
@@ -38,6 +39,16 @@ namespace Obnevio.QuickFields.DocumentModule
 
         public void Initialize()
         {
+            // What the views and services need that the program's bootstrapper does not register.
+            if (!container.IsRegistered<IFieldValidationService>())
+            {
+                container.RegisterType<IFieldValidationService, FieldValidationService>(new ContainerControlledLifetimeManager());
+            }
+            if (!container.IsRegistered<IFileDialogService>())
+            {
+                container.RegisterType<IFileDialogService, FileDialogService>(new ContainerControlledLifetimeManager());
+            }
+
             container.RegisterType<IDocumentSelectionService, DocumentSelectionService>(new ContainerControlledLifetimeManager());
             container.RegisterType<IDocumentValidationService, DocumentValidationService>(new ContainerControlledLifetimeManager());
             container.RegisterType<ILocalDocumentService, LocalDocumentService>(new ContainerControlledLifetimeManager());

@@ -105,6 +105,11 @@ namespace Obnevio.QuickFields.Scanning
             }
 
             RegisterTypeIfMissing(typeof(IFolderBrowserService), typeof(ObnevioFolderBrowserService), true);
+            // The repository's fields and tags (the document and scanning modules resolve them) and
+            // the storing of documents, which nothing else registers.
+            RegisterTypeIfMissing(typeof(IFieldsService), typeof(FieldsService), true);
+            RegisterTypeIfMissing(typeof(ITagsService), typeof(TagsService), true);
+            RegisterTypeIfMissing(typeof(IStorageService), typeof(StorageService), true);
  
 
             // Registered as singletons, so the Shell and any other consumer share one

@@ -68,9 +68,9 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
                     SelectedWorkspaceIndex = ExistingWorkspaces.IndexOf(notification.WorkspaceName);
                     SelectedWorkspaceName = notification.WorkspaceName;
 
-                    // IsSession is always false here, so the same-session branch below is never
-                    // taken from this setter.
-                    IsSession = false;
+                    // The shell tells whether the current configuration is a session's (storage
+                    // method); then the same-session branch below is taken.
+                    IsSession = notification.IsSession;
                     if (IsSession)
                     {
                         IsSameSession = true;

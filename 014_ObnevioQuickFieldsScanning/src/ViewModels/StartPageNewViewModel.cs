@@ -71,7 +71,7 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
 
             this.Options = new List<StartPageContentItem>();
             this.Options.Add(new StartPageContentItem(Resources.Label_FromComputer, "UniversalCapture", "UniversalCapture"));
-            this.Options.Add(new StartPageContentItem(Resources.Label_FromObnevio, "LFCaptureEngine", "LFCaputureEngine"));
+            this.Options.Add(new StartPageContentItem(Resources.Label_FromObnevio, "LFCaptureEngine", "LFCaptureEngine"));
             this.Options.Add(new StartPageContentItem(Resources.Label_FromScanner, "Scanner", "Scanner"));
         }
 
@@ -109,7 +109,7 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
                     case "UniversalCapture":
                         this.Workspace.Engine.Type = ScannerType.UniversalCapture;
                         break;
-                    case "LFCaputureEngine":
+                    case "LFCaptureEngine":
                         this.Workspace.Engine.Type = ScannerType.Obnevio_Capture;
                         break;
                     case "Scanner":

@@ -318,7 +318,7 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
                 if (batchDocumentCount <= 100)
                     return batchDocumentCount.ToString();
 
-                return Resources.MaxBatchDocumentCount;
+                return string.Format(Resources.MaxBatchDocumentCount, Resources.OpenBatches, 100);
             }
         }
 

@@ -31,7 +31,6 @@ namespace Obnevio.QuickFields.Tests.Scanning
         {
             server.Start();
             var directories = new DirectoryService { SettingsDirectory = Path.Combine(root, "Settings"), WorkspacesDirectory = Path.Combine(root, "Workspaces") };
-            SessionConfiguration.SessionVariablesDirectory = Path.Combine(root, "Variables");
             options = new OptionsService(directories);
             serverService = new QuickFieldsServerService(options);
             configurationService = new ConfigurationService(serverService, new WorkspaceService(directories), new LicenseBehindCheck());

@@ -64,16 +64,6 @@ namespace Obnevio.RepositoryAccess
             return new StreamWriter(WritePagePart(PagePart.Text, 0), new UTF8Encoding(false));
         }
 
-        public Stream ReadPagePart(PagePart part)
-        {
-            string path = Store.PagePartPath(PageId, part.ToString());
-            if (!File.Exists(path))
-            {
-                throw new ObjectNotFoundException("The page has no " + part + " part.");
-            }
-            return new FileStream(path, FileMode.Open, FileAccess.Read);
-        }
-
         public string ReadTextPagePart()
         {
             return HasPagePart(PagePart.Text) ? File.ReadAllText(Store.PagePartPath(PageId, PagePart.Text.ToString()), Encoding.UTF8) : string.Empty;
@@ -122,6 +112,19 @@ namespace Obnevio.RepositoryAccess
             annotation.Version++;
             annotation.Session = session;
             page.Annotations.Add(JsonConvert.SerializeObject(annotation, AnnotationSettings));
+        }
+
+        /// <summary>Writes an annotation's changed values over its stored record, on whichever page holds it.</summary>
+        internal static void Replace(EntryRecord entry, AnnotationBase annotation)
+        {
+            foreach (PageRecord page in entry.Pages)
+            {
+                int index = page.Annotations.FindIndex(a => JsonConvert.DeserializeObject<AnnotationBase>(a, AnnotationSettings).ItemId == annotation.ItemId);
+                if (index >= 0)
+                {
+                    page.Annotations[index] = JsonConvert.SerializeObject(annotation, AnnotationSettings);
+                }
+            }
         }
 
         public void DeleteAnnotation(int itemId)

@@ -7,6 +7,15 @@ namespace Obnevio.ComponentModel
     [AttributeUsage(AttributeTargets.Class, Inherited = true)]
     public sealed class HelpTopicAttribute : Attribute
     {
+        public HelpTopicAttribute()
+        {
+        }
+
+        public HelpTopicAttribute(string keyword)
+        {
+            Keyword = keyword;
+        }
+
         public string Keyword { get; set; }
     }
 }

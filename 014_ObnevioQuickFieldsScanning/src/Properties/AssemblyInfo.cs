@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Windows;
 
 [assembly: AssemblyTitle("Quick Fields Scanning")]
 [assembly: AssemblyProduct("Quick Fields")]
@@ -7,4 +6,3 @@ using System.Windows;
 [assembly: AssemblyVersion("11.0.0.0")]
 [assembly: AssemblyFileVersion("11.0.0.0")]
 [assembly: AssemblyInformationalVersion("11.0")]
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]

@@ -26,6 +26,10 @@ namespace Obnevio.QuickFields.Scanning
             container.RegisterType<object, StartPageView>("StartPageView", new ContainerControlledLifetimeManager());
             container.RegisterType<object, ApplicationView>("ApplicationView", new ContainerControlledLifetimeManager());
             regionManager.RegisterViewWithRegion("MainRegion", () => container.Resolve<object>("StartPageView"));
+            // The start page navigates the document area when a workspace opens, before the
+            // application view (and its region) is there the first time: the region starts with
+            // that view (011 registers it by this name).
+            regionManager.RegisterViewWithRegion("CenterRegion", () => container.Resolve<object>("DocumentsThumbnailView"));
         }
     }
 }

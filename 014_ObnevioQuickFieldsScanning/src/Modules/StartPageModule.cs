@@ -1,4 +1,5 @@
 using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.Regions;
 using Obnevio.QuickFields.Scanning.ViewModels;
 using Obnevio.QuickFields.Scanning.Views;
 using Unity;
@@ -14,10 +15,12 @@ namespace Obnevio.QuickFields.Scanning
     public class StartPageModule : IModule
     {
         private readonly IUnityContainer container;
+        private readonly IRegionManager regionManager;
 
-        public StartPageModule(IUnityContainer container)
+        public StartPageModule(IUnityContainer container, IRegionManager regionManager)
         {
             this.container = container;
+            this.regionManager = regionManager;
         }
 
         public void Initialize()
@@ -39,6 +42,10 @@ namespace Obnevio.QuickFields.Scanning
             container.RegisterType<object, StartPageSessions>("Sessions", new ContainerControlledLifetimeManager());
             container.RegisterType<object, StartPageWorkspaces>("Workspaces", new ContainerControlledLifetimeManager());
             container.RegisterType<object, StartPageBatches>("Batches", new ContainerControlledLifetimeManager());
+
+            // New selects its first capture source when it becomes active, before its region is
+            // there: the region starts with that source's page.
+            regionManager.RegisterViewWithRegion("StartNewSubContentRegion", () => container.Resolve<object>("UniversalCapture"));
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stands in for the maker's general library: Obnevio.ComponentModel.HelpTopicAttribute, the help
-// topic keyword of a dialog or page.
+// Stands in for the maker's general library: Obnevio.ComponentModel.HelpTopicAttribute, the help topic
+// keyword of a form or page, read by LfHelpProvider.
 using System;
 
 namespace Obnevio.ComponentModel

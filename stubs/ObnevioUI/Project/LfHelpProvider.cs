@@ -1,7 +1,6 @@
-// Stands in for the maker's designer library: LfHelpProvider, which opens the help topic of a
-// registered dialog (its HelpTopicAttribute keyword). No help file comes with this build, so
-// showing help only records the topic that was asked for.
-using System;
+// Stands in for the maker's designer library: Obnevio.Project.LfHelpProvider, which opens the help topic
+// (HelpTopicAttribute) of a registered form or page. No help file comes with this build, so ShowHelp shows
+// the topic's name.
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Obnevio.ComponentModel;
@@ -12,35 +11,31 @@ namespace Obnevio.Project
     {
         private static readonly HashSet<Control> registered = new HashSet<Control>();
 
-        /// <summary>The topic of the last help request.</summary>
-        public static string LastTopic { get; private set; }
-
         public static void RegisterControl(Control control)
         {
-            lock (registered)
-            {
-                registered.Add(control);
-            }
+            registered.Add(control);
         }
 
         public static void UnregisterControl(Control control)
         {
-            lock (registered)
-            {
-                registered.Remove(control);
-            }
+            registered.Remove(control);
         }
 
         public static void ShowHelp(Control control)
         {
-            var topicControl = control as IHelpTopicID;
-            var attribute = (HelpTopicAttribute)Attribute.GetCustomAttribute(control.GetType(), typeof(HelpTopicAttribute));
-            LastTopic = topicControl != null ? topicControl.HelpTopicID : attribute == null ? null : attribute.Keyword;
+            HelpTopicAttribute topic = (HelpTopicAttribute)System.Attribute.GetCustomAttribute(control.GetType(), typeof(HelpTopicAttribute));
+            if (registered.Contains(control) && topic != null)
+            {
+                MessageBox.Show(control, topic.Keyword, "Help");
+            }
         }
 
+        /// <summary>
+        /// Opens a named topic.
+        /// </summary>
         public static void ShowHelp(Control control, HelpNavigator navigator, string topic, bool modal, HelpEventSource source)
         {
-            LastTopic = topic;
+            MessageBox.Show(control, topic, "Help");
         }
     }
 }

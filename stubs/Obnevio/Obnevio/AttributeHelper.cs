@@ -31,15 +31,6 @@ namespace Obnevio
             string text = attribute == null ? null : attribute.DisplayName;
             return string.IsNullOrEmpty(text) ? Convert.ToString(enumValue) : text;
         }
-    
-        /// <summary>
-        /// Gets the display name of a type (its DisplayNameAttribute), or the given default.
-        /// </summary>
-        public static string GetDisplayName(Type type, string defaultName)
-        {
-            DisplayNameAttribute attribute = (DisplayNameAttribute)Attribute.GetCustomAttribute(type, typeof(DisplayNameAttribute), true);
-            return attribute == null || string.IsNullOrEmpty(attribute.DisplayName) ? defaultName : attribute.DisplayName;
-        }
 
         /// <summary>
         /// Gets the description of an enum value (its DescriptionAttribute), or the value's name.
@@ -57,6 +48,15 @@ namespace Obnevio
         public static string GetDisplayName(Type enumType, object enumValue)
         {
             return GetEnumDisplayName(Enum.ToObject(enumType, enumValue));
+        }
+
+        /// <summary>
+        /// Gets the display name of a type (its DisplayNameAttribute), or the given default.
+        /// </summary>
+        public static string GetDisplayName(Type type, string defaultName)
+        {
+            DisplayNameAttribute attribute = (DisplayNameAttribute)Attribute.GetCustomAttribute(type, typeof(DisplayNameAttribute), true);
+            return attribute == null || string.IsNullOrEmpty(attribute.DisplayName) ? defaultName : attribute.DisplayName;
         }
     }
 }

@@ -20,8 +20,10 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
 {
     /// <summary>
     /// The updater add-ins (005) run as the designer runs them, against the repository stand-in. One class: the
-    /// tests share the designer's settings and run one after the other.
+    /// tests share the designer's settings and run one after the other, and alone (their modal dialogs and
+    /// the other tests' windows would share Mono's one WinForms driver).
     /// </summary>
+    [Collection("MetadataUpdater")]
     public class UpdaterTests
     {
         private static string[] Names(IEnumerable<ObnevioItemProperties> items)
@@ -318,5 +320,10 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
                 action?.Invoke(Context);
             }
         }
+    }
+
+    [CollectionDefinition("MetadataUpdater", DisableParallelization = true)]
+    public class MetadataUpdaterCollection
+    {
     }
 }

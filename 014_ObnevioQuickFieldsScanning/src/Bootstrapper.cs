@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using Obnevio.QuickFields.Commands;
-using Obnevio.QuickFields.DataModel;
-using Obnevio.QuickFields.DataModel.Conversion;
 using Obnevio.QuickFields.Extensions;
 using Obnevio.QuickFields.BriviZo;
 using Obnevio.QuickFields.BriviZo.Services;
@@ -10,7 +8,8 @@ using Obnevio.QuickFields.Scanning.ViewModels;
 using Obnevio.QuickFields.Services;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.UnityExtensions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Obnevio.QuickFields.Interfaces;
 using Obnevio.QuickFields.ExceptionHandling;
 
@@ -106,6 +105,11 @@ namespace Obnevio.QuickFields.Scanning
             }
 
             RegisterTypeIfMissing(typeof(IFolderBrowserService), typeof(ObnevioFolderBrowserService), true);
+            // The repository's fields and tags (the document and scanning modules resolve them) and
+            // the storing of documents, which nothing else registers.
+            RegisterTypeIfMissing(typeof(IFieldsService), typeof(FieldsService), true);
+            RegisterTypeIfMissing(typeof(ITagsService), typeof(TagsService), true);
+            RegisterTypeIfMissing(typeof(IStorageService), typeof(StorageService), true);
  
 
             // Registered as singletons, so the Shell and any other consumer share one

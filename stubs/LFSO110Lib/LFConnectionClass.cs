@@ -27,11 +27,6 @@ namespace LFSO110Lib
 
         public string SID { get; private set; }
 
-        public bool IsTerminated
-        {
-            get { return database == null; }
-        }
-
         public void Create(ILFDatabase target)
         {
             LFDatabase lfDatabase = (LFDatabase)target;

@@ -153,7 +153,7 @@ namespace Obnevio.QuickFields.ScanningModule
             {
                 engineEvents.Unadvise(cookie);
             }
-            if (engineEvents != null)
+            if (engineEvents != null && Marshal.IsComObject(engineEvents))
             {
                 Marshal.ReleaseComObject(engineEvents);
             }
@@ -539,7 +539,10 @@ namespace Obnevio.QuickFields.ScanningModule
                     DisconnectEngine();
                     if (engineObject != null)
                     {
-                        Marshal.ReleaseComObject(engineObject);
+                        if (Marshal.IsComObject(engineObject))
+                        {
+                            Marshal.ReleaseComObject(engineObject);
+                        }
                         engineObject = null;
                     }
                     if (disposing)

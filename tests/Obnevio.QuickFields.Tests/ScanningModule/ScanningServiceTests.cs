@@ -60,6 +60,9 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.False(scanning.IsScanning);
             Assert.Equal(true, scanning.GetScannerProperty("PRESORT"));
             Assert.Equal(ScannerType.UniversalCapture, scanning.GetCurrentScannerType());
+            // An engine of another type is made for reading its properties (the start page's scanner list).
+            Assert.Equal(new[] { "Letter", "Legal", "A4" }, ScanningEnumConverter.GetPaperSizes(scanning.GetPhysicalScannerProperty(ScannerType.TWAIN, "PAPERSIZESSTRINGS")));
+            Assert.Null(scanning.GetPhysicalScannerProperty(ScannerType.UniversalCapture, "PAPERSIZESSTRINGS"));
             Assert.Equal(2, Directory.GetFiles(folder).Length);
         }
 

@@ -280,6 +280,39 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
+        public void M8_LogIsMailedOnlyWhenTheUpdateHadConflicts()
+        {
+            var scenario = new UpdaterScenario();
+            BPManager.Instance.CurrentSession = scenario.Session;
+            var email = new Obnevio.QuickFields.MetadataUpdater.EmailLogSettings();
+            email.EmailUpdateLog = true;
+            email.OnlyIfConflict = true;
+            email.ToList = "clerk@example.com";
+            email.EmailSubject = "Updated %(SessionName)";
+            email.EmailBody = "See the log.";
+            try
+            {
+                using (var smtp = new SmtpSink(25251))
+                {
+                    UpdaterScenario.Run(new QFSessionUpdateAddIn(), scenario.Session, AddInExecutionSource.SessionOpen);
+                    string mail = smtp.Messages.Single();
+                    Assert.Contains("Subject: Updated Invoices", mail);
+                    Assert.Contains("clerk@example.com", mail);
+                    Assert.Contains(Path.GetFileName(Directory.GetFiles(Path.Combine(scenario.LogFolder, "UpdateLogs"), "*.log").Single()), mail);
+
+                    // Run again: nothing conflicts any more, so nothing is mailed.
+                    UpdaterScenario.Run(new QFSessionUpdateAddIn(), scenario.Session, AddInExecutionSource.SessionOpen, true);
+                    Assert.Single(smtp.Messages);
+                }
+            }
+            finally
+            {
+                email.EmailUpdateLog = false;
+                BPManager.Instance.CurrentSession = null;
+            }
+        }
+
+        [Fact]
         public void PassesRunInOrderAndAFailingUpdaterDoesNotStopTheOthers()
         {
             new UpdaterScenario();

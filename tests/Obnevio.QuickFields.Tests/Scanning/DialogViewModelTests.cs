@@ -88,6 +88,12 @@ namespace Obnevio.QuickFields.Tests.Scanning
             viewModel.DefaultWorkspace.Task.Wait();
             // The default-workspace option is added once the workspace list is there.
             Assert.Equal(new[] { string.Empty, "Invoices" }, viewModel.DefaultWorkspace.Result.Items.Select(i => i.DisplayName));
+            // It joins the searched options in the load's continuation, which may still be running.
+            Assert.True(System.Threading.SpinWait.SpinUntil(() =>
+            {
+                try { viewModel.SearchText = "-"; } catch (InvalidOperationException) { }
+                return viewModel.DefaultWorkspace.Result.IsFiltered;
+            }, 5000));
 
             Assert.False(viewModel.ConfirmWhenDeletingDocuments.Value);
             Assert.True(viewModel.ConfirmWhenStoringDocuments.Value);

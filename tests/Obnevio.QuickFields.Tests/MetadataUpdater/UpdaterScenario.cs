@@ -62,7 +62,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
             Document.Fields.FieldValueStore["Memo"] = new object[] { "rush" };
             Document.Tags.TagValueStore.SetTag(new TagProperties { Id = 21, Name = "Approved" }, "yes");
             Document.Tags.TagValueStore.SetTag(new TagProperties { Id = 23, Name = "Obsolete" }, null);
-            BatchProcessor.ComponentModel.Repository repository = new BatchProcessor.ComponentModel.Repository { Name = RepositoryName };
+            var repository = new Obnevio.BatchProcessor.ComponentModel.Repository { Name = RepositoryName };
             Folder folder = new Folder { Name = "Invoices" };
             repository.Add(folder);
             folder.Add(Document);

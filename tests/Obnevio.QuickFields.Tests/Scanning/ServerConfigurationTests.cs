@@ -60,6 +60,31 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
+        public void S7_TheAccountPageAppliesATestedServerAddress()
+        {
+            var events = new Microsoft.Practices.Prism.PubSubEvents.EventAggregator();
+            string announced = null;
+            events.GetEvent<Obnevio.QuickFields.Events.QuickFieldsServerChangedEvent>().Subscribe(a => announced = a, true);
+            var account = new Obnevio.QuickFields.Scanning.ViewModels.StartPageAccountViewModel(new AccountService(), serverService, events, options);
+
+            // An address that is no server is not taken over.
+            account.QuickFieldsServer = server.BaseUri.AbsoluteUri + "/sessions/0/";
+            account.ApplyQuickFieldsServerCommand.Execute(null);
+            account.TestConnectionTask.Task.ContinueWith(t => { }).Wait();
+            Assert.Equal(Obnevio.QuickFields.Scanning.Resources.ConnectionFailed, account.TestConnectionResult);
+            Assert.Equal(string.Empty, account.CurrentQuickFieldsServer);
+
+            // The server's API address (a trailing slash dropped) is kept in the options and announced.
+            account.QuickFieldsServer = server.BaseUri.AbsoluteUri + "/";
+            account.ApplyQuickFieldsServerCommand.Execute(null);
+            Assert.True(SpinWait.SpinUntil(() => announced != null, 10000));
+            Assert.Equal(Obnevio.QuickFields.Scanning.Resources.ConnectionSuccess, account.TestConnectionResult);
+            Assert.Equal(server.BaseUri.AbsoluteUri, options.GetOption<string>("QuickFieldsServer", "ServerAddress"));
+            Assert.Equal(server.BaseUri.AbsoluteUri, account.CurrentQuickFieldsServer);
+            Assert.Equal(server.BaseUri.AbsoluteUri, announced);
+        }
+
+        [Fact]
         public void S5_ASessionWithTwoDocumentClassesBecomesConfigurationsWithProcessXml()
         {
             options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);

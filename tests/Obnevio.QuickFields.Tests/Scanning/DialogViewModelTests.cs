@@ -86,26 +86,21 @@ namespace Obnevio.QuickFields.Tests.Scanning
             var viewModel = new OptionsViewModel { FinishInteraction = () => finished = true };
             viewModel.Notification = notification;
             viewModel.DefaultWorkspace.Task.Wait();
-            // The default-workspace option is added once the workspace list is there.
-            Assert.Equal(new[] { string.Empty, "Invoices" }, viewModel.DefaultWorkspace.Result.Items.Select(i => i.DisplayName));
-            // It joins the searched options in the load's continuation, which may still be running.
-            Assert.True(System.Threading.SpinWait.SpinUntil(() =>
-            {
-                try { viewModel.SearchText = "-"; } catch (InvalidOperationException) { }
-                return viewModel.DefaultWorkspace.Result.IsFiltered;
-            }, 5000));
-
+            // The default-workspace option takes part (in search, reset and accept) once the load's continuation added it.
+            var optionList = (System.Collections.ICollection)typeof(OptionsViewModel).GetField("options", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(viewModel);
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => optionList.Count == 13, 5000));
             Assert.False(viewModel.ConfirmWhenDeletingDocuments.Value);
             Assert.True(viewModel.ConfirmWhenStoringDocuments.Value);
             viewModel.SearchText = "STOR";
             Assert.False(viewModel.ConfirmWhenStoringDocuments.IsFiltered);
             Assert.True(viewModel.ConfirmWhenDeletingDocuments.IsFiltered);
+            viewModel.SearchText = string.Empty;
+            Assert.Equal(new[] { string.Empty, "Invoices" }, viewModel.DefaultWorkspace.Result.Items.Select(i => i.DisplayName));
 
             // Reset shows the defaults; only what differs from the opened values comes back.
             viewModel.ResetToDefaultsCommand.Execute(null);
             Assert.True(viewModel.ConfirmWhenDeletingDocuments.Value);
             viewModel.EmptyDocumentBehavior.Value = EmptyDocumentBehavior.Keep;
-            System.Threading.SpinWait.SpinUntil(() => viewModel.DefaultWorkspace.Result != null && viewModel.DefaultWorkspace.IsCompleted, 5000);
             viewModel.DefaultWorkspace.Result.Value = "Invoices";
             viewModel.AcceptChangesCommand.Execute(null);
 

@@ -6,7 +6,6 @@ using Xunit;
 namespace Obnevio.QuickFields.Tests.ScanningModule
 {
     // WinForms under Mono is not safe to use from two threads at once: the dialog tests run one after another.
-    [Collection("ScanningModuleDialogs")]
     public class FolderImportDialogTests
     {
         // SM4: the folder import settings dialog shows the engine's settings on its four pages and

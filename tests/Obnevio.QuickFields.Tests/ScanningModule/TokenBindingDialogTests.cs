@@ -7,7 +7,6 @@ using static Obnevio.UI.ControlWithTokens;
 
 namespace Obnevio.QuickFields.Tests.ScanningModule
 {
-    [Collection("ScanningModuleDialogs")]
     public class TokenBindingDialogTests
     {
         // SM6: the token binding dialog offers the tokens its filter lets through (the caller's list

@@ -3,6 +3,7 @@ using Obnevio.QuickFields.Models;
 using Obnevio.QuickFields.RepositoryAccess;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using LfConn = Obnevio.QuickFields.RepositoryAccess.BriviZo;
 
@@ -47,6 +48,11 @@ namespace Obnevio.QuickFields.BriviZo.Services
                 throw new ArgumentNullException();
             }
 
+            // The fields and tags panes load the tags of a selection and all tags at once: the cache is shared.
+            bool hasAllTags = false;
+            var tagDefinitions = new List<TagDefinition>();
+            lock (this.tagDefinitions)
+            {
             var connectionFilled = this.tagDefinitions.ContainsKey(connectionID);
             if (!connectionFilled)
             {
@@ -54,8 +60,6 @@ namespace Obnevio.QuickFields.BriviZo.Services
             }
             // Despite its name, this flag is set when at least one requested tag is missing from
             // the cache and a fetch is needed.
-            bool hasAllTags = false;
-            var tagDefinitions = new List<TagDefinition>();
             foreach (var tagName in tagNames)
             {
                 if (!this.tagDefinitions[connectionID].ContainsKey(tagName))
@@ -64,6 +68,7 @@ namespace Obnevio.QuickFields.BriviZo.Services
                     break;
                 }
                 tagDefinitions.Add(this.tagDefinitions[connectionID][tagName]);
+            }
             }
             if (hasAllTags)
             {
@@ -88,7 +93,10 @@ namespace Obnevio.QuickFields.BriviZo.Services
                                     tagDef.IsSecurityTag);
                                 // Every tag on the connection is cached, not only the requested
                                 // ones, so later requests for other tags hit the cache.
+                                lock (this.tagDefinitions)
+                                {
                                 this.tagDefinitions[connectionID][tagName] = quickFieldsTagDef;
+                                }
                                 if (tagSet.Contains(tagName))
                                 {
                                     tagDefinitions.Add(quickFieldsTagDef);
@@ -96,7 +104,10 @@ namespace Obnevio.QuickFields.BriviZo.Services
                             }
                             // The whole list was loaded, so GetAllTagsAsync will not fetch it
                             // again.
+                            lock (this.tagDefinitions)
+                            {
                             hasAllTagsConnections.Add(connectionID); // avoid future problems where only some tags are requested sequentially
+                            }
                         });
                     }
                 }
@@ -105,12 +116,17 @@ namespace Obnevio.QuickFields.BriviZo.Services
         }
         public async Task<IEnumerable<TagDefinition>> GetAllTagsAsync(string connectionID)
         {
+            bool hasAllTags;
+            lock (this.tagDefinitions)
+            {
             var connectionFilled = tagDefinitions.ContainsKey(connectionID);
             if (!connectionFilled)
             {
                 tagDefinitions[connectionID] = new Dictionary<string, TagDefinition>();
             }
-            if (!hasAllTagsConnections.Contains(connectionID))
+            hasAllTags = hasAllTagsConnections.Contains(connectionID);
+            }
+            if (!hasAllTags)
             {
                 using (var lfConn = CreateLFSession(connectionID))
                 {
@@ -125,16 +141,25 @@ namespace Obnevio.QuickFields.BriviZo.Services
                                     tagDef.Description,
                                     tagDef.ID,
                                     tagDef.IsSecurityTag);
+                                lock (this.tagDefinitions)
+                                {
                                 this.tagDefinitions[connectionID][tagName] = quickFieldsTagDef;
+                                }
                             }
+                            lock (this.tagDefinitions)
+                            {
                             hasAllTagsConnections.Add(connectionID);
+                            }
                         });
                     }
                 }
             }
             // When the connection failed and nothing was cached, this returns an empty collection
             // instead of throwing.
-            return this.tagDefinitions[connectionID].Values;
+            lock (this.tagDefinitions)
+            {
+            return this.tagDefinitions[connectionID].Values.ToList();
+            }
         }
         private LfConn CreateLFSession(string connectionID)
         {

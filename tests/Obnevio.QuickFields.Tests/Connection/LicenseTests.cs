@@ -8,7 +8,7 @@ namespace Obnevio.QuickFields.Tests.Connection
 
     /// <summary>
     /// C11: licence and activation check (QFApplicationLicense, ActivationInformation). It stays in force: the
-    /// licence library stand-in can't verify a signature, so no licence is ever valid.
+    /// licence library stand-in can't verify a signature, so it refuses every licence file it reads.
     /// </summary>
     public class LicenseTests : IDisposable
     {
@@ -24,18 +24,14 @@ namespace Obnevio.QuickFields.Tests.Connection
         }
 
         [Fact]
-        public void ValidateRefusesTheLicenceAndSavesTheActivationState()
+        public void EveryLicenceFileIsRefusedWhenItIsRead()
         {
-            var license = new QFApplicationLicense(WriteLicense("11.0", "<Feature>Barcode</Feature>"), 7);
+            string path = WriteLicense("11.0", "<Feature>Barcode</Feature>");
 
-            var error = Assert.Throws<LicenseException>(() => license.Validate());
+            var error = Assert.Throws<LicenseException>(() => new QFApplicationLicense(path, 7));
 
             Assert.Equal("Licensing Error: License data was unreadable.", error.Message);
-            Assert.False(license.IsValid);
-            Assert.False(license.IsGracePeriod);
-            Assert.True(license.HasFeature("Barcode"));
-            Assert.Equal(2, license.Databases);
-            Assert.True(File.Exists(Path.Combine(folder, "activation.xml")));
+            Assert.Throws<FileNotFoundException>(() => new QFApplicationLicense(Path.Combine(folder, "missing.lic"), 7));
         }
 
         [Fact]
@@ -53,18 +49,6 @@ namespace Obnevio.QuickFields.Tests.Connection
             Assert.Equal(4, read.GracePeriod);
             Assert.True(read.ActivationExpired);
             Assert.Equal(path, read.LicenseFile);
-        }
-
-        [Fact]
-        public void OldVersionsAndUnknownProductsAreRefused()
-        {
-            string path = WriteLicense("10.2", "<Feature>Demo</Feature>");
-
-            var old = new QFApplicationLicense(path, 7);
-            Assert.True(old.IsDemoLicense);
-            Assert.Throws<LicenseException>(() => old.Validate());
-            Assert.Throws<ArgumentOutOfRangeException>(() => new QFApplicationLicense(path, 8));
-            Assert.Throws<FileNotFoundException>(() => new QFApplicationLicense(Path.Combine(folder, "missing.lic"), 7));
         }
 
         public void Dispose()

@@ -94,7 +94,7 @@ namespace Obnevio.QuickFields.Configuration
     {
         None,
         String,
-        Text,
+        Text = String,
         Number,
         Short,
         ShortInteger = Short,
@@ -105,7 +105,7 @@ namespace Obnevio.QuickFields.Configuration
         DateTime,
         List,
         Boolean,
-        Binary,
-        Blob
+        Blob,
+        Binary = Blob
     }
 }

@@ -74,6 +74,8 @@ namespace Obnevio.QuickFields.Tests.Repository
         public async Task FieldsServiceReadsTemplatesDefinitionsAndChoices()
         {
             var repo = new TestRepository();
+            repo.Store.Data.Fields.Add(new FieldRecord { Id = repo.Store.NextId(), Name = "Scan", Type = Obnevio.QuickFields.Connection.FieldType.Blob });
+            repo.Store.Commit();
             var service = new FieldsService(repo.Manager);
             Assert.Equal(new[] { "Invoice Number", "Amount", "Vendor", "Line Item", "Line Amount" }, await service.GetTemplateFieldsAsync(repo.ConnectionID, "Invoice"));
             Assert.Equal(new[] { "Invoice Number" }, await service.GetTemplateRequiredFieldsAsync(repo.ConnectionID, "Invoice"));
@@ -83,7 +85,10 @@ namespace Obnevio.QuickFields.Tests.Repository
             Assert.Equal(0, groups["Vendor"].Key);
 
             List<FieldDefinition> all = (await service.GetAllFieldsAsync(repo.ConnectionID)).ToList();
-            Assert.Equal(8, all.Count);
+            Assert.Equal(9, all.Count);
+            // 011's editor selector picks the string and binary editors by Text and Binary.
+            Assert.Equal(ConfigFieldType.Text, all.Single(f => f.Name == "Notes").Type);
+            Assert.Equal(ConfigFieldType.Binary, all.Single(f => f.Name == "Scan").Type);
             FieldDefinition amount = all.Single(f => f.Name == "Amount");
             Assert.Equal(ConfigFieldType.Number, amount.Type);
             Assert.Equal("$#,##0.00", amount.Format);

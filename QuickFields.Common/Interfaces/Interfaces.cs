@@ -209,7 +209,8 @@ namespace Obnevio.QuickFields.Interfaces
         User GetCurrentUser();
 
         /// <summary>
-        /// Signs in as the given user; an empty name signs out.
+        /// Signs in to the server as the given user, or with the Windows account for an empty name;
+        /// false when the server refuses.
         /// </summary>
         Task<bool> SetCurrentUser(string userName, SecureString password);
     }

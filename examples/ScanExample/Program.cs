@@ -53,7 +53,7 @@ namespace ScanExample
             // 013's processing service listens to the scan events; it starts only behind the licence check.
             try
             {
-                new ProcessingService(events, batches, null, null, null, null, new AccountService(), null, new QuickFieldsLicenseService());
+                new ProcessingService(events, batches, null, null, null, null, new AccountService(null), null, new QuickFieldsLicenseService());
                 Console.WriteLine("Processing service listening.");
             }
             catch (Exception ex)

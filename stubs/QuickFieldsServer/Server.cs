@@ -1,6 +1,6 @@
 // Stand-in for the capture server's REST web service ("QFS") that 003's HttpConnector, 016 and 004 talk to:
 // an HttpListener on 127.0.0.1 serving items with hypermedia links, lists wrapped as OData PageResult,
-// legacy XML data, metadata, versions, access rights, samples, scripts, processes, documents and runtime instances.
+// legacy XML data, Basic sign-in of its own users, metadata, versions, access rights, samples, scripts, processes, documents and runtime instances.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,6 +57,13 @@ namespace QuickFieldsServer
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
+        }
+
+        /// <summary>Adds a user of the server's own, who signs in with this password.</summary>
+        public void AddUser(string name, string password)
+        {
+            lock (store)
+                store.Add("users", new JObject { ["Name"] = name, ["IsGroup"] = false }, null, name).Password = password;
         }
 
         public void Start()
@@ -202,8 +209,10 @@ namespace QuickFieldsServer
                 Segments = path.Substring(ApiPath.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(s => Uri.UnescapeDataString(s).ToLowerInvariant()).ToArray(),
                 Query = http.QueryString.AllKeys.Where(k => k != null).ToDictionary(k => k, k => http.QueryString[k], StringComparer.OrdinalIgnoreCase),
                 ContentType = http.ContentType,
-                User = context.User != null && context.User.Identity.IsAuthenticated ? context.User.Identity.Name : Environment.UserName,
+                User = SignedInUser(http.Headers["Authorization"]),
             };
+            if (request.User == null)
+                return Error(HttpStatusCode.Unauthorized, 0, "The user name or password is wrong.");
             using (var buffer = new MemoryStream())
             {
                 http.InputStream.CopyTo(buffer);
@@ -229,6 +238,19 @@ namespace QuickFieldsServer
             {
                 return Error(HttpStatusCode.BadRequest, 102, ex.Message);
             }
+        }
+
+        /// <summary>
+        /// Basic credentials must name a user added with that password (null: refused); a Windows sign-in
+        /// (Negotiate, or no credentials) is the account the stand-in runs as.
+        /// </summary>
+        private string SignedInUser(string authorization)
+        {
+            if (authorization == null || !authorization.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+                return Environment.UserName;
+            string[] pair = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(6).Trim())).Split(new[] { ':' }, 2);
+            Item user = store.All("users").FirstOrDefault(u => string.Equals(u.Name, pair[0], StringComparison.OrdinalIgnoreCase));
+            return user != null && user.Password != null && pair.Length == 2 && user.Password == pair[1] ? user.Name : null;
         }
 
         private Reply Route(Request request, string[] segments)

@@ -25,6 +25,8 @@ namespace QuickFieldsServer
         public DateTime Modified = DateTime.UtcNow;
         public string Creator;
         public string Modifier;
+        /// <summary>A user's password for Basic sign-in (never served).</summary>
+        public string Password;
 
         public string Name
         {

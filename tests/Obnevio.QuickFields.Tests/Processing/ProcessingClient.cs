@@ -51,6 +51,8 @@ namespace Obnevio.QuickFields.Tests.Processing
             Container.RegisterInstance<IStorageService>(new NoStorage());
             Container.RegisterInstance<IDocumentProcessingService>(new NoPostProcessing());
             Container.RegisterType<IApplicationManagementService, ApplicationManagementService>(new ContainerControlledLifetimeManager());
+            Options = new OptionsService(new DirectoryService { SettingsDirectory = Root });
+            Container.RegisterInstance<IProcessConfigurationService>(new QuickFieldsServerService(Options));
             Container.RegisterType<IAccountService, AccountService>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IFieldValidationService, FieldValidationService>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IDocumentValidationService, DocumentValidationService>(new ContainerControlledLifetimeManager());
@@ -70,6 +72,9 @@ namespace Obnevio.QuickFields.Tests.Processing
         }
 
         public BatchManager Batches { get; private set; }
+
+        /// <summary>The options the account service reads the server address from.</summary>
+        public OptionsService Options { get; private set; }
 
         public IProcessingService Processing => Container.Resolve<IProcessingService>();
 

@@ -78,7 +78,13 @@ namespace Obnevio.QuickFields.Tests.Processing
             invoice.ReviewOptions.RequireAll = requireAll;
             invoice.ReviewOptions.Reviewers.AddRange(reviewers.Select(r => new Obnevio.QuickFields.Connection.Models.Application.Reviewer { UserName = r }));
             var client = new ProcessingClient(invoice);
-            client.Container.Resolve<Interfaces.IAccountService>().SetCurrentUser("anna", null).Wait();
+            using (var server = new QuickFieldsServer.Server(0))
+            {
+                server.Start();
+                server.AddUser("anna", "pw");
+                client.Options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);
+                Assert.True(client.Container.Resolve<Interfaces.IAccountService>().SetCurrentUser("anna", Obnevio.QuickFields.Connection.Util.ConvertStringToSecureString("pw")).Result);
+            }
             client.StartScanning();
             client.ScanPages(1);
             client.StopScanning();
@@ -168,7 +174,7 @@ namespace Obnevio.QuickFields.Tests.Processing
         public void WithoutALicenceTheServiceCannotStart()
         {
             var events = new EventAggregator();
-            Assert.ThrowsAny<Exception>(() => new ProcessingService(events, new BatchManager(events), null, null, null, null, new AccountService(), null, new QuickFieldsLicenseService()));
+            Assert.ThrowsAny<Exception>(() => new ProcessingService(events, new BatchManager(events), null, null, null, null, new AccountService(null), null, new QuickFieldsLicenseService()));
         }
     }
 }

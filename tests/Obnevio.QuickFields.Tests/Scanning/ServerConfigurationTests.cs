@@ -65,7 +65,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
             var events = new Microsoft.Practices.Prism.PubSubEvents.EventAggregator();
             string announced = null;
             events.GetEvent<Obnevio.QuickFields.Events.QuickFieldsServerChangedEvent>().Subscribe(a => announced = a, true);
-            var account = new Obnevio.QuickFields.Scanning.ViewModels.StartPageAccountViewModel(new AccountService(), serverService, events, options);
+            var account = new Obnevio.QuickFields.Scanning.ViewModels.StartPageAccountViewModel(new AccountService(serverService), serverService, events, options);
 
             // An address that is no server is not taken over.
             account.QuickFieldsServer = server.BaseUri.AbsoluteUri + "/sessions/0/";
@@ -82,6 +82,35 @@ namespace Obnevio.QuickFields.Tests.Scanning
             Assert.Equal(server.BaseUri.AbsoluteUri, options.GetOption<string>("QuickFieldsServer", "ServerAddress"));
             Assert.Equal(server.BaseUri.AbsoluteUri, account.CurrentQuickFieldsServer);
             Assert.Equal(server.BaseUri.AbsoluteUri, announced);
+        }
+
+        // The account page signs in against the server: as the server's user with the right password,
+        // as nobody with a wrong one, and with the Windows account for Windows sign-in.
+        [Fact]
+        public void S7_TheAccountPageSignsInAsTheServersUser()
+        {
+            server.AddUser("anna", "secret");
+            options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);
+            var account = new Obnevio.QuickFields.Scanning.ViewModels.StartPageAccountViewModel(new AccountService(serverService), serverService, new Microsoft.Practices.Prism.PubSubEvents.EventAggregator(), options)
+            {
+                IsWindowsAuthentication = false,
+                UserName = "anna",
+                Password = Util.ConvertStringToSecureString("secret")
+            };
+            account.LoginCommand.Execute(null);
+            Assert.True(account.ChangeUserTask.Task.Result);
+            Assert.Equal("anna", account.CurrentUserName);
+
+            account.Password = Util.ConvertStringToSecureString("wrong");
+            account.LoginCommand.Execute(null);
+            Assert.False(account.ChangeUserTask.Task.Result);
+            Assert.False(account.IsLoggedIn);
+
+            server.AddUser(Environment.UserName, null);
+            account.IsWindowsAuthentication = true;
+            account.LoginCommand.Execute(null);
+            Assert.True(account.ChangeUserTask.Task.Result);
+            Assert.Equal(Environment.UserName, account.CurrentUserName);
         }
 
         [Fact]

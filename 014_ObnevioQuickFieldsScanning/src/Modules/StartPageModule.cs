@@ -46,6 +46,9 @@ namespace Obnevio.QuickFields.Scanning
             // New selects its first capture source when it becomes active, before its region is
             // there: the region starts with that source's page.
             regionManager.RegisterViewWithRegion("StartNewSubContentRegion", () => container.Resolve<object>("UniversalCapture"));
+            // Open's region likewise starts with its first list (Open selects it when the first
+            // recent item arrives).
+            regionManager.RegisterViewWithRegion("StartOpenSubContentRegion", () => container.Resolve<object>("Recent"));
         }
     }
 }

@@ -12,6 +12,16 @@ namespace Obnevio.QuickFields.Scanning.Views
         {
             InitializeComponent();
             Root.DataContext = viewModel;
+            // The view model chose its first page (Open, or Account without a server address)
+            // before this view and its content region were there: once loaded, an empty region
+            // is given that page.
+            Loaded += (sender, e) =>
+            {
+                if (StartContent.Content == null)
+                {
+                    viewModel.SelectedPage = viewModel.SelectedPage;
+                }
+            };
         }
     }
 }

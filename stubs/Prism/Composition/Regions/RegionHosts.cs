@@ -1,7 +1,8 @@
 // Stand-in for Prism 5's region adapters and its delayed-creation and registration behaviours: a XAML element with
 // RegionManager.RegionName gets a region (ContentControl: one active view as its content; Selector: the views as
 // items, the selected one active; ItemsControl: all views as items), registered with the region manager found by
-// walking up from it, once there is one (on Loaded and on each RegionManager.UpdateRegions).
+// walking up from it, once there is one (on Loaded and on each RegionManager.UpdateRegions). An update during an
+// update (a view created for one region looking another up) updates the hosts not done yet, as Prism's does.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -19,8 +20,6 @@ namespace Microsoft.Practices.Prism.Regions
     {
         private static readonly DependencyProperty HostedRegionProperty =
             DependencyProperty.RegisterAttached("HostedRegion", typeof(IRegion), typeof(RegionHosts), null);
-
-        private static bool updating;
 
         public static IRegion GetRegion(DependencyObject host)
         {
@@ -49,26 +48,14 @@ namespace Microsoft.Practices.Prism.Regions
         {
             lock (hosts)
             {
-                if (updating)
+                hosts.RemoveAll(reference => !reference.IsAlive);
+                foreach (WeakReference reference in hosts.ToArray())
                 {
-                    return;
-                }
-                updating = true;
-                try
-                {
-                    hosts.RemoveAll(reference => !reference.IsAlive);
-                    foreach (WeakReference reference in hosts.ToArray())
+                    DependencyObject host = reference.Target as DependencyObject;
+                    if (host != null && host.CheckAccess())
                     {
-                        DependencyObject host = reference.Target as DependencyObject;
-                        if (host != null && host.CheckAccess())
-                        {
-                            UpdateHost(host);
-                        }
+                        UpdateHost(host);
                     }
-                }
-                finally
-                {
-                    updating = false;
                 }
             }
         }

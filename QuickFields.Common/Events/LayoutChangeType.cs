@@ -5,6 +5,9 @@ namespace Obnevio.QuickFields.Events
     /// </summary>
     public enum LayoutChangeType
     {
-        Compact
+        Compact,
+
+        /// <summary>The panes' sizes and visibility (Data: the layout in use).</summary>
+        Panes
     }
 }

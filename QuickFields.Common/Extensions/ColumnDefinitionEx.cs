@@ -5,12 +5,12 @@ namespace Obnevio.QuickFields.Extensions
 {
     /// <summary>
     /// A grid column that can be hidden: while Visible is false its width is 0, and its width
-    /// comes back when it is shown again.
+    /// comes back when it is shown again. Visible binds two-way by default (a pane toggle).
     /// </summary>
     public class ColumnDefinitionEx : ColumnDefinition
     {
         public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register(
-            "Visible", typeof(bool), typeof(ColumnDefinitionEx), new PropertyMetadata(true, OnVisibleChanged));
+            "Visible", typeof(bool), typeof(ColumnDefinitionEx), new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnVisibleChanged));
 
         private GridLength shownWidth = new GridLength(1, GridUnitType.Star);
 

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.Practices.Prism.PubSubEvents;
 using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Enums;
+using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.Models;
 using Obnevio.QuickFields.Services;
 using Xunit;
@@ -135,12 +138,15 @@ namespace Obnevio.QuickFields.Tests.Scanning
         [Fact]
         public void S2_LoadingALayoutChangesTheOneLayoutInUse()
         {
-            var service = new LayoutService();
+            var events = new EventAggregator();
+            var told = new List<ChangeLayoutEventArgs>();
+            events.GetEvent<ChangeLayoutEvent>().Subscribe(told.Add, true);
+            var service = new LayoutService(events);
             LayoutInformation current = service.CurrentLayout;
             service.DefaultLayout = new LayoutInformation();
             service.DefaultLayout.ColumnWidths["MetadataColumn"] = "300";
 
-            var workspaceLayout = new LayoutInformation { IsLayoutForWorkspace = true };
+            var workspaceLayout = new LayoutInformation { IsLayoutForWorkspace = true, UseCompactLayout = true };
             workspaceLayout.ColumnWidths["MetadataColumn"] = "120";
             service.LoadLayout(workspaceLayout);
             Assert.Same(current, service.CurrentLayout);
@@ -151,8 +157,28 @@ namespace Obnevio.QuickFields.Tests.Scanning
             service.DefaultLayout.CopyTo(service.CurrentLayout);
             service.LoadLayout(service.CurrentLayout);
             Assert.Equal("300", current.ColumnWidths["MetadataColumn"]);
+            // Each load tells the views the compact setting and the panes of the layout in use.
+            Assert.Equal(new object[] { LayoutChangeType.Compact, true, LayoutChangeType.Panes, current, LayoutChangeType.Compact, false, LayoutChangeType.Panes, current },
+                told.SelectMany(e => new[] { e.ChangeType, e.Data }));
             current.ColumnWidths["MetadataColumn"] = "50";
             Assert.Equal("300", service.DefaultLayout.ColumnWidths["MetadataColumn"]);
+        }
+
+        [Fact]
+        public void S2_TheDocumentListsCompactSettingIsAnsweredFromAndKeptInTheLayoutInUse()
+        {
+            var events = new EventAggregator();
+            var service = new LayoutService(events);
+            service.LoadLayout(new LayoutInformation { UseCompactLayout = true });
+
+            // 011's document list asks when it is built, then reports each change.
+            var request = new RequestLayoutInfoEventArgs(string.Empty, LayoutChangeType.Compact, false);
+            events.GetEvent<RequestLayoutInfoEvent>().Publish(request);
+            Assert.True(request.Handled);
+            Assert.Equal(true, request.Data);
+
+            events.GetEvent<LayoutChangedEvent>().Publish(new LayoutChangedEventArgs(string.Empty, LayoutChangeType.Compact, false));
+            Assert.False(service.CurrentLayout.UseCompactLayout);
         }
     }
 }

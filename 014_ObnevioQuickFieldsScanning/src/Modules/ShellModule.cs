@@ -1,5 +1,6 @@
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
+using Obnevio.QuickFields.Scanning.ViewModels;
 using Obnevio.QuickFields.Scanning.Views;
 using Unity;
 using Unity.Lifetime;
@@ -23,6 +24,9 @@ namespace Obnevio.QuickFields.Scanning
 
         public void Initialize()
         {
+            // The start page's view model is shared with the pages StartPageModule registers; the
+            // start page is made here, first.
+            container.RegisterType<StartPageViewModel>(new ContainerControlledLifetimeManager());
             container.RegisterType<object, StartPageView>("StartPageView", new ContainerControlledLifetimeManager());
             container.RegisterType<object, ApplicationView>("ApplicationView", new ContainerControlledLifetimeManager());
             regionManager.RegisterViewWithRegion("MainRegion", () => container.Resolve<object>("StartPageView"));

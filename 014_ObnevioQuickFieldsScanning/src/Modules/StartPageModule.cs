@@ -25,7 +25,6 @@ namespace Obnevio.QuickFields.Scanning
 
         public void Initialize()
         {
-            container.RegisterType<StartPageViewModel>(new ContainerControlledLifetimeManager());
             container.RegisterType<StartPageNewViewModel>(new ContainerControlledLifetimeManager());
             container.RegisterType<StartPageOpenViewModel>(new ContainerControlledLifetimeManager());
 

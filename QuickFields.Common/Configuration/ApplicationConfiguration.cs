@@ -42,10 +42,15 @@ namespace Obnevio.QuickFields.Configuration
             return processingConfigurationItems.AsReadOnly();
         }
 
+        /// <summary>
+        /// Replaces the processing configurations; on the open configuration their data is loaded
+        /// again, as on opening (a scan item or class chosen on the toolbar).
+        /// </summary>
         public void SetProcessConfigurationItems(IEnumerable<ConfigurationItem> items)
         {
             processingConfigurationItems.Clear();
             processingConfigurationItems.AddRange(items);
+            RefreshConfiguration();
         }
     }
 }

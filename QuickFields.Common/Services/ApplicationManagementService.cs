@@ -40,7 +40,10 @@ namespace Obnevio.QuickFields.Services
         {
             if (isSave)
             {
+                // The saved object stays the open configuration: its changes load as before.
+                current.RefreshRequested -= OnRefreshRequested;
                 current = configuration;
+                current.RefreshRequested += OnRefreshRequested;
                 return;
             }
 

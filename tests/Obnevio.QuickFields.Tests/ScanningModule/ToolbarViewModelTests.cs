@@ -1,8 +1,12 @@
 using System.Linq;
 using Microsoft.Practices.Prism.PubSubEvents;
+using Obnevio.QuickFields.Configuration;
+using Obnevio.QuickFields.Interfaces;
 using Obnevio.QuickFields.ScanningModule.Services;
 using Obnevio.QuickFields.ScanningModule.ViewModels;
 using Obnevio.QuickFields.Services;
+using Obnevio.QuickFields.Tests.Processing;
+using Unity;
 using Xunit;
 
 namespace Obnevio.QuickFields.Tests.ScanningModule
@@ -27,6 +31,23 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.Equal("*.pdf", scanning.GetScannerProperty("PAGEFILTER"));
             toolbar.Directory = "/scans/in";
             Assert.Equal("/scans/in", scanning.GetScannerProperty("SEARCHDIRECTORY"));
+        }
+
+        // SM3: a scan item chosen on the open configuration (ActivateScanItem sets its items) loads its
+        // class, and the next scan is processed with that class alone.
+        [Fact]
+        public void AChosenScanItemIsTheClassTheNextScanUses()
+        {
+            DocumentClassConfiguration receipt = ProcessingClient.Class("TestReceipt");
+            var client = new ProcessingClient(ProcessingClient.Class("TestInvoice"), receipt);
+
+            client.Container.Resolve<IApplicationManagementService>().GetCurrentApplicationConfiguration().SetProcessConfigurationItems(new[] { receipt.Configuration });
+            client.StartScanning();
+            client.ScanPages(1, 2);
+            client.StopScanning();
+            client.WaitForCompletion();
+
+            Assert.Equal(new[] { "TestReceipt:TestReceipt document:[1,2]" }, client.Describe(client.Created));
         }
     }
 }

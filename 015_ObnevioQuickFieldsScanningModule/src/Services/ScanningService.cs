@@ -22,6 +22,7 @@ namespace Obnevio.QuickFields.ScanningModule.Services
         private readonly ILFCEPostProcessingService postProcessingService;
         private readonly object engineLock = new object();
         private ScanEngine engine;
+        private ScanEngineConfiguration configuration;
         private ScannerType scannerType;
         private bool isScanning;
 
@@ -52,6 +53,7 @@ namespace Obnevio.QuickFields.ScanningModule.Services
                     StopScanning();
                 }
                 UnloadEngine();
+                configuration = engineConfiguration;
                 scannerType = engineConfiguration.Type;
                 try
                 {
@@ -140,12 +142,17 @@ namespace Obnevio.QuickFields.ScanningModule.Services
             return current == null ? null : current.GetProperty(name);
         }
 
+        /// <summary>
+        /// Sets a property of the engine and of the loaded configuration (a workspace save writes
+        /// that one).
+        /// </summary>
         public void SetScannerProperty(string name, object value)
         {
             ScanEngine current = engine;
             if (current != null)
             {
                 current.SetProperty(name, value);
+                configuration.Properties[name] = value;
             }
         }
 

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.Practices.Prism.PubSubEvents;
 using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.Models;
 using Obnevio.QuickFields.ScanningModule.Services;
+using Obnevio.QuickFields.Services;
 using Obnevio.QuickFields.Tests.Processing;
 using Xunit;
 
@@ -79,6 +81,24 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
 
             Assert.False(scanning.IsScanning);
             Assert.Null(scanning.GetScannerProperty("SEARCHDIRECTORY"));
+        }
+
+        // SM3/SM4: a property set through the service is in the open workspace's engine configuration,
+        // so the workspace save writes it.
+        [Fact]
+        public void APropertySetThroughTheServiceIsSavedWithTheWorkspace()
+        {
+            var events = new EventAggregator();
+            var workspace = new WorkspaceConfiguration { Engine = Engine(NewFolder(), "*.tif", false) };
+            workspace.Configuration = new ConfigurationItem("Scans", string.Empty, workspace.ID, ConfigurationType.Workspace, string.Empty, DateTime.UtcNow);
+            var scanning = new ScanningService(events, new BatchManager(events) { RootDirectory = NewFolder() }, null);
+            scanning.LoadConfiguration(workspace.Engine);
+
+            scanning.SetScannerProperty("PAGEFILTER", "*.pdf");
+            var workspaces = new WorkspaceService(new DirectoryService { WorkspacesDirectory = NewFolder() });
+            workspaces.SaveWorkspaceConfiguration(workspace);
+
+            Assert.Equal("*.pdf", workspaces.CreateWorkspaceConfigurationFromID(workspace.ID).Engine.Properties["PAGEFILTER"]);
         }
 
         internal static ScanEngineConfiguration Engine(string folder, string filter, bool deleteFiles)

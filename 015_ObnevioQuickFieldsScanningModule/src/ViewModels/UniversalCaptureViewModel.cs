@@ -178,6 +178,7 @@ namespace Obnevio.QuickFields.ScanningModule.ViewModels
                         dialog.SearchPath = Directory;
                         dialog.SearchSubfolders = Convert.ToBoolean(GetEngineProperty(Prop_IncludeSubFolders));
                         dialog.CurrentFileTypeList = (string)GetEngineProperty(Prop_PageFilter);
+                        dialog.QueueLimit = Convert.ToInt32(GetEngineProperty(Prop_QueueLimit));
 
                         if (Convert.ToBoolean(GetEngineProperty(Prop_ScanUntil)))
                         {
@@ -240,6 +241,7 @@ namespace Obnevio.QuickFields.ScanningModule.ViewModels
                         UpdateFilter(dialog.CurrentFileTypeList);
                         SetEngineProperty(Prop_ScanUntil, dialog.ContinueUntilTimer);
                         SetEngineProperty(Prop_ScanUntilTimeOut, dialog.ContinueUntilTimeOut);
+                        SetEngineProperty(Prop_QueueLimit, dialog.QueueLimit);
 
                         // The three file-handling choices map onto two engine values, so both are
                         // always written. This keeps a stale move path from lingering after

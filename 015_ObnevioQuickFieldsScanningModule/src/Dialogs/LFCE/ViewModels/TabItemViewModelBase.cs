@@ -19,6 +19,9 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
             Title = title;
             Description = description;
             Integration = notification;
+            // Each page (and the action groups the post-processing page makes) works on the
+            // connection the connection page last made.
+            EventAggregator.GetEvent<SetConnectionEvent>().Subscribe(id => ConnectionID = id);
         }
 
         public string Title { get; private set; }

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Obnevio.QuickFields;
+using Obnevio.QuickFields.BriviZo.Services;
 using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.Models;
@@ -14,6 +15,8 @@ using Obnevio.QuickFields.ProcessingModule.Services;
 using Obnevio.QuickFields.ScanningModule.Dialogs.UC;
 using Obnevio.QuickFields.ScanningModule.Services;
 using Obnevio.QuickFields.Services;
+using Obnevio.RepositoryAccess;
+using Obnevio.RepositoryAccess.Store;
 
 namespace ScanExample
 {
@@ -21,6 +24,7 @@ namespace ScanExample
     /// Does the scanning client's part for 015 (the module's service and dialogs run inside the client):
     ///   ScanExample scan [folder]               scan a folder of page images made for it
     ///   ScanExample dialogs [screenshot-prefix] show the folder import settings and file type list dialogs
+    ///   ScanExample repository                  scan two documents of a repository folder and post-process them
     /// </summary>
     internal static class Program
     {
@@ -33,8 +37,10 @@ namespace ScanExample
                     return Scan(args.Length > 1 ? args[1] : null);
                 case "dialogs":
                     return ShowDialogs(args.Length > 1 ? args[1] : null);
+                case "repository":
+                    return ScanRepository();
                 default:
-                    Console.Error.WriteLine("usage: ScanExample scan [folder] | dialogs [screenshot-prefix]");
+                    Console.Error.WriteLine("usage: ScanExample scan [folder] | dialogs [screenshot-prefix] | repository");
                     return 2;
             }
         }
@@ -80,6 +86,62 @@ namespace ScanExample
                 Console.WriteLine("Scanning stopped: {0}", !scanning.IsScanning);
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Makes a repository of the repository stand-in with two documents in a folder and scans them
+        /// with the repository capture engine through the scanning service; its post-processing group
+        /// moves each entry it took (through 012) to a folder named after the entry's template.
+        /// </summary>
+        private static int ScanRepository()
+        {
+            RepositoryStore.RootFolder = Path.Combine(Path.GetTempPath(), "ScanExample", "Repository");
+            RepositoryStore store = RepositoryStore.Create("localhost", "Example");
+            store.Data.Users.Add(new UserRecord { Name = Environment.UserName, IsWindowsAccount = true });
+            EntryRecord inbox = store.AddEntry(1, "Inbox", EntryType.Folder, EntryNameOption.Default);
+            string images = Path.Combine(Path.GetTempPath(), "ScanExample", "RepositoryPages");
+            MakePages(images, 2);
+            foreach (int number in new[] { 1, 2 })
+            {
+                EntryRecord document = store.AddEntry(inbox.Id, "Letter " + number, EntryType.Document, EntryNameOption.Default);
+                document.TemplateName = "Correspondence";
+                var page = new PageRecord { PageId = store.NextId() };
+                File.Copy(Path.Combine(images, "page" + number + ".png"), store.PagePartPath(page.PageId, "Image"), true);
+                document.Pages.Add(page);
+            }
+            store.Commit();
+            PrintEntries(store, "Entries before the scan:");
+
+            var events = new EventAggregator();
+            var stopped = new ManualResetEventSlim();
+            events.GetEvent<PageScannedEvent>().Subscribe(p => Console.WriteLine("  page {0}: {1}", p.PageNumber, p.ImageFile), true);
+            events.GetEvent<ScanningStoppedEvent>().Subscribe(o => stopped.Set(), true);
+            var batches = new BatchManager(events) { RootDirectory = Path.Combine(Path.GetTempPath(), "ScanExample", "Batches") };
+            using (var scanning = new ScanningService(events, batches, new LFCEPostProcessingService()))
+            {
+                var engine = new ScanEngineConfiguration { Type = ScannerType.Obnevio_Capture };
+                engine.Properties["SERVER"] = "localhost";
+                engine.Properties["DATABASE"] = "Example";
+                engine.Properties["SEARCHFOLDER"] = @"\Inbox";
+                engine.Properties["POSTPROCESSINGXML"] = "<PostProcessingGroupCollection><PostProcessingGroup><EntryType>Document</EntryType>"
+                    + "<PostProcessingActions><PostProcess Type=\"MoveAction\"><Properties><Path>\\Processed\\%(TemplateName)</Path></Properties>"
+                    + "</PostProcess></PostProcessingActions></PostProcessingGroup></PostProcessingGroupCollection>";
+                scanning.LoadConfiguration(engine);
+                Console.WriteLine("Scanning \\Inbox of localhost/Example; pages delivered:");
+                scanning.StartScanning();
+                stopped.Wait(TimeSpan.FromSeconds(30));
+            }
+            PrintEntries(RepositoryStore.Open("localhost", "Example"), "Entries after the scan and its post-processing:");
+            return 0;
+        }
+
+        private static void PrintEntries(RepositoryStore store, string title)
+        {
+            Console.WriteLine(title);
+            foreach (EntryRecord entry in store.Data.Entries.Where(e => e.Type == EntryType.Document))
+            {
+                Console.WriteLine("  {0} (entry {1}, {2} page(s))", store.GetPath(entry), entry.Id, entry.Pages.Count);
+            }
         }
 
         /// <summary>

@@ -230,7 +230,10 @@ namespace Obnevio.BatchProcessor.CaptureEngine
             }
         }
 
-        private IEnumerable<string> FindFiles()
+        /// <summary>
+        /// What there is to take (a file is taken once per run).
+        /// </summary>
+        protected virtual IEnumerable<string> FindFiles()
         {
             string directory = this["SEARCHDIRECTORY"] as string;
             if (string.IsNullOrEmpty(directory) || !Directory.Exists(directory))
@@ -243,7 +246,7 @@ namespace Obnevio.BatchProcessor.CaptureEngine
             return patterns.SelectMany(p => Directory.GetFiles(directory, p.Trim(), option)).Distinct().OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToList();
         }
 
-        private void Take(string file, int pageNumber)
+        protected virtual void Take(string file, int pageNumber)
         {
             Directory.CreateDirectory(OutputDirectory);
             string copy = Path.Combine(OutputDirectory, pageNumber.ToString("D4", CultureInfo.InvariantCulture) + "_" + Path.GetFileName(file));
@@ -275,7 +278,7 @@ namespace Obnevio.BatchProcessor.CaptureEngine
             }
         }
 
-        private void Raise(Action<_IBPEngineExEvents> raise)
+        protected void Raise(Action<_IBPEngineExEvents> raise)
         {
             foreach (var sink in events.Sinks)
             {

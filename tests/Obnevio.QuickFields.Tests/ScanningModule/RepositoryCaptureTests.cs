@@ -1,11 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Obnevio.QuickFields.BriviZo.Services;
+using Obnevio.QuickFields.Configuration;
+using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.Models;
 using Obnevio.QuickFields.ScanningModule;
+using Obnevio.QuickFields.ScanningModule.Dialogs.LFCE;
 using Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels;
 using Obnevio.QuickFields.ScanningModule.Notifications;
+using Obnevio.QuickFields.ScanningModule.Services;
+using Obnevio.QuickFields.ScanningModule.ViewModels;
 using Obnevio.QuickFields.Services;
 using Obnevio.QuickFields.Tests.Repository;
 using Obnevio.RepositoryAccess.Store;
@@ -44,6 +51,85 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.Null(repo.Entry(@"\In\Doc"));
             Assert.Equal(id, repo.Entry(@"\Done\B9\Doc").Id);
             Assert.Contains("Done", (string)engine.GetProperty("POSTPROCESSINGXML"));
+        }
+
+        // SM2: a repository capture scan through the scanning service takes the documents of the engine's
+        // folder, delivers their pages and runs the post-processing group on each entry it took.
+        [Fact]
+        public void ScanPostProcessesTheEntriesItTook()
+        {
+            var repo = new TestRepository();
+            repo.Store.Data.Users.Add(new UserRecord { Name = Environment.UserName, IsWindowsAccount = true });
+            repo.Store.Commit();
+            repo.Storage.Store(repo.Capture("A", @"\In", "Invoice", null, null, "a1", "a2"));
+            repo.Storage.Store(repo.Capture("B", @"\In", "Receipt", null, null, "b1"));
+            repo.Storage.Store(repo.Capture("C", @"\Other", "Invoice", null, null, "c1"));
+            var events = new EventAggregator();
+            var pages = new List<Page>();
+            var stopped = new ManualResetEventSlim();
+            events.GetEvent<PageScannedEvent>().Subscribe(p => { lock (pages) pages.Add(p); }, true);
+            events.GetEvent<ScanningStoppedEvent>().Subscribe(o => stopped.Set(), true);
+            var scanning = new ScanningService(events, new BatchManager(events) { RootDirectory = ScanningServiceTests.NewFolder() }, new LFCEPostProcessingService());
+            var engine = new ScanEngineConfiguration { Type = ScannerType.Obnevio_Capture };
+            engine.Properties["SERVER"] = TestRepository.Server;
+            engine.Properties["DATABASE"] = repo.Name;
+            engine.Properties["SEARCHFOLDER"] = @"\In";
+            engine.Properties["POSTPROCESSINGXML"] = "<PostProcessingGroupCollection><PostProcessingGroup><EntryType>Document</EntryType><PostProcessingActions>"
+                + "<PostProcess Type=\"MoveAction\"><Properties><Path>\\Done\\%(TemplateName)</Path></Properties></PostProcess>"
+                + "</PostProcessingActions></PostProcessingGroup></PostProcessingGroupCollection>";
+            scanning.LoadConfiguration(engine);
+
+            scanning.StartScanning();
+
+            Assert.True(stopped.Wait(TimeSpan.FromSeconds(60)));
+            Assert.Equal(3, pages.Count);
+            Assert.Empty(repo.Store.GetChildren(repo.Entry(@"\In").Id));
+            Assert.NotNull(repo.Entry(@"\Done\Invoice\A"));
+            Assert.NotNull(repo.Entry(@"\Done\Receipt\B"));
+            Assert.NotNull(repo.Entry(@"\Other\C"));
+        }
+
+        // SM5: the repository capture settings go from the engine to the dialog's pages and back under
+        // the engine's names, a typed password with them; each page gets the connection made.
+        [Fact]
+        public void SettingsDialogCarriesTheSettingsBothWays()
+        {
+            var events = new EventAggregator();
+            var scanning = new ScanningService(events, new BatchManager(events) { RootDirectory = ScanningServiceTests.NewFolder() }, null);
+            scanning.LoadConfiguration(new ScanEngineConfiguration { Type = ScannerType.Obnevio_Capture });
+            scanning.SetScannerProperty("PDFIMAGEDPI", 150);
+            scanning.SetScannerProperty("QUEUESIZE", 7);
+            var toolbar = new LfCaptureViewModel(scanning, null, events, null, null, null, null, null);
+            InteractionRequestedEventArgs shown = null;
+            toolbar.ShowLFCESettingsRequest.Raised += (s, e) => shown = e;
+
+            toolbar.ShowSettingsCommand.Execute();
+            var notification = (ShowLFCESettingsNotification)shown.Context;
+            var content = new DocumentContentViewModel(notification);
+            var limits = new RetrievalLimitsViewModel(notification);
+            var post = new PostProcessingViewModel(notification);
+            Assert.Equal(150, content.ImportPDFCustomDPI);
+            Assert.Equal(7, limits.QueueLimit);
+            events.GetEvent<SetConnectionEvent>().Publish("connection-1");
+            Assert.Equal("connection-1", post.ConnectionID);
+            content.RetrieveText = true;
+            limits.IsPageLimit = true;
+            limits.PageLimit = 3;
+            post.AddGroupCommand.Execute();
+            notification.Settings.BasicSearchPath = @"\In";
+            notification.Settings.UserName = "admin";
+            notification.Settings.Password = Obnevio.QuickFields.Connection.Util.ConvertStringToSecureString("secret");
+            limits.ApplySettings();
+            post.ApplySettings();
+            notification.Confirmed = true;
+            shown.Callback();
+
+            Assert.Equal(true, scanning.GetScannerProperty("RETRIEVETEXT"));
+            Assert.Equal(3, scanning.GetScannerProperty("PAGELIMIT"));
+            Assert.Equal(7, scanning.GetScannerProperty("QUEUESIZE"));
+            Assert.Equal(@"\In", scanning.GetScannerProperty("SEARCHFOLDER"));
+            Assert.Contains("PostProcessingGroup", (string)scanning.GetScannerProperty("POSTPROCESSINGXML"));
+            Assert.Equal("secret", scanning.GetScannerProperty("PASSWORD"));
         }
 
         // SM5: the retrieval limits page shows 10 for an unset limit and writes 0 for an unchecked one;

@@ -10,12 +10,13 @@ namespace Obnevio.QuickFields.Interfaces
     /// ready. View models ask for a navigation; views register the elements that can take the focus
     /// and report readiness keys (such as "MetadataPane" or "FieldsLoaded_&lt;document ID&gt;").
     /// Only the latest navigation is kept; it runs as soon as every key it waits for is ready and
-    /// its target is registered.
+    /// its target is registered. Several elements may register one ID (such as
+    /// "Document.DefaultField"): they are asked in turn until one takes the focus.
     /// </summary>
     public static class FocusCoordinator
     {
         private static readonly object sync = new object();
-        private static readonly Dictionary<string, Func<bool>> targets = new Dictionary<string, Func<bool>>(StringComparer.Ordinal);
+        private static readonly Dictionary<string, List<Func<bool>>> targets = new Dictionary<string, List<Func<bool>>>(StringComparer.Ordinal);
         private static readonly HashSet<string> readyKeys = new HashSet<string>(StringComparer.Ordinal);
         private static string pendingID;
         private static string[] pendingKeys;
@@ -34,12 +35,24 @@ namespace Obnevio.QuickFields.Interfaces
             }
         }
 
+        /// <summary>
+        /// Raised by NavigateTo with each key it waits for that is not ready, so the view that
+        /// reports the key can bring it about (for example select the tab it lives on).
+        /// </summary>
+        public static event Action<string> KeyRequested;
+
         public static void NavigateTo(string id, string[] waitFor = null)
         {
+            string[] missing;
             lock (sync)
             {
                 pendingID = id;
                 pendingKeys = waitFor ?? new string[0];
+                missing = pendingKeys.Where(key => !readyKeys.Contains(key)).ToArray();
+            }
+            foreach (string key in missing)
+            {
+                KeyRequested?.Invoke(key);
             }
             TryNavigate();
         }
@@ -52,16 +65,23 @@ namespace Obnevio.QuickFields.Interfaces
         {
             lock (sync)
             {
-                targets[id] = focus;
+                if (!targets.TryGetValue(id, out List<Func<bool>> candidates))
+                {
+                    targets[id] = candidates = new List<Func<bool>>();
+                }
+                candidates.Add(focus);
             }
             TryNavigate();
         }
 
-        public static void UnregisterTarget(string id)
+        public static void UnregisterTarget(string id, Func<bool> focus)
         {
             lock (sync)
             {
-                targets.Remove(id);
+                if (targets.TryGetValue(id, out List<Func<bool>> candidates) && candidates.Remove(focus) && candidates.Count == 0)
+                {
+                    targets.Remove(id);
+                }
             }
         }
 
@@ -86,17 +106,18 @@ namespace Obnevio.QuickFields.Interfaces
 
         private static void TryNavigate()
         {
-            Func<bool> focus;
+            Func<bool>[] candidates;
             string id;
             lock (sync)
             {
                 id = pendingID;
-                if (id == null || !pendingKeys.All(readyKeys.Contains) || !targets.TryGetValue(id, out focus))
+                if (id == null || !pendingKeys.All(readyKeys.Contains) || !targets.TryGetValue(id, out List<Func<bool>> registered))
                 {
                     return;
                 }
+                candidates = registered.ToArray();
             }
-            if (focus())
+            if (candidates.Any(focus => focus()))
             {
                 lock (sync)
                 {

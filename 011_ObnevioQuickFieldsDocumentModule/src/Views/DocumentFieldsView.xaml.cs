@@ -47,6 +47,17 @@ namespace Obnevio.QuickFields.DocumentModule.Views
             }
         }
 
+        /// <summary>
+        /// A value's editor got or lost the focus (the value zooms the page to its field).
+        /// </summary>
+        private void Editor_FocusChanged(object sender, RoutedEventArgs e)
+        {
+            if (((FrameworkElement)sender).DataContext is FieldValueViewModel value)
+            {
+                value.EditControlHasFocus = e.RoutedEvent == GotFocusEvent;
+            }
+        }
+
         private void ComboBox_DropDownOpened(object sender, EventArgs e)
         {
             // Avoid the key bindings getting pushed aside by other state changes on the editor (e.g. highlighting of items)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -46,6 +47,49 @@ namespace Obnevio.QuickFields.Tests.Documents
 
                 var amount = new FieldValueViewModel(null, client.Validation, client.Events, new FieldDefinition { Name = "Amount", Type = FieldType.Number }, "ten");
                 Assert.Equal("The value is not a number.", Assert.Single(amount.ValidationErrors.Cast<IValidationError>()).ErrorContent);
+            }
+        }
+
+        // Focus: a navigation to a field value waits for the keys its views report (and asks for the
+        // missing ones), then, of the editors registered for its ID (as the fields view registers
+        // them), goes to the one whose value's command takes it.
+        [Fact]
+        public void NavigationWaitsForItsKeysAndFocusesTheValueThatTakesIt()
+        {
+            using (var client = new DocumentsClient())
+            {
+                var amount = new FieldDefinition { Name = "Amount", Type = FieldType.Number, IsMultiValued = true };
+                var values = new[] { 1, 0, 2 }.Select(i => new FieldValueViewModel(null, client.Validation, client.Events, amount, null, index: i)).ToList();
+                const string id = "Document.Field.Amount[0]";
+                List<Func<bool>> targets = values.Select(value => (Func<bool>)(() =>
+                {
+                    if (!value.PutFocusInFieldValueCommand.CanExecute(id))
+                    {
+                        return false;
+                    }
+                    value.PutFocusInFieldValueCommand.Execute(id);
+                    return true;
+                })).ToList();
+                var requested = new List<string>();
+                Action<string> request = requested.Add;
+                FocusCoordinator.KeyRequested += request;
+                targets.ForEach(target => FocusCoordinator.RegisterTarget(id, target));
+                try
+                {
+                    FocusCoordinator.NavigateTo(id, new[] { "FieldsLoaded_7" });
+                    Assert.Equal(new[] { "FieldsLoaded_7" }, requested);
+                    Assert.Equal(id, FocusCoordinator.PendingNavigation);
+
+                    FocusCoordinator.SetReady("FieldsLoaded_7", true);
+                    Assert.Null(FocusCoordinator.PendingNavigation);
+                    Assert.Equal(new[] { false, true, false }, values.Select(v => v.PutFocusInFieldValue));
+                }
+                finally
+                {
+                    FocusCoordinator.KeyRequested -= request;
+                    targets.ForEach(target => FocusCoordinator.UnregisterTarget(id, target));
+                    FocusCoordinator.SetReady("FieldsLoaded_7", false);
+                }
             }
         }
 

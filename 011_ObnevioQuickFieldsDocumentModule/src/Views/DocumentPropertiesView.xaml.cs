@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 
 namespace Obnevio.QuickFields.DocumentModule.Views
 {
@@ -39,6 +40,16 @@ namespace Obnevio.QuickFields.DocumentModule.Views
                 ObservableObject<object> context = (ObservableObject<object>)sender;
                 ((DocumentPropertiesViewModel)DataContext).SharedInfo = (SharedMetadataConnectionInfo)context.Value;
             }
+        }
+
+        /// <summary>
+        /// The folder menu acts on the selected folder, so a right click selects the folder under
+        /// the mouse (the innermost node; the event stops there).
+        /// </summary>
+        private void Folder_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ((TreeViewItem)sender).IsSelected = true;
+            e.Handled = true;
         }
     }
 }

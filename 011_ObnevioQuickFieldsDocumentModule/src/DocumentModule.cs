@@ -15,7 +15,8 @@ namespace Obnevio.QuickFields.DocumentModule
     /// log services and the view models the views share (as singletons; the list view model backs
     /// both the list and the thumbnails and is handed to the single-document view model), registers
     /// the two views the document area navigates to by name, and places the other views in the
-    /// shell's regions. The services are created at once, since they subscribe to events.
+    /// shell's regions. The services and the metadata view model are created at once, since they
+    /// subscribe to events.
     /// </summary>
     public class DocumentModule : IModule
     {
@@ -66,6 +67,9 @@ namespace Obnevio.QuickFields.DocumentModule
             container.Resolve<ILocalDocumentService>();
             container.Resolve<IDocumentSelectionService>();
             container.Resolve<IMessageLogService>();
+            // Before a workspace can open: it listens for the processing configurations a workspace
+            // publishes as it opens (editing unidentified documents follows them).
+            container.Resolve<DocumentMetadataViewModel>();
 
             regionManager.RegisterViewWithRegion(DocumentListRegion, typeof(DocumentListView));
             regionManager.RegisterViewWithRegion(MetadataRegion, typeof(DocumentMetadataView));

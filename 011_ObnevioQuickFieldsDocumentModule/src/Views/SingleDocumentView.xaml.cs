@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using Obnevio.QuickFields.DocumentModule.ViewModels;
 
 namespace Obnevio.QuickFields.DocumentModule.Views
@@ -26,6 +27,12 @@ namespace Obnevio.QuickFields.DocumentModule.Views
         {
             // Disables rather than hides the zoom controls, so the layout keeps its size.
             ZoomControl.IsEnabled = isEnabled;
+        }
+
+        private void PageNumber_KeyDown(object sender, KeyEventArgs e)
+        {
+            // The view model takes the key and the typed text; Return goes to that page.
+            ((SingleDocumentViewModel)DataContext).EnterPageNumberCommand.Execute(new object[] { e.Key, ((TextBox)sender).Text });
         }
     }
 }

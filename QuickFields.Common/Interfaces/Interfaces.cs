@@ -169,6 +169,11 @@ namespace Obnevio.QuickFields.Interfaces
     public interface IDocumentProcessingService
     {
         void AddToPostProcessingQueue(DocumentClassConfiguration documentClassConfiguration, Document document);
+
+        /// <summary>
+        /// Runs the post-processes now (when the document is stored) and returns the processed document.
+        /// </summary>
+        Document RunPostProcesses(DocumentClassConfiguration documentClassConfiguration, Document document);
     }
 
     /// <summary>

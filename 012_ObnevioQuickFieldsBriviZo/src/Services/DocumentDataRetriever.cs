@@ -11,7 +11,8 @@ namespace Obnevio.QuickFields.BriviZo.Services
     /// <summary>
     /// Hands a captured document to the repository storer: its name, folder, template, field values (the
     /// "_Field.NAME_" tokens), tags (the "_Tag.NAME_" tokens, their values the comments), electronic file and the
-    /// image, text, word-location and annotation files of its pages (the annotation files hold annotation XML).
+    /// image, text, word-location and annotation files of its pages (the annotation files hold annotation XML), its
+    /// geodata and its processing messages.
     /// </summary>
     public class DocumentDataRetriever : IDocumentDataRetriever
     {
@@ -48,9 +49,10 @@ namespace Obnevio.QuickFields.BriviZo.Services
 
         public string Comment => document.VersionComment;
 
-        public byte[] GeoData => null;
+        /// <summary>The geodata and its text the scan engine set as the "_GeoData_" and "_GeoText_" tokens.</summary>
+        public byte[] GeoData => document.Tokens.TryGetValue("_GeoData_", out object geoData) ? geoData as byte[] : null;
 
-        public string GeoText => null;
+        public string GeoText => document.Tokens.TryGetValue("_GeoText_", out object geoText) ? geoText as string : null;
 
         public IEnumerable<KeyValuePair<string, object>> FieldValues => document.Fields.Select(f => new KeyValuePair<string, object>(f.Name, f.Value)).ToList();
 
@@ -90,10 +92,15 @@ namespace Obnevio.QuickFields.BriviZo.Services
             return File.ReadAllText(GetPage(pageNumber).AnnotationFile);
         }
 
-        /// <summary>The storer reads no messages; the document's processing messages stay in its error list.</summary>
+        /// <summary>The document's processing messages (its error list).</summary>
         public IEnumerable<Rest.Message> GetDocumentMessages()
         {
-            return Enumerable.Empty<Rest.Message>();
+            return document.Errors.Select(e => new Rest.Message
+            {
+                Type = (e.IsError ? MessageType.Error : e.IsWarning ? MessageType.Warning : MessageType.Information).ToString(),
+                Text = e.Message,
+                Code = e.ErrorCode
+            }).ToList();
         }
 
         public bool HasText(int pageNumber)

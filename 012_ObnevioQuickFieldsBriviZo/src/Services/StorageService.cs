@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Practices.Prism.PubSubEvents;
+using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Connection;
 using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.ExceptionHandling;
@@ -15,17 +16,22 @@ namespace Obnevio.QuickFields.BriviZo.Services
     /// <summary>
     /// Stores captured documents in the repository of their document class's connection: each document goes
     /// through DocumentStorer, then DocumentStoredEvent, or StoreDocumentErrorEvent with the error, is published.
-    /// A connection that needs credentials raises CredentialsRequested (on the caller's thread) first.
+    /// A connection that needs credentials raises CredentialsRequested (on the caller's thread) first. Each loaded
+    /// document class registers its connection profile, and a class that runs its post-processes at store has them
+    /// run (through the post-processing service) before its documents are stored.
     /// </summary>
     public class StorageService : IStorageService
     {
         private readonly BriviZoManager connectionManager;
         private readonly IEventAggregator eventAggregator;
+        private readonly Func<IDocumentProcessingService> postProcessing;
+        private readonly Dictionary<string, DocumentClassConfiguration> documentClasses = new Dictionary<string, DocumentClassConfiguration>(StringComparer.OrdinalIgnoreCase);
 
-        public StorageService(IBriviZoManager connectionManager, IEventAggregator eventAggregator)
+        public StorageService(IBriviZoManager connectionManager, IEventAggregator eventAggregator, Func<IDocumentProcessingService> postProcessing = null)
         {
             this.connectionManager = connectionManager as BriviZoManager;
             this.eventAggregator = eventAggregator;
+            this.postProcessing = postProcessing;
             Options = new CreateDocumentOptions
             {
                 AutoRename = true,
@@ -36,6 +42,7 @@ namespace Obnevio.QuickFields.BriviZo.Services
                 SingleValueFieldOverwriteExceptions = new List<CreateDocumentOptions.FieldOverwriteException>(),
                 MultiValueFieldOverwriteExceptions = new List<CreateDocumentOptions.FieldOverwriteException>(),
             };
+            eventAggregator.GetEvent<ConfigurationDataLoadedEvent>().Subscribe(AddDocumentClasses, true);
         }
 
         public event EventHandler<CredentialsRequestedArgs> CredentialsRequested;
@@ -102,6 +109,22 @@ namespace Obnevio.QuickFields.BriviZo.Services
             return connection;
         }
 
+        /// <summary>
+        /// Keeps the loaded document classes (a session's all) and registers the connection of each that has a profile.
+        /// </summary>
+        private void AddDocumentClasses(ConfigurationDataLoadedEventArgs args)
+        {
+            var classes = (args.Data as SessionConfiguration)?.DocumentClasses ?? new List<DocumentClassConfiguration> { args.Data as DocumentClassConfiguration };
+            foreach (DocumentClassConfiguration documentClass in classes.Where(c => c != null))
+            {
+                documentClasses[documentClass.Name] = documentClass;
+                if (documentClass.ConnectionProfile != null)
+                {
+                    connectionManager.AddConnection(documentClass.ConnectionProfile.ToSecureString(), documentClass.Name, documentClass.ConnectionProfile.SessionKey);
+                }
+            }
+        }
+
         private void StoreDocument(Document document, Func<RepositoryAccess.BriviZo> connection)
         {
             try
@@ -110,9 +133,12 @@ namespace Obnevio.QuickFields.BriviZo.Services
                 {
                     throw new InvalidOperationException(string.Format("The document class '{0}' has no repository connection.", document.DocumentClass));
                 }
+                DocumentClassConfiguration documentClass;
+                Document stored = postProcessing != null && documentClasses.TryGetValue(document.DocumentClass, out documentClass)
+                    && documentClass.HasPostProcesses && documentClass.RunPostProcessesAtStore ? postProcessing().RunPostProcesses(documentClass, document) : document;
                 using (RepositoryAccess.BriviZo lfConn = connection())
                 {
-                    new DocumentStorer(Options, lfConn).Store(new DocumentDataRetriever(document)).GetAwaiter().GetResult();
+                    new DocumentStorer(Options, lfConn).Store(new DocumentDataRetriever(stored)).GetAwaiter().GetResult();
                 }
                 eventAggregator.GetEvent<DocumentStoredEvent>().Publish(document);
             }

@@ -20,6 +20,12 @@ namespace Obnevio.QuickFields.Tests.Processing
     {
         private static ProcessingClient CreateClient()
         {
+            return new ProcessingClient(ProcessingClient.Class("TestInvoice", RevisionProcesses()));
+        }
+
+        /// <summary>The field processes (RevisionProcesses XML) over a new database.</summary>
+        internal static string RevisionProcesses()
+        {
             string database = Path.Combine(Path.GetTempPath(), "qf-processing-tests", Guid.NewGuid().ToString("N") + ".db");
             Directory.CreateDirectory(Path.GetDirectoryName(database));
             string connectionString = "Data Source=" + database + ";Version=3";
@@ -35,9 +41,8 @@ namespace Obnevio.QuickFields.Tests.Processing
                 Execute(connection, "INSERT INTO Approved VALUES (@n)", 2002);
             }
 
-            string xml = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Processing", "Data", "RevisionProcesses.xml"))
+            return File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Processing", "Data", "RevisionProcesses.xml"))
                 .Replace("{ConnectionString}", connectionString);
-            return new ProcessingClient(ProcessingClient.Class("TestInvoice", xml));
         }
 
         private static void Execute(DbConnection connection, string sql, params object[] values)

@@ -41,15 +41,27 @@ namespace Obnevio.QuickFields.Tests.Processing
         }
 
         public ProcessingClient(params ConfigurationData[] processing)
+            : this(new Configurations(processing), processing.Select(p => p.Configuration), c =>
+            {
+                c.RegisterInstance<IStorageService>(new NoStorage());
+                c.RegisterInstance<IDocumentProcessingService>(new NoPostProcessing());
+            })
+        {
+        }
+
+        /// <summary>
+        /// Opens the items of the given configuration service; register adds the storage and post-processing
+        /// services (the processing module registers its queue when none is).
+        /// </summary>
+        public ProcessingClient(IConfigurationService configurations, IEnumerable<ConfigurationItem> items, Action<UnityContainer> register)
         {
             Directory.CreateDirectory(Root);
             Batches = new BatchManager(Events) { RootDirectory = Root };
             Container.RegisterInstance<IEventAggregator>(Events);
             Container.RegisterInstance<IBatchService>(Batches);
-            Container.RegisterInstance<IConfigurationService>(new Configurations(processing));
+            Container.RegisterInstance<IConfigurationService>(configurations);
             Container.RegisterInstance<ILicenseService>(new LicenseBehindCheck());
-            Container.RegisterInstance<IStorageService>(new NoStorage());
-            Container.RegisterInstance<IDocumentProcessingService>(new NoPostProcessing());
+            register(Container);
             Container.RegisterType<IApplicationManagementService, ApplicationManagementService>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IAccountService, AccountService>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IFieldValidationService, FieldValidationService>(new ContainerControlledLifetimeManager());
@@ -65,7 +77,7 @@ namespace Obnevio.QuickFields.Tests.Processing
             Events.GetEvent<ProcessingCompletedEvent>().Subscribe(a => { Completed = a; completed.Set(); }, true);
 
             var workspace = new WorkspaceConfiguration();
-            workspace.SetProcessConfigurationItems(processing.Select(p => p.Configuration));
+            workspace.SetProcessConfigurationItems(items);
             Container.Resolve<IApplicationManagementService>().SetCurrentApplicationConfiguration(workspace, false);
         }
 
@@ -190,6 +202,7 @@ namespace Obnevio.QuickFields.Tests.Processing
         private sealed class NoPostProcessing : IDocumentProcessingService
         {
             public void AddToPostProcessingQueue(DocumentClassConfiguration config, Document document) => throw new InvalidOperationException("No post-processes expected.");
+            public Document RunPostProcesses(DocumentClassConfiguration config, Document document) => throw new InvalidOperationException("No post-processes expected.");
         }
     }
 }

@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Obnevio.QuickFields.BriviZo.Services;
+using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Connection;
+using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.Models;
+using Obnevio.QuickFields.ProcessingModule.Services;
+using Obnevio.QuickFields.Services;
 using Obnevio.RepositoryAccess;
 using Xunit;
 
@@ -30,12 +36,17 @@ namespace Obnevio.QuickFields.Tests.Repository
                 },
                 Note, "page one", "page two");
             document.AddToken("_Tag.Approved_", "by test", true);
+            // The geodata the scan engine sets.
+            document.AddToken("_GeoData_", new byte[] { 1, 2 }, true);
+            document.AddToken("_GeoText_", "Berlin", true);
 
             await repo.Storage.StoreAll(new[] { document });
 
             Assert.Empty(repo.Errors);
             Assert.Same(document, Assert.Single(repo.Stored));
             Assert.NotNull(repo.Entry(@"\Invoices\Acme\INV-1001"));
+            Assert.Equal(new byte[] { 1, 2 }, repo.Entry(@"\Invoices\Acme\INV-1001").GeoData);
+            Assert.Equal("Berlin", repo.Entry(@"\Invoices\Acme\INV-1001").GeoText);
             using (var conn = repo.Connect())
             using (DocumentInfo stored = Obnevio.RepositoryAccess.Document.GetDocumentInfo(repo.Entry(@"\Invoices\Acme\INV-1001").Id, conn.ISession))
             {
@@ -110,6 +121,32 @@ namespace Obnevio.QuickFields.Tests.Repository
             Assert.Equal("North", repo.Value(@"\In\Doc", "Region"));
             Assert.Equal("Acme", repo.Value(@"\In\Doc", "Vendor"));
             Assert.Equal("extra", repo.Value(@"\In\Doc", "Notes"));
+        }
+
+        // A class whose post-processes run at store: they run (through the post-processing service, on whole
+        // documents) on the document before it is stored; it comes out named by its class.
+        [Fact]
+        public void PostProcessesRunWhenTheDocumentIsStored()
+        {
+            var repo = new TestRepository();
+            var batches = new BatchManager(repo.Events) { RootDirectory = Path.Combine(Path.GetTempPath(), "qf-repository-tests", Guid.NewGuid().ToString("N")) };
+            var storage = new StorageService(repo.Manager, repo.Events, () => new DocumentProcessingService(repo.Events, batches));
+            var invoices = new DocumentClassConfiguration(new ConfigurationItem { Name = "Invoices" })
+            {
+                HasPostProcesses = true,
+                RunPostProcessesAtStore = true,
+                DocumentProcessses = "<Processes><Process Name=\"Test\">x</Process></Processes>",
+                DocumentProperties = { DocumentName = "Processed", FolderPath = @"\In" }
+            };
+            repo.Events.GetEvent<ConfigurationDataLoadedEvent>().Publish(new ConfigurationDataLoadedEventArgs(invoices));
+            Document document = repo.Capture("Doc", @"\In", null, null, null, "t");
+            document.Pages[0].ID = "Page_1";
+
+            storage.Store(document);
+
+            Assert.Empty(repo.Errors);
+            Assert.NotNull(repo.Entry(@"\In\Processed"));
+            Assert.Null(repo.Entry(@"\In\Doc"));
         }
 
         // Errors are published, not thrown: a required field left empty (the half-made document is removed) and a

@@ -16,6 +16,8 @@ namespace Obnevio.QuickFields.Tests.Runtime
             var config = Class("Test {Odd}", dir);
             config.RunIdentification = true;
             config.DocumentProcessses = RuntimeRun.Processes;
+            // The document processes run on whole documents (the post-processing queue's run).
+            config.IsSingleDocumentProcessing = true;
             int created = 0;
             var runtime = new DocumentClassRuntime(config);
             runtime.DocumentCreated += (s, e) => created++;

@@ -4,18 +4,27 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
+using Obnevio.QuickFields.BriviZo.Services;
 using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Connection;
 using Obnevio.QuickFields.Connection.Models.Rest;
 using Obnevio.QuickFields.Interfaces;
+using Obnevio.QuickFields.ProcessingModule.Services;
 using Obnevio.QuickFields.Services;
+using Obnevio.QuickFields.Tests.Processing;
+using Obnevio.QuickFields.Tests.Repository;
+using Obnevio.RepositoryAccess.Store;
+using Unity;
+using Unity.Lifetime;
 using Xunit;
+using Document = Obnevio.QuickFields.Models.Document;
 
 namespace Obnevio.QuickFields.Tests.Scanning
 {
     /// <summary>
     /// The server service and the configuration service against the server stand-in (S5, S6, S7):
-    /// a published session with two document classes becomes configurations with runtime process XML.
+    /// a published session with two document classes becomes configurations with runtime process XML
+    /// and the settings of their metadata; a published class runs through the program to the repository.
     /// </summary>
     public class ServerConfigurationTests : IDisposable
     {
@@ -90,8 +99,12 @@ namespace Obnevio.QuickFields.Tests.Scanning
             options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);
             HttpConnector connector = serverService.CreateConnector();
             Session session = connector.PostSession("<Session><Name>Mail</Name><Description>Front desk</Description><PreProcesses Enabled='True'>" + Deskew + "</PreProcesses></Session>", false);
-            DocumentClass invoice = connector.PostDocumentClass(session, ClassData("Invoice", Deskew, Removal, string.Empty, Deskew), false);
+            DocumentClass invoice = connector.PostDocumentClass(session, ClassData("Invoice", Deskew, Removal, Removal, Deskew).Replace("EndProcesses Enabled='True'", "EndProcesses Enabled='False'")
+                .Replace("<DocumentClass Enabled='True'>", "<DocumentClass Enabled='True' UserFirstToken='True'>").Replace("<Count>0", "<Count>1"), false);
             DocumentClass letter = connector.PostDocumentClass(session, ClassData("Letter", string.Empty, Deskew, Removal, string.Empty), false);
+            PostMetadata(metadata => connector.PostSessionMetadata(session, metadata), "<StorageMethod Type='Immediate' />");
+            PostMetadata(metadata => connector.PostDocumentClassMetadata(invoice, metadata), "<SendingDocumentOptions><VersionComment>Scanned</VersionComment></SendingDocumentOptions>",
+                "<ReviewerOptions RequireAll='true'><Reviewers><Reviewer Id='4'><Name>anna</Name></Reviewer></Reviewers></ReviewerOptions>");
             Sample sample = connector.PostDocumentClassSampleWithoutData(invoice, new Sample { Name = "page", ItemType = "Sample Image", PageNumber = 1, Extension = ".png" });
             connector.PostDocumentClassSampleData(sample, new byte[] { 1, 2, 3 });
             connector.PutDocumentClassSampleThumbnailData(sample, new byte[] { 7 });
@@ -106,13 +119,19 @@ namespace Obnevio.QuickFields.Tests.Scanning
             var configuration = (SessionConfiguration)configurationService.GetConfigurationDataAsync(sessionItem).Result;
             Assert.Equal("BPDeskew10.BPProcessEx.1", (string)XElement.Parse(configuration.PreProcesses).Descendants("Process").Single().Attribute("ProgID"));
             Assert.Equal(new[] { "Invoice", "Letter" }, configuration.DocumentClasses.Select(d => d.Name));
+            Assert.Equal(StorageMethod.StorageType.Immediate, configuration.StorageMethod.Type);
 
             DocumentClassConfiguration invoiceConfig = configuration.DocumentClasses[0];
             Assert.Equal(2, invoiceConfig.DocumentPageLength);
             Assert.Contains("BPDeskew10.BPProcessEx.1", invoiceConfig.IdentificationProcesses);
             Assert.Contains("BPPageRemoval10.BPProcessEx.1", invoiceConfig.PageProcesses);
             Assert.True(invoiceConfig.DocumentClassCharacteristics.HasPageRemoval);
+            // Its last-page processes are switched off.
             Assert.False(invoiceConfig.HasEndPageIdentification);
+            Assert.Equal(1, XElement.Parse(invoiceConfig.PageProcesses).Descendants("Process").Count(p => p.Attribute("ProgID") != null));
+            Assert.True(invoiceConfig.UseFirstTokenForFields && invoiceConfig.UsesCount && invoiceConfig.RequiresReview);
+            Assert.Equal("anna", invoiceConfig.ReviewOptions.Reviewers.Single(r => r.IsRequired).UserName);
+            Assert.Equal("Scanned", invoiceConfig.SendingDocumentOptions.VersionComment);
             Assert.True(invoiceConfig.HasPostProcesses);
             Assert.Contains("BPDeskew10.BPProcessEx.1", invoiceConfig.DocumentProcessses);
 
@@ -122,7 +141,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
             Assert.True(letterConfig.HasEndPageIdentification);
             Assert.Equal(new[] { "BPDeskew10.BPProcessEx.1", "BPPageRemoval10.BPProcessEx.1" },
                 XElement.Parse(letterConfig.PageProcesses).Descendants("Process").Select(p => (string)p.Attribute("ProgID")).Where(p => p != null));
-            Assert.False(letterConfig.HasPostProcesses);
+            Assert.False(letterConfig.HasPostProcesses || letterConfig.UsesCount || letterConfig.RequiresReview);
             Assert.Null(letterConfig.DocumentProcessses);
 
             // A document class opened alone is read the same way.
@@ -146,6 +165,85 @@ namespace Obnevio.QuickFields.Tests.Scanning
             Assert.True(configurationService.IsSessionsModified().Result);
             Assert.False(configurationService.IsDocumentClassesModified().Result);
             Assert.Equal("New", serverService.GetSessionsAsync().Result.Single().Name);
+        }
+
+        // PM1 from the server: a class published with document properties, a connection profile (a repository user
+        // without a password), a lookup field process and a post-process is loaded by the program; its documents are
+        // named and filed as the properties say, run the lookup, run the post-process once (on the queue) and store.
+        [Fact]
+        public void APublishedClassYieldsDocumentsStoredInItsRepository()
+        {
+            var repo = new TestRepository();
+            repo.Store.Data.Users.Add(new UserRecord { Name = "scanner", Password = string.Empty });
+            repo.Store.Data.Fields.AddRange(new[] { "Customer", "CustomerName" }.Select(f => new FieldRecord { Id = repo.Store.NextId(), Name = f, Type = QuickFields.Connection.FieldType.String }));
+            repo.Store.Data.Templates.Add(new TemplateRecord { Id = repo.Store.NextId(), Name = "Customers", Fields = { "Customer", "CustomerName", "City" } });
+            repo.Store.Commit();
+            options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);
+            HttpConnector connector = serverService.CreateConnector();
+            DocumentClass invoice = connector.PostDocumentClass(ClassData("TestInvoice", Deskew, Deskew, string.Empty, Deskew)
+                .Replace("</DocumentClass>", XElement.Parse(FieldProcessingTests.RevisionProcesses()) + "</DocumentClass>"), false);
+            PostMetadata(metadata => connector.PostDocumentClassMetadata(invoice, metadata),
+                "<DocumentProperties><DocumentName>Customer invoice</DocumentName><FolderPath>\\Invoices\\Scanned</FolderPath><Volume Id='1'>DEFAULT</Volume>" +
+                "<FieldProperties><Template>Customers<TemplateRequiredFields><Field>Customer</Field></TemplateRequiredFields></Template><Fields Count='1' DefaultField=''>" +
+                "<Field Name='Customer' Type='String' IsMultiValued='false' Rank='1' IsIndependent='false'><Values><Value>1001</Value></Values></Field></Fields></FieldProperties>" +
+                "<Tags><Tag Name='Approved' Id='3'><Comment>scanned</Comment></Tag></Tags></DocumentProperties>",
+                "<ConnectionProfile xmlns='http:\\obnevio\\quickfields\\connection'><Server>" + TestRepository.Server + "</Server><Repository>" + repo.Name + "</Repository><User>scanner</User></ConnectionProfile>");
+            HandOver queue = null;
+            var client = new ProcessingClient(configurationService, configurationService.GetConfigurationItemsAsync(ConfigurationType.DocumentClass).Result, c =>
+            {
+                c.RegisterType<IBriviZoManager, BriviZoManager>(new ContainerControlledLifetimeManager());
+                c.RegisterType<IStorageService, StorageService>(new ContainerControlledLifetimeManager());
+                c.RegisterInstance<IDocumentProcessingService>(queue = new HandOver(new DocumentProcessingService(c.Resolve<Microsoft.Practices.Prism.PubSubEvents.IEventAggregator>(), c.Resolve<IBatchService>())));
+            });
+
+            var loaded = (DocumentClassConfiguration)client.Container.Resolve<IApplicationManagementService>().GetCurrentProcessingConfiguration().Single();
+            Assert.Equal(new[] { "customer" }, loaded.DocumentProperties.Template.RequiredFields);
+            Assert.Equal("scanned", loaded.DocumentProperties.Tags.Single(t => t.Name == "Approved").Comment);
+            client.StartScanning();
+            client.ScanPages(1, 2);
+            client.StopScanning();
+            Assert.True(SpinWait.SpinUntil(() => client.Created.Count == 1, 60000), "The post-processed document was not handed on.");
+
+            // The post-processes (the runtime sets "Page Count" when they run) had not run when the document was
+            // queued, and ran there.
+            Assert.False(queue.Documents.Single().Pages.Any(p => p.Tokens.ContainsKey("Page Count")));
+            Document document = client.Created.Single();
+            Assert.All(document.Pages, p => Assert.True(p.Tokens.ContainsKey("Page Count")));
+            Assert.Equal(new[] { "Customer invoice", @"\Invoices\Scanned", "Customers", "DEFAULT", "Acme" },
+                new[] { document.Name, document.Path, document.Template, document.Volume, document.GetFieldValue("CustomerName") });
+
+            client.Container.Resolve<IStorageService>().StoreAll(client.Created).Wait();
+            Assert.Equal("Acme", repo.Value(@"\Invoices\Scanned\Customer invoice", "CustomerName"));
+        }
+
+        /// <summary>Posts metadata made by 003 from the current layout's XML.</summary>
+        private static void PostMetadata(Action<Metadata> post, params string[] xml)
+        {
+            foreach (XElement element in xml.Select(XElement.Parse))
+            {
+                var data = element.Name == "StorageMethod" ? SessionMetadataManager.CreateMetadata(element) : DocumentClassMetadataManager.CreateMetadata(element);
+                post(new Metadata { Name = data.Name, Value = (Dictionary<string, object>)data.Value });
+            }
+        }
+
+        /// <summary>The processing module's post-processing queue, noting the documents handed to it.</summary>
+        private sealed class HandOver : IDocumentProcessingService
+        {
+            private readonly IDocumentProcessingService queue;
+            public readonly List<Document> Documents = new List<Document>();
+
+            public HandOver(IDocumentProcessingService queue)
+            {
+                this.queue = queue;
+            }
+
+            public void AddToPostProcessingQueue(DocumentClassConfiguration config, Document document)
+            {
+                Documents.Add(document);
+                queue.AddToPostProcessingQueue(config, document);
+            }
+
+            public Document RunPostProcesses(DocumentClassConfiguration config, Document document) => queue.RunPostProcesses(config, document);
         }
 
         /// <summary>The licence as it is after the program's licence check passed.</summary>

@@ -5,7 +5,7 @@ namespace Obnevio.QuickFields.Runtime
 {
     /// <summary>
     /// Runs one document class without a session: pages are identified, processed and split into documents by the
-    /// class itself; on whole documents (IsSingleDocumentProcessing) the class's document processes run on each.
+    /// class itself; on the post-processing queue's run (IsPostProcessing) the class's document processes run on each.
     /// </summary>
     public class DocumentClassRuntime : BaseProcessingRuntime
     {
@@ -37,9 +37,9 @@ namespace Obnevio.QuickFields.Runtime
             this.documentClassBlock.PageProcessed += this.RaisePageProcessedEvent;
             this.documentClassBlock.ExceptionOccurred += this.RaiseExceptionOccurredEvent;
 
-            // The document processes run only on whole documents (the post-processing queue's run); a capture run
-            // leaves them to that queue.
-            if (string.IsNullOrWhiteSpace(config.DocumentProcessses) || !config.IsSingleDocumentProcessing)
+            // The document processes run only on the post-processing queue's run; a capture or a reprocess leaves
+            // them to that queue.
+            if (string.IsNullOrWhiteSpace(config.DocumentProcessses) || !config.IsPostProcessing)
             {
                 this.dataFlow = this.documentClassBlock;
                 return;

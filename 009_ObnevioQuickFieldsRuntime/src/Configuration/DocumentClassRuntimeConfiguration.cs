@@ -43,6 +43,12 @@ namespace Obnevio.QuickFields.Runtime
         /// </summary>
         public bool IsSingleDocumentProcessing { get; set; }
 
+        /// <summary>
+        /// Whether this is the post-processing queue's run: only it runs the document processes (a capture or a
+        /// reprocess leaves them to that queue).
+        /// </summary>
+        public bool IsPostProcessing { get; set; }
+
         public string DocumentName { get; set; }
         public string Folder { get; set; }
         public string Volume { get; set; }

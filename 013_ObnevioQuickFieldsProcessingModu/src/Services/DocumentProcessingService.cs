@@ -57,6 +57,7 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
         public Document RunPostProcesses(DocumentClassConfiguration config, Document document)
         {
             var runtimeConfig = (DocumentClassRuntimeConfiguration)config.Convert(batchManager.OutputDirectory, isSingleDocumentProcessing: true);
+            runtimeConfig.IsPostProcessing = true;
             runtimeConfig.BypassIdentification = true;
             runtimeConfig.IdentificationProcesses = string.Empty;
             runtimeConfig.PageProcesses = string.Empty;

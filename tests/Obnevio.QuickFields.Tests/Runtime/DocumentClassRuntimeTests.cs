@@ -16,8 +16,8 @@ namespace Obnevio.QuickFields.Tests.Runtime
             var config = Class("Test {Odd}", dir);
             config.RunIdentification = true;
             config.DocumentProcessses = RuntimeRun.Processes;
-            // The document processes run on whole documents (the post-processing queue's run).
-            config.IsSingleDocumentProcessing = true;
+            // The document processes run on the post-processing queue's run.
+            config.IsPostProcessing = true;
             int created = 0;
             var runtime = new DocumentClassRuntime(config);
             runtime.DocumentCreated += (s, e) => created++;
@@ -41,6 +41,7 @@ namespace Obnevio.QuickFields.Tests.Runtime
             var config = Class("TestNew", dir);
             config.RunIdentification = true;
             config.IsSingleDocumentProcessing = true;
+            config.DocumentProcessses = RuntimeRun.Processes;
             RuntimeDocument first = new RuntimeDocument { ID = "Doc1" }, second = new RuntimeDocument { ID = "Doc2" };
             first.SetToken("_UpdateId_", "Doc1");
             first.SetToken("_DocumentClass_", "Old");
@@ -52,6 +53,8 @@ namespace Obnevio.QuickFields.Tests.Runtime
             Assert.Equal(new[] { "TestNew:[2,4]", "TestNew:[3,6]" }, Describe(documents));
             Assert.Equal(new[] { "Doc1", "Doc2" }, documents.OrderBy(d => d.Pages[0].ID).Select(d => d.ID));
             Assert.Equal("Doc1", documents.Single(d => d.ID == "Doc1").GetToken("_UpdateId_"));
+            // The class's document processes are left to the post-processing queue, which the client hands them to.
+            Assert.DoesNotContain(documents.SelectMany(d => d.Pages), p => p.ContainsToken("Page Count"));
         }
 
         [Fact]

@@ -82,6 +82,11 @@ namespace Obnevio.BatchProcessor.CaptureEngine
         /// </summary>
         protected override void Take(string entryId, int number)
         {
+            // A run's pages are numbered from 1, as the folder engine numbers them.
+            if (number == 1)
+            {
+                pageNumber = 0;
+            }
             RepositoryStore store = Store;
             EntryRecord entry;
             string path, folder;

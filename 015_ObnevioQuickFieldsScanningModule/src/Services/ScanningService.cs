@@ -177,16 +177,35 @@ namespace Obnevio.QuickFields.ScanningModule.Services
         public void ShowPhysicalScannerSetupDialog()
         {
             engine?.ShowScannerSetupDialog();
+            KeepEngineProperties();
         }
 
         public void ShowPhysicalScannerSettingsDialog()
         {
             engine?.ShowSettingsDialog();
+            KeepEngineProperties();
         }
 
         public void ShowPhysicalScannerAdvancedSettingsDialog()
         {
             engine?.ShowAdvancedSettingsDialog();
+            KeepEngineProperties();
+        }
+
+        /// <summary>
+        /// The engine's own dialogs change its properties directly; the loaded configuration takes
+        /// them all, so a workspace save writes them.
+        /// </summary>
+        private void KeepEngineProperties()
+        {
+            ScanEngine current = engine;
+            if (current != null)
+            {
+                foreach (KeyValuePair<string, object> property in current.GetProperties())
+                {
+                    configuration.Properties[property.Key] = property.Value;
+                }
+            }
         }
 
         public void Dispose()

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Threading;
 
 namespace Obnevio.QuickFields.DocumentModule.Behaviors
 {
@@ -32,6 +33,9 @@ namespace Obnevio.QuickFields.DocumentModule.Behaviors
 
         public static readonly DependencyProperty ReadyCommandProperty =
             DependencyProperty.RegisterAttached("ReadyCommand", typeof(ICommand), typeof(FocusTarget), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty IsFocusedProperty =
+            DependencyProperty.RegisterAttached("IsFocused", typeof(bool), typeof(FocusTarget), new PropertyMetadata(false, OnIsFocusedChanged));
 
         private static readonly DependencyProperty RegisteredProperty =
             DependencyProperty.RegisterAttached("Registered", typeof(List<KeyValuePair<string, Func<bool>>>), typeof(FocusTarget), new PropertyMetadata(null));
@@ -74,6 +78,23 @@ namespace Obnevio.QuickFields.DocumentModule.Behaviors
         public static ICommand GetReadyCommand(DependencyObject d) { return (ICommand)d.GetValue(ReadyCommandProperty); }
 
         public static void SetReadyCommand(DependencyObject d, ICommand value) { d.SetValue(ReadyCommandProperty, value); }
+
+        public static bool GetIsFocused(DependencyObject d) { return (bool)d.GetValue(IsFocusedProperty); }
+
+        public static void SetIsFocused(DependencyObject d, bool value) { d.SetValue(IsFocusedProperty, value); }
+
+        /// <summary>
+        /// A view model's flag (a name box's PutFocusInEditBox) turned true: the element takes the
+        /// focus once the layout has shown it.
+        /// </summary>
+        private static void OnIsFocusedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            FrameworkElement element = (FrameworkElement)d;
+            if ((bool)e.NewValue)
+            {
+                element.Dispatcher.BeginInvoke(DispatcherPriority.Input, (Action)(() => element.Focus()));
+            }
+        }
 
         private static void OnTargetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -25,6 +25,13 @@ namespace Obnevio.QuickFields.DocumentModule.Behaviors
         private static IDraggable pressedItem;
         private static Point pressedAt;
 
+        static ItemDragDrop()
+        {
+            // A plain click leaves no drag armed for a later press elsewhere: any release of the
+            // left button in a window forgets the pressed item.
+            EventManager.RegisterClassHandler(typeof(Window), UIElement.PreviewMouseLeftButtonUpEvent, new MouseButtonEventHandler((sender, e) => pressedItem = null), true);
+        }
+
         public static bool GetIsEnabled(DependencyObject d) { return (bool)d.GetValue(IsEnabledProperty); }
 
         public static void SetIsEnabled(DependencyObject d, bool value) { d.SetValue(IsEnabledProperty, value); }

@@ -84,13 +84,22 @@ namespace Obnevio.QuickFields.DocumentModule.Behaviors
         public static void SetIsFocused(DependencyObject d, bool value) { d.SetValue(IsFocusedProperty, value); }
 
         /// <summary>
-        /// A view model's flag (a name box's PutFocusInEditBox) turned true: the element takes the
-        /// focus once the layout has shown it.
+        /// While a view model's flag (a name box's PutFocusInEditBox) is true, the element takes the
+        /// focus once the layout has shown it: when the flag turns true, and when the element is
+        /// shown again (the flag may stay true, as a folder delete leaves it on the parent).
         /// </summary>
         private static void OnIsFocusedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             FrameworkElement element = (FrameworkElement)d;
-            if ((bool)e.NewValue)
+            element.IsVisibleChanged -= FocusIfFlagged;
+            element.IsVisibleChanged += FocusIfFlagged;
+            FocusIfFlagged(element, e);
+        }
+
+        private static void FocusIfFlagged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            FrameworkElement element = (FrameworkElement)sender;
+            if (GetIsFocused(element))
             {
                 element.Dispatcher.BeginInvoke(DispatcherPriority.Input, (Action)(() => element.Focus()));
             }

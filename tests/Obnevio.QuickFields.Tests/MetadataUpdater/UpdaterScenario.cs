@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Obnevio.BatchProcessor;
 using Obnevio.BatchProcessor.ComponentModel;
@@ -105,6 +106,12 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
             return template;
         }
 
+        /// <summary>
+        /// Set when a dialog add-in's update, which runs on a worker thread, has ended. It may still log after the
+        /// dialog closed, so Run waits for it: a later write would open a new log under the next test's settings.
+        /// </summary>
+        internal static readonly ManualResetEventSlim WorkerDone = new ManualResetEventSlim();
+
         public static AddinExecutionContext Run(IQFAddIn addIn, object item, AddInExecutionSource source, bool force = false)
         {
             AddinExecutionContext context = new AddinExecutionContext(source);
@@ -112,10 +119,16 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
             {
                 context.Properties["ForceUpdate"] = true;
             }
+            WorkerDone.Reset();
             using ((IDisposable)addIn)
             {
                 ((IInitialize)addIn).Initialize(null, item);
                 addIn.Execute(context);
+                // The worker may still call into the closed dialog's thread, so the wait pumps messages.
+                for (int waited = 0; (addIn is DialogSessionUpdateAddIn || addIn is DialogClassUpdaterAddIn) && !WorkerDone.Wait(10) && waited < 3000; waited++)
+                {
+                    Application.DoEvents();
+                }
             }
             return context;
         }
@@ -188,6 +201,18 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         {
             get { return true; }
         }
+
+        protected override void OnExecute(UpdateContext context)
+        {
+            try
+            {
+                base.OnExecute(context);
+            }
+            finally
+            {
+                UpdaterScenario.WorkerDone.Set();
+            }
+        }
     }
 
     internal sealed class DialogClassUpdaterAddIn : QF8DocumentClassUpdaterAddIn
@@ -195,6 +220,18 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         protected override bool ShowUpdaterDialog
         {
             get { return true; }
+        }
+
+        protected override void OnExecute(UpdateContext context)
+        {
+            try
+            {
+                base.OnExecute(context);
+            }
+            finally
+            {
+                UpdaterScenario.WorkerDone.Set();
+            }
         }
     }
 }

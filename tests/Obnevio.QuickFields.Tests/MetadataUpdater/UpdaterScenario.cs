@@ -124,10 +124,13 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
             {
                 ((IInitialize)addIn).Initialize(null, item);
                 addIn.Execute(context);
-                // The worker may still call into the closed dialog's thread, so the wait pumps messages.
-                for (int waited = 0; (addIn is DialogSessionUpdateAddIn || addIn is DialogClassUpdaterAddIn) && !WorkerDone.Wait(10) && waited < 3000; waited++)
+                if (addIn is DialogSessionUpdateAddIn || addIn is DialogClassUpdaterAddIn)
                 {
-                    Application.DoEvents();
+                    // The worker may still call into the closed dialog's thread, so the wait pumps messages.
+                    for (int waited = 0; !WorkerDone.Wait(10) && waited < 3000; waited++)
+                    {
+                        Application.DoEvents();
+                    }
                 }
             }
             return context;

@@ -19,5 +19,9 @@ public partial class TokenSelector : UserControl
         // Any selection change hides the picker, including one set from code or a cleared
         // selection.
         this.Visibility = System.Windows.Visibility.Collapsed;
+        // The chosen token is let go once SelectTokenCommand (the XAML trigger, which runs after this
+        // handler) has had it, so choosing the same token again is a change too; clearing runs this
+        // handler and the trigger once more, with no token, which inserts nothing.
+        this.Dispatcher.BeginInvoke(new System.Action(() => this.TokenList.SelectedIndex = -1));
     }
 }

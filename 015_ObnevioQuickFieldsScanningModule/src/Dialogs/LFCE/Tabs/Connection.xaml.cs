@@ -20,5 +20,15 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.Tabs
             ErrorMessage.Height = Double.NaN;
             ErrorMessage.TextWrapping = TextWrapping.WrapWithOverflow;
         }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            // A PasswordBox can't be bound: what is typed becomes the sign-in's password, which Apply
+            // connects with. Left untouched, the sign-in keeps the password the settings stored.
+            if (DataContext is ViewModels.ConnectionViewModel connection)
+            {
+                connection.LoginViewModel.SecurePassword = PasswordBox.SecurePassword;
+            }
+        }
     }
 }

@@ -37,6 +37,9 @@ namespace Obnevio.QuickFields.DocumentModule.Behaviors
         public static readonly DependencyProperty IsFocusedProperty =
             DependencyProperty.RegisterAttached("IsFocused", typeof(bool), typeof(FocusTarget), new PropertyMetadata(false, OnIsFocusedChanged));
 
+        public static readonly DependencyProperty FocusOnRiseProperty =
+            DependencyProperty.RegisterAttached("FocusOnRise", typeof(bool), typeof(FocusTarget), new PropertyMetadata(false, OnFocusOnRiseChanged));
+
         private static readonly DependencyProperty RegisteredProperty =
             DependencyProperty.RegisterAttached("Registered", typeof(List<KeyValuePair<string, Func<bool>>>), typeof(FocusTarget), new PropertyMetadata(null));
 
@@ -82,6 +85,24 @@ namespace Obnevio.QuickFields.DocumentModule.Behaviors
         public static bool GetIsFocused(DependencyObject d) { return (bool)d.GetValue(IsFocusedProperty); }
 
         public static void SetIsFocused(DependencyObject d, bool value) { d.SetValue(IsFocusedProperty, value); }
+
+        public static bool GetFocusOnRise(DependencyObject d) { return (bool)d.GetValue(FocusOnRiseProperty); }
+
+        public static void SetFocusOnRise(DependencyObject d, bool value) { d.SetValue(FocusOnRiseProperty, value); }
+
+        /// <summary>
+        /// The element takes the focus when the flag turns true, and only then: for a flag its
+        /// command raises (false, then true) and nothing resets, which IsFocused would obey again
+        /// each time the element shows (the fields tab chosen again).
+        /// </summary>
+        private static void OnFocusOnRiseChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            FrameworkElement element = (FrameworkElement)d;
+            if ((bool)e.NewValue)
+            {
+                element.Dispatcher.BeginInvoke(DispatcherPriority.Input, (Action)(() => element.Focus()));
+            }
+        }
 
         /// <summary>
         /// While a view model's flag (a name box's PutFocusInEditBox) is true, the element takes the

@@ -443,9 +443,9 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             // update.
             this.documentClassCounts = newSummary.DocumentClassCounts;
             this.errorMessageCounts = newSummary.ErrorMessageCounts;
-            // ErrorMessageSummaries gets no change notification here, so a binding to it keeps its
-            // first list until re-read.
+            // The message log view lists both sums, so both are announced.
             OnPropertyChanged(nameof(DocumentClassSummaries));
+            OnPropertyChanged(nameof(ErrorMessageSummaries));
             OnPropertyChanged(nameof(Summary));
         }
 

@@ -26,6 +26,8 @@ namespace Obnevio.QuickFields.DocumentModule.Views
 
             documentListViewModel.SetFocusOnDocument += DocumentListViewModel_SetFocusOnDocument;
             documentListViewModel.ScrollDocumentIntoView += DocumentListViewModel_ScrollDocumentIntoView;
+            // Ctrl+F's pulse of ShowFilter opens the filter; the toggle keeps it open.
+            documentListViewModel.PropertyChanged += (s, e) => { if (e.PropertyName == "ShowFilter" && documentListViewModel.ShowFilter) FilterToggle.IsChecked = true; };
         }
 
         private void DocumentListViewModel_ScrollDocumentIntoView(object sender, Obnevio.EventArgs<DocumentViewModel> e)

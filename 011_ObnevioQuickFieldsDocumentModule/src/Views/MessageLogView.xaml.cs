@@ -29,6 +29,8 @@ namespace Obnevio.QuickFields.DocumentModule.Views
             // resolve against it; the parameterless constructor leaves DataContext to be inherited
             // or set by the caller.
             this.DataContext = viewModel;
+            // Ctrl+F's pulse of ShowFilter opens the filter; the toggle keeps it open.
+            viewModel.PropertyChanged += (s, e) => { if (e.PropertyName == "ShowFilter" && viewModel.ShowFilter) FilterToggle.IsChecked = true; };
         }
     }
 }

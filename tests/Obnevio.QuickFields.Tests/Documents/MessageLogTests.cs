@@ -36,7 +36,11 @@ namespace Obnevio.QuickFields.Tests.Documents
                 Assert.Equal(new[] { "Invoice 1", "Invoice 2", "Unidentified 1" }, batch.DocumentLogs.Select(d => d.Document.Name));
                 Assert.True(log.ExportCommand.CanExecute());
 
+                var announced = new System.Collections.Generic.List<string>();
+                batch.PropertyChanged += (s, e) => announced.Add(e.PropertyName);
                 batch.UpdateSummary();
+                // The view's lists of the sums follow them (issue 31).
+                Assert.Contains(nameof(batch.ErrorMessageSummaries), announced);
                 Assert.Equal("2 errors, 1 warnings", batch.ErrorsAndWarningsSummary);
                 Assert.Equal("4 pages", batch.PageCountSummary);
                 Assert.Equal("3 documents, 1 unidentified", batch.DocumentsSummary);

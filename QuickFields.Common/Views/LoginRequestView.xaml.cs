@@ -1,48 +1,22 @@
-using System;
 using System.Windows;
-using System.Windows.Controls;
-using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
 namespace Obnevio.QuickFields.Views
 {
-    /// <summary>
-    /// The pop-up content of the prompt's interaction request: OK confirms, Cancel does not, both
-    /// close the pop-up.
-    /// </summary>
-    public partial class LoginRequestView : UserControl, IInteractionRequestAware
+    public partial class LoginRequestView : PromptView
     {
         public LoginRequestView()
         {
             InitializeComponent();
         }
 
-        public INotification Notification { get; set; }
-
-        public Action FinishInteraction { get; set; }
-
-        private void OkButton_Click(object sender, RoutedEventArgs e)
+        protected override void OkButton_Click(object sender, RoutedEventArgs e)
         {
             var login = Notification as Obnevio.QuickFields.ViewModels.LoginRequestViewModel;
             if (login != null)
             {
                 login.Password = PasswordBox.SecurePassword;
             }
-            Finish(true);
-        }
-
-        private void CancelButton_Click(object sender, RoutedEventArgs e)
-        {
-            Finish(false);
-        }
-
-        private void Finish(bool confirmed)
-        {
-            var confirmation = Notification as IConfirmation;
-            if (confirmation != null)
-            {
-                confirmation.Confirmed = confirmed;
-            }
-            FinishInteraction?.Invoke();
+            base.OkButton_Click(sender, e);
         }
     }
 }

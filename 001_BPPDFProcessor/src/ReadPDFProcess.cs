@@ -1332,11 +1332,11 @@ namespace BPPDFProcessor
         protected override void SetTokensCore(IBPTokenManager tokenManager, ReadPDFProcess process, bool pdfIsMatched)
         {
             //register corresponding tokens for signature fields
-            if (pdfIsMatched)
+            if (pdfIsMatched && fieldValue != null)
             {
                 // A signature field publishes five tokens, each named from the format resource
-                // with the token name and a property label. This branch reads fieldValue without a
-                // null check, so it relies on signature data having been read or deserialized.
+                // with the token name and a property label. This branch runs only when signature
+                // data has been read or deserialized.
                 process.CreateToken(tokenManager, string.Format(Resources.SignatureTokenNameFmt,
                         TokenName, Resources.PDFSignature_SignDate), fieldValue.SignDate);
                 process.CreateToken(tokenManager, string.Format(Resources.SignatureTokenNameFmt,

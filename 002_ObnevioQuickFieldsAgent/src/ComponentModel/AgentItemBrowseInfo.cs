@@ -94,8 +94,8 @@ namespace Obnevio.QuickFields.Agent.ComponentModel
         {
             name = logicalDrive.RootDirectory.Name;
             type = AgentItemBrowseType.LogicalDrive;
-            // TotalSize throws if the drive is not ready; Create catches only
-            // UnauthorizedAccessException around this constructor.
+            // TotalSize throws if the drive is not ready; Create catches UnauthorizedAccessException
+            // and IOException around this constructor.
             size = logicalDrive.TotalSize;
             label = logicalDrive.VolumeLabel;
 
@@ -152,6 +152,9 @@ namespace Obnevio.QuickFields.Agent.ComponentModel
                         }
                     }
                     catch (UnauthorizedAccessException)
+                    {
+                    }
+                    catch (IOException)
                     {
                     }
                 }

@@ -451,11 +451,11 @@ namespace Obnevio.QuickFields.Agent.ComponentModel
                 {
                     return -1;
                 }
-                else if (x.ScheduleStatus == ScheduleStatus.Running)
+                else if (x.ScheduleStatus == ScheduleStatus.Running && y.ScheduleStatus != ScheduleStatus.Running)
                 {
                     return -1;
                 }
-                else if (y.ScheduleStatus == ScheduleStatus.Running)
+                else if (y.ScheduleStatus == ScheduleStatus.Running && x.ScheduleStatus != ScheduleStatus.Running)
                 {
                     return 1;
                 }
@@ -472,11 +472,11 @@ namespace Obnevio.QuickFields.Agent.ComponentModel
                     // Among queued items a lower PlaceInQueue comes first, for example 1 before 3.
                     return x.PlaceInQueue.CompareTo(y.PlaceInQueue);
                 }
-                else if (x.ScheduleStatus == ScheduleStatus.Active)
+                else if (x.ScheduleStatus == ScheduleStatus.Active && y.ScheduleStatus != ScheduleStatus.Active)
                 {
                     return -1;
                 }
-                else if (y.ScheduleStatus == ScheduleStatus.Active)
+                else if (y.ScheduleStatus == ScheduleStatus.Active && x.ScheduleStatus != ScheduleStatus.Active)
                 {
                     return 1;
                 }

@@ -78,6 +78,8 @@ namespace Obnevio.QuickFields.Agent.Helpers
                 // Optimized code to improve performance when setting SecureStrings to empty.
                 if (value == String.Empty)
                 {
+                    if (emptyEncryptString == null)
+                        emptyEncryptString = Encrypt(String.Empty, nonLegacykey);
                     cipherValue = emptyEncryptString;
                     return;
                 }
@@ -449,6 +451,8 @@ namespace Obnevio.QuickFields.Agent.Helpers
         /// <returns><c>true</c> if the specified <see cref="object" /> is equal to this instance; otherwise, <c>false</c>.</returns>
         public override bool Equals(object obj)
         {
+            if (obj == null || !(obj is string || obj is char[] || obj is SecureString || obj is IConvertible))
+                return false;
             return CompareTo(obj) == 0;
         }
 
@@ -580,7 +584,7 @@ namespace Obnevio.QuickFields.Agent.Helpers
         private string Encrypt(string stringToEncrypt, bool isLegacyKey = false)
         {
             if (string.IsNullOrEmpty(customKey))
-                return Encrypt(stringToEncrypt, isLegacyKey ? legacyKey : nonLegacykey, false);
+                return Encrypt(stringToEncrypt, isLegacyKey ? legacyKey : nonLegacykey, isLegacyKey);
 
             return Encrypt(stringToEncrypt, customKey, isLegacyKey);
         }

@@ -114,9 +114,8 @@ namespace Obnevio.QuickFields.Agent.Runtime
             switch (part)
             {
                 case OutputLogPart.Log:
-                    // The Log part ignores the schedule and lists *.log files across all
-                    // schedules.
-                    return new OutputLogReferenceProvider();
+                    // The Log part lists the *.log files of this schedule only.
+                    return new OutputLogReferenceProvider(subDirectory, "*.log");
                 case OutputLogPart.Summary:
                     return new OutputLogReferenceProvider(subDirectory, "*.summary");
                 case OutputLogPart.Errors:

@@ -289,6 +289,7 @@ namespace Obnevio.QuickFields.Agent.Runtime
                             WriteError(exception2);
                         }
                     }
+                    process = null;
                     return false;
                 }
                 if (File.Exists(reference.SessionFilePath))

@@ -108,6 +108,8 @@ namespace Obnevio.QuickFields.Tests.Agent
             Assert.False(instance.Start(Runner));
 
             Assert.Equal(InstanceStatus.Error, instance.Status);
+            Assert.False(instance.IsRunning);
+            Assert.Equal(-1, instance.ExitCode);
             Assert.Contains("E (", MonitorText(instance).Split('\n').Single(l => l.Contains(message)));
         }
     }

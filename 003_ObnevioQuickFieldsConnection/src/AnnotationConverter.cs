@@ -204,9 +204,9 @@ namespace Obnevio.QuickFields.Connection
                         // stampId is 0 and the content is kept as the raw string.
                         annotationProperties.Add("stampId", 0);
                         annotationProperties.Add("data", reader.ReadElementContentAsString());
-                        // Steps past the end of the content element, so ReadCommonProperties
+                        // Skips any whitespace after the content element, so ReadCommonProperties
                         // starts from the following node.
-                        reader.Read();
+                        reader.MoveToContent();
                     }
                     ReadCommonProperties(annotation, reader);
                     reader.Read();
@@ -602,12 +602,13 @@ namespace Obnevio.QuickFields.Connection
         }
 
         /// <summary>
-        /// keepHistory is written by UpdateStickyNoteProperties but is not read back here.
+        /// keepHistory is written by UpdateStickyNoteProperties and is read back here.
         /// </summary>
         private static void SetStickyNoteProperties(Annotation appAnnotation, JObject restAnnProperties)
         {
             appAnnotation.FillColor = GetValue<Color>(restAnnProperties, "fillColor");
             appAnnotation.Position = GetValue<Point>(restAnnProperties, "position");
+            appAnnotation.KeepHistory = GetValue<bool>(restAnnProperties, "keepHistory");
             appAnnotation.Text = GetValue<string>(restAnnProperties, "text");
         }
 

@@ -78,6 +78,27 @@ namespace Obnevio.QuickFields.Tests.Connection
         }
 
         [Fact]
+        public void ACustomStampKeepsItsOwnCommentAndLeavesTheNextAnnotationItsOwn()
+        {
+            const string xml = @"<Annotations>
+<Annotation Type='16' ZOrder='1' IsCustom='1' FillColor='0' Opacity='50' Left='1' Top='2' Right='11' Bottom='12' Rotation='BPRotate0'><Custom>stamp text</Custom><LfData Comment='stamp' IsPublic='1' IsProtected='0'/></Annotation>
+<Annotation Type='8' ZOrder='2' Color='255' Left='5' Top='6' Text='note' KeepHistory='1'><LfData Comment='note' IsPublic='0' IsProtected='0'/></Annotation>
+</Annotations>";
+            using (var reader = XmlReader.Create(new StringReader(xml)))
+            {
+                reader.ReadToFollowing("Annotation");
+                var stamp = AnnotationConverter.Convert(reader);
+                reader.ReadToFollowing("Annotation");
+                var note = AnnotationConverter.Convert(reader);
+
+                Assert.Equal("stamp text", (string)((JObject)stamp.Properties)["data"]);
+                Assert.Equal("stamp", stamp.Comment);
+                Assert.Equal("Sticky Note", note.Type);
+                Assert.Equal("note", note.Comment);
+            }
+        }
+
+        [Fact]
         public void AMissingRestPropertyNamesTheProperty()
         {
             var rest = new RestAnnotation { Type = "sticky note", Properties = new JObject { ["fillColor"] = "#000000" } };

@@ -11,13 +11,13 @@ namespace Obnevio.QuickFields.Connection
     [Flags]
     public enum DocumentSearchOptions
     {
-        [QFDisplayNameAttribute("None")] None = 0,
-        [QFDisplayNameAttribute("Name")] Name = 1,
-        [QFDisplayNameAttribute("Path")] Path = 2,
-        [QFDisplayNameAttribute("Metadata")] Metadata = 4,
-        [QFDisplayNameAttribute("Tokens")] Tokens = 8,
-        [QFDisplayNameAttribute("Session")] Session = 16,
-        [QFDisplayNameAttribute("Document Class")] DocumentClass = 32,
-        [QFDisplayNameAttribute("Annotation")] Annotation = 64
+        [EnumMember] [QFDisplayNameAttribute("None")] None = 0,
+        [EnumMember] [QFDisplayNameAttribute("Name")] Name = 1,
+        [EnumMember] [QFDisplayNameAttribute("Path")] Path = 2,
+        [EnumMember] [QFDisplayNameAttribute("Metadata")] Metadata = 4,
+        [EnumMember] [QFDisplayNameAttribute("Tokens")] Tokens = 8,
+        [EnumMember] [QFDisplayNameAttribute("Session")] Session = 16,
+        [EnumMember] [QFDisplayNameAttribute("Document Class")] DocumentClass = 32,
+        [EnumMember] [QFDisplayNameAttribute("Annotation")] Annotation = 64
     }
 }

@@ -823,6 +823,9 @@ namespace Obnevio.QuickFields.Connection
             if (!request.UseDefaultCredentials)
                 request.Credentials = handler.Credentials;
 
+            if (client.DefaultRequestHeaders.Authorization != null)
+                request.Headers[HttpRequestHeader.Authorization] = client.DefaultRequestHeaders.Authorization.ToString();
+
             using (StreamWriter streamWriter = new StreamWriter(request.GetRequestStream()))
             {
                 string json = QFServiceSerializer.SerializeToJson<T>(obj);
@@ -910,7 +913,7 @@ namespace Obnevio.QuickFields.Connection
                 {
                     // Without a Last-Modified header the resource is always treated as modified,
                     // so the caller re-reads it rather than trusting a stale copy.
-                    DateTime modifiedDate = (response.Content.Headers.LastModified != null) ? response.Content.Headers.LastModified.Value.DateTime : DateTime.MinValue;
+                    DateTime modifiedDate = (response.Content.Headers.LastModified != null) ? response.Content.Headers.LastModified.Value.UtcDateTime : DateTime.MinValue;
 
                     if (modifiedDate == DateTime.MinValue)
                     {
@@ -920,7 +923,7 @@ namespace Obnevio.QuickFields.Connection
                     {
                         // When no modifiedSince is given, any real Last-Modified date is later
                         // than DateTime.MinValue, so the result is true.
-                        result = modifiedDate > (modifiedSince != null ? (DateTime)modifiedSince : DateTime.MinValue);
+                        result = modifiedDate > (modifiedSince != null ? ((DateTime)modifiedSince).ToUniversalTime() : DateTime.MinValue);
                     }
                 }
                 WriteLog(string.Format("IsModified - End Succeeded"));

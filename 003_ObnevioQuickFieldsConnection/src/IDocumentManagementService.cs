@@ -74,6 +74,7 @@ namespace Obnevio.QuickFields.Connection
         /// </summary>
         /// <param name="documentId">The document identifier.</param>
         /// <returns><c>true</c> if deleted; otherwise, <c>false</c>.</returns>
+        [ApplicationCache(CacheKey.Documents, true)]
         bool DeleteDocument(
             int documentId);
 

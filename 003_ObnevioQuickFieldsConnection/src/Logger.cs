@@ -190,6 +190,11 @@ namespace Obnevio.QuickFields.Connection
         public bool IsCategoryEnabled(string category)
         {
             var categoryFilter = Instance.GetFilter<Microsoft.Practices.EnterpriseLibrary.Logging.Filters.CategoryFilter>();
+            // With no category filter configured, no category is filtered out.
+            if (categoryFilter == null)
+            {
+                return true;
+            }
             // In allow-list mode a category is enabled only when it is listed. Otherwise the list
             // is a deny list and listed categories are disabled. Names are compared exactly,
             // including case.

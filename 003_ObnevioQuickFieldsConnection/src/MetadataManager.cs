@@ -392,7 +392,7 @@ namespace Obnevio.QuickFields.Connection
                     nodesToRemove.Add(node);
                 }
                 else if (node.Name == "EncryptedData" ||
-                         node.Name == "{http://www.w3/.org/2001/04/xmlenc#}EncryptedData")
+                         node.Name == "{http://www.w3.org/2001/04/xmlenc#}EncryptedData")
                 {
                     if (node.Attribute("Version") != null)
                     {
@@ -696,7 +696,7 @@ namespace Obnevio.QuickFields.Connection
                 volumeNode.SetAttributeValue("Id", volumeIdNode.Value);
             }
 
-            bool notFoundInRepository = int.Parse(volumeIdNode.Value) == -2;
+            bool notFoundInRepository = volumeIdNode != null && int.Parse(volumeIdNode.Value) == -2;
             volumeNode.Value = notFoundInRepository ? string.Empty : volumeElement.Element("{Obnevio.BatchProcessor.ComponentModel}Name").Value;
 
             return volumeNode;

@@ -78,7 +78,7 @@ namespace Obnevio.QuickFields.Connection
         }
         public static string ConvertXElementToJson(XElement element)
         {
-            return JsonConvert.SerializeXNode(element);
+            return JsonConvert.SerializeXNode(element, Formatting.None, element.Name.LocalName == "root");
         }
 
         public static string ConvertXmlToJson(string xmlString)

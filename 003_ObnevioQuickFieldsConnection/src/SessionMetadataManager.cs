@@ -200,6 +200,11 @@ namespace Obnevio.QuickFields.Connection
         }
         private static XElement ConvertFromQF9ConnectionNode(XElement connectionElement, List<XElement> nodesToRemove)
         {
+            if (connectionElement == null)
+            {
+                return null;
+            }
+
             // The connection profile is copied before its children change, so the copy holds the
             // original content under the EncryptedMessage name.
             XElement encryptedConnectionElement = new XElement(connectionElement);
@@ -337,6 +342,11 @@ namespace Obnevio.QuickFields.Connection
         /// </summary>
         private static XElement ConvertFromQF10ConnectionNode(XElement connectionElement)
         {
+            if (connectionElement == null)
+            {
+                return null;
+            }
+
             XElement encryptedConnectionElement = connectionElement.Element("{http:\\obnevio\\quickfields\\connection}EncryptedMessage");
 
             if (encryptedConnectionElement == null)
@@ -607,6 +617,7 @@ namespace Obnevio.QuickFields.Connection
                 generalSettingsE.Remove();
             }
 
+            node = sessionElement.FirstNode as XElement;
             while (node != null)
             {
                 if (node.Name == "PreProcesses")

@@ -58,6 +58,16 @@ namespace Obnevio.QuickFields.Tests.Connection
         }
 
         [Fact]
+        public void SettingsThatOpenTheSessionAreKeptWhenWrittenBackInTheLegacyLayout()
+        {
+            var session = XElement.Parse("<Session><GeneralSettings><Name>g</Name></GeneralSettings><PreProcesses /><DocumentClasses /></Session>");
+
+            SessionMetadataManager.ReplaceMetadata(session);
+
+            Assert.Equal(new[] { "GeneralSettings", "PreProcesses", "DocumentClasses" }, session.Elements().Select(e => e.Name.LocalName));
+        }
+
+        [Fact]
         public void AnEngineWithoutAPropertyBagOrAnUnknownNodeIsRefused()
         {
             var noBag = XElement.Parse("<EngineManager Type='x'><Engine Name='e'/></EngineManager>");

@@ -44,7 +44,7 @@ namespace Obnevio.QuickFields.Connection.Utilities
                     detectionAccuracyValue = 95;
                     break;
             }
-            // Unrecognised radius levels fall to 10, which is below the "Medium" value of 805.
+            // Unrecognised radius levels fall to 10, which is above the "Medium" value of 5.
             switch (toleranceDistance)
             {
                 case "Specified":
@@ -57,7 +57,7 @@ namespace Obnevio.QuickFields.Connection.Utilities
                     toleranceDistanceValue = 1;
                     break;
                 case "Medium":
-                    toleranceDistanceValue = 805;
+                    toleranceDistanceValue = 5;
                     break;
                 default:
                     toleranceDistanceValue = 10;

@@ -106,11 +106,23 @@ namespace Obnevio.QuickFields.Connection.Utilities
         private static bool? fipsOverride = null;
 
         /// <summary>
+        /// Number of tokens not yet disposed, guarded by fipsLock.
+        /// </summary>
+        private static int activeTokens = 0;
+
+        /// <summary>
+        /// Set when a disposed token had captured FIPS as on, guarded by fipsLock.
+        /// </summary>
+        private static bool restorePending = false;
+
+        /// <summary>
         /// This wrapper object is a trick for restoring the FIPS policy.
         /// </summary>
         internal sealed class FIPSToken : IDisposable
         {
             private bool fipsWasEnabled;
+
+            private bool disposed;
 
             private ReaderWriterLockSlim writeLock;
 
@@ -126,11 +138,30 @@ namespace Obnevio.QuickFields.Connection.Utilities
             /// </summary>
             public void Dispose()
             {
-                // Restores FIPS only when it was on at capture; otherwise the policy is left as
-                // found.
-                if (this.fipsWasEnabled)
+                // Restores FIPS once the last outstanding token is disposed, and only when some
+                // token captured it as on; otherwise the policy is left as found.
+                this.writeLock.EnterWriteLock();
+                try
                 {
-                    EnableFips();
+                    if (!this.disposed)
+                    {
+                        this.disposed = true;
+                        activeTokens--;
+                        if (this.fipsWasEnabled)
+                        {
+                            restorePending = true;
+                        }
+
+                        if (activeTokens == 0 && restorePending)
+                        {
+                            restorePending = false;
+                            EnableFips();
+                        }
+                    }
+                }
+                finally
+                {
+                    this.writeLock.ExitWriteLock();
                 }
 
                 GC.SuppressFinalize(this);
@@ -144,7 +175,7 @@ namespace Obnevio.QuickFields.Connection.Utilities
         internal static FIPSToken OverrideForDecryptions()
         {
             // The write lock serialises the registry check and the switch. It is released before
-            // the token is used, so the token's Dispose runs outside it.
+            // the token is used; the token's Dispose takes it again itself.
             fipsLock.EnterWriteLock();
             try
             {
@@ -162,8 +193,9 @@ namespace Obnevio.QuickFields.Connection.Utilities
                     ApplyFipsOverride();
                 }
 
-                // Dispose the token, e.g. in a using block, to restore FIPS when it was on before
-                // the call.
+                // Dispose the token, e.g. in a using block; FIPS is restored when it was on before
+                // the call and no other token is outstanding.
+                activeTokens++;
                 return new FIPSToken(AllowOnlyFipsAlgorithmsWasEnabled, fipsLock);
             }
             catch

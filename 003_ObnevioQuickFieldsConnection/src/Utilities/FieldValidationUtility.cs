@@ -35,9 +35,9 @@ namespace Obnevio.QuickFields.Connection.Utilities
             Keywords.Add(DigitKeyword, @"\d");
             Keywords.Add(LowerKeyword, @"a-z");
             Keywords.Add(PrintKeyword, @"\x20-\x7E");
-            // The characters [, \ and ] are written as \x5b, \x5c and \x5d so they stay literal
-            // inside a character class. The trailing hyphen is literal because it ends the class.
-            Keywords.Add(PunctKeyword, @"!""#$%&'()*+,./:;<=>?@\x5b\x5c\x5d^_`{|}~-");
+            // The characters [, \, ] and - are written as \x5b, \x5c, \x5d and \x2d so they stay literal
+            // inside a character class, wherever the keyword sits within the brackets.
+            Keywords.Add(PunctKeyword, @"!""#$%&'()*+,./:;<=>?@\x5b\x5c\x5d^_`{|}~\x2d");
             Keywords.Add(SpaceKeyword, @"\s");
             Keywords.Add(UpperKeyword, @"A-Z");
             Keywords.Add(XDigitKeyword, @"A-Fa-f0-9");

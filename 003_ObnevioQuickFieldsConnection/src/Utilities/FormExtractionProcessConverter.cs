@@ -14,7 +14,7 @@ namespace Obnevio.QuickFields.Connection.Utilities
     {
         public override XElement Convert(XElement uiXMLElement)
         {
-            XElement runtimeXmlElement = CreateBaseRuntimeElement(uiXMLElement, 6);
+            XElement runtimeXmlElement = CreateBaseRuntimeElement(uiXMLElement, 7);
 
             var propertyBag = runtimeXmlElement.Element("PropertyBag");
 

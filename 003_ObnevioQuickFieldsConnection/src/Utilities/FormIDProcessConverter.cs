@@ -54,8 +54,9 @@ namespace Obnevio.QuickFields.Connection.Utilities
                 int conf = 0;
                 int ali = 0;
 
-                // filepath is declared outside the loop. A form without an image path keeps the
-                // path of the previous form, or empty for the first form.
+                // filepath is declared outside the loop and reset for each form. A form without an
+                // image path gets an empty path.
+                filepath = string.Empty;
                 if (m.Element("Image") != null && m.Element("Image").Attribute("FilePath") != null)
                 {
                     filepath = m.Element("Image").Attribute("FilePath").Value;

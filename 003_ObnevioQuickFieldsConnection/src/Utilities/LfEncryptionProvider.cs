@@ -83,7 +83,7 @@ namespace Obnevio.QuickFields.Connection.Utilities
                 resultByteArray = Encoding.UTF8.GetBytes(key);
             }
 
-            if (resultByteArray.Length < 16 || resultByteArray.Length > 24)
+            if (resultByteArray.Length != 16 && resultByteArray.Length != 24)
             {
                 byte[] temp;
                 if (resultByteArray.Length < 16)

@@ -46,6 +46,8 @@ namespace Obnevio.QuickFields.Connection.Utilities
            new Image.GetThumbnailImageAbort(ThumbnailCallback);
             Image thumbnailImage = originalImage.GetThumbnailImage(width, height, myCallback, IntPtr.Zero);
             thumbnailImage.Save(ms, ImageFormat.Png);
+            thumbnailImage.Dispose();
+            originalImage.Dispose();
             ms.Position = 0;
             // The position is rewound so callers read the PNG from the start.
             return ms;
@@ -79,6 +81,8 @@ namespace Obnevio.QuickFields.Connection.Utilities
                new Image.GetThumbnailImageAbort(ThumbnailCallback);
                 Image thumbnailImage = originalImage.GetThumbnailImage(width, height, myCallback, IntPtr.Zero);
                 thumbnailImage.Save(ms, ImageFormat.Png);
+                thumbnailImage.Dispose();
+                originalImage.Dispose();
                 ms.Position = 0;
                 // ToArray copies the whole buffer whatever the position is.
                 return ms.ToArray();

@@ -293,6 +293,7 @@ namespace Obnevio.QuickFields.LegacyConverter
             catch (Exception ex)
             {
                 HandleException(ex);
+                return null;
             }
 
             return session;
@@ -1855,7 +1856,6 @@ namespace Obnevio.QuickFields.LegacyConverter
             }
             process.Section = SessionClient.Dictionary.Instance.LookUpSection(section);
             process.Properties = new Dictionary<string, string>();
-            process.Properties.Add("Properties", element.ToString(SaveOptions.DisableFormatting));
 
             XAttribute attribute = element.FirstAttribute;
             while (attribute != null)
@@ -1957,6 +1957,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                 }
             }
 
+            process.Properties.Add("Properties", element.ToString(SaveOptions.DisableFormatting));
             return process;
         }
 

@@ -24,9 +24,9 @@ namespace Obnevio.QuickFields.MetadataUpdater.Conflicts
 
         protected override void OnLoad(EventArgs e)
         {
-            // Resolve starts disabled, even though discard is checked. A radio or combo change
-            // must run UpdateUIState to enable it.
-            this.ResolveEnabled = false;
+            // Resolve starts in the state that matches the checked choice. A radio or combo change
+            // runs UpdateUIState again.
+            this.UpdateUIState();
 
             FieldValueConflictEvent args = this.ConflictItem as FieldValueConflictEvent;
             if (args != null)

@@ -39,7 +39,8 @@ namespace Obnevio.QuickFields.MetadataUpdater.Items
         protected override void HandleActionItemsRequested(object sender, UpdateContext.GetActionItemArgs e)
         {
             var actionDestinationItems = e.Value;
-            actionDestinationItems.Add(Item);
+            foreach (var documentClass in Item)
+                actionDestinationItems.Add(documentClass);
 
             // The session is looked up from the first class only, so an empty list throws here and
             // all classes are assumed to share that session.

@@ -161,7 +161,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Options
                 this.uxCleanUpdateLog.Checked = settings.CleanUpdateLogs;
 
             this.uxLogDirectory.Text = settings.Directory;
-            this.uxUpdateLogTimeToLive.Value = Math.Max(0, settings.TimeToLiveInDays);
+            this.uxUpdateLogTimeToLive.Value = Math.Max(1, settings.TimeToLiveInDays);
 
             UpdateUIState();
         }
@@ -330,7 +330,17 @@ namespace Obnevio.QuickFields.MetadataUpdater.Options
                     DirectoryInfo dir = new DirectoryInfo(Path.Combine(this.uxLogDirectory.Text, Settings.UniqueDirectory));
                     // Only .log files directly in the log subfolder are touched. Other files and
                     // nested folders stay.
-                    FileInfo[] files = dir.GetFiles("*.log", SearchOption.TopDirectoryOnly);
+                    FileInfo[] files;
+                    try
+                    {
+                        files = dir.GetFiles("*.log", SearchOption.TopDirectoryOnly);
+                    }
+                    catch (DirectoryNotFoundException ex)
+                    {
+                        BPManager.ShowErrorBox(ex.Message);
+                        Project.BaseProject.ShowErrorMessage(ex, true);
+                        return;
+                    }
 
                     TimeSpan span = TimeSpan.FromDays(timeToLive);
 
@@ -372,7 +382,17 @@ namespace Obnevio.QuickFields.MetadataUpdater.Options
                 if (prompt.Show(this, Resources.PurgeLogFiles, BPManager.Instance.ApplicationName).Result == DialogResult.Yes)
                 {
                     DirectoryInfo dir = new DirectoryInfo(Path.Combine(this.uxLogDirectory.Text, Settings.UniqueDirectory));
-                    FileInfo[] files = dir.GetFiles("*.log", SearchOption.TopDirectoryOnly);
+                    FileInfo[] files;
+                    try
+                    {
+                        files = dir.GetFiles("*.log", SearchOption.TopDirectoryOnly);
+                    }
+                    catch (DirectoryNotFoundException ex)
+                    {
+                        BPManager.ShowErrorBox(ex.Message);
+                        Project.BaseProject.ShowErrorMessage(ex, true);
+                        return;
+                    }
 
                     foreach (FileInfo file in files)
                     {

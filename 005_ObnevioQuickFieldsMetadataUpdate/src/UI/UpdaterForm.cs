@@ -480,11 +480,12 @@ namespace Obnevio.QuickFields.MetadataUpdater.UI
 
         /// <summary>
         /// Wired as a FormClosing handler from the designer, so it runs as well as the
-        /// OnFormClosing override. Refuses user closes while the cancel button is hidden.
+        /// OnFormClosing override. Refuses user closes while the cancel button is hidden and
+        /// work items remain, unless a new session is opening.
         /// </summary>
         private void UpdaterForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (e.CloseReason == CloseReason.UserClosing && !this.AllowCancel)
+            if (e.CloseReason == CloseReason.UserClosing && !this.AllowCancel && workItemsRemaining > 0 && !BPManager.Instance.OpeningSession)
             {
                 e.Cancel = true;
             }

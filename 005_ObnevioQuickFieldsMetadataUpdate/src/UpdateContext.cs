@@ -859,8 +859,14 @@ namespace Obnevio.QuickFields.MetadataUpdater
             // RunUpdateInPlace therefore does nothing outside RunUpdate. Detaching with a new
             // delegate instance works because delegates compare equal by target and method.
             RunUpdateNow += new RunUpdateNowCallback(UpdateContext_RunUpdateNow);
-            this.currentUpdater.RunUpdate();
-            RunUpdateNow -= new RunUpdateNowCallback(UpdateContext_RunUpdateNow);
+            try
+            {
+                this.currentUpdater.RunUpdate();
+            }
+            finally
+            {
+                RunUpdateNow -= new RunUpdateNowCallback(UpdateContext_RunUpdateNow);
+            }
         }
 
         private void UpdateContext_RunUpdateNow(object itemToUpdate, UpdaterBase updater)

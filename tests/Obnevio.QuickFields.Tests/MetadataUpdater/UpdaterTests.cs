@@ -332,6 +332,20 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
             Assert.True(finished);
         }
 
+        [Fact]
+        public void AnUpdaterRunInPlaceAfterAFailingUpdaterRunsOnce()
+        {
+            new UpdaterScenario();
+            var ran = new List<string>();
+            var context = new UpdateContext(null);
+            context.QueueUpdate("x", new Recorder(ran, c => { throw new InvalidOperationException("broken"); }), UpdatePass.Pass1);
+            context.QueueUpdate("y", new Recorder(ran, c => c.RunUpdateInPlace("z", new Recorder(ran, null))), UpdatePass.Pass1);
+
+            context.RunUpdates();
+
+            Assert.Equal(new[] { "x@Pass1", "y@Pass1", "z@Pass1" }, ran);
+        }
+
         private sealed class Recorder : UpdaterBase
         {
             private readonly List<string> ran;

@@ -35,7 +35,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
 
             float progress = 0;
             float stepProgress = 100.0f / (maxCount + 1);
-            if (maxCount > 0)
+            if (maxCount > 0 || originalValues.FieldCount > 0)
             {
                 Context.WriteUpdateAction(Resources.UpdateFieldValueStore, UpdateMessageType.Update);
                 progressCount = 0;

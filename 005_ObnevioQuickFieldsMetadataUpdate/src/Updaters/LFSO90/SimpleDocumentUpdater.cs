@@ -65,6 +65,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
                         bool useTreeViewer = BPManager.Instance.SessionTreeViewer != null;
 
                         Folder parentFolder = document.Parent as Folder;
+                        bool needsAdd = parentFolder == null;
                         string expectedFolder = null;
                         ISession session = BPManager.Instance.FindSession(document.DocumentClass);
                                                                         
@@ -88,6 +89,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
 
                                 // remove from the parent
                                 parentFolder.Remove(document);
+                                needsAdd = true;
 
                                 // see if we need to remove this one
                                 if (parentFolder.Count == 0)
@@ -136,7 +138,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
                                 }
                             }
 
-                            if (parentFolder != null)
+                            if (parentFolder != null && needsAdd)
                             {                              
                                 Runtime.AddItemOptions documentOptions = new Runtime.AddItemOptions();
                                 documentOptions.SelectAfterAdd = false;

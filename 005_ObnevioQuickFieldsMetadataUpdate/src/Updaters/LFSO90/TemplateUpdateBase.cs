@@ -312,7 +312,10 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
 
                 if (retVal != null)
                 {
-                    fieldList.RemoveAt(i);
+                    if (removeIfFound)
+                    {
+                        fieldList.RemoveAt(i);
+                    }
                     break;
                 }
             }

@@ -217,6 +217,8 @@ namespace Obnevio.QuickFields.Processes.Barcode
                     }
                 }
 
+                try
+                {
                 int barcodesFound = barcodeReader.ScanBarCode(imageFileName);
 
                 var zones = GetZoneRects(context.Page.Image);
@@ -251,10 +253,14 @@ namespace Obnevio.QuickFields.Processes.Barcode
                     }
                 }
 
-                // delete temp image file
-                if (deleteTempFile)
+                }
+                finally
                 {
-                    File.Delete(imageFileName);
+                    // delete temp image file
+                    if (deleteTempFile)
+                    {
+                        File.Delete(imageFileName);
+                    }
                 }
             }
             catch (Exception ex)

@@ -82,13 +82,14 @@ namespace Obnevio.QuickFields.Processes.PDF
                 // get the checked value from the xfa
                 if( acroFields.Xfa.XfaPresent )
                 {
-                    // With XFA present, the first appearance state is taken as the checked value
-                    // and the second, when present, as the unchecked value; an empty array makes
-                    // states[0] throw.
+                    // With XFA present, the first appearance state other than Off is taken as the
+                    // checked value and the other one, when present, as the unchecked value; an
+                    // empty array makes states[0] throw.
                     string[] states = acroFields.GetAppearanceStates(fieldName);
-                    checkedValue = states[0];
+                    int onIndex = (states.Length > 1 && string.Equals(states[0], "Off")) ? 1 : 0;
+                    checkedValue = states[onIndex];
                     if (states.Length > 1)
-                        uncheckedValue = states[1];
+                        uncheckedValue = states[1 - onIndex];
                 }
                 else
                 {

@@ -163,10 +163,13 @@ namespace Obnevio.QuickFields.Processes.PDF
             #endregion
         }
 
+        private readonly string _signatureFieldName;
+
         public PDFSignatureField(string fieldName, float[] fieldPositions, iTextSharp.text.pdf.AcroFields.Item item)
             : base(fieldName, fieldPositions, item)
         {
             base.Type = PDFFieldType.Signature;
+            _signatureFieldName = fieldName;
         }
 
         /// <summary>
@@ -178,9 +181,14 @@ namespace Obnevio.QuickFields.Processes.PDF
         {
             PDFSignatureFieldData data = new PDFSignatureFieldData();
 
-            // Reads only the first signature in the document, whatever field this object stands
-            // for; a document with no signatures makes this index throw.
-            PdfPKCS7 pkcs7 = acroFields.VerifySignature(acroFields.GetSignatureNames()[0]);
+            // Reads the signature of the field this object stands for; an unsigned field
+            // yields false.
+            if (!acroFields.GetSignatureNames().Contains(_signatureFieldName))
+            {
+                return false;
+            }
+
+            PdfPKCS7 pkcs7 = acroFields.VerifySignature(_signatureFieldName);
 
             data.FillData(pkcs7);
             base.FieldData = data;

@@ -105,12 +105,11 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
         }
 
         /// <summary>
-        /// Expects value to be a List&lt;string&gt;; anything else leaves stringValue null and the
-        /// Count check throws.
+        /// Expects value to be a List&lt;string&gt;; anything else is treated as an empty list.
         /// </summary>
         protected override bool SetValue(int rowIndex, object value)
         {
-            List<string> stringValue = value as List<string>;
+            List<string> stringValue = value as List<string> ?? new List<string>();
             // A one-element list is token mode only when that element is not an option; ["A"] with
             // "A" in Items stays in list mode.
             displayingToken = stringValue.Count == 1 && !string.IsNullOrEmpty(stringValue[0]) && !items.Contains(stringValue[0]);
@@ -287,11 +286,13 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
 
                         // NOTE: Unfortunately there appears to be no way to have the checked boxes with a three-dimensional look
                         // https://social.msdn.microsoft.com/Forums/en-US/3ddab16b-12c7-4de3-9841-7a42387773a7/how-to-get-3d-check-box-in-cell?forum=winforms
-                        var bm = new Bitmap(contentBounds.Width, contentBounds.Height);
+                        if (contentBounds.Width > 0 && contentBounds.Height > 0)
+                        using (var bm = new Bitmap(contentBounds.Width, contentBounds.Height))
+                        using (var ia = new ImageAttributes())
+                        {
                         // The list box is rendered to an image and drawn, since a cell cannot host
                         // a live control outside editing.
                         displayControl.DrawToBitmap(bm, new Rectangle(0, 0, bm.Width, bm.Height));
-                        var ia = new ImageAttributes();
                         // Read-only cells remap the exact foreground colour to grey text;
                         // anti-aliased pixels of other shades keep their colour.
                         if (ReadOnly)
@@ -305,6 +306,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
                         }
 
                         graphics.DrawImage(bm, contentBounds, 0, 0, contentBounds.Width, contentBounds.Height, GraphicsUnit.Pixel, ia);
+                        }
                     }
 
                     // The token button is drawn in list mode whether or not the list box exists,

@@ -38,7 +38,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
                 bool selected = Rows[e.RowIndex].Selected;
                 // Moving the current cell clears other selections, which is why the earlier
                 // selection was copied first.
-                this.CurrentCell = this.Rows[e.RowIndex].Cells[e.ColumnIndex];
+                this.CurrentCell = this.Rows[e.RowIndex].Cells[e.ColumnIndex >= 0 ? e.ColumnIndex : this.CurrentCell.ColumnIndex];
 
                 // We want to preserve the selection
                 if ((ModifierKeys & Keys.Control) != 0)

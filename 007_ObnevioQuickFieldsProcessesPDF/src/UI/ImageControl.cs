@@ -690,7 +690,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
                     // the scroll bars and refreshes. The flag keeps that refresh from painting a
                     // half-updated state.
                     this.zooming = true;
-                    this.imageArea.Location = new Point(x, y);
+                    this.imageArea.Location = new Point(-1 * this.uxHScrollBar.Value, -1 * this.uxVScrollBar.Value);
 
                     this.ZoomFactor = factor;
 

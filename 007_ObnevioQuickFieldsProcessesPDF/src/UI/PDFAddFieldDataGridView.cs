@@ -222,7 +222,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
 
             // Tab moves down one row only while the current row is not the last; on the last row
             // the key falls through to the base handling.
-            if (keyData == Keys.Tab && this.DataGridView.CurrentCell.RowIndex < this.DataGridView.Rows.Count - 1)
+            if (keyData == Keys.Tab && this.DataGridView.CurrentCell != null && this.DataGridView.CurrentCell.RowIndex < this.DataGridView.Rows.Count - 1)
             {
                 // move to next field
                 this.DataGridView.CurrentCell = this.DataGridView[0, this.DataGridView.CurrentCell.RowIndex + 1];

@@ -286,7 +286,8 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
         {
             // A read-only grid refuses drops coming from another grid but still handles drops
             // whose sender is its own grid.
-            if (this.readOnly && this.DataGridView != sender)
+            DataGridViewSelectedRowCollection draggedRows = (DataGridViewSelectedRowCollection)e.Data.GetData(typeof(DataGridViewSelectedRowCollection));
+            if (this.readOnly && draggedRows.Count > 0 && draggedRows[0].DataGridView != this.DataGridView)
             {
                 return;
             }

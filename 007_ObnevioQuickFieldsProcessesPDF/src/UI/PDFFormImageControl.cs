@@ -660,7 +660,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
         }
         private void Control_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Control && e.KeyCode == Keys.A)
+            if (e.Control && e.KeyCode == Keys.A && SelectAll != null)
                 SelectAll(this, e);
             OnKeyDown(e);
         }

@@ -21,8 +21,8 @@ namespace Obnevio.QuickFields.RepositoryAccess
                 }
                 catch (Exception)
                 {
-                    // On any failure the method returns and nothing is saved.
-                    return;
+                    // On any failure the error is passed on to the caller.
+                    throw;
                 }
             }
         }

@@ -231,9 +231,11 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                                     else
                                     {
                                         // A stamp that is neither custom nor has a positive Id is
-                                        // skipped. The reader has already moved past its content,
-                                        // so the loop resumes at the following element without
-                                        // adding anything.
+                                        // skipped. Its data element is still consumed, so the loop
+                                        // resumes at the following element without adding
+                                        // anything.
+                                        ReadLfData(new StampAnnotation(), reader);
+                                        reader.Read();
                                         continue;
                                     }
                                     stampAnnotation.Rotation = rotation;

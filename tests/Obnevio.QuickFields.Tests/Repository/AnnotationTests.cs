@@ -57,5 +57,23 @@ namespace Obnevio.QuickFields.Tests.Repository
                 Assert.Equal("admin", back[1].CreatorSid);
             }
         }
+
+        [Fact]
+        public void AStockStampWithoutIdIsSkippedAndLaterAnnotationsAreStored()
+        {
+            var repo = new TestRepository();
+            repo.Storage.Store(repo.Capture("Doc", @"\In", null, null,
+                "<Annotations>" +
+                "<Annotation Type=\"16\" ZOrder=\"1\" Opacity=\"50\" FillColor=\"255\" Rotation=\"BPRotate0\" Left=\"1\" Top=\"2\" Right=\"11\" Bottom=\"22\"><Stamp /><StampData Id=\"0\" /><LfData IsNil=\"true\" /></Annotation>" +
+                "<Annotation Type=\"10\" ZOrder=\"2\" Thickness=\"2\" LineStyle=\"0\" Opacity=\"50\" LineColor=\"255\" FillColor=\"0\" Text=\"Paid\" TextSize=\"12\" Direction=\"0\" Left=\"1\" Top=\"2\" Right=\"11\" Bottom=\"22\"><LfData Comment=\"ok\" IsProtected=\"1\" /></Annotation>" +
+                "</Annotations>", "one two three"));
+
+            using (var conn = repo.Connect())
+            using (DocumentInfo document = Obnevio.RepositoryAccess.Document.GetDocumentInfo(repo.Entry(@"\In\Doc").Id, conn.ISession))
+            {
+                var textBox = Assert.IsType<TextBoxAnnotation>(Assert.Single(document.GetPageInfo(1).GetAnnotations()));
+                Assert.Equal("Paid", textBox.Text);
+            }
+        }
     }
 }

@@ -168,9 +168,9 @@ namespace Obnevio.QuickFields.Runtime
             RuntimeToken foundToken = this.runtimeTokens.FirstOrDefault(t => t.Name == name);
             if (foundToken == null)
             {
-                // For a new token the aggregate flag comes from whether the value is an
-                // ICollection, not from isAggregate.
-                RuntimeToken newToken = new RuntimeToken(name, value, isDocumentToken, value is ICollection, isProcessToken, isHidden, documentClass, false);
+                // For a new token the aggregate flag is set when isAggregate is true or the value
+                // is an ICollection.
+                RuntimeToken newToken = new RuntimeToken(name, value, isDocumentToken, isAggregate || value is ICollection, isProcessToken, isHidden, documentClass, false);
                 newToken.DataType = dataType == null ? String.Empty : dataType;
                 AddRuntimeToken(newToken);
             }

@@ -119,7 +119,12 @@ namespace Obnevio.QuickFields.Runtime.Tasks
                         // or if end of doc setting is something other than Next Document
                         if (pages.Count > 0)
                         {
-                            DataflowBlock.SendAsync(source, CreateDocument(pages));
+                            var doc = CreateDocument(pages);
+                            if (queuedDocument != null && !string.IsNullOrEmpty(queuedDocument.ElectronicDocumentFile))
+                            {
+                                doc.ElectronicDocumentFile = queuedDocument.ElectronicDocumentFile;
+                            }
+                            DataflowBlock.SendAsync(source, doc);
                             queuedDocument = null;
                             if (item.IsDocument)
                             {

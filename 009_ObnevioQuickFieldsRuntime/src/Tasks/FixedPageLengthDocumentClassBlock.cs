@@ -91,8 +91,8 @@ namespace Obnevio.QuickFields.Runtime.Tasks
                                   page.SetToken(token, false);
                                 }
                                 this.queuedDocument = document;
-                                // The document is held in queuedDocument and dropped from the
-                                // pipeline; a null result is not linked onward.
+                                // The document is held in queuedDocument and its pages follow it;
+                                // the null result is passed over at completion.
                                 return null;
                             }
                             else
@@ -158,9 +158,10 @@ namespace Obnevio.QuickFields.Runtime.Tasks
                                     DataFlowBlock.SendAsync(source, doc);
                                 }
                             }
-                            else if (pages.Count > 0)
+                            else if (item != null && pages.Count > 0)
                             {
-                                // A non-page item closes the pages collected so far into a
+                                // A non-page item (not the null that a document held in
+                                // queuedDocument leaves) closes the pages collected so far into a
                                 // document, even if fewer than MaximumPages.
                                 var doc = CreateDocument(pages, MaximumPages);
                                 DataFlowBlock.SendAsync(source, doc);

@@ -163,10 +163,12 @@ namespace Obnevio.QuickFields.Runtime.Tasks
                     if (hasText)
                     {
                         // Matches every text file whose name starts with the document ID, such as
-                        // "{id}1.txt" and "{id}2.txt", giving one new page per file in the order
-                        // GetFiles returns them.
+                        // "{id}1.txt" and "{id}2.txt", giving one new page per file in numeric
+                        // suffix order.
                         var searchPage = $"{document.ID}*.txt";
-                        foreach (var file in Directory.GetFiles(OutputDirectory, searchPage))
+                        var pageFiles = Directory.GetFiles(OutputDirectory, searchPage);
+                        Array.Sort(pageFiles, (a, b) => a.Length != b.Length ? a.Length.CompareTo(b.Length) : string.CompareOrdinal(a, b));
+                        foreach (var file in pageFiles)
                         {
                             var page = new RuntimePage();
                             page.ID = Guid.NewGuid().ToString();
@@ -526,9 +528,9 @@ namespace Obnevio.QuickFields.Runtime.Tasks
                     }
                     else
                     {
-                        // WriteValue writes a typed value; if the value is null it throws, the
-                        // exception is caught in RunProcesses, and the page is not processed.
-                        writer.WriteValue(token.Value);
+                        // WriteValue writes a typed value; a null value writes no content.
+                        if (token.Value != null)
+                            writer.WriteValue(token.Value);
                     }
 
                     writer.WriteEndElement();

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Obnevio.QuickFields.Runtime;
@@ -73,6 +75,24 @@ namespace Obnevio.QuickFields.Tests.Runtime
             Assert.Equal(Path.Combine(dir, "Page_3.loc"), page.LocationFile);
             Assert.Contains(">12.50</Token>", File.ReadAllText(Path.Combine(dir, "Page_3_PageProcess_TestPage.qft")));
             Assert.True(page.ContainsToken("_DocumentContextID_"));
+        }
+
+        [Fact]
+        public void ProcessesAPageWithANullToken()
+        {
+            string dir = NewOutputDirectory();
+            var config = Class("TestPage", dir, identify: false);
+            config.PageProcesses = RuntimeRun.Processes;
+            var page = Page(3);
+            page.SetToken("Empty", null);
+            var runtime = new DocumentClassRuntime(config);
+            var errors = new List<Exception>();
+            runtime.ExceptionOccurred += (s, e) => errors.Add(e);
+
+            runtime.ProcessPageSynchronously(page);
+
+            Assert.Empty(errors);
+            Assert.Contains("Name=\"Empty\"", File.ReadAllText(Path.Combine(dir, "Page_3_PageProcess_TestPage.qft")));
         }
     }
 }

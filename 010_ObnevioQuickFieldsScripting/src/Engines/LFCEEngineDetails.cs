@@ -28,10 +28,10 @@ namespace Obnevio.QuickFields.Scripting.Engines
                 templateName = (string)engine.BPEngineEx.Properties["TEMPLATE"];
                 server = (string)engine.BPEngineEx.Properties["SERVER"];
                 repository = (string)engine.BPEngineEx.Properties["DATABASE"];
-                // With a saved login the username is left null, which IsLoginRequired reports as
+                // Without a saved login the username is left null, which IsLoginRequired reports as
                 // true.
                 bool savedLogin = (bool)engine.BPEngineEx.Properties["SAVELOGIN"];
-                if (savedLogin)
+                if (!savedLogin)
                     username = null;
                 else
                     username = (string)engine.BPEngineEx.Properties["USERNAME"];
@@ -94,12 +94,12 @@ namespace Obnevio.QuickFields.Scripting.Engines
         /// </summary>
         public bool WindowsAuthentication
         {
-            // True only for an empty stored username; null (saved login) does not count.
+            // True only for an empty stored username; null (no saved login) does not count.
             get { return username == string.Empty; }
         }
 
         /// <summary>
-        /// Gets if a password and username is saved.
+        /// Gets if a login is required because no password and username is saved.
         /// </summary>
         public bool IsLoginRequired
         {

@@ -62,7 +62,7 @@ namespace Obnevio.QuickFields.Tests.Scripting
             capture["TEMPLATE"] = "Invoice";
             capture["SERVER"] = "127.0.0.1";
             capture["DATABASE"] = "Finance";
-            capture["SAVELOGIN"] = false;
+            capture["SAVELOGIN"] = true;
             capture["USERNAME"] = string.Empty;
             session.EngineManager.CurrentEngine = new CaptureEngineProxy(capture);
             var ce = (LFCEEngineDetails)info.RetrieveEngineDetails();

@@ -29,7 +29,7 @@ namespace Obnevio.QuickFields.Scripting.Workflow
             }
             catch (Exception ce)
             {
-                // The factory is aborted before rethrowing, so a later call on this instance
+                // The channel is aborted before rethrowing, so a later call on this instance
                 // rebuilds the channel through EnsureReady.
                 HandleCommunicationException(ce);
                 throw;
@@ -51,7 +51,12 @@ namespace Obnevio.QuickFields.Scripting.Workflow
 
         public void HandleCommunicationException(Exception error)
         {
-            Abort();
+            ICommunicationObject co = channel as ICommunicationObject;
+            if (co != null)
+            {
+                co.Abort();
+            }
+            channel = null;
             // An error message is shown and the exception is still rethrown; StartWorkflow catches
             // it and returns false.
             BaseProject.ShowErrorMessage(error);

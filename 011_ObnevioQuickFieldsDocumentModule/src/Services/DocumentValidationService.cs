@@ -59,6 +59,8 @@ namespace Obnevio.QuickFields.DocumentModule.Services
 
             if (fieldDefinitions != null && fieldDefinitions.Any())
             {
+                validationErrors.RemoveAll(x => x.Source != null && fieldDefinitions.Any(d => x.Source.StartsWith($"Document.Field.{d.Name}")));
+
                 foreach (FieldDefinition definition in fieldDefinitions)
                 {
                     List<DocumentError> fieldValidationErrors = new List<DocumentError>();

@@ -73,6 +73,15 @@ namespace Obnevio.QuickFields.Tests.Documents
                 Assert.NotEmpty(client.Validation.ValidateDocumentPathPart(".."));
                 Assert.NotEmpty(client.Validation.ValidateDocumentPath(@"\Invoices\\2024"));
 
+                // Revalidating the fields replaces their errors: one while the field is blank, none once filled.
+                var definitions = new[] { new FieldDefinition { Name = "Total", IsRequired = true } };
+                client.Validation.Validate(document, definitions, null);
+                client.Validation.Validate(document, definitions, null);
+                Assert.Equal(950, Assert.Single(document.ValidationErrors).ErrorCode);
+                document.SetFieldValue("Total", "12");
+                client.Validation.Validate(document, definitions, null);
+                Assert.Empty(document.ValidationErrors);
+
                 // A stored document leaves the local store.
                 var removed = new List<Document>();
                 client.Events.GetEvent<DocumentRemovedEvent>().Subscribe(removed.Add, true);

@@ -857,10 +857,13 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 
 								if (isSingleDocument)
 								{
-									// First() throws if the single document lacks this field,
-									// which the load's outer catch turns into an empty result.
-									Models.Field docField = documents[0].Fields.First(f => f.Name == definition.Name);
-									fieldVM.IsUnverified = !docField.IsVerified;
+									// A field the single document does not contain yet keeps its
+									// default verification state.
+									Models.Field docField = documents[0].Fields.FirstOrDefault(f => f.Name == definition.Name);
+									if (docField != null)
+									{
+										fieldVM.IsUnverified = !docField.IsVerified;
+									}
 								}
 
 								if (fieldGroupIDs.ContainsKey(fieldVM.Name))
@@ -912,8 +915,11 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 
 								if (isSingleDocument)
 								{
-									Models.Field docField = documents[0].Fields.First(f => f.Name == definition.Name);
-									fieldVM.IsUnverified = !docField.IsVerified;
+									Models.Field docField = documents[0].Fields.FirstOrDefault(f => f.Name == definition.Name);
+									if (docField != null)
+									{
+										fieldVM.IsUnverified = !docField.IsVerified;
+									}
 								}
 
 								fields.Add(fieldVM);
@@ -1413,10 +1419,10 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 						List<DocumentError> newErrors = new List<DocumentError>(document.ValidationErrors);
 						foreach (DocumentError oldError in document.ValidationErrors)
 						{
-							// The prefix match also catches fields whose names begin with this
-							// name; e.g. the prefix for "Code" also matches
-							// "Document.Field.CodeExt".
-							if (oldError != null && oldError.Source.StartsWith(documentFieldPrefix))
+							// Only sources for this exact field name match, either the bare
+							// prefix or the prefix followed by a value index.
+							if (oldError != null && oldError.Source != null &&
+								(oldError.Source == documentFieldPrefix || oldError.Source.StartsWith(documentFieldPrefix + "[")))
 							{
 								removedErrors = true;
 								newErrors.Remove(oldError);
@@ -1894,15 +1900,20 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 			// from the old documents to the new ones.
 			this.documentsAreChanging = true;
 
-			if (this.Fields != null && this.Fields.IsSuccessfullyCompleted)
+			try
 			{
-				foreach (IFieldViewModel field in this.Fields.Result)
+				if (this.Fields != null && this.Fields.IsSuccessfullyCompleted)
 				{
-					this.ApplyFieldValueChanges(field, data);
+					foreach (IFieldViewModel field in this.Fields.Result)
+					{
+						this.ApplyFieldValueChanges(field, data);
+					}
 				}
 			}
-
-			this.documentsAreChanging = false;
+			finally
+			{
+				this.documentsAreChanging = false;
+			}
 		}
 
 		private void ApplyFieldValueChanges(IFieldViewModel field, SharedMetadataConnectionInfo.DocumentsChangedEventData data)

@@ -16,6 +16,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -548,6 +549,10 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                     newDocumentClassConfiguration.BypassEndPageIdentification = true;
 
                     processingService.ProcessDocuments(newDocumentClassConfiguration, documents);
+                }
+                else
+                {
+                    isProcessing = false;
                 }
             }
             catch (Exception ex)
@@ -1110,6 +1115,8 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                     Document doc = docClass.Value.First();
                     if (doc != null)
                     {
+                        // Each group waits for the previous run to finish before starting.
+                        SpinWait.SpinUntil(() => !isProcessing);
                         AssignDocumentClass(docClass.Value, doc.DocumentClassConfiguration);
                     }
                 }

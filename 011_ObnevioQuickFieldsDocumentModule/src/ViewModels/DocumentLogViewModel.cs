@@ -240,7 +240,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             summaryBuilder.AppendLine();
             // Filtered messages are left out of the text, but ErrorCount and WarningCount above
             // still include them.
-            foreach (LogMessageViewModel message in Messages.Result)
+            foreach (LogMessageViewModel message in (Messages != null && Messages.IsSuccessfullyCompleted ? Messages.Result : Enumerable.Empty<LogMessageViewModel>()))
             {
                 if (!message.IsFiltered)
                 {

@@ -485,7 +485,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 // Update the name field
                 if (e.Changes.HasFlag(DocumentChanges.Name))
                 {
-                    this.NewDocumentName = this.DocumentName;
+                    this.NewDocumentName = this.IsNameBlank ? string.Empty : this.DocumentName;
                     this.OnPropertyChanged("DocumentName");
                 }
 

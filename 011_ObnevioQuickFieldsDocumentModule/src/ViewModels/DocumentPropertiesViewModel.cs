@@ -568,15 +568,15 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
         private bool CanRenameSelectedFolder()
         {
             // flattenedTree is null until the first tree construction finishes, and these checks
-            // assume it has already been built.
-            FolderViewModel selectedFolder = this.flattenedTree.FirstOrDefault(node => node.IsSelected);
+            // then report that no folder is selected.
+            FolderViewModel selectedFolder = this.flattenedTree?.FirstOrDefault(node => node.IsSelected);
 
             return selectedFolder != null && selectedFolder.RenameCommand.CanExecute();
         }
 
         private void RenameSelectedFolder()
         {
-            FolderViewModel selectedFolder = this.flattenedTree.FirstOrDefault(node => node.IsSelected);
+            FolderViewModel selectedFolder = this.flattenedTree?.FirstOrDefault(node => node.IsSelected);
             if (selectedFolder != null && selectedFolder.RenameCommand.CanExecute())
             {
                 selectedFolder.RenameCommand.Execute();
@@ -585,14 +585,14 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 
         private bool CanDeleteSelectedFolder()
         {
-            FolderViewModel selectedFolder = this.flattenedTree.FirstOrDefault(node => node.IsSelected);
+            FolderViewModel selectedFolder = this.flattenedTree?.FirstOrDefault(node => node.IsSelected);
 
             return selectedFolder != null && selectedFolder.DeleteCommand.CanExecute();
         }
 
         private void DeleteSelectedFolder()
         {
-            FolderViewModel selectedFolder = this.flattenedTree.FirstOrDefault(node => node.IsSelected);
+            FolderViewModel selectedFolder = this.flattenedTree?.FirstOrDefault(node => node.IsSelected);
             if (selectedFolder != null && selectedFolder.DeleteCommand.CanExecute())
             {
                 selectedFolder.DeleteCommand.Execute();
@@ -601,14 +601,14 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 
         private bool CanCreateSubFolderInSelectedFolderCommand()
         {
-            FolderViewModel selectedFolder = this.flattenedTree.FirstOrDefault(node => node.IsSelected);
+            FolderViewModel selectedFolder = this.flattenedTree?.FirstOrDefault(node => node.IsSelected);
 
             return selectedFolder != null && selectedFolder.CreateSubFolderCommand.CanExecute();
         }
 
         private void CreateSubFolderInSelectedFolder()
         {
-            FolderViewModel selectedFolder = this.flattenedTree.FirstOrDefault(node => node.IsSelected);
+            FolderViewModel selectedFolder = this.flattenedTree?.FirstOrDefault(node => node.IsSelected);
             if (selectedFolder != null && selectedFolder.CreateSubFolderCommand.CanExecute())
             {
                 selectedFolder.CreateSubFolderCommand.Execute();

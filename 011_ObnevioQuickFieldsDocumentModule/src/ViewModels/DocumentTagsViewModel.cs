@@ -324,11 +324,9 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                         {
                             if (!tagDef.IsHidden)
                             {
-                                // The lookups assume every listed definition's name was gathered
-                                // from the documents. A class tag that no document carries has no
-                                // entry here, so the indexer throws, the catch clears the list,
-                                // and nothing is shown.
-                                viewModels.Add(new TagViewModel(eventAggregator, tagDef, comments[tagDef.Name], assignedToAll[tagDef.Name]));
+                                // A class tag that no document carries has no entry here, so it is
+                                // listed with an empty comment and as not assigned to all.
+                                viewModels.Add(new TagViewModel(eventAggregator, tagDef, comments.ContainsKey(tagDef.Name) ? comments[tagDef.Name] : string.Empty, assignedToAll.ContainsKey(tagDef.Name) && assignedToAll[tagDef.Name]));
                             }
                         }
                     }

@@ -757,6 +757,10 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             {
                 configItems = await getConfigItemsTask;
             }
+            else
+            {
+                configItems = await getConfigItemsTask;
+            }
 
             if (configItems != null)
             {

@@ -460,7 +460,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                     }
 
                     // false and null: no runtime option list applies to a plain value.
-                    return new ValidatableBindableBase.Result(new List<IValidationError>(this.FieldValidationService.ValidateField(this.FieldDefinition, this.Value, this.FieldDefinition.IsRequired, false, null)));
+                    return new ValidatableBindableBase.Result(new List<IValidationError>(this.FieldValidationService.ValidateField(this.FieldDefinition, this.Value, this.FieldDefinition.IsRequired && !this.IgnoreRequiredConstraint, false, null)));
                 }
             }
             catch (Exception ex)

@@ -289,9 +289,9 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
             string text = string.Empty;
             if (this.Type == FolderViewModel.FolderType.Folder)
             {
-                // Path always starts with "\", so for a folder directly under a root this gives
-                // "\" + "\" + name.
-                text = ((!string.IsNullOrEmpty(this.Path)) ? (this.Path + "\\" + this.Name) : this.Name);
+                // Path always starts with "\", so a trailing separator is trimmed before the name
+                // is appended; a folder directly under a root gives "\" + name.
+                text = ((!string.IsNullOrEmpty(this.Path)) ? (this.Path.TrimEnd('\\') + "\\" + this.Name) : this.Name);
             }
             return text;
         }

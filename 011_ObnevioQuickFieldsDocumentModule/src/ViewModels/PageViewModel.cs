@@ -443,7 +443,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 {
                     // The decoder is used only for the frame size. The pixels are decoded again
                     // below at the reduced size.
-                    decoder = BitmapDecoder.Create( fs, BitmapCreateOptions.None, BitmapCacheOption.None );
+                    decoder = BitmapDecoder.Create( fs, BitmapCreateOptions.None, BitmapCacheOption.OnLoad );
                 }
                 BitmapFrame frame = decoder.Frames[0];
                 // The image is scaled so its longer side fits 110 pixels. For example, a 2550x3300

@@ -583,7 +583,7 @@ namespace Obnevio.QuickFields.DocumentModule.Views
                 }
                 else // Productivity zoom
                 {
-                    double scale = zoom.IsCustomZoom ? (double)zoom.CustomZoom : zoom.Percent;
+                    double scale = (zoom.IsCustomZoom ? (double)zoom.CustomZoom : (double)zoom.Percent) / 100;
 
                     zoomPageNumber = zoom.Page;
 
@@ -1011,7 +1011,7 @@ namespace Obnevio.QuickFields.DocumentModule.Views
                 // here; the page image is not kept open.
                 using (FileStream fs = new FileStream(pageVM.ImageFile, FileMode.Open, FileAccess.Read))
                 {
-                    img = BitmapDecoder.Create(fs, BitmapCreateOptions.None, BitmapCacheOption.None);
+                    img = BitmapDecoder.Create(fs, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                 }
                 BitmapFrame bF = img.Frames[0];
                 fp.Height = bF.Height;

@@ -105,8 +105,7 @@ namespace Obnevio.QuickFields.BriviZo.Services
       }
       // figure out the template definition on demand instead
       List<string> fields = new List<string>();
-      // Stays null when no session is opened, and is cached as null below. The cached entry
-      // therefore holds null rather than an empty list.
+      // Stays null when no session is opened, and an empty list is cached in its place below.
       List<string> templateRequiredFields = null; // this is assigned in GetTemplateFieldAsyncHelper
 
       // The session is disposed only after the awaited work has finished, so the helper never uses
@@ -131,7 +130,7 @@ namespace Obnevio.QuickFields.BriviZo.Services
       // The result is cached even when it is empty because no session was opened. Later calls
       // return that empty list until ClearDefinitions runs.
       templateDefinitions[connectionID][template] = fields;
-      this.templateRequiredFields[connectionID][template] = templateRequiredFields;
+      this.templateRequiredFields[connectionID][template] = templateRequiredFields ?? new List<string>();
       return fields;
     }
 

@@ -155,9 +155,9 @@ namespace Obnevio.QuickFields.ProcessingModule.Field_Processes
             }
             else
             {
-                // Throws if value is null; an output field read without a Value element has a null
-                // value.
-                rawValue = value.ToString();
+                // A null value, as for an output field read without a Value element, gives an
+                // empty string.
+                rawValue = value == null ? string.Empty : value.ToString();
             }
 
             // Blank templates are returned unchanged without running the resolver.

@@ -90,7 +90,7 @@ namespace Obnevio.QuickFields.ProcessingModule.Field_Processes
 
                                 // Skips the remaining properties up to this entry's end tag, which
                                 // the next Read then steps over.
-                                while (reader.Read() && !((reader.Name == "FieldProperties") && (reader.NodeType == XmlNodeType.EndElement)))
+                                while (!((reader.Name == "FieldProperties") && (reader.NodeType == XmlNodeType.EndElement)) && reader.Read())
                                 {
                                 }
                                 reader.Read();

@@ -41,6 +41,12 @@ namespace Obnevio.QuickFields.ProcessingModule.Field_Processes
                     // closing VerificationFields tag.
                     do
                     {
+                        if (reader.Name != "VerificationField" && reader.Name != "VerificationFields")
+                        {
+                            reader.Skip();
+                            continue;
+                        }
+
                         VerificationField field = new VerificationField();
                         this.ReadVerificationField(reader, field);
                         this.VerificationFields.Add(field);

@@ -70,21 +70,31 @@ namespace Obnevio.QuickFields.ProcessingModule.Field_Processes
         private Field ReadField(XmlReader reader)
         {
             string name = string.Empty, value = null;
-            if (reader.Name == "OutputField")
+            if (reader.IsStartElement("OutputField"))
             {
-                reader.Read();
+                int depth = reader.Depth;
                 // A missing Name gives an empty name, and a missing Value gives a null value.
-                if (reader.ReadToDescendant("Name"))
+                if (!reader.IsEmptyElement && reader.ReadToDescendant("Name"))
                 {
                     name = reader.ReadElementString("Name");
-                    if (reader.ReadToFollowing("Value"))
+                    while (reader.Depth > depth && !(reader.NodeType == XmlNodeType.Element && reader.Name == "Value"))
+                        reader.Read();
+                    if (reader.Depth > depth)
                     {
                         value = reader.ReadElementString("Value");
-                        // Steps past the OutputField end tag so the loop sees the next entry or
-                        // the list's end.
-                        reader.Read();
                     }
                 }
+                // Steps past the OutputField end tag so the loop sees the next entry or
+                // the list's end.
+                while (reader.Depth > depth)
+                    reader.Read();
+                reader.Read();
+                reader.MoveToContent();
+            }
+            else if (reader.NodeType != XmlNodeType.EndElement || reader.Name != "OutputFields")
+            {
+                reader.Skip();
+                reader.MoveToContent();
             }
             return new Field(name, value);
         }

@@ -102,6 +102,18 @@ namespace Obnevio.QuickFields.Tests.Processing
             Assert.Equal(verified, document.Fields.Single(f => f.Name == "Customer").IsVerified);
         }
 
+        // An output field stored without a value: the next output field still gets its own value.
+        [Fact]
+        public void OutputFieldWithoutValueLeavesTheNextFieldItsValue()
+        {
+            ProcessingClient client = new ProcessingClient(ProcessingClient.Class("TestInvoice",
+                RevisionProcesses().Replace("<Value>%(Column.Name)</Value>", "")));
+
+            Document document = CreatedDocument(client, "1001");
+
+            Assert.Equal("Berlin (1001)", document.GetFieldValue("City"));
+        }
+
         // PM6: the UI asks which processes use, set or verify a field.
         [Fact]
         public void FieldQueriesNameTheProcesses()

@@ -306,6 +306,8 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
                             this.AddBatchItem(item);
                         }
                     }
+                    this.pausedScannedItems.Clear();
+                    this.pausedCompletedDocuments.Clear();
                     this.itemBuffer.Complete();
                 }
                 else if (previousState == ServiceState.Started && this.itemBuffer != null)

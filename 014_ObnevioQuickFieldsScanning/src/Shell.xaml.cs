@@ -300,7 +300,7 @@ namespace Obnevio.QuickFields.Scanning
                             // gives a ratio of 0.5, so a press at x=800 lands at x=400 in the
                             // restored window. Y is unchanged because the title bar keeps its
                             // height.
-                            double restoreRatio = this.RestoreBounds.Width / this.Width;
+                            double restoreRatio = this.RestoreBounds.Width / this.ActualWidth;
                             Point restorePoint = new Point(mousePos.X * restoreRatio, mousePos.Y);
                             this.Left = mouseScreen.X - restorePoint.X;
                             this.Top = mouseScreen.Y - restorePoint.Y;

@@ -270,6 +270,10 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
             {
                 options.Add(option);
             }
+            else
+            {
+                options[options.IndexOf(result)] = option;
+            }
         }
     }
 }

@@ -452,8 +452,8 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
         }
 
         /// <summary>
-        /// Replaces the shared list before loading. Readers during the fetch see an empty or
-        /// partial list. A failure leaves it empty but not null, so later instances skip the fetch.
+        /// Replaces the shared list before loading. Readers during the fetch see an empty list.
+        /// A failure leaves it empty but not null, so later instances skip the fetch.
         /// </summary>
         private async Task CreateDocumentClassImageGenerators()
         {
@@ -463,14 +463,16 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
 
                 IList<ConfigurationItem> configs = await this.configurationService.GetConfigurationItemsAsync(QuickFields.Configuration.ConfigurationType.DocumentClass);
 
+                List<DocumentClassImageGenerator> generators = new List<DocumentClassImageGenerator>();
                 foreach (ConfigurationItem item in configs)
                 {
-                    loadedDocumentClasses.Add(this.CreateDocumentClassImageGenerator(item));
+                    generators.Add(this.CreateDocumentClassImageGenerator(item));
                 }
 
                 // The sort is ordinal-by-culture by Name. A null Name throws here and is handled
                 // by the catch.
-                loadedDocumentClasses.Sort((name1, name2) => name1.Configuration.Name.CompareTo(name2.Configuration.Name));
+                generators.Sort((name1, name2) => name1.Configuration.Name.CompareTo(name2.Configuration.Name));
+                loadedDocumentClasses = generators;
 
                 // The thumbnail load is started but not awaited, so the list appears at once with
                 // loading placeholders.
@@ -572,12 +574,22 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
         private void refreshDocumentClassesTimer_Tick(object sender, EventArgs e)
         {
             // Blocks the timer thread until the check completes, and the timer restarts only after
-            // that. If the check throws, the timer is never restarted and polling stops.
-            if (this.configurationService.IsDocumentClassesModified().Result)
+            // that. If the check throws, the timer is still restarted and polling continues.
+            try
             {
-                Task.Run(() => this.CreateDocumentClassImageGenerators());
+                if (this.configurationService.IsDocumentClassesModified().Result)
+                {
+                    Task.Run(() => this.CreateDocumentClassImageGenerators());
+                }
             }
-            this.refreshDocumentClassesTimer.Start();
+            catch (Exception ex)
+            {
+                ex.HandleApplicationException();
+            }
+            finally
+            {
+                this.refreshDocumentClassesTimer.Start();
+            }
         }
 
         #endregion

@@ -611,6 +611,8 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
                     }
                     else if (config.Name.Equals(name, StringComparison.OrdinalIgnoreCase))
                     {
+                        // The same configuration keeps its data location, so its file stays.
+                        dataLocation = string.Empty;
                         config.IsTemporary = false;
                         // Save the console layout
                         config.LayoutInformation = layoutService.CurrentLayout.Clone();

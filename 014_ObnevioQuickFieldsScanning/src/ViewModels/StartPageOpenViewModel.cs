@@ -628,7 +628,7 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
                 // this workspace may have been built separately from the one in Workspaces.
                 if (RecentItems.Any(r => workspaceToRemove.ConfigurationItem.ID == r.ConfigurationItem.ID))
                 {
-                    RecentItems.Remove(workspaceToRemove);
+                    RecentItems.Remove(RecentItems.First(r => workspaceToRemove.ConfigurationItem.ID == r.ConfigurationItem.ID));
                     OnPropertyChanged("RecentItems");
                     OnPropertyChanged("NoRecentItems");
                 }
@@ -687,7 +687,7 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
             }
         }
 
-        private async void LoadWorkspaces()
+        private async Task LoadWorkspaces()
         {
             try
             {
@@ -695,7 +695,7 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
                 foreach (var item in workspaces)
                 {
                     OpenItemViewModel vm = new OpenItemViewModel(item);
-                    Workspaces.Add(vm);
+                    Application.Current.Dispatcher.Invoke(new Action(() => { Workspaces.Add(vm); }));
                     AddRecentItem(vm);
 
                     if (batchManager.HasDocuments(item.ID))
@@ -769,7 +769,7 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
             }
         }
 
-        private async void LoadBatches()
+        private async Task LoadBatches()
         {
             try
             {
@@ -1022,7 +1022,9 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
                 // When a workspace closes, its batch entry is refreshed. A new entry appears if it
                 // now holds documents, and an existing one is removed when its document count
                 // drops to 0.
-                AddBatchItem(config.Configuration);
+                if (batchManager.HasDocuments(config.Configuration.ID) ||
+                    Batches.Any(b => b != null && b.ConfigurationItem.ID == config.Configuration.ID))
+                    AddBatchItem(config.Configuration);
             }
             catch (Exception ex)
             {

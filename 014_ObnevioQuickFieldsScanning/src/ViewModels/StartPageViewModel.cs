@@ -47,9 +47,8 @@ namespace Obnevio.QuickFields.Scanning.ViewModels
             }
             else
             {//start 'Open page'
-                // This sets the field directly, so no navigation to OpenPage happens here; the
-                // region shows nothing new until SelectedPage is set again.
-                selectedPage = 1;
+                // This goes through the property setter, so navigation to OpenPage happens here.
+                SelectedPage = 1;
             }
 
             // Returning to the application view is only allowed while the start page is open.

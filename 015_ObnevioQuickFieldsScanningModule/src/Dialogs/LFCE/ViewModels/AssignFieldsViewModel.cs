@@ -120,6 +120,10 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
           }
           reader.ReadEndElement();
         }
+        else if (reader.IsEmptyElement)
+        {
+          reader.Read();
+        }
         reader.ReadEndElement();
       }
       reader.ReadEndElement();
@@ -253,7 +257,14 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
     private async void ConnectionUpdated(string connectionID)
     {
       this.connectionID = connectionID;
-      await this.UpdateListValues();
+      try
+      {
+        await this.UpdateListValues();
+      }
+      catch (Exception ex)
+      {
+        ex.HandleMetadataException();
+      }
     }
 
     private async Task UpdateListValues()

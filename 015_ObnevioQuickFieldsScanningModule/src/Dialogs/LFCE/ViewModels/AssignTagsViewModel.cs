@@ -218,11 +218,13 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
                 {
                   this.TagsToAssign = new ObservableCollection<TagViewModel>(tags);
                   this.OnPropertyChanged(nameof(this.TagsToAssign));
+                  this.OnPropertyChanged(nameof(this.HasTagsToAssign));
                 }
                 else
                 {
                   this.TagsToRemove = new ObservableCollection<TagViewModel>(tags);
                   this.OnPropertyChanged(nameof(this.TagsToRemove));
+                  this.OnPropertyChanged(nameof(this.HasTagsToRemove));
                 }
               }
             });

@@ -111,10 +111,18 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
       // Without a connection the list stays empty, and Templates is cleared.
       if (!string.IsNullOrEmpty(this.connectionID))
       {
-        var test = await this.fieldsService.GetAllTemplatesAsync(this.connectionID);
-        foreach (var t in test)
+        try
         {
-          templates.Add(t);
+          var test = await this.fieldsService.GetAllTemplatesAsync(this.connectionID);
+          foreach (var t in test)
+          {
+            templates.Add(t);
+          }
+        }
+        catch (Exception)
+        {
+          // When the service cannot be reached the list stays empty.
+          templates.Clear();
         }
       }
 

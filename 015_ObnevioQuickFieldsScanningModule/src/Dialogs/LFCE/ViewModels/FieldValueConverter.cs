@@ -39,7 +39,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
         DateTime dateTime;
         // Strings that parse as dates are reformatted the same way. A string that does not parse,
         // or a field type that is not date or time, is returned as it is.
-        bool isDateTime = DateTime.TryParse((string)fieldValue, out dateTime);
+        bool isDateTime = DateTime.TryParse((string)fieldValue, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.AssumeLocal, out dateTime);
         if (isDateTime)
         {
           dateTime = dateTime.ToLocalTime();

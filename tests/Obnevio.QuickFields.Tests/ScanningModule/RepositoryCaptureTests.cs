@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Obnevio.QuickFields.BriviZo.Services;
@@ -162,6 +163,32 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.Contains(Obnevio.ConditionOperator.HasAllValues, amounts.AvailableOperators);
             Assert.DoesNotContain(Obnevio.ConditionOperator.Equal, amounts.AvailableOperators);
             Assert.DoesNotContain(Obnevio.ConditionOperator.Contains, amounts.AvailableOperators);
+        }
+
+        // SM5: the post-processing page reads back what it wrote: a group without actions and an
+        // assign-fields action without fields; an action of an unknown type is passed over.
+        [Fact]
+        public void PostProcessingSettingsReadBackWhatThePageWrote()
+        {
+            var events = new EventAggregator();
+            var notification = new ShowLFCESettingsNotification(events, null, null, null, null, null);
+            var post = new PostProcessingViewModel(notification);
+            post.AddGroupCommand.Execute();
+            post.AddGroupCommand.Execute();
+            post.ActionGroups[1].AddAction(new AssignFieldsViewModel(null, null, events));
+            post.ApplySettings();
+
+            var reloaded = new PostProcessingViewModel(notification);
+            Assert.Equal(2, reloaded.ActionGroups.Count);
+            Assert.Empty(reloaded.ActionGroups[0].Actions);
+            Assert.Empty(Assert.IsType<AssignFieldsViewModel>(Assert.Single(reloaded.ActionGroups[1].Actions)).Fields);
+
+            notification.Settings.PostProcessingXML = "<PostProcessingGroupCollection><PostProcessingGroup><EntryType>Document</EntryType><PostProcessingActions>"
+                + "<PostProcess Type=\"CopyAction\"><Properties /></PostProcess><PostProcess Type=\"DeleteAction\"><Properties /></PostProcess>"
+                + "</PostProcessingActions></PostProcessingGroup></PostProcessingGroupCollection>";
+            var load = Task.Run(() => new PostProcessingViewModel(notification));
+            Assert.True(load.Wait(TimeSpan.FromSeconds(30)), "Loading an unknown action never ended.");
+            Assert.IsType<DeleteActionViewModel>(Assert.Single(Assert.Single(load.Result.ActionGroups).Actions));
         }
     }
 }

@@ -251,6 +251,10 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
                 }
                 reader.ReadEndElement();
             }
+            else if (reader.Name == PostProcessingActions)
+            {
+                reader.Read();  // Step past the empty actions element...
+            }
             // Closes the group element; the group must therefore not be written as an empty
             // element.
             reader.ReadEndElement();  // Move past this group element...
@@ -263,6 +267,10 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
             if(action != null)
             {
                 action.Deserialize(reader);
+            }
+            else
+            {
+                reader.Skip();
             }
             return action;
         }

@@ -190,5 +190,16 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.True(load.Wait(TimeSpan.FromSeconds(30)), "Loading an unknown action never ended.");
             Assert.IsType<DeleteActionViewModel>(Assert.Single(Assert.Single(load.Result.ActionGroups).Actions));
         }
+
+        // SM5: a limit checked with the starting value the page shows stores that value.
+        [Fact]
+        public void ACheckedLimitKeepsTheValueShown()
+        {
+            var notification = new ShowLFCESettingsNotification(new EventAggregator(), null, null, null, null, null);
+            var limits = new RetrievalLimitsViewModel(notification);
+            limits.IsDocumentLimit = true;
+            limits.ApplySettings();
+            Assert.Equal(10, notification.Settings.DocumentLimit);
+        }
     }
 }

@@ -44,11 +44,15 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
 
 
         /// <summary>
-        /// Unchecked limits are written as 0, the stored form of no limit; checked limits keep
-        /// whatever the setter already stored.
+        /// Unchecked limits are written as 0, the stored form of no limit; checked limits store
+        /// the value shown.
         /// </summary>
         internal override void ApplySettings()
         {
+            DocumentLimit = DocumentLimit;
+            PageLimit = PageLimit;
+            QueueLimit = QueueLimit;
+
             if(!IsDocumentLimit)
             {
                 DocumentLimit = 0;

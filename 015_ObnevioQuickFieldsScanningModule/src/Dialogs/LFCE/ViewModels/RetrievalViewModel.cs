@@ -854,6 +854,12 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.LFCE.ViewModels
                     {
                       while (reader.Name == ValAttr)
                       {
+                        if (reader.IsEmptyElement) // an empty value has no text node or end tag
+                        {
+                          field.AddValue(GetValue(field.Type, string.Empty), field.Type);
+                          reader.Read();
+                          continue;
+                        }
                         // Three steps per value: move onto the text node, then onto FVal's end
                         // tag, then past it to the next FVal or to the collection end.
                         reader.Read();

@@ -155,6 +155,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.UC
                     // The user's choice is recorded only while the box is unlocked, so the other
                     // handlers can restore it when a lock lifts.
                     this.valueOfKeepPDFThatUserWants = this.uxKeepPdf.Checked;
+                    this.OnValueChanged();
                 }
             }
         }

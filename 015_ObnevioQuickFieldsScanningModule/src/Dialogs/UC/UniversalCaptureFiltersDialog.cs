@@ -351,7 +351,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.UC
             try
             {
                 // A header double-click gives a row index of -1 and is ignored.
-                if (e.RowIndex >= 0)
+                if (e.RowIndex >= 0 && !(uxFileTypeLists.Rows[e.RowIndex].Tag as UCFilterTab.FileTypeList).IsDefaultList)
                 {
                     EditSelectedItem(uxFileTypeLists.Rows[e.RowIndex]);
                 }

@@ -236,7 +236,7 @@ namespace Obnevio.QuickFields.ScanningModule.Dialogs.UC
                     // Restores the combo position after the added items are removed from it. The
                     // entry that followed the added one now takes its index, so repeated adds walk
                     // down the list.
-                    uxAvailableFilters.SelectedIndex = savedIndex;
+                    uxAvailableFilters.SelectedIndex = Math.Min(savedIndex, uxAvailableFilters.Items.Count - 1);
 
                     ValidateFileTypeList();
                 }

@@ -132,7 +132,7 @@ namespace Obnevio.QuickFields.ScanningModule.ViewModels
         //Indicates if scanning can be resumed in its current state
         private bool canResume;
         //Indicates if processing is not currently running
-        private bool isNotProcessing;
+        private bool isNotProcessing = true;
         //The timer which delays updating the scan items
         private DispatcherTimer delayUpdateScanItems = new DispatcherTimer();
         //The last selected document class configuration item

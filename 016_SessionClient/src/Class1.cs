@@ -442,9 +442,10 @@ namespace SessionClient
         {
             if (idx >= 0 && sessions.Count > idx)
             {
-                // Only the sessions list shrinks; statuses and rest sessions are not removed, so
-                // later indexes no longer line up with sessionStatuses.
+                // The status is removed together with the session so later indexes stay aligned
+                // with sessionStatuses; rest sessions are kept.
                 this.sessions.RemoveAt(idx);
+                this.sessionStatuses.RemoveAt(idx);
                 return true;
             }
             return false;

@@ -64,6 +64,18 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
+        public void SC1_RemovingASessionRemovesItsStatus()
+        {
+            var sessions = new SessionRepository();
+            sessions.Add(null, new App.Session { Name = "first" });
+            sessions.Add(null, new App.Session { Name = "second" });
+            sessions.SetSessionStatus(1, PublishStatus.CreateFailed);
+
+            Assert.True(sessions.RemoveAt(0));
+            Assert.Equal(PublishStatus.CreateFailed, sessions.GetSessionStatus(0));
+        }
+
+        [Fact]
         public void SC2_LookupsAndHelpers()
         {
             Dictionary lookups = Dictionary.Instance;

@@ -66,13 +66,12 @@ namespace SessionClient
             List<XElement> xDataList = new List<XElement>();
             byte[] buf = new byte[bufferSize];
             int readBytesNumber = stream.Read(buf, 0, bufferSize);
-            // The loop continues only while a full 1024-byte block comes back. The first shorter
-            // read ends it, so 2500 bytes give two full Data elements and one 452-byte Data.
-            while (readBytesNumber == bufferSize)
+            // The loop continues until the stream ends. Each read becomes one Data element, which
+            // may be shorter than a full 1024-byte block.
+            while (readBytesNumber > 0)
             {
-                // Encoding the whole buffer is valid here because this line is reached only after
-                // a full-buffer read.
-                xDataList.Add(new XElement("Data", Convert.ToBase64String(buf)));
+                // Only the bytes actually read are encoded.
+                xDataList.Add(new XElement("Data", Convert.ToBase64String(buf, 0, readBytesNumber)));
                 readBytesNumber = stream.Read(buf, 0, bufferSize);
             }
 

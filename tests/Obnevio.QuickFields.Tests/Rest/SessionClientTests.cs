@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using Obnevio.QuickFields.Connection;
 using Obnevio.QuickFields.Connection.Exceptions;
 using SessionClient;
@@ -73,6 +74,26 @@ namespace Obnevio.QuickFields.Tests.Rest
 
             Assert.True(sessions.RemoveAt(0));
             Assert.Equal(PublishStatus.CreateFailed, sessions.GetSessionStatus(0));
+        }
+
+        private sealed class ShortReadStream : MemoryStream
+        {
+            public ShortReadStream(byte[] data) : base(data) { }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 100));
+            }
+        }
+
+        [Fact]
+        public void SC2_AStreamReadInShortBlocksIsKeptWhole()
+        {
+            byte[] data = Enumerable.Range(0, 2500).Select(i => (byte)i).ToArray();
+
+            XElement element = Helper.ConvertBase64StringToXElement("Image", new ShortReadStream(data));
+
+            Assert.Equal(data, Helper.ConvertXmlBase64ToBytes(element));
         }
 
         [Fact]

@@ -223,9 +223,8 @@ namespace Obnevio.QuickFields.Processes.PDF
 
         protected override void SetTokensCore(IBPTokenManager tokenManager, IPDFFieldProcess process, bool pdfIsMatched)
         {
-            // The matched branch reads fieldValue without a null check, so a matched PDF needs a
-            // signature value to have been read first.
-            if (pdfIsMatched)
+            // The matched branch runs only when a signature value has been read.
+            if (pdfIsMatched && this.fieldValue != null)
             {
                 process.CreateToken(tokenManager, string.Format(Resources.SignatureTokenNameFmt, this.TokenName, Resources.PDFSignature_SignDate), this.fieldValue.SignDate);
                 process.CreateToken(tokenManager, string.Format(Resources.SignatureTokenNameFmt, this.TokenName, Resources.PDFSignature_SignReason), this.fieldValue.SignReason);

@@ -56,7 +56,7 @@ namespace Obnevio.QuickFields.Connection.Utilities
                     toleranceDistanceValue = 1;
                     break;
                 case "Medium":
-                    toleranceDistanceValue = 805;
+                    toleranceDistanceValue = 5;
                     break;
                 default:
                     toleranceDistanceValue = 10;

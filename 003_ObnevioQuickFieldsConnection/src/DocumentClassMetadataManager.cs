@@ -1119,8 +1119,7 @@ namespace Obnevio.QuickFields.Connection
             if (sendingDocumentOptions != null)
             {
                 // Detached before conversion so reinsertion does not leave a duplicate. The walk
-                // below reads currentNode, captured earlier; if a removed node was first, the walk
-                // does not start.
+                // below starts again from the first node left after the removals.
                 sendingDocumentOptions.Remove();
                 sendingDocumentOptions = ConvertFromQF10SendingDocumentOptionsNode(sendingDocumentOptions);
             }
@@ -1167,6 +1166,7 @@ namespace Obnevio.QuickFields.Connection
                 documentProperties = ConvertFromQF10QFDocumentPropertiesNode(documentProperties);
             }
 
+            currentNode = documentClassElement.FirstNode as XElement;
             while (currentNode != null)
             {
                 if (currentNode.Name == "Count")

@@ -184,6 +184,8 @@ namespace Obnevio.QuickFields.Processes.Barcode
                         }
                     }
 
+                    try
+                    {
                     int retVal = barcodeReader.ScanBarCode(fileToDecode);
                     ZoneInfo[] zones = GetZoneRects(context.Page.Image);
                     bool useZones = zones.Length > 0;
@@ -221,10 +223,14 @@ namespace Obnevio.QuickFields.Processes.Barcode
                         }
                     }
 
-                    // This deletes only the copy made above, never the page's own image file.
-                    if (fileIsTemp)
+                    }
+                    finally
                     {
-                        File.Delete(fileToDecode);
+                        // This deletes only the copy made above, never the page's own image file.
+                        if (fileIsTemp)
+                        {
+                            File.Delete(fileToDecode);
+                        }
                     }
                 }
             }

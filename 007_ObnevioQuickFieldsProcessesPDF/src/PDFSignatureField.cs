@@ -1,199 +1,275 @@
 using System;
-using Obnevio.BatchProcessor.ComponentModel;
-using System.Security.Cryptography.X509Certificates;
-using iTextSharp.text.pdf.security;
-using System.Xml;
-using System.Security.Cryptography;
-using System.Xml.Serialization;
-using BPINTERFACES81Lib;
-using Obnevio.BatchProcessor;
 using Obnevio.Serialization;
-using Obnevio.Base;
+using iTextSharp.text.pdf;
+using iTextSharp.text;
+using System.Xml;
+using System.Collections;
+using System.Security.Cryptography.X509Certificates;
+using Org.BouncyCastle.X509;
 
 namespace Obnevio.QuickFields.Processes.PDF
 {
-    /// <summary>
-    /// Represents a Signature Form Field inside a Portable Document Format (PDF) object.
-    /// </summary>
-    [Serializable]
-    public sealed class PDFSignatureField : PDFField
-    {
-        /// <summary>
-        /// Signature Field Data
-        /// </summary>
-        internal sealed class PDFSignatureFieldData : ICloneable, ILfSerializable
-        {
-            private DateTime _signedAt;
+	/// <summary>
+	/// Class representing a PDF signature field.
+	/// </summary>
+	[Serializable]
+	public class PDFSignatureField : PDFField
+	{
+		#region Fields
 
-            [XmlElement(DataType="date", ElementName="Date")]
-            internal DateTime SignDate
-            {
-                get { return _signedAt; }
-            }
+		/// <summary>
+		/// Shared by all signature fields and filled lazily on first use, so the root store is read
+		/// only once per process.
+		/// </summary>
+		private static System.Collections.Generic.List<Org.BouncyCastle.X509.X509Certificate> AllCertificates;
 
-            internal string SignReason
-            {
-                get { return _signReason; }
-            }
+		#endregion
 
-            internal string Signer
-            {
-                get { return _name; }
-            }
+		#region Properties: Private Static
 
-            internal bool IsValid
-            {
-                get { return _isValid; }
-            }
+		private static System.Collections.Generic.List<Org.BouncyCastle.X509.X509Certificate> Certificates
+		{
+			get
+			{
+				// The check and the fill are not locked, so concurrent first calls may each read
+				// the store.
+				if (AllCertificates == null)
+				{
+					ReadAllCertificates();
+				}
 
-            internal bool IsModified
-            {
-                get { return _isModified; }
-            }
+				return AllCertificates;
+			}
+		}
 
-            private string _signReason = string.Empty;
-            private string _name = string.Empty;
-            private bool _isValid = false;
-            private bool _isModified = false;
+		#endregion
 
-            internal PDFSignatureFieldData()
-            {
-            }
+		#region Constructor
 
-            internal void FillData(iTextSharp.text.pdf.security.PdfPKCS7 pkcs7)
-            {
-                _signedAt = pkcs7.SignDate;
+		/// <summary>
+		/// Initializes an instance of the PDFSignatureField class.
+		/// </summary>
+		/// <param name="fieldName">Signature field name.</param>
+		/// <param name="fieldPositions">Field positions.</param>
+		/// <param name="item">PDF item.</param>
+		public PDFSignatureField(string fieldName, float[] fieldPositions, AcroFields.Item item)
+			: base(fieldName, fieldPositions, item)
+		{
+			this.Type = PDFFieldType.Signature;
+		}
+		#endregion Constructor
 
-                _signReason = pkcs7.Reason == null ? string.Empty : pkcs7.Reason;
+		#region Methods: Protected Internal
 
-                // Valid only when the signature covers the whole document and the cryptographic
-                // check passes; a partial-coverage signature is reported invalid even if it
-                // verifies.
-                _isValid = pkcs7.SignatureCovers &&
-                           pkcs7.Verify();
+		/// <summary>
+		/// Core implementation of updating signature field data values.
+		/// </summary>
+		protected override bool FillFieldValueCore(AcroFields acroFields)
+		{
+			PDFSignatureFieldData newData = new PDFSignatureFieldData();
+			newData.FillData(acroFields, this.Name);
+			this.FieldData = newData;
+			return true;
+		}
 
-                _isModified = pkcs7.IsModifiedAfterSign();
+		#endregion Methods: Protected Internal
 
-                X509Certificate signer = pkcs7.SigningCertificate;
+		#region Methods: Private Static
 
-                // Subject is a comma-separated distinguished name such as "CN=Jane, O=Org"; the
-                // loop below keeps the first part containing "CN=", so the result is "
-                // CN=Jane"-style text with its prefix, or the full subject if no CN part exists.
-                _name = signer.Subject;
+		/// <summary>
+		/// Load all certificates from the root store to the ArrayList AllCertificates.
+		/// </summary>
+		private static void ReadAllCertificates()
+		{
+			// Only the local machine root store is read; the current user's roots do not count as
+			// trusted for verification.
+			X509Store store = new X509Store(StoreName.Root, StoreLocation.LocalMachine);
+			store.Open(OpenFlags.ReadOnly);
+			X509Certificate2Collection certificates = store.Certificates;
 
-                // get first meaningful Name value
-                string[] split = _name.Split(',');
+			Org.BouncyCastle.X509.X509CertificateParser Parser = new Org.BouncyCastle.X509.X509CertificateParser();
+			AllCertificates = new System.Collections.Generic.List<Org.BouncyCastle.X509.X509Certificate>();
+			foreach (X509Certificate2 certificate in certificates)
+			{
+				// The raw certificate bytes are converted to BouncyCastle certificates because the
+				// iTextSharp verification works with that type.
+				Org.BouncyCastle.X509.X509Certificate bouncyCert = Parser.ReadCertificate(certificate.GetRawCertData());
+				AllCertificates.Add(bouncyCert);
+			}
+		}
 
-                if (split.Length > 0)
-                {
-                    foreach (string subject in split)
-                    {
-                        if (subject.ToUpperInvariant().Contains("CN="))
-                        {
-                            _name = subject;
-                            break;
-                        }
-                    }
-                }
-            }
+		#endregion Methods: Private Static
 
-            #region ICloneable Members
+		#region Class PDFSignatureFieldData
 
-            /// <summary>
-            /// Creates a new object that is a copy of the current instance.
-            /// </summary>
-            /// <returns>A new object that is a copy of this instance.</returns>
-            public PDFSignatureFieldData Clone()
-            {
-                // A shallow copy is enough because every field is a value type, a DateTime or an
-                // immutable string.
-                return (PDFSignatureFieldData)this.MemberwiseClone();
-            }
+		public class PDFSignatureFieldData : ICloneable, ILfSerializable
+		{
+			#region ConstantS
 
-            /// <summary>
-            /// Creates a new object that is a copy of the current instance.
-            /// </summary>
-            /// <returns>A new object that is a copy of this instance.</returns>
-            object System.ICloneable.Clone()
-            {
-                return Clone();
-            }
+			/// <summary>
+			/// Element name for data.
+			/// </summary>
+			public const string XmlElementName = "PdfSignatureFieldData";
 
-            #endregion
+			#endregion Constants
 
-            #region ILfSerializable Members
+			#region Fields
 
-            public const string XmlElementName = "PdfSignatureFieldData";
+			private DateTime signDate;
 
-            public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
-            {
-                if (string.Equals(reader.Name, XmlElementName, StringComparison.OrdinalIgnoreCase))
-                {
-                    reader.Read();
+			private string signReason = string.Empty;
 
-                    // Elements are read by position in the order WriteXml writes them: Date,
-                    // Signer, Reason, IsValid, then the optional IsModified.
-                    _signedAt = XmlUtility.ReadElementContentAsUTCDateTime(reader);
-                    _name = reader.ReadElementContentAsString();
-                    _signReason = reader.ReadElementContentAsString();
-                    _isValid = reader.ReadElementContentAsBoolean();
-                    // IsModified may be absent from XML written without it; it then keeps its
-                    // default of false.
-                    if (reader.Name == "IsModified")
-                    {
-                        _isModified = reader.ReadElementContentAsBoolean();
-                    }
-                    reader.ReadEndElement();
-                }
-            }
+			private string signer = string.Empty;
 
-            public void WriteXml(XmlWriter writer, IServiceProvider provider)
-            {
-                writer.WriteStartElement(XmlElementName);
+			private bool isValid;
 
-                XmlUtility.WriteElementString(writer, "Date", _signedAt);
-                writer.WriteElementString("Signer", _name);
-                writer.WriteElementString("Reason", _signReason);
-                XmlUtility.WriteElementString(writer, "IsValid", _isValid);
-                XmlUtility.WriteElementString(writer, "IsModified", _isModified);
+			private bool isModified;
 
-                writer.WriteEndElement();
-            }
+			#endregion Fields
 
-            #endregion
-        }
+			#region Properties: Internal
 
-        private readonly string _signatureFieldName;
+			internal DateTime SignDate
+			{
+				get { return signDate; }
+			}
 
-        public PDFSignatureField(string fieldName, float[] fieldPositions, iTextSharp.text.pdf.AcroFields.Item item)
-            : base(fieldName, fieldPositions, item)
-        {
-            base.Type = PDFFieldType.Signature;
-            _signatureFieldName = fieldName;
-        }
+			internal string SignReason
+			{
+				get { return signReason; }
+			}
 
-        /// <summary>
-        /// Fills the specified Obnevio.QuickFields.Processes.PDF.PDFField with the specified iTextSharp.text.pdf.AcroFields field.
-        /// </summary>
-        /// <param name="acroFields">Object that represents a collection of Portable Document Format (PDF) filled fields</param>
-        /// <returns>If succeed, return true. Otherwise, return false.</returns>
-        protected override bool FillFieldValueCore(iTextSharp.text.pdf.AcroFields acroFields)
-        {
-            PDFSignatureFieldData data = new PDFSignatureFieldData();
+			internal string Signer
+			{
+				get { return signer; }
+			}
 
-            // Reads the signature of the field this object stands for; an unsigned field
-            // yields false.
-            if (!acroFields.GetSignatureNames().Contains(_signatureFieldName))
-            {
-                return false;
-            }
+			internal bool IsValid
+			{
+				get { return isValid; }
+			}
 
-            PdfPKCS7 pkcs7 = acroFields.VerifySignature(_signatureFieldName);
+			internal bool IsModified
+			{
+				get { return isModified; }
+			}
 
-            data.FillData(pkcs7);
-            base.FieldData = data;
+			#endregion Properties: Internal
 
-            return true;
-        }
-    }
+			#region Constructors
+
+			/// <summary>
+			/// Initializes an instance of the PDFSignatureFieldData class.
+			/// </summary>
+			internal PDFSignatureFieldData() { }
+
+			#endregion
+
+			#region Methods: Internal
+
+			/// <summary>
+			/// Fills the signature item data.
+			/// </summary>
+			/// <param name="acroFields">PDF AcroFields.</param>
+			/// <param name="fieldName">Field name.</param>
+			internal void FillData(AcroFields acroFields, string fieldName)
+			{
+				PdfPkcs7 pkcs7 = acroFields.VerifySignature(fieldName);
+
+				// With no signature, only the valid flag is set; the date, reason, signer and
+				// modified flag keep their defaults.
+				if (pkcs7 == null) //no signature on this field
+				{
+					this.isValid = false;
+					return;
+				}
+
+				// The UTC sign time is the moment at which the certificate chain is checked for
+				// validity.
+				DateTime signerTime = pkcs7.SignDate.ToUniversalTime(); //signature timestamp
+				this.signDate = pkcs7.SignDate.ToLocalTime();
+				this.signReason = pkcs7.Reason;
+				this.signer = pkcs7.SignName;
+
+				// The document counts as modified when the signature does not cover the whole file
+				// or the digest check fails.
+				this.isModified = !acroFields.SignatureCoversWholeDocument(fieldName) || !pkcs7.Verify(); //document has changed
+
+				var certs = pkcs7.Certificates;
+
+				pkcs7.Verify();
+
+				// A null error list means every certificate in the chain checked out against the
+				// trusted roots at the sign time.
+				object[] errors = PdfPkcs7.VerifyCertificates(certs, PDFSignatureField.Certificates, null, signerTime);
+				this.isValid = (errors == null);
+			}
+
+			#endregion Methods: Internal
+
+			#region ICloneable Members
+
+			/// <summary>
+			/// Clone the field data.
+			/// </summary>
+			public PDFSignatureFieldData Clone()
+			{
+				// A memberwise copy is enough because every field is a value type or an immutable
+				// string.
+				return (PDFSignatureFieldData)this.MemberwiseClone();
+			}
+
+			object ICloneable.Clone()
+			{
+				return this.Clone();
+			}
+
+			#endregion ICloneable Members
+
+			#region ISerializable Members
+
+			/// <summary>
+			/// Deserializes data from readers.
+			/// </summary>
+			/// <param name="reader">Reader used to deserialize data.</param>
+			/// <param name="version">Version of serialized data.</param>
+			/// <param name="provider">Provider for serialized data.</param>
+			public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
+			{
+				if (string.Equals(reader.Name, XmlElementName, StringComparison.OrdinalIgnoreCase))
+				{
+					reader.Read();
+					// Signer and reason follow by position, so they must be written in the same
+					// order.
+					this.signDate = ObjectSerializer.Instance.Deserialize<DateTime>(reader, "SignDate");
+					this.signer = reader.ReadElementContentAsString();
+					this.signReason = reader.ReadElementContentAsString();
+					this.isValid = reader.ReadElementContentAsBoolean();
+					this.isModified = reader.ReadElementContentAsBoolean();
+					reader.ReadEndElement();
+				}
+			}
+
+			/// <summary>
+			/// Serializes data to writer.
+			/// </summary>
+			/// <param name="writer">Writer used to serialize data.</param>
+			/// <param name="provider">Provider for serialized data.</param>
+			public void WriteXml(XmlWriter writer, IServiceProvider provider)
+			{
+				// Element order must match ReadXml: date, signer, reason, IsValid, IsModified.
+				writer.WriteStartElement(XmlElementName);
+				ObjectSerializer.Instance.Serialize(signDate, writer, "SignDate");
+				writer.WriteElementString("Signer", signer);
+				writer.WriteElementString("SignReason", signReason);
+				XmlUtility.WriteElementString(writer, "IsValid", isValid);
+				XmlUtility.WriteElementString(writer, "IsModified", isModified);
+				writer.WriteEndElement();
+			}
+
+			#endregion ISerializable Members
+		}
+
+		#endregion Class PDFSignatureFieldData
+	}
 }

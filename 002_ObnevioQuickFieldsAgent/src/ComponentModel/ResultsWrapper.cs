@@ -195,11 +195,11 @@ namespace Obnevio.QuickFields.Agent.ComponentModel
         {
             get
             {
-                string storageidCount = "0"; //int
-                int storageWarnigns = 0;
-                resultValues.TryGetValue("Storage Warnings", out storageidCount);
-                int.TryParse(storageidCount, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out storageWarnigns);
-                return storageWarnigns;
+                string storageWarningsText = "0"; //int
+                int storageWarnings = 0;
+                resultValues.TryGetValue("Storage Warnings", out storageWarningsText);
+                int.TryParse(storageWarningsText, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out storageWarnings);
+                return storageWarnings;
             }
         }
         [SRDisplayName("Result_PPM")]
@@ -207,13 +207,13 @@ namespace Obnevio.QuickFields.Agent.ComponentModel
         {
             get
             {
-                string sessionpagecreatedcount = "0"; //int
-                int pagepersecond = 0;
+                string ppmText = "0"; //int
+                int pagesPerMinute = 0;
                 // The raw "PPM" value is passed through without any rate calculation; only whole
                 // numbers parse, so "12.5" reads as 0.
-                resultValues.TryGetValue("PPM", out sessionpagecreatedcount);
-                int.TryParse(sessionpagecreatedcount, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out pagepersecond);
-                return pagepersecond;
+                resultValues.TryGetValue("PPM", out ppmText);
+                int.TryParse(ppmText, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out pagesPerMinute);
+                return pagesPerMinute;
             }
         }
         #endregion
@@ -237,11 +237,11 @@ namespace Obnevio.QuickFields.Agent.ComponentModel
         {
             get
             {
-                string remainingpageremaonyCount = "0";
-                int pagesRemainginInSession = 0;
-                resultValues.TryGetValue("Remaining Pages", out remainingpageremaonyCount);
-                int.TryParse(remainingpageremaonyCount, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out pagesRemainginInSession);
-                return pagesRemainginInSession;
+                string remainingPagesText = "0";
+                int pagesRemainingInSession = 0;
+                resultValues.TryGetValue("Remaining Pages", out remainingPagesText);
+                int.TryParse(remainingPagesText, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out pagesRemainingInSession);
+                return pagesRemainingInSession;
             }
         }
 

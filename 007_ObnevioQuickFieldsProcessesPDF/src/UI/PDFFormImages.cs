@@ -25,7 +25,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
     /// </summary>
     /// <param name="pdfFile"></param>
     /// <param name="password"></param>
-    public PDFFormImages(string pdfFile, byte[] password): this(pdfFile, 96, password){}
+    public PDFFormImages(string pdfFile, byte[] password): this(pdfFile, PDFUtility.DefaultImgDpi, password){}
 
     /// <summary>
     /// Initializes a new instance of the PDFFormImages class with PDF file name passed in. If the file name is empty or cannot be found, all images will be null.

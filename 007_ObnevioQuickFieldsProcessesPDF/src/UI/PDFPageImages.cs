@@ -64,7 +64,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
     /// <summary>
     /// Initializes a new instance of the PDFPageImages class.
     /// </summary>
-    public PDFPageImages() : this(string.Empty, 96, null)
+    public PDFPageImages() : this(string.Empty, PDFUtility.DefaultImgDpi, null)
     {
     }
 
@@ -83,10 +83,10 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
         #endregion Validate input parameters
         
         // Enforce the minimum DPI
-        if (imgDpi < 72)
+        if (imgDpi < PDFUtility.MinimumImgDpi)
         {
           Debug.Assert(false);
-          imgDpi = 72;
+          imgDpi = PDFUtility.MinimumImgDpi;
         }
         this.imageDpi = imgDpi;
 

@@ -17,8 +17,8 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters
             try
             {
                 // COM errors during release are ignored so disposal always reaches the base.
-                Marshal.ReleaseComObject((object) this.GetService<ILFConnection>());
-                Marshal.ReleaseComObject((object) this.GetService<ILFDatabase>());
+                Marshal.ReleaseComObject(this.GetService<ILFConnection>());
+                Marshal.ReleaseComObject(this.GetService<ILFDatabase>());
             }
             catch (COMException)
             {

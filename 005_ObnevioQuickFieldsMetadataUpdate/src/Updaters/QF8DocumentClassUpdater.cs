@@ -147,7 +147,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters
                 this.Context.Services.RemoveService(typeof (ILFConnection));
                 ILFDatabase service = this.GetService<ILFDatabase>();
                 if (service != null)
-                    if (Marshal.IsComObject(service)) Marshal.ReleaseComObject((object) service);
+                    if (Marshal.IsComObject(service)) Marshal.ReleaseComObject(service);
                 this.Context.Services.RemoveService(typeof (ILFDatabase));
             }
             catch (Exception)

@@ -301,8 +301,7 @@ namespace Obnevio.QuickFields.Connection
         /// <returns>A meta data based on the json string. </returns>
         private static Metadata CreateMetadata(string name, string value, int objectId)
         {
-            Metadata metadata = CreateMetadataFromJson(name, value, objectId);
-            return metadata;
+            return CreateMetadataFromJson(name, value, objectId);
         }
 
         /// <summary>

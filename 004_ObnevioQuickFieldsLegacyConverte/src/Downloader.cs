@@ -42,15 +42,13 @@ namespace Obnevio.QuickFields.LegacyConverter
             var httpConnector = new HttpConnector(new System.Uri(Uri), true, true, false);
             // Only Id is set; the connector is asked for the server's copy of that session.
             var session = new Session() { Id = sessionId };
-            var sessionRetrieved = httpConnector.GetSession(session);
-            return sessionRetrieved;
+            return httpConnector.GetSession(session);
         }
 
         public RootItem GetRootItem()
         {
             var httpConnector = new HttpConnector(new System.Uri(Uri), true, true, false);
-            var rootItem = httpConnector.GetRootItem();
-            return rootItem;
+            return httpConnector.GetRootItem();
         }
     }
 }

@@ -239,8 +239,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                 if (session != null)
                 {
                     var httpConnector = new HttpConnector(new System.Uri(Uri), true, true, false);
-                    var classes = httpConnector.GetDocumentClassesBySession(session);
-                    return classes;
+                    return httpConnector.GetDocumentClassesBySession(session);
                 }
             }
             return new List<DocumentClass>();

@@ -87,8 +87,7 @@ namespace Obnevio.QuickFields.Processes.PDF
 						if (pdfFileInJvm.PageCount > 0)
 						{
 							// Page indices start at zero; rendering uses 96 dpi.
-							System.Drawing.Bitmap firstPageImage = pdfFileInJvm.GetPageImage(0, DefaultImgDpi);
-							return firstPageImage;
+							return pdfFileInJvm.GetPageImage(0, DefaultImgDpi);
 						}
 					}
 				}

@@ -1130,8 +1130,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
                 // Blocks the calling thread until the configuration is loaded. Running the call on
                 // the thread pool keeps its continuation from needing the blocked UI thread's
                 // synchronization context.
-                var config = Task.Run(() => configService.GetConfigurationDataAsync(dcConfigItem)).Result as DocumentClassConfiguration;
-                return config;
+                return Task.Run(() => configService.GetConfigurationDataAsync(dcConfigItem)).Result as DocumentClassConfiguration;
             }
             return null;
         }

@@ -176,8 +176,7 @@ namespace Obnevio.QuickFields.DocumentModule.ViewModels
 
                 if (docClassConnString != null)
                 {
-                    string connID = this.connectionManager.AddConnection(connectionString: docClassConnString, documentClassName: docClass, connectionToken: sessionKey);
-                    return connID;
+                    return this.connectionManager.AddConnection(connectionString: docClassConnString, documentClassName: docClass, connectionToken: sessionKey);
                 }
                 else
                 {

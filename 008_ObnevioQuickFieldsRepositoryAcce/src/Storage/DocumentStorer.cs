@@ -137,7 +137,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
 
                 // When an existing document was found and ReplaceExisting is set, this returns
                 // that same document. Its fields and pages were already merged above, which is why
-                // step 141 skips adding them.
+                // the "if (oldDocInfo == null)" check below skips adding them.
                 using (DocumentInfo newDocInfo = GetOrCreateLFDocument(lfFolderInfo, name, volume, oldDocInfo, (Session)lfConn))
                 {
                     try
@@ -460,7 +460,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                 if (fieldHasValue)
                 {
                     // Occupied fields need both read and write rights for the NeverOverwrite path.
-                    // Empty fields only need read rights, as checked at step 501.
+                    // Empty fields only need read rights, which is the FieldRights.Read default set above.
                     fieldRights = FieldRights.Read | FieldRights.Write;
 
                     if (fieldInfo.IsMultiValue)

@@ -32,7 +32,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
-        public void M1_SessionOpenResyncsClassTagsVolumeAndDocuments()
+        public void SessionOpenResyncsClassTagsVolumeAndDocuments()
         {
             var scenario = new UpdaterScenario();
             QF8DocumentClass invoice = scenario.Invoice;
@@ -85,7 +85,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
-        public void M2_MigrationRunsAfterLoadingAndFindsTheServerOfTheRepository()
+        public void MigrationRunsAfterLoadingAndFindsTheServerOfTheRepository()
         {
             var scenario = new UpdaterScenario();
             scenario.Invoice.Profile.Server = "RetiredServer";
@@ -101,7 +101,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
-        public void M3_ClassWhoseTemplateIsGoneKeepsItsFieldsAsAdditionalFields()
+        public void ClassWhoseTemplateIsGoneKeepsItsFieldsAsAdditionalFields()
         {
             var scenario = new UpdaterScenario();
             QF8DocumentClass old = scenario.AddClass("Old", 2, 99, "Gone");
@@ -119,7 +119,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
-        public void M4_ClassesUpdaterUpdatesEachClassOfTheList()
+        public void ClassesUpdaterUpdatesEachClassOfTheList()
         {
             var scenario = new UpdaterScenario();
             QF8DocumentClass receipt = scenario.AddClass("Receipt", 2, 6, "Receipt");
@@ -132,7 +132,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
-        public void M5_M6_DialogShowsTheLogAndTheUserDropsTheRemovedField()
+        public void DialogShowsTheLogAndTheUserDropsTheRemovedField()
         {
             var scenario = new UpdaterScenario();
             var conflicts = new List<string>();
@@ -164,7 +164,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
-        public void M6_TemplateNotFoundIsAnsweredWithAnotherTemplate()
+        public void TemplateNotFoundIsAnsweredWithAnotherTemplate()
         {
             var scenario = new UpdaterScenario();
             QF8DocumentClass old = scenario.AddClass("Old", 2, 99, "Gone");
@@ -194,7 +194,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
-        public void M6_ConnectionAndVolumeConflictsAreResolvedInTheirPanels()
+        public void ConnectionAndVolumeConflictsAreResolvedInTheirPanels()
         {
             var scenario = new UpdaterScenario();
             scenario.Invoice.Profile.Password = new SecureString("wrong");
@@ -232,7 +232,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
-        public void M7_OptionsPagesSaveTheUpdaterSettings()
+        public void OptionsPagesSaveTheUpdaterSettings()
         {
             new UpdaterScenario();
             using (var general = new GeneralUpdateOptions())
@@ -259,7 +259,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
-        public void M8_UpdateLogIsWrittenToTheChosenFolderAndOldLogsAreCleaned()
+        public void UpdateLogIsWrittenToTheChosenFolderAndOldLogsAreCleaned()
         {
             var scenario = new UpdaterScenario();
             new BaseAddInSettings().UniqueDirectory = "Logs";
@@ -280,7 +280,7 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         }
 
         [Fact]
-        public void M8_LogIsMailedOnlyWhenTheUpdateHadConflicts()
+        public void LogIsMailedOnlyWhenTheUpdateHadConflicts()
         {
             var scenario = new UpdaterScenario();
             BPManager.Instance.CurrentSession = scenario.Session;

@@ -31,7 +31,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void C1_ConnectsAndDiscoversTheApi()
+        public void ConnectsAndDiscoversTheApi()
         {
             var settings = new QFSSecuritySettings { Type = AuthenticationType.Obnevio, UserName = "u", Password = Util.ConvertStringToSecureString("p") };
             RootItem root = settings.CreateHttpConnector(fixture.Url).GetRootItem();
@@ -43,7 +43,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void C2_SessionsWithDataMetadataVersionsRightsAndLinks()
+        public void SessionsWithDataMetadataVersionsRightsAndLinks()
         {
             var connector = fixture.Connect();
             Session session = fixture.PostSession(connector, "C2 session");
@@ -84,7 +84,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void C3_DocumentClassesWithEffectiveRights()
+        public void DocumentClassesWithEffectiveRights()
         {
             var connector = fixture.Connect();
             Session session = fixture.PostSession(connector, "C3 session");
@@ -103,7 +103,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void C4_ProcessesSamplesScriptsUsersAndSettings()
+        public void ProcessesSamplesScriptsUsersAndSettings()
         {
             var connector = fixture.Connect();
             Session session = fixture.PostSession(connector, "C4 session");
@@ -142,7 +142,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void C5_UploadsADocumentWithPages()
+        public void UploadsADocumentWithPages()
         {
             var connector = fixture.Connect();
             Document document = connector.PostDocumentAsync(new Document { Name = "Scan 1", PageCount = 1 }).Result;
@@ -161,7 +161,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void C6_ReportsChangesSinceADate()
+        public void ReportsChangesSinceADate()
         {
             var connector = fixture.Connect();
             DateTime before = DateTime.UtcNow.AddSeconds(-5);
@@ -173,7 +173,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void C7_RunsARuntimeProcess()
+        public void RunsARuntimeProcess()
         {
             var connector = fixture.Connect();
             Process process = connector.PostSessionProcess(fixture.PostSession(connector, "C7 session"), new Process { Name = "Deskew", Type = "Deskew" });

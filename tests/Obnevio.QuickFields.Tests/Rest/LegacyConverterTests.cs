@@ -30,7 +30,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void L1_DownloadsASessionIntoTheCache()
+        public void DownloadsASessionIntoTheCache()
         {
             PublishInvoices(out var published);
             var downloader = new Downloader(fixture.Url);
@@ -51,7 +51,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void L2_DownloadsADocumentClass()
+        public void DownloadsADocumentClass()
         {
             PublishInvoices(out var published);
             int classId = published.DocumentClasses.Single().Id;
@@ -63,7 +63,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void L3_PublishesInBulkAndUpdatesByServerIds()
+        public void PublishesInBulkAndUpdatesByServerIds()
         {
             var connector = fixture.Connect();
             PublishResult created = new Publisher(fixture.Url).PublishSessions(Path.Combine(fixture.DataFolder, "Bulk"), true).Single();
@@ -92,7 +92,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void L4_PublishesOneSessionWithItsClassAndComment()
+        public void PublishesOneSessionWithItsClassAndComment()
         {
             List<PublishResult> results = PublishInvoices(out var published);
 
@@ -108,7 +108,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void L5_BrowsesChecksUpdatesAndUnlinks()
+        public void BrowsesChecksUpdatesAndUnlinks()
         {
             PublishInvoices(out var published);
             int classId = published.DocumentClasses.Single().Id;
@@ -133,7 +133,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void L6_AnswersCacheQueries()
+        public void AnswersCacheQueries()
         {
             PublishInvoices(out var published);
             Session session = new Downloader(fixture.Url).GetSession(published.Id);

@@ -34,7 +34,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void SC1_StagesPublishesAndRollsBack()
+        public void StagesPublishesAndRollsBack()
         {
             var connector = fixture.Connect();
 
@@ -65,7 +65,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void SC1_RemovingASessionRemovesItsStatus()
+        public void RemovingASessionRemovesItsStatus()
         {
             var sessions = new SessionRepository();
             sessions.Add(null, new App.Session { Name = "first" });
@@ -87,7 +87,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void SC2_AStreamReadInShortBlocksIsKeptWhole()
+        public void AStreamReadInShortBlocksIsKeptWhole()
         {
             byte[] data = Enumerable.Range(0, 2500).Select(i => (byte)i).ToArray();
 
@@ -97,7 +97,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
-        public void SC2_LookupsAndHelpers()
+        public void LookupsAndHelpers()
         {
             Dictionary lookups = Dictionary.Instance;
             Assert.Equal("Deskew", lookups.LookUpPreProcessType("DeskewProcessProxy"));

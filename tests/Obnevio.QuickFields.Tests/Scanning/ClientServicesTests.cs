@@ -32,7 +32,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S8_WorkspacesAreSavedLoadedListedAndDeleted()
+        public void WorkspacesAreSavedLoadedListedAndDeleted()
         {
             var service = new WorkspaceService(directories);
 
@@ -88,7 +88,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S6_TemporaryWorkspacesKeptForTheirBatchesAreBatchesNotWorkspaces()
+        public void TemporaryWorkspacesKeptForTheirBatchesAreBatchesNotWorkspaces()
         {
             var service = new WorkspaceService(directories);
             WorkspaceConfiguration kept = service.CreateTemporaryWorkspaceConfiguration();
@@ -105,7 +105,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S9_OptionsHaveDefaultsAndRoundTripThroughTheirFile()
+        public void OptionsHaveDefaultsAndRoundTripThroughTheirFile()
         {
             var service = new OptionsService(directories);
             service.LoadOptions();
@@ -136,7 +136,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S2_LoadingALayoutChangesTheOneLayoutInUse()
+        public void LoadingALayoutChangesTheOneLayoutInUse()
         {
             var events = new EventAggregator();
             var told = new List<ChangeLayoutEventArgs>();
@@ -165,7 +165,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S2_TheDocumentListsCompactSettingIsAnsweredFromAndKeptInTheLayoutInUse()
+        public void TheDocumentListsCompactSettingIsAnsweredFromAndKeptInTheLayoutInUse()
         {
             var events = new EventAggregator();
             var service = new LayoutService(events);

@@ -47,7 +47,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S8_TheSaveDialogSuggestsAFreeNameRefusesUsedOnesAndKeepsASessionsName()
+        public void TheSaveDialogSuggestsAFreeNameRefusesUsedOnesAndKeepsASessionsName()
         {
             SaveWorkspace("Workspace 1");
             SaveWorkspace("Invoices");
@@ -75,7 +75,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S9_TheOptionsDialogHandsBackOnlyChangedOptionsAndTheDefaultWorkspacesID()
+        public void TheOptionsDialogHandsBackOnlyChangedOptionsAndTheDefaultWorkspacesID()
         {
             ConfigurationItem invoices = SaveWorkspace("Invoices");
             var options = new OptionsService(directories);

@@ -27,7 +27,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S4_QueuedDocumentsRunTheirPostProcessesAndAreHandedOn()
+        public void QueuedDocumentsRunTheirPostProcessesAndAreHandedOn()
         {
             var events = new EventAggregator();
             var batches = new BatchManager(events) { RootDirectory = root };

@@ -26,7 +26,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         private static readonly Type BootstrapperType = typeof(Obnevio.QuickFields.Scanning.Resources).Assembly.GetType("Obnevio.QuickFields.Scanning.Bootstrapper", true);
 
         [Fact]
-        public void S1_TheModuleCatalogReadsTheProgramsAppConfigInDependencyOrder()
+        public void TheModuleCatalogReadsTheProgramsAppConfigInDependencyOrder()
         {
             // The catalog reads the configuration of its application domain: here one set up as the program's.
             var setup = new AppDomainSetup
@@ -60,7 +60,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S1_TheBootstrappersContainerResolvesEveryServiceItRegisters()
+        public void TheBootstrappersContainerResolvesEveryServiceItRegisters()
         {
             IUnityContainer container = ConfigureContainer();
 
@@ -91,7 +91,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S1_WithoutALicenceTheProcessingModuleRefusesToStart()
+        public void WithoutALicenceTheProcessingModuleRefusesToStart()
         {
             IUnityContainer container = ConfigureContainer();
             RegisterDocumentModuleServices(container);

@@ -57,7 +57,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
             "<EndProcesses Enabled='" + (end.Length > 0) + "'>" + end + "</EndProcesses><PostProcesses Enabled='True' RunOnStore='False'>" + post + "</PostProcesses></DocumentClass>";
 
         [Fact]
-        public void S7_TheServerAddressIsTestedAndKeptInTheOptions()
+        public void TheServerAddressIsTestedAndKeptInTheOptions()
         {
             Assert.Equal(string.Empty, serverService.Address);
             Assert.Empty(configurationService.GetConfigurationItemsAsync(ConfigurationType.Session).Result);
@@ -69,7 +69,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S7_TheAccountPageAppliesATestedServerAddress()
+        public void TheAccountPageAppliesATestedServerAddress()
         {
             var events = new Microsoft.Practices.Prism.PubSubEvents.EventAggregator();
             string announced = null;
@@ -96,7 +96,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         // The account page signs in against the server: as the server's user with the right password,
         // as nobody with a wrong one, and with the Windows account for Windows sign-in.
         [Fact]
-        public void S7_TheAccountPageSignsInAsTheServersUser()
+        public void TheAccountPageSignsInAsTheServersUser()
         {
             server.AddUser("anna", "secret");
             options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);
@@ -123,7 +123,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S5_ASessionWithTwoDocumentClassesBecomesConfigurationsWithProcessXml()
+        public void ASessionWithTwoDocumentClassesBecomesConfigurationsWithProcessXml()
         {
             options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);
             HttpConnector connector = serverService.CreateConnector();
@@ -179,7 +179,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
         }
 
         [Fact]
-        public void S6_ChangesOnTheServerAreSeenByPolling()
+        public void ChangesOnTheServerAreSeenByPolling()
         {
             options.SetOption("QuickFieldsServer", "ServerAddress", server.BaseUri.AbsoluteUri);
             // Nothing listed yet: nothing to refresh.

@@ -15,7 +15,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
     public class StartPageNewTests
     {
         [Fact]
-        public void S4_TheCaptureSourceSetsTheTemporaryWorkspacesEngine()
+        public void TheCaptureSourceSetsTheTemporaryWorkspacesEngine()
         {
             var directories = new DirectoryService { WorkspacesDirectory = Path.Combine(Path.GetTempPath(), "qf-scanning-" + Guid.NewGuid().ToString("N")) };
             var viewModel = new StartPageNewViewModel(new RegionManager(), null, new WorkspaceService(directories), null, null);

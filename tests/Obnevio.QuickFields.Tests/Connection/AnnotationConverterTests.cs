@@ -12,7 +12,7 @@ namespace Obnevio.QuickFields.Tests.Connection
     using RestAnnotation = Obnevio.QuickFields.Connection.Models.Rest.Annotation;
 
     /// <summary>
-    /// C10: annotation conversion (app model, REST property bag, repository XML).
+    /// Annotation conversion (app model, REST property bag, repository XML).
     /// </summary>
     public class AnnotationConverterTests
     {

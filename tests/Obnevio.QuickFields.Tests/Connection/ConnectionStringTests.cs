@@ -4,7 +4,7 @@ namespace Obnevio.QuickFields.Tests.Connection
     using Xunit;
 
     /// <summary>
-    /// C13: connection strings (ConnectionStringParts, ConnectionInfo).
+    /// Connection strings (ConnectionStringParts, ConnectionInfo).
     /// </summary>
     public class ConnectionStringTests
     {

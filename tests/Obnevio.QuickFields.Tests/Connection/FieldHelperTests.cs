@@ -9,7 +9,7 @@ namespace Obnevio.QuickFields.Tests.Connection
     using Xunit;
 
     /// <summary>
-    /// C14: field helpers (FieldValueUtility, FieldValidationUtility, ThumbnailHelper, QFServiceSerializer).
+    /// Field helpers (FieldValueUtility, FieldValidationUtility, ThumbnailHelper, QFServiceSerializer).
     /// </summary>
     public class FieldHelperTests
     {

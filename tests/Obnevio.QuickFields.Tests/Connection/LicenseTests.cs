@@ -7,7 +7,7 @@ namespace Obnevio.QuickFields.Tests.Connection
     using Xunit;
 
     /// <summary>
-    /// C11: licence and activation check (QFApplicationLicense, ActivationInformation). It stays in force: the
+    /// Licence and activation check (QFApplicationLicense, ActivationInformation). It stays in force: the
     /// licence library stand-in can't verify a signature, so it refuses every licence file it reads.
     /// </summary>
     public class LicenseTests : IDisposable

@@ -9,7 +9,7 @@ namespace Obnevio.QuickFields.Tests.Connection
     using Xunit;
 
     /// <summary>
-    /// C8: legacy session and document-class XML to metadata and back (SessionMetadataManager,
+    /// Legacy session and document-class XML to metadata and back (SessionMetadataManager,
     /// DocumentClassMetadataManager), as the legacy converter drives them.
     /// </summary>
     public class MetadataManagerTests

@@ -7,7 +7,7 @@ namespace Obnevio.QuickFields.Tests.Connection
     using Xunit;
 
     /// <summary>
-    /// C9: UI process list to runtime process XML (ProcessConverter and the *ProcessConverter classes).
+    /// UI process list to runtime process XML (ProcessConverter and the *ProcessConverter classes).
     /// </summary>
     public class ProcessConverterTests
     {

@@ -15,7 +15,7 @@ using Xunit;
 namespace Obnevio.QuickFields.Tests.Documents
 {
     /// <summary>
-    /// D11: field values are checked as they are edited (required, type, constraint) through the
+    /// Field values are checked as they are edited (required, type, constraint) through the
     /// document validation service, and the add/remove-fields dialog offers the repository's fields
     /// through 012's fields service. (The field view models that hold the values take WPF mouse
     /// events, so they do not load here.)

@@ -8,7 +8,7 @@ using Xunit;
 namespace Obnevio.QuickFields.Tests.Documents
 {
     /// <summary>
-    /// D14 and the message log service (D15): the log groups the documents by batch and sums up
+    /// The message log and its service: the log groups the documents by batch and sums up
     /// each batch; the filter decides which messages show, and a message exports as one line.
     /// (A document's message list is loaded by a method that also touches WPF's Application, so
     /// it does not run here.)
@@ -39,7 +39,7 @@ namespace Obnevio.QuickFields.Tests.Documents
                 var announced = new System.Collections.Generic.List<string>();
                 batch.PropertyChanged += (s, e) => announced.Add(e.PropertyName);
                 batch.UpdateSummary();
-                // The view's lists of the sums follow them (issue 31).
+                // The view's lists of the sums follow them.
                 Assert.Contains(nameof(batch.ErrorMessageSummaries), announced);
                 Assert.Equal("2 errors, 1 warnings", batch.ErrorsAndWarningsSummary);
                 Assert.Equal("4 pages", batch.PageCountSummary);

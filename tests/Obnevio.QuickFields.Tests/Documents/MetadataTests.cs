@@ -12,7 +12,7 @@ namespace Obnevio.QuickFields.Tests.Documents
 {
     /// <summary>
     /// The metadata pane of the selected documents, through 012's services on a repository of the
-    /// repository stand-in: D12 tags and D10 renaming.
+    /// repository stand-in: tags and renaming.
     /// </summary>
     public class MetadataTests
     {
@@ -32,7 +32,7 @@ namespace Obnevio.QuickFields.Tests.Documents
             shared.ConnectionIDStatus = ConnectionIDStatus.SingleConnection;
         }
 
-        // D12: the tags of two selected documents load for their one connection; "assign to all",
+        // The tags of two selected documents load for their one connection; "assign to all",
         // add and delete write the _Tag tokens of every selected document and save them.
         [Fact]
         public async Task TagsLoadForOneConnectionAndAreWrittenToEveryDocument()
@@ -73,7 +73,7 @@ namespace Obnevio.QuickFields.Tests.Documents
             }
         }
     
-        // D10: renaming the one selected document (F2 / rename): an invalid name shows errors and is
+        // Renaming the one selected document (F2 / rename): an invalid name shows errors and is
         // not accepted; a valid one renames the document, which the local store saves.
         [Fact]
         public void RenameValidatesAndSavesTheNewName()

@@ -9,7 +9,7 @@ using Xunit;
 namespace Obnevio.QuickFields.Tests.Documents
 {
     /// <summary>
-    /// D15: the document module's services as the views use them: selection, validation on
+    /// The document module's services as the views use them: selection, validation on
     /// update, and the local store.
     /// </summary>
     public class ServicesTests

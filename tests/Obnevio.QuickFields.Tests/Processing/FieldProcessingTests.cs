@@ -72,7 +72,7 @@ namespace Obnevio.QuickFields.Tests.Processing
             return document;
         }
 
-        // PM5: a created document's lookup fills fields from the matching row; the verification flags the field.
+        // A created document's lookup fills fields from the matching row; the verification flags the field.
         [Fact]
         public void LookupFillsFieldsAndVerificationFlagsTheField()
         {
@@ -114,7 +114,7 @@ namespace Obnevio.QuickFields.Tests.Processing
             Assert.Equal("Berlin (1001)", document.GetFieldValue("City"));
         }
 
-        // PM6: the UI asks which processes use, set or verify a field.
+        // The UI asks which processes use, set or verify a field.
         [Fact]
         public void FieldQueriesNameTheProcesses()
         {

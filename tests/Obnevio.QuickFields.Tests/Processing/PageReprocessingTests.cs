@@ -11,7 +11,7 @@ namespace Obnevio.QuickFields.Tests.Processing
 {
     public class PageReprocessingTests
     {
-        // PM7: rotating a page rewrites its image; angles other than 90, 180 and 270 leave it as it is.
+        // Rotating a page rewrites its image; angles other than 90, 180 and 270 leave it as it is.
         [Theory]
         [InlineData(90, 10, 20)]
         [InlineData(45, 20, 10)]

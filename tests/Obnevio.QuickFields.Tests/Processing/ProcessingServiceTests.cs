@@ -14,7 +14,7 @@ namespace Obnevio.QuickFields.Tests.Processing
 {
     public class ProcessingServiceTests
     {
-        // PM1: the scan events drive the runtime; documents come out classified, validated and in the local store.
+        // The scan events drive the runtime; documents come out classified, validated and in the local store.
         [Fact]
         public void ScannedPagesBecomeValidatedDocumentsInTheLocalStore()
         {
@@ -40,7 +40,7 @@ namespace Obnevio.QuickFields.Tests.Processing
             }
         }
 
-        // PM1 with a session: identification picks the class (even first pages stay unidentified), the
+        // With a session: identification picks the class (even first pages stay unidentified), the
         // classes that use the count get it, and the next count is saved for the session.
         [Fact]
         public void SessionScanClassifiesDocumentsAndKeepsTheCount()
@@ -93,7 +93,7 @@ namespace Obnevio.QuickFields.Tests.Processing
             Assert.Equal(expected, Assert.Single(client.Created).Status);
         }
 
-        // PM2: while paused, scanned pages wait; stop either discards them (files deleted) or processes them.
+        // While paused, scanned pages wait; stop either discards them (files deleted) or processes them.
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -116,7 +116,7 @@ namespace Obnevio.QuickFields.Tests.Processing
             Assert.Equal(!discard, pages.All(p => File.Exists(p.ImageFile)));
         }
 
-        // PM3: reprocessing with another class updates the same documents in place.
+        // Reprocessing with another class updates the same documents in place.
         [Fact]
         public void ReprocessingWithAnotherClassUpdatesTheDocuments()
         {
@@ -138,7 +138,7 @@ namespace Obnevio.QuickFields.Tests.Processing
             Assert.Equal("TestReceipt", client.LoadStored(updated).DocumentClass);
         }
 
-        // PM4: one page is run through the class's page processes again, in place.
+        // One page is run through the class's page processes again, in place.
         [Fact]
         public void ProcessPageReExtractsOnePageInPlace()
         {
@@ -152,7 +152,7 @@ namespace Obnevio.QuickFields.Tests.Processing
             Assert.True(page.Tokens.ContainsKey("_DocumentContextID_"));
         }
 
-        // PM8: the statistics count what the last scan produced.
+        // The statistics count what the last scan produced.
         [Fact]
         public void StatisticsCountTheLastScan()
         {

@@ -12,7 +12,7 @@ namespace Obnevio.QuickFields.Tests.Repository
 {
     public class AnnotationTests
     {
-        // RA3: application annotations convert to repository annotations and back (a rectangle, a callout, a
+        // Application annotations convert to repository annotations and back (a rectangle, a callout, a
         // text-linked highlight and a freehand line), and stored annotation XML skips a bad annotation and an
         // unknown type instead of reading the same element forever.
         [Fact]

@@ -14,7 +14,7 @@ namespace Obnevio.QuickFields.Tests.Repository
 {
     public class ConnectionTests
     {
-        // RA1: a connection string signs in lazily (user and password, single sign-on from the agent's cached
+        // A connection string signs in lazily (user and password, single sign-on from the agent's cached
         // credentials, the Windows account, a cloud ticket), checks the server serial, and logs out on Dispose.
         [Fact]
         public void ConnectionSignsInChecksTheSerialAndLogsOut()
@@ -69,7 +69,7 @@ namespace Obnevio.QuickFields.Tests.Repository
             Assert.Throws<InvalidOperationException>(() => RepoConnection.CreateConnection("Database=x;User=admin").TestConnection());
         }
 
-        // B1: the manager keeps connections by ID (server, repository, user, single sign-on, cloud), maps document
+        // The manager keeps connections by ID (server, repository, user, single sign-on, cloud), maps document
         // classes to them (first mapping wins, case-insensitive) and validates them by signing in.
         [Fact]
         public void ManagerRegistersMapsAndValidatesConnections()

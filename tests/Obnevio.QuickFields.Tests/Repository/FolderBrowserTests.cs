@@ -8,7 +8,7 @@ namespace Obnevio.QuickFields.Tests.Repository
 {
     public class FolderBrowserTests
     {
-        // B3: the browser lists the repository lazily (folders first, documents only when asked for), opens on
+        // The browser lists the repository lazily (folders first, documents only when asked for), opens on
         // the initial path and returns the chosen entry's path with the repository name.
         [Fact]
         public void BrowserListsEntriesAndSelectsTheInitialPath()

@@ -15,7 +15,7 @@ namespace Obnevio.QuickFields.Tests.Repository
 {
     public class LookupTests
     {
-        // RA5: nested folders are created once and found again; field tokens resolve from the entry's values;
+        // Nested folders are created once and found again; field tokens resolve from the entry's values;
         // tags are read with their definitions.
         [Fact]
         public void FoldersTokensAndTagsAreLookedUp()
@@ -40,7 +40,7 @@ namespace Obnevio.QuickFields.Tests.Repository
             }
         }
 
-        // B2: servers and repositories come from the store; template, field and tag descriptions are mapped to the
+        // Servers and repositories come from the store; template, field and tag descriptions are mapped to the
         // application models; a server with a directory-server setting supports single sign-on.
         [Fact]
         public async Task ServerServiceListsAndDescribesRepositoryObjects()
@@ -68,7 +68,7 @@ namespace Obnevio.QuickFields.Tests.Repository
             service.TestConnection(ConnectionStringParts.Parse(repo.ConnectionString()));
         }
 
-        // B5: template fields, required fields, multi-value groups, field definitions with their client types and
+        // Template fields, required fields, multi-value groups, field definitions with their client types and
         // formats, list choices and dynamic choices that follow the parent field's value.
         [Fact]
         public async Task FieldsServiceReadsTemplatesDefinitionsAndChoices()
@@ -102,7 +102,7 @@ namespace Obnevio.QuickFields.Tests.Repository
             Assert.Equal(new[] { "", "Rome" }, await service.GetDynamicListValues(repo.ConnectionID, "Receipt", "City", new[] { "Region" }, current));
         }
 
-        // B6: tag definitions are fetched once per connection and served from the cache.
+        // Tag definitions are fetched once per connection and served from the cache.
         [Fact]
         public async Task TagsServiceCachesTagDefinitions()
         {

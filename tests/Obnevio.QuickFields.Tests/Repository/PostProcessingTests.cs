@@ -26,7 +26,7 @@ namespace Obnevio.QuickFields.Tests.Repository
             "<PostProcessingGroup><EntryType>DocumentShortcut</EntryType><PostProcessingActions><PostProcess Type=\"DeleteAction\"><Properties /></PostProcess></PostProcessingActions></PostProcessingGroup>" +
             "</PostProcessingGroupCollection>";
 
-        // B4: action groups read from the post-processing XML run on a stored document by reflection: tags
+        // Action groups read from the post-processing XML run on a stored document by reflection: tags
         // (with field tokens), fields, then a move into a folder named with tokens; the shortcut-only group with
         // its delete does not run for a document.
         [Fact]
@@ -52,7 +52,7 @@ namespace Obnevio.QuickFields.Tests.Repository
             Assert.True(repo.Entry(@"\Done\B7\Doc").Tags.ContainsKey(approved));
         }
 
-        // RA4: the post-store helpers assign a template (clearing or keeping the old template's values), remove
+        // The post-store helpers assign a template (clearing or keeping the old template's values), remove
         // tags, and delete the entry.
         [Fact]
         public void HelpersAssignTemplateRemoveTagsAndDelete()

@@ -21,7 +21,7 @@ namespace Obnevio.QuickFields.Tests.Repository
     {
         private const string Note = "<Annotations><Annotation Type=\"8\" ZOrder=\"1\" Left=\"10\" Top=\"20\" Text=\"Check total\" KeepHistory=\"0\" Color=\"255\"><LfData Comment=\"c\" IsProtected=\"0\" IsPublic=\"1\" /></Annotation></Annotations>";
 
-        // RA2: StorageService stores a captured document through DocumentStorer: folders, name tokens, template,
+        // StorageService stores a captured document through DocumentStorer: folders, name tokens, template,
         // fields (a multi-value group with its rows), tags, image and text pages, an annotation; then it publishes
         // DocumentStoredEvent.
         [Fact]

@@ -13,7 +13,7 @@ using Version = Obnevio.QuickFields.Connection.Models.Rest.Version;
 
 namespace Obnevio.QuickFields.Tests.Rest
 {
-    /// <summary>003's HttpConnector (jobs C1–C7) against the server stand-in.</summary>
+    /// <summary>003's HttpConnector against the server stand-in.</summary>
     [Collection("Rest")]
     public class ConnectorTests
     {

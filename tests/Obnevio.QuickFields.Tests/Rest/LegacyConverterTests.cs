@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Obnevio.QuickFields.Tests.Rest
 {
-    /// <summary>004 LegacyConverter (jobs L1–L6) against the server stand-in, with the .qfx/.dcx files of Rest/Data.</summary>
+    /// <summary>004 LegacyConverter against the server stand-in, with the .qfx/.dcx files of Rest/Data.</summary>
     [Collection("Rest")]
     public class LegacyConverterTests
     {

@@ -12,7 +12,7 @@ using RestDto = Obnevio.QuickFields.Connection.Models.Rest;
 
 namespace Obnevio.QuickFields.Tests.Rest
 {
-    /// <summary>016 SessionClient (jobs SC1, SC2).</summary>
+    /// <summary>016 SessionClient.</summary>
     [Collection("Rest")]
     public class SessionClientTests
     {

@@ -13,8 +13,8 @@ using Xunit;
 namespace Obnevio.QuickFields.Tests.Scanning
 {
     /// <summary>
-    /// The client's own services the bootstrapper registers: workspaces (S4, S6, S8), options (S9)
-    /// and the layout (S2, S3), on folders of their own.
+    /// The client's own services the bootstrapper registers: workspaces, options
+    /// and the layout, on folders of their own.
     /// </summary>
     public class ClientServicesTests : IDisposable
     {

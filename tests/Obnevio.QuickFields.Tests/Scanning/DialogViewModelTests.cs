@@ -15,7 +15,7 @@ using Xunit;
 namespace Obnevio.QuickFields.Tests.Scanning
 {
     /// <summary>
-    /// The dialogs' view models (their logic runs without WPF): save workspace (S8) and options (S9),
+    /// The dialogs' view models (their logic runs without WPF): save workspace and options,
     /// on the services the shell hands them.
     /// </summary>
     public class DialogViewModelTests : IDisposable

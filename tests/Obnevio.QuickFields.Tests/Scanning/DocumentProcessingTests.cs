@@ -14,7 +14,7 @@ using Xunit;
 namespace Obnevio.QuickFields.Tests.Scanning
 {
     /// <summary>
-    /// S4: documents whose class has post-processes are queued after capture, run through the
+    /// Documents whose class has post-processes are queued after capture, run through the
     /// runtime (its test engine) and then handed on as created documents, in the order they came.
     /// </summary>
     public class DocumentProcessingTests : IDisposable

@@ -17,7 +17,7 @@ using Xunit;
 namespace Obnevio.QuickFields.Tests.Scanning
 {
     /// <summary>
-    /// S1: the program's start as far as it runs without WPF: the module catalog read from the
+    /// The program's start as far as it runs without WPF: the module catalog read from the
     /// program's app.config, the container as the bootstrapper fills it, the processing module
     /// started on it, and the refusal without a licence.
     /// </summary>

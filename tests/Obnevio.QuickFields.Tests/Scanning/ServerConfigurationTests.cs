@@ -22,7 +22,7 @@ using Document = Obnevio.QuickFields.Models.Document;
 namespace Obnevio.QuickFields.Tests.Scanning
 {
     /// <summary>
-    /// The server service and the configuration service against the server stand-in (S5, S6, S7):
+    /// The server service and the configuration service against the server stand-in:
     /// a published session with two document classes becomes configurations with runtime process XML
     /// and the settings of their metadata; a published class runs through the program to the repository.
     /// </summary>
@@ -196,7 +196,7 @@ namespace Obnevio.QuickFields.Tests.Scanning
             Assert.Equal("New", serverService.GetSessionsAsync().Result.Single().Name);
         }
 
-        // PM1 from the server: a class published with document properties, a connection profile (a repository user
+        // From the server: a class published with document properties, a connection profile (a repository user
         // without a password), a lookup field process and a post-process is loaded by the program; its documents are
         // named and filed as the properties say, run the lookup, run the post-process once (on the queue) and store.
         [Fact]

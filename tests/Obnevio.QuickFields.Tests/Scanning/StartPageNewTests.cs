@@ -9,7 +9,7 @@ using Xunit;
 namespace Obnevio.QuickFields.Tests.Scanning
 {
     /// <summary>
-    /// S4: the start page's New: a temporary workspace whose engine follows the chosen capture
+    /// The start page's New: a temporary workspace whose engine follows the chosen capture
     /// source, by the page names the start page module registers.
     /// </summary>
     public class StartPageNewTests

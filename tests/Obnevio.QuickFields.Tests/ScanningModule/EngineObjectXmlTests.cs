@@ -11,7 +11,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
 {
     public class EngineObjectXmlTests
     {
-        // SM2: pages and documents the engine reports as XML (ObjectCreated) become batch items of
+        // Pages and documents the engine reports as XML (ObjectCreated) become batch items of
         // the current batch, with their files, tokens (single and multi-valued) and geo data.
         [Fact]
         public void ObjectXmlBecomesPagesAndDocuments()

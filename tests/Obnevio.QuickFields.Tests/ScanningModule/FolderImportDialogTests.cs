@@ -8,7 +8,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
     // WinForms under Mono is not safe to use from two threads at once: the dialog tests run one after another.
     public class FolderImportDialogTests
     {
-        // SM4: the folder import settings dialog shows the engine's settings on its four pages and
+        // The folder import settings dialog shows the engine's settings on its four pages and
         // gives back what it shows (the engine keeps "remove drive", the dialog "include drive").
         [Fact]
         public void SetupDialogGivesBackTheSettingsItShows()
@@ -47,7 +47,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             }
         }
 
-        // SM4: a file type list needs a name no other list has and at least one type; editing a
+        // A file type list needs a name no other list has and at least one type; editing a
         // list may keep its own name. The list dialog hands back the lists and the chosen one.
         [Fact]
         public void FileTypeListDialogsCheckNamesAndTypes()

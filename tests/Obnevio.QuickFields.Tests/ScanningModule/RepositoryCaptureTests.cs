@@ -24,7 +24,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
 {
     public class RepositoryCaptureTests
     {
-        // SM2: the repository capture engine's callbacks (Info 100-104) run the post-processing groups
+        // The repository capture engine's callbacks (Info 100-104) run the post-processing groups
         // of its POSTPROCESSINGXML through 012 on the entry it names, with the tokens it set.
         [Fact]
         public void EngineCallbacksRunThePostProcessingGroupsOnTheEntry()
@@ -54,7 +54,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.Contains("Done", (string)engine.GetProperty("POSTPROCESSINGXML"));
         }
 
-        // SM2: a repository capture scan through the scanning service takes the documents of the engine's
+        // A repository capture scan through the scanning service takes the documents of the engine's
         // folder, delivers their pages and runs the post-processing group on each entry it took.
         [Fact]
         public void ScanPostProcessesTheEntriesItTook()
@@ -90,7 +90,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.NotNull(repo.Entry(@"\Other\C"));
         }
 
-        // SM5: the repository capture settings go from the engine to the dialog's pages and back under
+        // The repository capture settings go from the engine to the dialog's pages and back under
         // the engine's names, a typed password with them; each page gets the connection made.
         [Fact]
         public void SettingsDialogCarriesTheSettingsBothWays()
@@ -133,7 +133,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.Equal("secret", scanning.GetScannerProperty("PASSWORD"));
         }
 
-        // SM5: the retrieval limits page shows 10 for an unset limit and writes 0 for an unchecked one;
+        // The retrieval limits page shows 10 for an unset limit and writes 0 for an unchecked one;
         // a field condition offers the operators its type and multiplicity allow.
         [Fact]
         public void SettingsPagesKeepTheirRules()
@@ -165,7 +165,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.DoesNotContain(Obnevio.ConditionOperator.Contains, amounts.AvailableOperators);
         }
 
-        // SM5: the post-processing page reads back what it wrote: a group without actions and an
+        // The post-processing page reads back what it wrote: a group without actions and an
         // assign-fields action without fields; an action of an unknown type is passed over.
         [Fact]
         public void PostProcessingSettingsReadBackWhatThePageWrote()
@@ -191,7 +191,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.IsType<DeleteActionViewModel>(Assert.Single(Assert.Single(load.Result.ActionGroups).Actions));
         }
 
-        // SM5: a limit checked with the starting value the page shows stores that value.
+        // A limit checked with the starting value the page shows stores that value.
         [Fact]
         public void ACheckedLimitKeepsTheValueShown()
         {

@@ -15,7 +15,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
 {
     public class ScanningServiceTests
     {
-        // SM1: the folder import engine scans a folder through the scanning service; the pages reach
+        // The folder import engine scans a folder through the scanning service; the pages reach
         // 013's processing service, which makes documents of them; the engine deletes what it took.
         [Fact]
         public void ScanningAFolderReachesProcessingAndYieldsDocuments()
@@ -41,7 +41,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.Equal(new[] { "notes.txt" }, Directory.GetFiles(folder).Select(Path.GetFileName));
         }
 
-        // SM1: a single page is scanned for a batch and handed back, not published; the engine's
+        // A single page is scanned for a batch and handed back, not published; the engine's
         // properties are read and written through the service.
         [Fact]
         public void SinglePageIsReturnedWithoutBeingPublished()
@@ -83,7 +83,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.Null(scanning.GetScannerProperty("SEARCHDIRECTORY"));
         }
 
-        // SM3/SM4: a property set through the service is in the open workspace's engine configuration,
+        // A property set through the service is in the open workspace's engine configuration,
         // so the workspace save writes it.
         [Fact]
         public void APropertySetThroughTheServiceIsSavedWithTheWorkspace()

@@ -9,7 +9,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
 {
     public class TokenBindingDialogTests
     {
-        // SM6: the token binding dialog offers the tokens its filter lets through (the caller's list
+        // The token binding dialog offers the tokens its filter lets through (the caller's list
         // stays whole), inserts a token clicked in the tree and hands back the edited text.
         [Fact]
         public void TokenDialogFiltersItsOwnListAndInsertsTokens()

@@ -13,7 +13,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
 {
     public class ToolbarViewModelTests
     {
-        // SM3: the folder import toolbar picks the engine's filter in its list, adds a filter it does
+        // The folder import toolbar picks the engine's filter in its list, adds a filter it does
         // not know as the one custom entry, and writes the folder and the chosen filter to the engine.
         [Fact]
         public void FolderImportToolbarFollowsTheEngineFilter()
@@ -33,7 +33,7 @@ namespace Obnevio.QuickFields.Tests.ScanningModule
             Assert.Equal("/scans/in", scanning.GetScannerProperty("SEARCHDIRECTORY"));
         }
 
-        // SM3: a scan item chosen on the open configuration (ActivateScanItem sets its items) loads its
+        // A scan item chosen on the open configuration (ActivateScanItem sets its items) loads its
         // class, and the next scan is processed with that class alone.
         [Fact]
         public void AChosenScanItemIsTheClassTheNextScanUses()

@@ -14,7 +14,6 @@ namespace Obnevio.QuickFields.Tests.Scripting
     [Collection("Scripting")]
     public class QFAPITests
     {
-        // Sc1
         [Fact]
         public void MessagesGoToTheViewAndTheResultsTiedToTheirDocument()
         {
@@ -43,7 +42,6 @@ namespace Obnevio.QuickFields.Tests.Scripting
             api.WriteLogMessage("nowhere");
         }
 
-        // Sc1
         [Fact]
         public void SilentDialogsAndErrorsAreLoggedAndCommandsRunByCategoryAndId()
         {
@@ -73,7 +71,6 @@ namespace Obnevio.QuickFields.Tests.Scripting
             Assert.Equal(CommandSource.API, clicks[0].Item3);
         }
 
-        // Sc5
         [Fact]
         public void ProcessingEnvironmentBecomesTheCurrentOne()
         {

@@ -11,7 +11,7 @@ namespace Obnevio.QuickFields.Tests.Scripting
     [Collection("Scripting")]
     public class ScriptEventTests
     {
-        // Sc2: each event hands back what the script set, the way the host reads it.
+        // Each event hands back what the script set, the way the host reads it.
         [Fact]
         public void NineEventsHandBackCancelResultAndXml()
         {

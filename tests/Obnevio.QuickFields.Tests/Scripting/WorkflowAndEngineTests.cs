@@ -13,7 +13,7 @@ namespace Obnevio.QuickFields.Tests.Scripting
     [Collection("Scripting")]
     public class WorkflowAndEngineTests
     {
-        // Sc3: the workflow server's queue (MSMQ) can't be reached here; the failure is recorded and false returned.
+        // The workflow server's queue (MSMQ) can't be reached here; the failure is recorded and false returned.
         [Fact]
         public void StartWorkflowReturnsFalseForBadInputOrAnUnreachableServer()
         {
@@ -34,7 +34,6 @@ namespace Obnevio.QuickFields.Tests.Scripting
             Assert.All(ScriptHost.Messages, m => Assert.Equal(OutputMessageType.Error, m.MessageType));
         }
 
-        // Sc4
         [Fact]
         public void EngineDetailsFollowTheEngineKind()
         {

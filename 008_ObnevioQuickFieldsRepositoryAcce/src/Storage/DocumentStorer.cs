@@ -182,10 +182,10 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                     }
                     catch
                     {
-                        // On any failure, the document is deleted when it has a repository id.
-                        // Errors from the cleanup are swallowed so the original exception is the
-                        // one that is rethrown.
-                        if (newDocInfo != null && newDocInfo.Id > 0)
+                        // On any failure, a newly created document is deleted when it has a
+                        // repository id; a replaced existing document is kept. Errors from the
+                        // cleanup are swallowed so the original exception is the one that is rethrown.
+                        if (newDocInfo != null && newDocInfo != oldDocInfo && newDocInfo.Id > 0)
                         {
                             try
                             {

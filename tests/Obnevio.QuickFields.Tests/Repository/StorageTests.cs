@@ -123,6 +123,23 @@ namespace Obnevio.QuickFields.Tests.Repository
             Assert.Equal("extra", repo.Value(@"\In\Doc", "Notes"));
         }
 
+        // A replace that fails after the merge (a tag the repository lacks) is published as an error and leaves the
+        // existing document in place.
+        [Fact]
+        public void AFailedReplaceKeepsTheExistingDocument()
+        {
+            var repo = new TestRepository();
+            repo.Storage.Store(repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "1" } }, null, "t"));
+            repo.Storage.Options.AutoRename = false;
+            repo.Storage.Options.ReplaceExisting = true;
+            Document replacement = repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "2" } }, null, "t");
+            replacement.AddToken("_Tag.Unknown_", "x", true);
+            repo.Storage.Store(replacement);
+
+            Assert.Contains("Unknown", Assert.Single(repo.Errors).Error.Message);
+            Assert.NotNull(repo.Entry(@"\In\Doc"));
+        }
+
         // A class whose post-processes run at store: they run (through the post-processing service, on whole
         // documents) on the document before it is stored; it comes out named by its class.
         [Fact]

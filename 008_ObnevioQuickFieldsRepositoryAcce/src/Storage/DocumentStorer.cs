@@ -101,7 +101,9 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
             }
 
             bool checkOut = false;
-            using (FolderInfo lfFolderInfo = GetOrCreateLFFolder(folderPath, (Session)lfConn, options.ValidateFolder))
+            // The folder stays in the cache for later documents in the same path, so it is not
+            // disposed here.
+            FolderInfo lfFolderInfo = GetOrCreateLFFolder(folderPath, (Session)lfConn, options.ValidateFolder);
             {
                 DocumentInfo oldDocInfo = null;
 

@@ -32,8 +32,8 @@ namespace Obnevio.QuickFields.RepositoryAccess
                 {
                     // For example, "Field.Invoice" gives the field name "Invoice".
                     string fieldName = tokenName.Substring(fieldPrefixLength, tokenName.Length - fieldPrefixLength);
-                    // Existence is checked on the bare field name, but the token is added under
-                    // the full "Field." name.
+                    // Existence is checked on the full "Field." name, the name the token is
+                    // added under, so a token the resolver already holds is kept.
                     if (!tokenResolver.HasToken(tokenName))
                     {
                         // A value that is not a string, such as a multi-value field, becomes null.

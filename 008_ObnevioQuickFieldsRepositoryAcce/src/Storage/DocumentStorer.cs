@@ -656,6 +656,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                 }
 
                 int qfPageLocation = pageInsertLocation;
+                PageMergeAction pageMergeAction = options.PageMergeAction;
 
                 // loop thru the qf pages in order
                 for (int pageCount = pageInsertLocation; pageCount < (pageInsertLocation + document.PageCount); ++pageCount)
@@ -686,7 +687,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
 
 
                     // would inserting a page past bounds be ok?
-                    if ((options.PageMergeAction == PageMergeAction.Replace) && (numLfDocPages != null))
+                    if ((pageMergeAction == PageMergeAction.Replace) && (numLfDocPages != null))
                     {
                         // With OverwriteAll, pages are only overwritten in place. When the next
                         // target position is past the old document's last page, the loop stops and
@@ -699,18 +700,16 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                     }
                     try
                     { // unless overwriting existing pages, switch to document append
-                        if ((options.PageMergeAction != PageMergeAction.Replace) || ((numLfDocPages != null) && ((qfPageLocation + 1) > numLfDocPages)))
+                        if ((pageMergeAction != PageMergeAction.Replace) || ((numLfDocPages != null) && ((qfPageLocation + 1) > numLfDocPages)))
                         {
-                            // This assigns to the shared options object, not a local copy. Once
-                            // any page switches to append, every later page in this loop is
-                            // inserted, and so is every later document stored through this
-                            // instance.
-                            options.PageMergeAction = PageMergeAction.Append;
+                            // Once any page switches to append, every later page in this loop is
+                            // inserted. The options, and so later documents, keep their action.
+                            pageMergeAction = PageMergeAction.Append;
                         }
 
                         PageInfo newPageInfo;
 
-                        if (options.PageMergeAction == PageMergeAction.Replace)
+                        if (pageMergeAction == PageMergeAction.Replace)
                         {
                             newPageInfo = lfDocInfo.GetPageInfo(qfPageLocation + 1);
                             // Overwriting clears the old image, text, word locations and

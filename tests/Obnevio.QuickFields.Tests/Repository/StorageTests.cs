@@ -140,6 +140,27 @@ namespace Obnevio.QuickFields.Tests.Repository
             Assert.NotNull(repo.Entry(@"\In\Doc"));
         }
 
+        // Prepend puts the pages of every replacing document in front, not only those of the first one.
+        [Fact]
+        public void PrependPutsEachReplacingDocumentsPagesFirst()
+        {
+            var repo = new TestRepository();
+            repo.Storage.Options.AutoRename = false;
+            repo.Storage.Options.ReplaceExisting = true;
+            repo.Storage.Options.PageMergeAction = PageMergeAction.Prepend;
+            foreach (string text in new[] { "a", "b", "c" })
+            {
+                repo.Storage.Store(repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "1" } }, null, text));
+            }
+
+            Assert.Empty(repo.Errors);
+            using (var conn = repo.Connect())
+            using (DocumentInfo stored = Obnevio.RepositoryAccess.Document.GetDocumentInfo(repo.Entry(@"\In\Doc").Id, conn.ISession))
+            {
+                Assert.Equal(new[] { "c", "b", "a" }, Enumerable.Range(1, stored.PageCount).Select(p => stored.GetPageInfo(p).ReadTextPagePart()));
+            }
+        }
+
         // A class whose post-processes run at store: they run (through the post-processing service, on whole
         // documents) on the document before it is stored; it comes out named by its class.
         [Fact]

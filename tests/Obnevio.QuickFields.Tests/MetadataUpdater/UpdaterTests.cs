@@ -12,6 +12,7 @@ using Obnevio.QuickFields.MetadataUpdater.Conflicts;
 using Obnevio.QuickFields.MetadataUpdater.Items;
 using Obnevio.QuickFields.MetadataUpdater.Options;
 using Obnevio.QuickFields.MetadataUpdater.UI;
+using Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90;
 using Obnevio.UI;
 using Xunit;
 using ComponentFieldType = Obnevio.ComponentModel.FieldType;
@@ -344,6 +345,24 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
             context.RunUpdates();
 
             Assert.Equal(new[] { "x@Pass1", "y@Pass1", "z@Pass1" }, ran);
+        }
+
+        [Fact]
+        public void FieldValuesGoBackToTheirFieldsAndOnlyTheRestConflict()
+        {
+            var scenario = new UpdaterScenario();
+            QFFields fields = scenario.Invoice.Fields;
+            fields.SetFieldValue("Invoice Number", new object[] { "INV-1" });
+            fields.SetFieldValue("Gone", new object[] { "old" });
+            var conflicts = new List<string>();
+            var context = new UpdateContext(null);
+            context.Conflict += (s, e) => conflicts.Add(e.Request.ConflictMessage);
+            context.QueueUpdate(fields, new FieldValueStoreUpdater(), UpdatePass.Pass1);
+
+            context.RunUpdates();
+
+            Assert.Equal(new object[] { "INV-1" }, fields.GetFieldValue("Invoice Number"));
+            Assert.Equal(new[] { "The value of the field 'Gone' has no field to go to." }, conflicts);
         }
 
         private sealed class Recorder : UpdaterBase

@@ -24,8 +24,8 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
         protected override void OnRunUpdate()
         {
             QFCS.QFFields fields = Context.ItemToUpdate as QFCS.QFFields;
-            // A copy is taken before clearing, because every stored value is fed back through
-            // conflict resolution.
+            // A copy is taken before clearing: each field still in the collection gets its stored
+            // value back, and the values left over are fed through conflict resolution.
             LFCS.FieldValueStore originalValues = fields.CreateCopyOfFieldValues(true);
 
             fields.ClearFieldValues();
@@ -42,8 +42,10 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
                 foreach (LFCS.FieldProperties field in fields.Fields)
                 {
                     Context.FireStatusEvent(Resources.UpdatingFieldValueProgress, ++progressCount, maxCount, (int)progress); progress += stepProgress;
+                    fields.SetFieldValue(field, (object[])originalValues[field.Name]);
+                    originalValues.DeleteFieldValue(field.Name);
                 }
-                // Each non-empty original value raises a conflict. Skipped values are dropped,
+                // Each non-empty value left over raises a conflict. Skipped values are dropped,
                 // since the store has already been cleared.
                 if (originalValues.FieldCount > 0)
                 {

@@ -110,8 +110,8 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
                             engineToUpdate.TryGetEngineProperty<string>("PASSWORD", out encryptedPassword);
                             engineToUpdate.TryGetEngineProperty<bool>("USESSL", out useSSL);
 
-                            // The stored password is decrypted once here. The same SecureString is
-                            // written back below, even if the profile came from the cache.
+                            // The stored password is decrypted once here. The engine keeps it in its
+                            // encrypted form below, even if the profile came from the cache.
                             SecureString password = new SecureString(LFCEHelper.DecryptPassword(encryptedPassword));
                             ConnectionProfile profile = new ConnectionProfile(password);
                             profile.User = user;
@@ -149,7 +149,7 @@ namespace Obnevio.QuickFields.MetadataUpdater.Updaters.LFSO90
                                 engineToUpdate.SetEngineProperty("SERVER", profile.Server);
                                 engineToUpdate.SetEngineProperty("DATABASE", profile.Repository);
                                 engineToUpdate.SetEngineProperty("USERNAME", profile.User);
-                                engineToUpdate.SetEngineProperty("PASSWORD", password.Decrypt());
+                                engineToUpdate.SetEngineProperty("PASSWORD", encryptedPassword);
                                 engineToUpdate.SetEngineProperty("USESSL", profile.UseSSL);
                             }
                         }

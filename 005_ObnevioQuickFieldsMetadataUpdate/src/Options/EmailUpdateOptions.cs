@@ -115,19 +115,16 @@ namespace Obnevio.QuickFields.MetadataUpdater.Options
         // from the EmailLogSettings object
         private void LoadValueIntoUI(MetadataUpdater.EmailLogSettings settings)
         {
-            // When emailing is off, the other controls keep their current contents, and the next
-            // apply writes those contents into the settings.
+            // Every control is loaded, also when emailing is off, so the next apply writes back
+            // what the settings hold.
             this.uxEmailUpdateLog.Checked = settings.EmailUpdateLog;
-            if (this.uxEmailUpdateLog.Checked)
-            {
-                this.uxOnlyIfConflicts.Checked = settings.OnlyIfConflict;
-                this.uxOnlyIfItemsWereAddedOrDeleted.Checked = settings.OnlyIfAddedOrRemoved;
-                this.uxOnlyIfUnattended.Checked = settings.OnlyIfUnattended;
-                this.uxToList.Text = settings.ToList;
-                this.uxCCList.Text = settings.CCList;
-                this.uxSubject.Text = settings.EmailSubject;
-                this.uxBody.Text = settings.EmailBody;
-            }
+            this.uxOnlyIfConflicts.Checked = settings.OnlyIfConflict;
+            this.uxOnlyIfItemsWereAddedOrDeleted.Checked = settings.OnlyIfAddedOrRemoved;
+            this.uxOnlyIfUnattended.Checked = settings.OnlyIfUnattended;
+            this.uxToList.Text = settings.ToList;
+            this.uxCCList.Text = settings.CCList;
+            this.uxSubject.Text = settings.EmailSubject;
+            this.uxBody.Text = settings.EmailBody;
             // Runs after the check box is loaded, because the enabled state depends on it.
             UpdateUIState();
         }

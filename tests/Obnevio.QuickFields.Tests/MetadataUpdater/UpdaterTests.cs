@@ -256,6 +256,17 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
                 Assert.True(saved.EmailUpdateLog, "email");
                 Assert.Equal("clerk@example.com", saved.ToList);
                 saved.EmailUpdateLog = false;
+
+                // With e-mailing off, a page shown and applied keeps the stored recipients and conditions.
+                saved.OnlyIfConflict = true;
+                using (var again = new EmailUpdateOptions())
+                {
+                    again.ShowPage();
+                    again.ApplyChanges();
+                }
+                Assert.Equal("clerk@example.com", saved.ToList);
+                Assert.True(saved.OnlyIfConflict, "condition");
+                saved.OnlyIfConflict = false;
             }
         }
 

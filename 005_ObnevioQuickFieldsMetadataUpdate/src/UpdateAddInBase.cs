@@ -641,7 +641,9 @@ namespace Obnevio.QuickFields.MetadataUpdater
             }
             if (emailLogSettings.OnlyIfUnattended)
             {
-                sendEmail &= sendEmail;
+                // An unattended run is required: alone it is the condition, with the others it
+                // must hold as well.
+                sendEmail = (sendEmail || onlyIfUnAttendedMet) && BPManager.Application.IsSilent;
                 onlyIfUnAttendedMet = false;
             }
 

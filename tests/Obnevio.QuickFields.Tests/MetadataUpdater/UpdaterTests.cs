@@ -315,11 +315,18 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
                     // Run again: nothing conflicts any more, so nothing is mailed.
                     UpdaterScenario.Run(new QFSessionUpdateAddIn(), scenario.Session, AddInExecutionSource.SessionOpen, true);
                     Assert.Single(smtp.Messages);
+
+                    // Only if unattended: this run shows no dialog, so it is mailed.
+                    email.OnlyIfConflict = false;
+                    email.OnlyIfUnattended = true;
+                    UpdaterScenario.Run(new QFSessionUpdateAddIn(), scenario.Session, AddInExecutionSource.SessionOpen, true);
+                    Assert.Equal(2, smtp.Messages.Count);
                 }
             }
             finally
             {
                 email.EmailUpdateLog = false;
+                email.OnlyIfUnattended = false;
                 BPManager.Instance.CurrentSession = null;
             }
         }

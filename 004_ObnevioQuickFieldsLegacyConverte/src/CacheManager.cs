@@ -526,9 +526,8 @@ namespace Obnevio.QuickFields.LegacyConverter
                 GetCachedItemDirectory(sessionId, ItemType.Session, sessionId, ObjectType.Session, ref ext, ref itemDir);
                 var file = "*" + ext;
 
-                // Directory.GetFiles throws DirectoryNotFoundException if no session with this id
-                // was ever cached. Only the id check above returns MinValue.
-                var files = Directory.GetFiles(itemDir, file, SearchOption.TopDirectoryOnly).ToList();
+                // A session that was never cached has no folder, and so no files.
+                var files = Directory.Exists(itemDir) ? Directory.GetFiles(itemDir, file, SearchOption.TopDirectoryOnly).ToList() : new List<string>();
 
                 if (files.Count > 0)
                 {

@@ -147,6 +147,12 @@ namespace Obnevio.QuickFields.Tests.Rest
         }
 
         [Fact]
+        public void CacheQueriesOfAnUncachedIdFindNothing()
+        {
+            Assert.Equal(DateTime.MinValue, CacheManager.GetCachedSessionModificationDate(999999));
+        }
+
+        [Fact]
         public void DownloadOfAMissingSessionFails()
         {
             var ex = Assert.ThrowsAny<Exception>(() => new Downloader(fixture.Url).DownloadSession(999999));

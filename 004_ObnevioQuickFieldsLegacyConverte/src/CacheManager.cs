@@ -550,9 +550,8 @@ namespace Obnevio.QuickFields.LegacyConverter
                 GetCachedItemDirectory(documentClassid, ItemType.DocumentClass, documentClassid, ObjectType.DocumentClass, ref ext, ref itemDir);
                 var file = "*" + ext;
 
-                // Directory.GetFiles throws DirectoryNotFoundException if no document class with
-                // this id was ever cached.
-                var files = Directory.GetFiles(itemDir, file, SearchOption.TopDirectoryOnly).ToList();
+                // A document class that was never cached has no folder, and so no files.
+                var files = Directory.Exists(itemDir) ? Directory.GetFiles(itemDir, file, SearchOption.TopDirectoryOnly).ToList() : new List<string>();
 
                 if (files.Count > 0)
                 {

@@ -150,6 +150,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         public void CacheQueriesOfAnUncachedIdFindNothing()
         {
             Assert.Equal(DateTime.MinValue, CacheManager.GetCachedSessionModificationDate(999999));
+            Assert.Equal(DateTime.MinValue, CacheManager.GetCachedDocumentClassModificationDate(999999));
         }
 
         [Fact]

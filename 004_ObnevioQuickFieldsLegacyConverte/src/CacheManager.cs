@@ -579,7 +579,7 @@ namespace Obnevio.QuickFields.LegacyConverter
                 GetCachedItemDirectory(sessionId, ItemType.Session, sessionId, ObjectType.Session, ref ext, ref itemDir);
                 var file = "*" + ext;
 
-                var files = Directory.GetFiles(itemDir, file, SearchOption.TopDirectoryOnly).ToList();
+                var files = Directory.Exists(itemDir) ? Directory.GetFiles(itemDir, file, SearchOption.TopDirectoryOnly).ToList() : new List<string>();
                 var settings = new XmlReaderSettings
                 { 
                     IgnoreComments = true,

@@ -151,6 +151,7 @@ namespace Obnevio.QuickFields.Tests.Rest
         {
             Assert.Equal(DateTime.MinValue, CacheManager.GetCachedSessionModificationDate(999999));
             Assert.Equal(DateTime.MinValue, CacheManager.GetCachedDocumentClassModificationDate(999999));
+            Assert.Empty(CacheManager.GetCachedSessionDocumentClasses(999999));
         }
 
         [Fact]

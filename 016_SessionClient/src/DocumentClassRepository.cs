@@ -47,7 +47,6 @@ namespace SessionClient
         {
             if (!restDocumentClasses.ContainsKey(documentClass.Id))
             {
-                documentClasses.Add(documentClass);
                 // Only positive Ids can exist on the server; anything else is queued for creation
                 // without a request.
                 if (documentClass.Id > 0)
@@ -90,6 +89,7 @@ namespace SessionClient
                 {
                     documentClassStatuses.Add(PublishStatus.ToBeCreated);
                 }
+                documentClasses.Add(documentClass);
             }
         }
 
@@ -200,8 +200,7 @@ namespace SessionClient
         }
 
         /// <summary>
-        /// The status is removed only if one exists at that index, since the status list can be
-        /// shorter than the class list.
+        /// The status is removed only if one exists at that index.
         /// </summary>
         public bool RemoveAt(int idx)
         {

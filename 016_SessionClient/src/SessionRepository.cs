@@ -263,10 +263,6 @@ namespace SessionClient
             if (restSessions.ContainsKey(session.Id) == true)
                 return;
 
-            // The session is listed before its existence is checked, so sessions and
-            // sessionStatuses stay aligned by index in every branch.
-            sessions.Add(session);
-
             // Even if the session id is 0 it's due to repository instantiation -> not considered as an error.
             if (session.Id > 0)
             {
@@ -291,6 +287,10 @@ namespace SessionClient
                         throw;
                 }
 
+                // The session is listed once its existence check has not thrown, so sessions and
+                // sessionStatuses stay aligned by index in every branch.
+                sessions.Add(session);
+
                 // A session missing on the server is recreated; it gets no rest entry here, which
                 // AddRestSession supplies after posting.
                 if (restSession == null || restSession.Id == 0) // Not existing, new repository sessions has to be posted.
@@ -308,6 +308,7 @@ namespace SessionClient
             }
             else
             {
+                sessions.Add(session);
                 this.sessionStatuses.Add(PublishStatus.ToBeCreated);
             }
         }

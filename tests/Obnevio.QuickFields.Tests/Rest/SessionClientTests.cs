@@ -76,6 +76,22 @@ namespace Obnevio.QuickFields.Tests.Rest
             Assert.Equal(PublishStatus.CreateFailed, sessions.GetSessionStatus(0));
         }
 
+        [Fact]
+        public void AnItemWhoseServerCheckFailsIsNotListed()
+        {
+            var refused = new HttpConnector(fixture.Server.BaseUri, "Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("nobody:wrong")));
+            var classes = new DocumentClassRepository();
+            Assert.ThrowsAny<Exception>(() => classes.Add(refused, new App.DocumentClass { Id = 1, Name = "refused" }));
+            classes.Add(null, new App.DocumentClass { Name = "new" });
+            Assert.Equal("new", classes.GetDocumentClass(0).Name);
+            Assert.Equal(PublishStatus.ToBeCreated, classes.GetDocumentClassStatus(0));
+
+            var sessions = new SessionRepository();
+            Assert.ThrowsAny<Exception>(() => sessions.Add(refused, new App.Session { Id = 1, Name = "refused" }));
+            sessions.Add(null, new App.Session { Name = "new" });
+            Assert.Equal("new", sessions.GetSession(0).Name);
+        }
+
         private sealed class ShortReadStream : MemoryStream
         {
             public ShortReadStream(byte[] data) : base(data) { }

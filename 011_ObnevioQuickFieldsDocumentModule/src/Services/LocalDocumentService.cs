@@ -7,9 +7,11 @@ using Obnevio.QuickFields.ViewModels;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading.Tasks;
@@ -285,7 +287,7 @@ namespace Obnevio.QuickFields.DocumentModule.Services
                 // Obviously the file could not have been deserialized if the stream has no length.
                 if (stream.Length > 0)
                 {
-                    IFormatter formatter = new BinaryFormatter();
+                    IFormatter formatter = new BinaryFormatter { Binder = new DocumentFileBinder() };
                     doc = formatter.Deserialize(stream) as Document;
                     stream.Close();
                 }
@@ -325,5 +327,41 @@ namespace Obnevio.QuickFields.DocumentModule.Services
         private readonly IBatchService batchManager;
         private readonly IConfigurationService configService;
         private readonly DocumentLoadedEvent loadEvent;
+
+        /// <summary>
+        /// Lets a document file bring back only the types that <see cref="SaveDocument"/> writes: the document,
+        /// its pages, errors and class, and the collections and plain values its tokens hold. A file holding any
+        /// other type fails to load, as a damaged file does.
+        /// </summary>
+        private sealed class DocumentFileBinder : SerializationBinder
+        {
+            private static readonly HashSet<Type> AdmittedTypes = new HashSet<Type>
+            {
+                typeof(Document), typeof(Page), typeof(DocumentError), typeof(ConfigurationItem), typeof(ConfigurationType), typeof(DocumentReviewState),
+                typeof(ObservableCollectionEx<>), typeof(ObservableCollection<>), typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>), typeof(HashSet<>),
+                typeof(object), typeof(string), typeof(bool), typeof(char), typeof(sbyte), typeof(byte), typeof(short), typeof(ushort), typeof(int), typeof(uint),
+                typeof(long), typeof(ulong), typeof(float), typeof(double), typeof(decimal), typeof(DateTime), typeof(TimeSpan),
+                // The framework's own parts of those collections: their comparers and the observable collection's monitor.
+                typeof(string).Assembly.GetType("System.Collections.Generic.GenericEqualityComparer`1"), typeof(string).Assembly.GetType("System.OrdinalComparer"),
+                typeof(ObservableCollection<>).GetNestedType("SimpleMonitor", BindingFlags.NonPublic)
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsAdmitted(type))
+                {
+                    throw new SerializationException("A document file may not hold the type " + typeName + ".");
+                }
+                return type;
+            }
+
+            private static bool IsAdmitted(Type type)
+            {
+                return type.IsGenericType
+                    ? AdmittedTypes.Contains(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsAdmitted)
+                    : AdmittedTypes.Contains(type);
+            }
+        }
     }
 }

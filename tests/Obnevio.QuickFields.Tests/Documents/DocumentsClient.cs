@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Practices.Prism.PubSubEvents;
@@ -95,6 +96,14 @@ namespace Obnevio.QuickFields.Tests.Documents
             {
                 return (Document)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
             }
+        }
+
+        /// <summary>
+        /// The document in the file as the local store loads it at the program's start (that start itself needs WPF).
+        /// </summary>
+        public Document LoadAtStart(string file)
+        {
+            return (Document)typeof(LocalDocumentService).GetMethod("LoadDocument", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Store, new object[] { file });
         }
 
         public static void WaitFor(Func<bool> condition, string what)

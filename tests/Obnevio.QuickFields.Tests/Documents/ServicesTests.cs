@@ -1,6 +1,12 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using Obnevio.QuickFields.Configuration;
 using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.Interfaces;
 using Obnevio.QuickFields.Models;
@@ -88,6 +94,42 @@ namespace Obnevio.QuickFields.Tests.Documents
                 client.Events.GetEvent<DocumentStoredEvent>().Publish(document);
                 Assert.False(File.Exists(file));
                 Assert.Same(document, Assert.Single(removed));
+            }
+        }
+
+        // The store loads back what it saved; a file in its folder that holds no document is refused.
+        [Fact]
+        public void StoreLoadsItsDocumentsAndRefusesOtherFiles()
+        {
+            using (var client = new DocumentsClient())
+            {
+                Document document = client.Capture("Invoice 1", new[] { new DocumentError("Read", false, "OCR", 1, 1) }, "a", "b");
+                document.SetFieldValue("Customer", "A-1");
+                document.SetFieldValue("Lines", new List<object> { "x", 2m, 3L, new DateTime(2024, 5, 1), true });
+                document.SetFieldValue("Scan", new byte[] { 1, 2 });
+                document.SetFieldVerification("Customer", false);
+                document.AddToken("_Tag.Paid_", "yes", true);
+                document.Pages[1].AddToken("Barcodes", new List<string> { "123" }, true);
+                document.SessionConfiguration = new ConfigurationItem("Session", null, "s", ConfigurationType.Session, null, DateTime.UtcNow) { LastAccessed = DateTime.UtcNow };
+                document.Status = DocumentReviewState.NeedsReview;
+                client.Validation.Validate(document, new[] { new FieldDefinition { Name = "Total", IsRequired = true } }, null);
+                client.Events.GetEvent<DocumentUpdatedEvent>().Publish(new DocumentUpdatedEventArgs(document, DocumentChanges.Fields, null, true));
+
+                Document loaded = client.LoadAtStart(client.StoredFile(document));
+                Assert.Equal(new object[] { "x", 2m, 3L, new DateTime(2024, 5, 1), true }, (List<object>)loaded.GetFieldValue("Lines"));
+                Assert.False(loaded.Fields.Single(f => f.Name == "Customer").IsVerified);
+                Assert.Equal("Paid", loaded.Tags.Single().Name);
+                Assert.Equal("123", ((List<string>)loaded.Pages[1].Tokens["Barcodes"]).Single());
+                Assert.Equal("Read", loaded.Errors.Single().Message);
+                Assert.Equal(950, loaded.ValidationErrors.Single().ErrorCode);
+                Assert.Equal("Session", loaded.SessionConfiguration.Name);
+
+                string other = Path.Combine(Path.GetDirectoryName(client.StoredFile(document)), "other.qfd");
+                using (Stream stream = File.Create(other))
+                {
+                    new BinaryFormatter().Serialize(stream, new Hashtable { { "Name", "Invoice 2" } });
+                }
+                Assert.IsType<SerializationException>(Assert.Throws<TargetInvocationException>(() => client.LoadAtStart(other)).InnerException);
             }
         }
     }

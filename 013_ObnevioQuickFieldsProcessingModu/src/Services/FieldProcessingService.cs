@@ -473,7 +473,11 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
                             }
                         }
 
-                        xreader.ReadEndElement(); // CONFIG
+                        // After a failed last Process the reader is already past CONFIG's end.
+                        if (!xreader.EOF)
+                        {
+                            xreader.ReadEndElement(); // CONFIG
+                        }
 
                     }
                 }

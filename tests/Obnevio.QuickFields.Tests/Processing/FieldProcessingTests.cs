@@ -114,6 +114,18 @@ namespace Obnevio.QuickFields.Tests.Processing
             Assert.Equal("Berlin (1001)", document.GetFieldValue("City"));
         }
 
+        // A last process that can't be read is skipped; the processes before it still run.
+        [Fact]
+        public void UnreadableLastProcessLeavesTheOthers()
+        {
+            ProcessingClient client = new ProcessingClient(ProcessingClient.Class("TestInvoice",
+                RevisionProcesses().Replace("</RevisionProcesses>", "<Process Enabled=\"true\" Type=\"Unknown\"><Name>Other</Name></Process></RevisionProcesses>")));
+
+            Document document = CreatedDocument(client, "1001");
+
+            Assert.Equal("Acme", document.GetFieldValue("CustomerName"));
+        }
+
         // The UI asks which processes use, set or verify a field.
         [Fact]
         public void FieldQueriesNameTheProcesses()

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Drawing;
+using System.Drawing.Imaging;
 using Obnevio.QuickFields.Interfaces;
 using Obnevio.QuickFields.Models;
 
@@ -18,10 +19,12 @@ namespace Obnevio.QuickFields.ProcessingModule.Services
                 {
                     using (Image image = new Bitmap(tempStream))
                     {
+                        // The file's format is taken before rotating (a rotated image may report
+                        // a bitmap in memory instead, which is written as PNG), and the file is
+                        // written again in it.
+                        ImageFormat format = image.RawFormat;
                         image.RotateFlip(GetRotateOption(degree));
-                        // Saving without a format argument lets System.Drawing pick the encoder,
-                        // which may not match the file's original format.
-                        image.Save(page.ImageFile);
+                        image.Save(page.ImageFile, format);
                     }
                 }
             }

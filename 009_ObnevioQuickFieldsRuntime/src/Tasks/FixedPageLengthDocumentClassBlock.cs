@@ -90,10 +90,9 @@ namespace Obnevio.QuickFields.Runtime.Tasks
                                   // document built from it.
                                   page.SetToken(token, false);
                                 }
-                                this.queuedDocument = document;
-                                // The document is held in queuedDocument and its pages follow it;
-                                // the null result is passed over at completion.
-                                return null;
+                                // The document is passed on and held in queuedDocument by the
+                                // completion block, in order with the pages before and after it.
+                                return document;
                             }
                             else
                             {
@@ -158,10 +157,15 @@ namespace Obnevio.QuickFields.Runtime.Tasks
                                     DataFlowBlock.SendAsync(source, doc);
                                 }
                             }
+                            else if (item is RuntimeDocument && ((RuntimeDocument)item).Pages.Count > 0)
+                            {
+                                // A document whose pages follow it is held for them; it does not
+                                // close the pages collected so far.
+                                queuedDocument = (RuntimeDocument)item;
+                            }
                             else if (item != null && pages.Count > 0)
                             {
-                                // A non-page item (not the null that a document held in
-                                // queuedDocument leaves) closes the pages collected so far into a
+                                // A non-page item closes the pages collected so far into a
                                 // document, even if fewer than MaximumPages.
                                 var doc = CreateDocument(pages, MaximumPages);
                                 DataFlowBlock.SendAsync(source, doc);

@@ -60,6 +60,30 @@ namespace Obnevio.QuickFields.Tests.Runtime
         }
 
         [Fact]
+        public void AFixedLengthClassKeepsEachDocumentWithItsOwnPages()
+        {
+            string dir = NewOutputDirectory();
+            var config = Class("FixedTwo", dir, identify: false);
+            config.DocumentPageLength = 2;
+            config.CanBeParallelized = true;
+            config.IsSingleDocumentProcessing = true;
+            var items = new List<RuntimeItem>();
+            foreach (int first in new[] { 11, 21 })
+            {
+                var document = new RuntimeDocument { ID = "Doc" + first };
+                document.AddPage(Page(first));
+                document.AddPage(Page(first + 1));
+                // As the client sends them: the document, then its pages.
+                items.Add(document);
+                items.AddRange(document.Pages);
+            }
+
+            var documents = Run(new DocumentClassRuntime(config), items);
+
+            Assert.Equal(new[] { "Doc11", "Doc21" }, documents.Where(d => d.Pages.Count > 0).OrderBy(d => d.Pages[0].ID).Select(d => d.ID));
+        }
+
+        [Fact]
         public void ProcessesOnePageSynchronously()
         {
             string dir = NewOutputDirectory();

@@ -158,9 +158,11 @@ namespace Obnevio.QuickFields.Runtime.Tasks
 
             // Only after the identification loop has drained the buffer and exited are all class
             // blocks and the unidentified block completed. This means no item can be routed to a
-            // block that has already completed.
+            // block that has already completed. A loop that failed is reported before that.
             Task.Run(act).ContinueWith(t =>
             {
+                if (t.IsFaulted)
+                    RaiseExceptionOccurredEvent(t.Exception.InnerException);
                 foreach (var kvp in documentClasses)
                 {
                     kvp.Value.Complete();

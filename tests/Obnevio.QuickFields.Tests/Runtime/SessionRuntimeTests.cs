@@ -74,6 +74,22 @@ namespace Obnevio.QuickFields.Tests.Runtime
         }
 
         [Fact]
+        public void ReportsARoutingFailureWithTheSessionName()
+        {
+            string dir = NewOutputDirectory();
+            // The second class takes page 3, and the page keeps that class's position into a session with one class.
+            var page = Page(3);
+            Run(new SessionRuntime(Session(dir, Class("FixedNone", dir), Class("TestOdd", dir)), "ctx"), new RuntimeItem[] { page });
+            var errors = new List<string>();
+            var runtime = new SessionRuntime(Session(dir, Class("TestOdd", dir)), "ctx");
+            runtime.ExceptionOccurred += (sender, e) => { lock (errors) errors.Add(sender + ": " + e.GetType().Name); };
+
+            Run(runtime, new RuntimeItem[] { page });
+
+            Assert.Equal(new[] { "Session: KeyNotFoundException" }, errors);
+        }
+
+        [Fact]
         public void IdentificationPicksTheLowestMatchingClassAndSendsTheRestToUnidentified()
         {
             string dir = NewOutputDirectory();

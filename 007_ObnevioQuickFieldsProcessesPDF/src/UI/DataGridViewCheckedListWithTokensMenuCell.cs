@@ -88,8 +88,7 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
         }
 
         /// <summary>
-        /// Created lazily on first read; SetValue reads the backing field directly, so Items must
-        /// have been read before a value is set.
+        /// Created lazily on first read.
         /// </summary>
         [Browsable(false)]
         public StringCollection Items
@@ -112,14 +111,14 @@ namespace Obnevio.QuickFields.Processes.PDF.UI
             List<string> stringValue = value as List<string> ?? new List<string>();
             // A one-element list is token mode only when that element is not an option; ["A"] with
             // "A" in Items stays in list mode.
-            displayingToken = stringValue.Count == 1 && !string.IsNullOrEmpty(stringValue[0]) && !items.Contains(stringValue[0]);
+            displayingToken = stringValue.Count == 1 && !string.IsNullOrEmpty(stringValue[0]) && !Items.Contains(stringValue[0]);
             if (!displayingToken)
             {
                 // A fresh off-screen list box is built on every set so Paint can render the ticks
                 // as an image; it is never added to a form.
                 displayControl = new CheckedListBox();
                 displayControl.BorderStyle = BorderStyle.None;
-                for (int i = 0; i < items.Count; i++)
+                for (int i = 0; i < Items.Count; i++)
                 {
                     displayControl.Items.Add(items[i]);
                     // Ticks are matched by exact string, so duplicates in the value tick an option

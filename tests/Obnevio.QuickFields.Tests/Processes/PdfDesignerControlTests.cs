@@ -128,5 +128,18 @@ namespace Obnevio.QuickFields.Tests.Processes
                 grid.Dispose();
             }
         }
+
+        [Fact]
+        public void CheckedListCellTakesAValueBeforeItsOptionsAreRead()
+        {
+            // Ticks, and a single entry that is no option.
+            var ticked = new DataGridViewCheckedListWithTokensMenuCell();
+            ticked.Value = new List<string>();
+            var text = new DataGridViewCheckedListWithTokensMenuCell();
+            text.Value = new List<string> { "Red" };
+
+            Assert.Empty((List<string>)ticked.Value);
+            Assert.Equal(new[] { "Red" }, (List<string>)text.Value);
+        }
     }
 }

@@ -407,13 +407,14 @@ namespace Obnevio.QuickFields.Scripting
         }
 
         /// <summary>
-        /// Each message goes to up to two targets: the live viewer and the process results. A
-        /// target that is null is skipped, so with neither present the message is dropped.
+        /// Each message goes to up to two targets: the process results, and with includeLog the
+        /// live viewer, the log WriteLogMessage writes to. A target that is null is skipped, so
+        /// with neither present the message is dropped.
         /// </summary>
         private void WriteOutputMessage(Obnevio.BatchProcessor.ComponentModel.OutputMessage message, bool includeLog)
         {
             // The viewer can be absent, for example in a run without one, hence the check.
-            if (Obnevio.BatchProcessor.BPManager.Instance.OutputViewer != null)
+            if (includeLog && Obnevio.BatchProcessor.BPManager.Instance.OutputViewer != null)
                  Obnevio.BatchProcessor.BPManager.Instance.OutputViewer.AddMessage(message);   
             
             if (Obnevio.BatchProcessor.BPManager.Instance.ProcessResults != null)

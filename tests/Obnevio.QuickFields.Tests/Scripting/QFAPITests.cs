@@ -22,8 +22,8 @@ namespace Obnevio.QuickFields.Tests.Scripting
             var e = ScriptHost.Create<AfterDocumentProcessedArgs>(document);
             QFAPI api = e.API;
 
-            api.WriteMessage("info");
-            api.WriteWarningMessage("warn", e.Document);
+            api.WriteMessage("info", true);
+            api.WriteWarningMessage("warn", true, e.Document);
             api.WriteErrorMessage("error", true, e.Document);
             api.WriteLogMessage("log only");
 
@@ -40,6 +40,21 @@ namespace Obnevio.QuickFields.Tests.Scripting
             BPManager.Instance.ProcessResults = null;
             api.WriteMessage("nowhere");
             api.WriteLogMessage("nowhere");
+        }
+
+        [Fact]
+        public void MessagesLeftOutOfTheLogGoToTheResultsOnly()
+        {
+            var session = ScriptHost.Open();
+            var e = ScriptHost.Create<AfterDocumentProcessedArgs>(ScriptHost.Document(session.ClassManager[0], "p1.tif"));
+            QFAPI api = e.API;
+
+            api.WriteMessage("info");
+            api.WriteWarningMessage("warn", false);
+            api.WriteErrorMessage("error", e.Document);
+
+            Assert.Empty(ScriptHost.Messages);
+            Assert.Equal(new[] { "info", "warn", "error" }, BPManager.Instance.ProcessResults.Messages.Select(m => m.Text));
         }
 
         [Fact]

@@ -410,19 +410,16 @@ namespace BPPDFProcessor
                                     }
                                 }
 
-                                // The first invalid index only stores a warning. A second one
-                                // prints it and switches the group to page and tab order.
+                                // An invalid index prints a warning and switches the group to
+                                // page and tab order.
                                 if (index == -1)
                                 {
                                     if (indexWarning == null)
                                     {
                                         indexWarning = MakeErrorMessage(group.Name, field.Caption, match.Value, PDFFieldResult.InvalidIndex);
                                     }
-                                    else
-                                    {
-                                        this.PrintMessage(indexWarning, messages, BPStatusMessageType.bpStatusTypeWarning);
-                                        useIndex = false;
-                                    }
+                                    this.PrintMessage(indexWarning, messages, BPStatusMessageType.bpStatusTypeWarning);
+                                    useIndex = false;
                                 }
                                 else if (results.FindIndex(x => x.Key == index) != -1)
                                 {

@@ -573,7 +573,17 @@ namespace Obnevio.QuickFields.MetadataUpdater
 
         private void OnExecuteHelper(object state)
         {
-            OnExecute((UpdateContext)state);
+            try
+            {
+                OnExecute((UpdateContext)state);
+            }
+            catch (Exception ex)
+            {
+                // On the worker thread an exception would end the process, and the dialog would
+                // wait for a finish that never comes: it is logged and the update finished.
+                ((UpdateContext)state).WriteLogMessage(ex.Message);
+                HandleUpdateFinished(state, EventArgs.Empty);
+            }
         }
 
         private void HandleRefreshTimerTick(object sender, System.Timers.ElapsedEventArgs e)

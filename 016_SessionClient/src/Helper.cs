@@ -267,9 +267,9 @@ namespace SessionClient
 
         public static string ConvertToJsonString(string inputString)
         {
-            // The whole string is lowercased, so "FirstName" becomes "firstname". This does not
-            // undo ConvertFromJsonString.
-            return inputString.ToLower();
+            // Only the first character changes, so "FirstName" becomes "firstName". This undoes
+            // ConvertFromJsonString.
+            return inputString.Length == 0 ? inputString : char.ToLower(inputString[0]) + inputString.Substring(1);
         }
     }
 }

@@ -689,13 +689,12 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                     // would inserting a page past bounds be ok?
                     if ((pageMergeAction == PageMergeAction.Replace) && (numLfDocPages != null))
                     {
-                        // With OverwriteAll, pages are only overwritten in place. When the next
-                        // target position is past the old document's last page, the loop stops and
-                        // the remaining incoming pages are not stored. For example, with 3 old
-                        // pages and 5 incoming pages, pages 4 and 5 are dropped.
+                        // Pages are overwritten in place up to the old document's last page; past
+                        // it the remaining incoming pages are appended. For example, with 3 old
+                        // pages and 5 incoming pages, pages 4 and 5 are appended.
                         if ((qfPageLocation + 1) > numLfDocPages)
                         {
-                            break;
+                            pageMergeAction = PageMergeAction.Append;
                         }
                     }
                     try
@@ -745,9 +744,16 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                             {
                                 WritePagePart(newPageInfo, PagePart.Text, fs);
                             }
-                            using (Stream fs = document.GetLocationsStream(relativePageCount))
+                            try
                             {
-                                WritePagePart(newPageInfo, PagePart.Locations, fs);
+                                using (Stream fs = document.GetLocationsStream(relativePageCount))
+                                {
+                                    WritePagePart(newPageInfo, PagePart.Locations, fs);
+                                }
+                            }
+                            catch (ArgumentException)
+                            {
+                                //stream does not exist, do not persist.
                             }
                         }
 
@@ -806,7 +812,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                             total += read;
                             writeStream.Write(buffer, 0, read);
                         }
-                    } while (read == BUFFERSIZE);
+                    } while (read > 0);
 
                 }
             }
@@ -1158,7 +1164,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                         {
                             ms.Write(buffer, 0, read);
                         }
-                    } while (read == BUFFERSIZE);
+                    } while (read > 0);
                     ms.Flush();
                 }
             }
@@ -1177,7 +1183,7 @@ namespace Obnevio.QuickFields.RepositoryAccess.Storage
                             {
                                 textWriter.Write(buffer, 0, read);
                             }
-                        } while (read == BUFFERSIZE);
+                        } while (read > 0);
                         textWriter.Flush();
                     }
                 }

@@ -200,6 +200,9 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
     /// </summary>
     internal sealed class DialogSessionUpdateAddIn : QFSessionUpdateAddIn
     {
+        /// <summary>An iterative update queued before the session's own.</summary>
+        public UpdaterBase FirstUpdate { get; set; }
+
         protected override bool ShowUpdaterDialog
         {
             get { return true; }
@@ -209,6 +212,10 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
         {
             try
             {
+                if (FirstUpdate != null)
+                {
+                    context.QueueUpdate(Item, FirstUpdate, UpdatePass.IterativeUpdate);
+                }
                 base.OnExecute(context);
             }
             finally

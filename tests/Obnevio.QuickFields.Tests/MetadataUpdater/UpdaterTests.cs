@@ -164,6 +164,18 @@ namespace Obnevio.QuickFields.Tests.MetadataUpdater
             Assert.True(int.Parse(updates) > 10);
         }
 
+        // An update that throws on the dialog's worker thread is logged and finishes the dialog, not the process.
+        [Fact]
+        public void AnUpdateFailingBehindTheDialogIsLoggedAndClosesIt()
+        {
+            var scenario = new UpdaterScenario();
+            var failing = new Recorder(new List<string>(), c => { throw new InvalidOperationException("broken"); }, true);
+
+            UpdaterScenario.Run(new DialogSessionUpdateAddIn { FirstUpdate = failing }, scenario.Session, AddInExecutionSource.SessionOpen);
+
+            Assert.Contains("broken", File.ReadAllText(scenario.LogFiles().Single()));
+        }
+
         [Fact]
         public void TemplateNotFoundIsAnsweredWithAnotherTemplate()
         {

@@ -87,6 +87,11 @@ namespace Obnevio.QuickFields.Tests.Processes
             Assert.Equal(new object[] { "Pears", "Apples", "Plums" }, (object[])noIndex.Tokens.GetToken("Items").TokenValueEx);
             Assert.Contains(noIndex.Messages.Messages, m => m.Key == BPStatusMessageType.bpStatusTypeWarning && m.Value.Contains("Items"));
 
+            // A single caption without a valid index ("Item 3" gives an empty group) also falls back, with a warning.
+            BPDocument oneInvalid = Run(Template(@"Item ([12]?)"), ProcessHost.TempCopy("form.pdf"));
+            Assert.Equal(new object[] { "Pears", "Apples", "Plums" }, (object[])oneInvalid.Tokens.GetToken("Items").TokenValueEx);
+            Assert.Contains(oneInvalid.Messages.Messages, m => m.Key == BPStatusMessageType.bpStatusTypeWarning && m.Value.Contains("Item 3"));
+
             BPDocument badPattern = Run(Template(@"Item (\d"), ProcessHost.TempCopy("form.pdf"));
             Assert.Equal(new object[0], (object[])badPattern.Tokens.GetToken("Items").TokenValueEx);
             Assert.Contains(badPattern.Messages.Messages, m => m.Value.StartsWith("Group Items is using an invalid regular expression"));

@@ -9,6 +9,7 @@ using Obnevio.QuickFields.Connection;
 using Obnevio.QuickFields.Events;
 using Obnevio.QuickFields.Models;
 using Obnevio.QuickFields.ProcessingModule.Services;
+using Obnevio.QuickFields.RepositoryAccess.Storage;
 using Obnevio.QuickFields.Services;
 using Obnevio.RepositoryAccess;
 using Xunit;
@@ -161,6 +162,25 @@ namespace Obnevio.QuickFields.Tests.Repository
             }
         }
 
+        // Replace overwrites the old pages in place and appends the incoming pages past the old last page.
+        [Fact]
+        public void ReplaceOverwritesTheOldPagesAndAppendsTheRest()
+        {
+            var repo = new TestRepository();
+            repo.Storage.Options.AutoRename = false;
+            repo.Storage.Options.ReplaceExisting = true;
+            repo.Storage.Options.PageMergeAction = PageMergeAction.Replace;
+            repo.Storage.Store(repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "1" } }, null, "a"));
+            repo.Storage.Store(repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "1" } }, null, "b", "c"));
+
+            Assert.Empty(repo.Errors);
+            using (var conn = repo.Connect())
+            using (DocumentInfo stored = Obnevio.RepositoryAccess.Document.GetDocumentInfo(repo.Entry(@"\In\Doc").Id, conn.ISession))
+            {
+                Assert.Equal(new[] { "b", "c" }, Enumerable.Range(1, stored.PageCount).Select(p => stored.GetPageInfo(p).ReadTextPagePart()));
+            }
+        }
+
         // A class whose post-processes run at store: they run (through the post-processing service, on whole
         // documents) on the document before it is stored; it comes out named by its class.
         [Fact]
@@ -203,6 +223,84 @@ namespace Obnevio.QuickFields.Tests.Repository
             Assert.Contains("'Invoice Number' is a required field", repo.Errors[0].Error.Message);
             Assert.Null(repo.Entry(@"\In\NoNumber"));
             Assert.Contains("Unmapped", repo.Errors[1].Error.Message);
+        }
+
+        // Sources that hand their data over in short reads are still stored whole: the electronic file, the page
+        // image and the page text.
+        [Fact]
+        public void ShortReadsStoreTheWholeFileImageAndText()
+        {
+            var repo = new TestRepository();
+            Document document = repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "1" } }, null, "page text");
+            document.ElectronicDocumentFile = Path.ChangeExtension(document.Pages[0].TextFile, "pdf");
+            File.WriteAllBytes(document.ElectronicDocumentFile, new byte[] { 1, 2, 3, 4, 5, 6, 7 });
+
+            using (var conn = repo.Connect())
+            {
+                new DocumentStorer(repo.Storage.Options, conn).Store(new ShortReads(new DocumentDataRetriever(document))).GetAwaiter().GetResult();
+                int id = repo.Entry(@"\In\Doc").Id;
+                Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7 }, File.ReadAllBytes(repo.Store.EdocPath(id)));
+                using (DocumentInfo stored = Obnevio.RepositoryAccess.Document.GetDocumentInfo(id, conn.ISession))
+                {
+                    Assert.Equal("page text", stored.GetPageInfo(1).ReadTextPagePart());
+                    Assert.Equal(File.ReadAllBytes(document.Pages[0].ImageFile), File.ReadAllBytes(repo.Store.PagePartPath(stored.GetPageInfo(1).PageId, "Image")));
+                }
+            }
+        }
+
+        /// <summary>The document as the storer reads it, each stream giving at most two bytes a read.</summary>
+        private sealed class ShortReads : IDocumentDataRetriever
+        {
+            private readonly IDocumentDataRetriever document;
+
+            public ShortReads(IDocumentDataRetriever document) { this.document = document; }
+
+            public object DataProvider => document.DataProvider;
+            public string DocumentName => document.DocumentName;
+            public string DocumentClass => document.DocumentClass;
+            public string BatchId => document.BatchId;
+            public string Session => document.Session;
+            public string Extension => document.Extension;
+            public string Template => document.Template;
+            public string FolderPath => document.FolderPath;
+            public string Volume => document.Volume;
+            public bool IsElectronicDocument => document.IsElectronicDocument;
+            public int PageCount => document.PageCount;
+            public string Comment => document.Comment;
+            public byte[] GeoData => document.GeoData;
+            public string GeoText => document.GeoText;
+            public IEnumerable<KeyValuePair<string, object>> FieldValues => document.FieldValues;
+            public IEnumerable<KeyValuePair<string, string>> Tags => document.Tags;
+            public Stream GetElectronicFile() => Short(document.GetElectronicFile());
+            public Stream GetImageStream(int pageNumber) => Short(document.GetImageStream(pageNumber));
+            public Stream GetTextStream(int pageNumber) => Short(document.GetTextStream(pageNumber));
+            public Stream GetLocationsStream(int pageNumber) => Short(document.GetLocationsStream(pageNumber));
+            public IEnumerable<global::Obnevio.QuickFields.Connection.Models.Rest.Annotation> GetAnnotations(int pageNumber) => document.GetAnnotations(pageNumber);
+            public string GetAnnotationsXml(int pageNumber) => document.GetAnnotationsXml(pageNumber);
+            public IEnumerable<global::Obnevio.QuickFields.Connection.Models.Rest.Message> GetDocumentMessages() => document.GetDocumentMessages();
+            public bool HasText(int pageNumber) => document.HasText(pageNumber);
+            public bool HasImage(int pageNumber) => document.HasImage(pageNumber);
+            public bool HasAnnotations(int pageNumber, out bool isXml) => document.HasAnnotations(pageNumber, out isXml);
+
+            private static Stream Short(Stream stream)
+            {
+                using (stream)
+                {
+                    var copy = new MemoryStream();
+                    stream.CopyTo(copy);
+                    return new ShortReadStream(copy.ToArray());
+                }
+            }
+        }
+
+        private sealed class ShortReadStream : MemoryStream
+        {
+            public ShortReadStream(byte[] data) : base(data) { }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 2));
+            }
         }
     }
 }

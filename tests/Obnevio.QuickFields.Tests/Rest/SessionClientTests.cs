@@ -128,6 +128,7 @@ namespace Obnevio.QuickFields.Tests.Rest
             string compressed = Helper.CompressScriptData(script, 0);
             Assert.Equal(script, Helper.DecompressScriptData(compressed, script.Length));
             Assert.Equal("<a/>", new StreamReader(Helper.GenerateStreamFromString("<a/>")).ReadToEnd());
+            Assert.Equal("firstName", Helper.ConvertToJsonString(Helper.ConvertFromJsonString("firstName")));
         }
     }
 }

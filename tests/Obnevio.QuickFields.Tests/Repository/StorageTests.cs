@@ -155,10 +155,15 @@ namespace Obnevio.QuickFields.Tests.Repository
             }
 
             Assert.Empty(repo.Errors);
+            Assert.Equal(new[] { "c", "b", "a" }, StoredPageTexts(repo, @"\In\Doc"));
+        }
+
+        private static string[] StoredPageTexts(TestRepository repo, string path)
+        {
             using (var conn = repo.Connect())
-            using (DocumentInfo stored = Obnevio.RepositoryAccess.Document.GetDocumentInfo(repo.Entry(@"\In\Doc").Id, conn.ISession))
+            using (DocumentInfo stored = Obnevio.RepositoryAccess.Document.GetDocumentInfo(repo.Entry(path).Id, conn.ISession))
             {
-                Assert.Equal(new[] { "c", "b", "a" }, Enumerable.Range(1, stored.PageCount).Select(p => stored.GetPageInfo(p).ReadTextPagePart()));
+                return Enumerable.Range(1, stored.PageCount).Select(p => stored.GetPageInfo(p).ReadTextPagePart()).ToArray();
             }
         }
 
@@ -174,11 +179,7 @@ namespace Obnevio.QuickFields.Tests.Repository
             repo.Storage.Store(repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "1" } }, null, "b", "c"));
 
             Assert.Empty(repo.Errors);
-            using (var conn = repo.Connect())
-            using (DocumentInfo stored = Obnevio.RepositoryAccess.Document.GetDocumentInfo(repo.Entry(@"\In\Doc").Id, conn.ISession))
-            {
-                Assert.Equal(new[] { "b", "c" }, Enumerable.Range(1, stored.PageCount).Select(p => stored.GetPageInfo(p).ReadTextPagePart()));
-            }
+            Assert.Equal(new[] { "b", "c" }, StoredPageTexts(repo, @"\In\Doc"));
         }
 
         // A class whose post-processes run at store: they run (through the post-processing service, on whole
@@ -231,24 +232,27 @@ namespace Obnevio.QuickFields.Tests.Repository
         public void ShortReadsStoreTheWholeFileImageAndText()
         {
             var repo = new TestRepository();
-            Document document = repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "1" } }, null, "page text");
+            string text = string.Concat(Enumerable.Repeat("page text ", 30));
+            byte[] data = Enumerable.Range(0, 300).Select(i => (byte)i).ToArray();
+            Document document = repo.Capture("Doc", @"\In", "Invoice", new Dictionary<string, object> { { "Invoice Number", "1" } }, null, text);
             document.ElectronicDocumentFile = Path.ChangeExtension(document.Pages[0].TextFile, "pdf");
-            File.WriteAllBytes(document.ElectronicDocumentFile, new byte[] { 1, 2, 3, 4, 5, 6, 7 });
+            File.WriteAllBytes(document.ElectronicDocumentFile, data);
+            File.WriteAllBytes(document.Pages[0].ImageFile, data);
 
             using (var conn = repo.Connect())
             {
                 new DocumentStorer(repo.Storage.Options, conn).Store(new ShortReads(new DocumentDataRetriever(document))).GetAwaiter().GetResult();
                 int id = repo.Entry(@"\In\Doc").Id;
-                Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7 }, File.ReadAllBytes(repo.Store.EdocPath(id)));
+                Assert.Equal(data, File.ReadAllBytes(repo.Store.EdocPath(id)));
                 using (DocumentInfo stored = Obnevio.RepositoryAccess.Document.GetDocumentInfo(id, conn.ISession))
                 {
-                    Assert.Equal("page text", stored.GetPageInfo(1).ReadTextPagePart());
-                    Assert.Equal(File.ReadAllBytes(document.Pages[0].ImageFile), File.ReadAllBytes(repo.Store.PagePartPath(stored.GetPageInfo(1).PageId, "Image")));
+                    Assert.Equal(text, stored.GetPageInfo(1).ReadTextPagePart());
+                    Assert.Equal(data, File.ReadAllBytes(repo.Store.PagePartPath(stored.GetPageInfo(1).PageId, "Image")));
                 }
             }
         }
 
-        /// <summary>The document as the storer reads it, each stream giving at most two bytes a read.</summary>
+        /// <summary>The document as the storer reads it, each stream giving at most 100 bytes a read.</summary>
         private sealed class ShortReads : IDocumentDataRetriever
         {
             private readonly IDocumentDataRetriever document;
@@ -288,18 +292,8 @@ namespace Obnevio.QuickFields.Tests.Repository
                 {
                     var copy = new MemoryStream();
                     stream.CopyTo(copy);
-                    return new ShortReadStream(copy.ToArray());
+                    return new Rest.SessionClientTests.ShortReadStream(copy.ToArray());
                 }
-            }
-        }
-
-        private sealed class ShortReadStream : MemoryStream
-        {
-            public ShortReadStream(byte[] data) : base(data) { }
-
-            public override int Read(byte[] buffer, int offset, int count)
-            {
-                return base.Read(buffer, offset, Math.Min(count, 2));
             }
         }
     }

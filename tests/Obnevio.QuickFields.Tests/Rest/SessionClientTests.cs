@@ -92,7 +92,7 @@ namespace Obnevio.QuickFields.Tests.Rest
             Assert.Equal("new", sessions.GetSession(0).Name);
         }
 
-        private sealed class ShortReadStream : MemoryStream
+        internal sealed class ShortReadStream : MemoryStream
         {
             public ShortReadStream(byte[] data) : base(data) { }
 
